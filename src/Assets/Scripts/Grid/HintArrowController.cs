@@ -1,0 +1,36 @@
+using DG.Tweening;
+using Gamelogic.Extensions;
+using UnityEngine;
+using Assets.Scripts.View;
+using MeldeFen.TK2DEasyBinding.MonoView;
+
+namespace Assets.Scripts.Grid
+{
+	public class HintArrowController: MapEntity
+	{
+		 void Start()
+		{
+			Sequence seq = DOTween.Sequence();
+			
+			Transform target = transform.Find("Sprite");
+			
+			// Bobs between local y 182 and 90, one second each way, looping forever.
+			int fromY = 142;
+			int toY = 50;
+			int delta = 40;
+			
+			fromY += delta;
+			toY += delta;
+			
+			target.SetLocalY(fromY);
+
+			var anim = target.DOLocalMoveY (toY, 1).SetEase(Ease.InExpo);
+			var anim2 = target.DOLocalMoveY (fromY, 1).SetEase(Ease.OutExpo);
+			seq.Append(anim).Append(anim2).SetLoops(-1);
+		}
+		public override MapLayer Layer
+		{
+			get { return MapLayer.HintOverlay;  }
+		}
+	}
+}

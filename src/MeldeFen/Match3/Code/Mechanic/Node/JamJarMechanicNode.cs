@@ -1,0 +1,13 @@
+/*
+ * Registers the jam jar token prefab with the pool when the mechanic loads.
+ */
+using MeldeFen.Match3.Code.Pool;
+using MeldeFen.Match3.Code.Token;
+
+namespace MeldeFen.Match3.Code.Mechanic.Node
+{
+    public class JamJarMechanicNode : MechanicNode<JamJarMechanicNode>
+    {
+        [PoolIt] public AbstractToken Token;
+    }
+}

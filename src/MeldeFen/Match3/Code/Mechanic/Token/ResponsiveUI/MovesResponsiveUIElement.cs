@@ -1,0 +1,18 @@
+using System;
+using MeldeFen.Match3.Token;
+using Gamelogic.Extensions;
+using UnityEngine;
+
+namespace MeldeFen.Match3.Code.Mechanic.Token.ResponsiveUI
+{
+    /// <summary>
+    /// Sends this control's value changes to M3UIController.ChangeSteps.
+    /// </summary>
+    public class MovesResponsiveUIElement : MonoBehaviour, IResponsiveUIElement
+    {
+        public Action<int> GetChangeValueAction()
+        {
+            return Singleton<M3UIController>.Instance.ChangeSteps;
+        }
+    }
+}

@@ -1,0 +1,174 @@
+using System.IO;
+using System.Text;
+using System.Threading.Tasks;
+using Assets.MeldeFen.Common.Utils;
+using Assets.Scripts.Domain;
+using State;
+using UnityEngine;
+using Firebase;
+using Firebase.Auth;
+using Firebase.Storage;
+using Google;
+using UnityEngine.UI;
+
+namespace SignInSample {
+    /// <summary>
+    /// Syncs the player's save with a per-user object in cloud storage. Log needs a
+    /// SigninSampleScript on the same GameObject.
+    /// </summary>
+    public class StorageSampleScript : MonoBehaviour {
+        public StorageSampleScript() {
+        }
+
+        public void Log(string text) {
+            UnityEngine.Debug.Log(text);
+            var script = GetComponent<SigninSampleScript>();
+            script.AddStatusText(text);
+        }
+
+        public void Download() {
+            GetFileAsync().ContinueWith(task => {
+                if (!task.IsFaulted && !task.IsCanceled) {
+                    UnityEngine.Debug.Log("File downloaded.");
+                    Log("File downloaded.");
+                    // Runs only when the download task neither faulted nor was cancelled.
+                    JsonSave loadAndDeserialize = FileUtils_Evdero.LoadAndDeserialize<JsonSave>("tmp/save.json");
+                    Log("Content: " + loadAndDeserialize.currentM3Puzzle);
+                }
+            });
+        }
+
+        /// <summary>
+        /// With no signed-in user this throws before any task exists, so callers' continuations
+        /// never run.
+        /// </summary>
+        private Task GetFileAsync() {
+            FirebaseAuth auth = FirebaseAuth.DefaultInstance;
+            if (auth.CurrentUser == null) {
+                Log("CurrentUser is null");
+                throw new System.ArgumentException("CurrentUser is null");
+            }
+
+
+            // Storage writes the download here, so the tmp directory is created first.
+            string localFilePath = FileUtils_Evdero.GetPersistentDataPath() + "/tmp/" + "save.json";
+            string localDir = FileUtils_Evdero.GetPersistentDataPath() + "/tmp";
+            if (!Directory.Exists(localDir)) {
+                UnityEngine.Debug.Log("creating directory: " + localDir);
+                Directory.CreateDirectory(localDir);
+            }
+
+            var userId = auth.CurrentUser.UserId;
+            FirebaseStorage storage = FirebaseStorage.DefaultInstance;
+            // The object name is the user id, and Upload writes to this same path, so each user
+            // has exactly one stored save.
+            var reference = storage
+                .GetReferenceFromUrl("gs://storage-bucket.example/saves/" + userId);
+            Log("Try GetFileAsync");
+            return reference.GetFileAsync(localFilePath);
+        }
+
+        public void JustSync() {
+            Log("JustSync");
+            Sync();
+        }
+
+        public void Sync(System.Action callback=null) {
+            FirebaseAuth auth = FirebaseAuth.DefaultInstance;
+            if (auth.CurrentUser != null) {
+                SyncWithUser(callback);
+            }
+            else {
+                // If anonymous sign-in fails, this falls back to the sample's interactive sign-in.
+                auth.SignInAnonymouslyAsync().ContinueWith(task => {
+                    if (!task.IsFaulted && !task.IsCanceled) {
+                        SyncWithUser(callback);
+                        return;
+                    }
+
+                    UnityEngine.Debug.LogError("SignInWithCredentialAsync encountered an error: " + task.Exception);
+
+                    var signin = GetComponent<SigninSampleScript>();
+                    signin.OnSignIn().ContinueWith(task1 => {
+                        // SyncWithUser runs once the second sign-in step completes, whether or not
+                        // it succeeded.
+                        return signin.FirebaseAuth(task1).ContinueWith(task2 => { SyncWithUser(callback); });
+                    });
+
+                    return;
+                });
+            }
+        }
+
+
+        private void SyncWithUser(System.Action callback) {
+            GetFileAsync().ContinueWith(task => {
+                if (!task.IsFaulted && !task.IsCanceled) {
+                    UnityEngine.Debug.Log("File downloaded.");
+                    Log("File downloaded.");
+                    //read file:
+                    JsonSave json = FileUtils_Evdero.LoadAndDeserialize<JsonSave>("tmp/save.json");
+                    Log("Content: " +json.currentM3Puzzle);
+                    //compare with our file
+                    JsonSave ourSave= StateHolder.LoadGame();
+                    // The higher Version wins. With local 5 and remote 3 the local save is
+                    // uploaded; with local 3 and remote 5 the remote save replaces it.
+                    if (ourSave.Version > json.Version) {
+                        Log("Our version is better -> upload");
+                        Upload();
+                    } else if (ourSave.Version < json.Version) {
+                        Log("Our version is worse (our/their): "+ourSave.Version+"/"+json.Version);
+                        StateHolder.Instance.ReplaceSave(json);
+                        Log("Save replaced.");
+                        
+                    } else {
+                        Log("Versions are the same: do nothing");
+                    }
+                    
+                    // The callback runs only after a successful download. The upload branch below
+                    // never invokes it.
+                    callback?.Invoke();
+                } else {
+                    // Any fault or cancellation, not only a missing object, lands here and
+                    // overwrites the stored save.
+                    Log("No file on server -> upload ");
+                    Upload();
+                }
+            });
+        }
+
+        public void Upload() {
+            FirebaseAuth auth = FirebaseAuth.DefaultInstance;
+            if (auth.CurrentUser == null) {
+                throw new System.ArgumentException("CurrentUser is null");
+            }
+
+            var userId = auth.CurrentUser.UserId;
+
+            FirebaseStorage storage = FirebaseStorage.DefaultInstance;
+            var reference = storage
+                .GetReferenceFromUrl("gs://storage-bucket.example/saves/" + userId);
+
+            JsonSave loadAndDeserialize = StateHolder.LoadGame();
+            
+            var serializeContent = FileUtils_Evdero.Serialize(loadAndDeserialize);
+            Log("FileExists: " + (loadAndDeserialize != null));
+
+            // ASCII encoding turns every character above 0x7F into '?'.
+            byte[] saveFileAsByteArr = System.Text.Encoding.ASCII.GetBytes(serializeContent);
+            Log("Start uploading... " + userId);
+            reference.PutBytesAsync(saveFileAsByteArr).ContinueWith(task => {
+                if (task.IsFaulted || task.IsCanceled) {
+                    UnityEngine.Debug.Log(task.Exception.ToString());
+                }
+                else {
+                    var metaData = task.Result;
+                    string downloadUrl = metaData.DownloadUrl.ToString();
+                    UnityEngine.Debug.Log("Finished uploading...");
+                    UnityEngine.Debug.Log("download url = " + downloadUrl);
+                    Log("Finished uploading: " + downloadUrl);
+                }
+            });
+        }
+    }
+}

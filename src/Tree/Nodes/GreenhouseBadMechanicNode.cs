@@ -1,0 +1,9 @@
+namespace Tree.Nodes
+{
+    /// <summary>
+    /// Reached through Instance; a Resources prefab needs this exact class name.
+    /// </summary>
+    public class GreenhouseBadMechanicNode : AbstractTreeNode<GreenhouseBadMechanicNode>
+    {
+    }
+}
