@@ -4,7 +4,6 @@ using System.Linq;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using DG.Tweening;
 using Gamelogic.Extensions.Algorithms;
-using Gamelogic.Extensions.Other;
 using UnityEngine;
 
 namespace Core

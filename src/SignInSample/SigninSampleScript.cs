@@ -9,7 +9,6 @@ namespace SignInSample
     using UnityEngine.UI;
     using GooglePlayGames;
     using GooglePlayGames.BasicApi;
-    using GooglePlayGames.BasicApi.SavedGame;
     using Firebase.Auth;
 
     public class SigninSampleScript : MonoBehaviour

@@ -1,6 +1,5 @@
 using System;
 using Assets.Scripts.Utils;
-using tk2dRuntime.TileMap;
 using UnityEngine;
 
 namespace Tree

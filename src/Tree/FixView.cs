@@ -3,7 +3,6 @@ using Assets.TK2DEasyBinding.Extensions;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using DG.Tweening;
 using Gamelogic.Extensions;
-using tk2dRuntime.TileMap;
 using UnityEngine;
 using View.M3.DLS;
 

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using Gamelogic.Extensions;
 using TMPro;
-using tk2dRuntime.TileMap;
 using UnityEngine;
 
 namespace Tree

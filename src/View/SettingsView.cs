@@ -9,18 +9,15 @@ using Assets.Scripts.View.Attribute;
 using MeldeFen.Common;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using Fx;
-using JsonFx.Json;
 using DG.Tweening;
 using Assets.Scripts.Utils;
 using JetBrains.Annotations;
 using TK2DEasyBinding.Bindings;
 using UnityEngine;
-using UnityEngine.Serialization;
 using View.Events;
 using Firebase.Storage;
 using Firebase;
 using Firebase.Auth;
-using Firebase.Unity.Editor;
 using Firebase.Invites;
 
 namespace View

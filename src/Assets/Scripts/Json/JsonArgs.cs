@@ -6,8 +6,6 @@ using System;
 using System.Collections.Generic;
 using MeldeFen.Match3.Code.Json;
 using Gamelogic.Extensions.Algorithms;
-using Sirenix.OdinInspector;
-using Sirenix.Serialization;
 using UnityEngine;
 
 namespace Assets.Scripts.Json

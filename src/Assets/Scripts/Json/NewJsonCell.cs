@@ -3,7 +3,6 @@
  */
 using System;
 using MeldeFen.Match3.Code.Json;
-using Sirenix.OdinInspector;
 
 namespace Assets.Scripts.Json
 {

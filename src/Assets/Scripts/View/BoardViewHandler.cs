@@ -5,7 +5,6 @@ using Assets.Scripts.Input;
 using Assets.Scripts.View.Handler;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using DG.Tweening;
-using GameAnalyticsSDK;
 using Gamelogic.Extensions;
 using Gamelogic.Grids;
 using PathologicalGames;

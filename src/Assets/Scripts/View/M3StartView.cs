@@ -14,7 +14,6 @@ using UnityEngine;
 using Assets.Scripts.View.Handler;
 using Assets.Scripts;
 using Gamelogic.Extensions;
-using GoogleMobileAdsMediationTestSuite.Scripts;
 using Purchasing;
 using Purchasing.Code;
 using UI;

@@ -5,7 +5,6 @@ using UnityEngine;
 using TK2DEasyBinding.Bindings;
 using Assets.Scripts.View.Attribute;
 using MeldeFen.TK2DEasyBinding.MonoView;
-using MovementEffects;
 
 namespace Assets.Scripts.View
 { 

@@ -8,7 +8,7 @@ namespace Assets.TK2DEasyBinding.Core
 	/// <summary>
 	/// Public surface of EasyBinding; every path comes from a member-access lambda.
 	/// </summary>
-	public interface IBinding
+	public partial interface IBinding
 	{
 		
 		void SetText<T>(Expression<Func<T>> propertyExpression, string value);

@@ -6,13 +6,10 @@
  * current then. A key may appear in several lists with different meanings.
  */
 using UnityEngine;
-using DG.DeInspektor.Attributes;
-using Sirenix.OdinInspector;
 using Gamelogic.Grids;
 using System.Collections.Generic;
 using Gamelogic.Extensions.Algorithms;
 using MeldeFen.Match3.M3Json;
-using JsonFx.Json;
 using System;
 using MeldeFen.Match3.Code.Json;
 using MeldeFen.Match3.Code;

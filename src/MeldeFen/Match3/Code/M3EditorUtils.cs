@@ -1,7 +1,6 @@
 using Assets.MeldeFen.Match3;
 using Assets.MeldeFen.Metagame;
 using DG.Tweening;
-using DropboxUtils;
 using Gamelogic.Extensions;
 using Gamelogic.Grids;
 using System;
@@ -21,8 +20,6 @@ using MeldeFen.Match3.Code.Utils;
 using MeldeFen.Match3.Code.Control;
 using MeldeFen.Match3.Code.Validator;
 using MeldeFen.Match3.Token;
-using JsonFx.Json;
-using TouchScript.Pointers;
 using UnityEngine;
 using Assets.Scripts.Json;
 using Assets.TK2DEasyBinding.Bindings;

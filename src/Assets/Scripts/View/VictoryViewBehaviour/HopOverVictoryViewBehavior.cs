@@ -3,7 +3,6 @@ using State;
 using Fx;
 using UnityEngine;
 using Ads;
-using ReVolt;
 using DG.Tweening;
 using Analytics;
 using Assets.MeldeFen.Common.Utils;

@@ -15,7 +15,6 @@ using DG.Tweening.Core;
 using Gamelogic.Extensions;
 using Gamelogic.Grids;
 using UnityEngine;
-using Node = Gamelogic.Grids.Node;
 
 namespace MeldeFen.Match3.Code.Tutorial {
     public abstract class AbstractTutorial {

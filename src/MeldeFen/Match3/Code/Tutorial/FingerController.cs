@@ -11,7 +11,6 @@ using Gamelogic.Grids;
 using MeldeFen.Match3.Code.Token;
 using MeldeFen.Match3.Code.Core;
 using MeldeFen.Match3;
-using tk2dRuntime.TileMap;
 using UnityEngine;
 
 namespace MeldeFen.Match3.Code.Tutorial {

@@ -12,7 +12,6 @@ using MeldeFen.Match3.Code.Token;
 using Gamelogic.Extensions;
 using Gamelogic.Grids;
 using UnityEngine;
-using UnityEngine.Assertions.Must;
 
 namespace MeldeFen.Match3.Code.Puzzle.PuzzleTargets
 {

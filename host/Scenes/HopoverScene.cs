@@ -1,0 +1,10 @@
+// Builder of the HopoverScene scene: creates what the scene file would hold.
+namespace Host
+{
+    public static partial class Scenes
+    {
+        static void HopoverScene()
+        {
+        }
+    }
+}

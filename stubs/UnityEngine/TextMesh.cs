@@ -1,0 +1,32 @@
+// Stand-in for Unity's TextMesh and TextAnchor: text state only; adding a TextMesh adds a MeshRenderer.
+namespace UnityEngine
+{
+    [RequireComponent(typeof(MeshRenderer))]
+    public sealed class TextMesh : Component
+    {
+        [SerializeField] private string m_Text = "";
+        [SerializeField] private Font m_Font;
+        [SerializeField] private int m_FontSize;
+        [SerializeField] private TextAnchor m_Anchor;
+        [SerializeField] private Color m_Color = Color.white;
+
+        public string text { get { return m_Text; } set { m_Text = value; } }
+        public Font font { get { return m_Font; } set { m_Font = value; } }
+        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
+        public TextAnchor anchor { get { return m_Anchor; } set { m_Anchor = value; } }
+        public Color color { get { return m_Color; } set { m_Color = value; } }
+    }
+
+    public enum TextAnchor
+    {
+        UpperLeft = 0,
+        UpperCenter = 1,
+        UpperRight = 2,
+        MiddleLeft = 3,
+        MiddleCenter = 4,
+        MiddleRight = 5,
+        LowerLeft = 6,
+        LowerCenter = 7,
+        LowerRight = 8
+    }
+}
