@@ -1,4 +1,3 @@
-using Assets.MeldeFen.Common.Constants;
 using Assets.Scripts.Grid;
 using Assets.MeldeFen.Common.Utils;
 using Assets.Scripts.Domain;

@@ -1,7 +1,6 @@
 using MeldeFen.Match3;
 using UnityEngine;
 using Gamelogic.Grids;  
-using Tk2dFlagsExtensions;
 
 /// <summary>
 /// Hooks for refreshing the look of special cells and token parts.

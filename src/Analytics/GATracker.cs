@@ -87,7 +87,7 @@ namespace Analytics
             GA.LogScreen(title);
         }
 		
-		public void LogException(string description, bool isFatal) {
+		public void LogException(string description, bool isFatal = false) {
 			GA.LogException(description, isFatal);
 		}
 		
@@ -97,7 +97,7 @@ namespace Analytics
 			}
 		}
 		
-		public void LogEvent(string category, string action, string label, long value)		
+		public void LogEvent(string category, string action, string label, long value = 0)		
 		{
 			GA.LogEvent(category, action, label, value);
 		}

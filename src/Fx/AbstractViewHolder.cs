@@ -1,5 +1,4 @@
 using Assets.TK2DEasyBinding.Core;
-using MeldeFen.TK2DEasyBinding.View;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

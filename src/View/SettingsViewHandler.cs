@@ -12,7 +12,6 @@ using JetBrains.Annotations;
 using Platform;
 using SignInSample;
 using State;
-using TK2DEasyBinding;
 using UnityEngine;
 
 namespace View

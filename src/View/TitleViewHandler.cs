@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Linq.Expressions;
-using Ads;
 using Assets.Scripts;
 using Assets.Scripts.Domain;
 using Assets.Scripts.View;
@@ -110,7 +109,7 @@ namespace View
 					new ButtonValues
 					{
 						action = delegate {
-							print("click "+text);
+							MonoBehaviour.print("click "+text);
 						}
 					}
 				}

@@ -38,4 +38,6 @@ public class tk2dSpriteCollectionData : Object
 public class tk2dSpriteDefinition
 {
     public string name;
+    // Centre and size of the untrimmed sprite; the placeholder art is a blank 100x100 pixel square.
+    public Vector3[] untrimmedBoundsData = { Vector3.zero, new Vector3(100f, 100f, 0f) };
 }

@@ -1,4 +1,3 @@
-using MeldeFen.Common.Services;
 using UnityEngine;
 
 namespace Assets.Scripts

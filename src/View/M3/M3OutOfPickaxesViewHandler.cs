@@ -12,8 +12,6 @@ using UnityEngine;
 using Assets.Scripts.View.Handler;
 using Assets.Scripts;
 using Gamelogic.Extensions;
-using Purchasing;
-using Domain.Actions;
 using Assets.TK2DEasyBinding.Bindings;
 using Analytics;
 

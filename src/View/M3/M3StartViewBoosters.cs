@@ -4,7 +4,6 @@ using Assets.Scripts.View.Handler;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using Gamelogic.Extensions;
-using Purchasing;
 using State;
 using UnityEngine;
 using System.Linq;
@@ -12,8 +11,6 @@ using System;
 using Assets.TK2DEasyBinding.Bindings;
 using System.Linq.Expressions;
 using Assets.Scripts;
-using Purchasing.Code;
-using Domain;
 
 namespace View.M3 {
 

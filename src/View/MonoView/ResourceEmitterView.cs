@@ -7,14 +7,10 @@ using DG.Tweening;
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Domain;
-using Assets.Scripts.Handlers;
-using Assets.Scripts.State;
-using Assets.Scripts.State.inventory;
 using Assets.TK2DEasyBinding.Bindings;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using Fx;
 using PathologicalGames;
-using TK2DEasyBinding.Bindings;
 using Random = UnityEngine.Random;
 
 namespace View.MonoView

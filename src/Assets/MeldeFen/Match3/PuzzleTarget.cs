@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Configuration.LocalAssets;
 using Assets.Scripts.Json;
 using MeldeFen.Match3.Code.Puzzle.PuzzleTargets;
 using MeldeFen.Match3.Token;

@@ -1,5 +1,4 @@
 using Assets.Scripts.Domain;
-using Assets.Scripts.Save;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using Assets.MeldeFen.Common.Utils;
 using Assets.Scripts.Domain;
-using Assets.Scripts.Game;
 using Assets.Scripts.Input;
 using Assets.Scripts.View;
 using Assets.Scripts.View.Attribute;

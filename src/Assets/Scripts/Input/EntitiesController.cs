@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.MeldeFen.Common.Constants;
 using Assets.MeldeFen.Common.Utils;
 using Assets.Scripts.Domain;
 using Assets.Scripts.Grid;

@@ -7,7 +7,6 @@ using Assets.Scripts.Domain;
 using State;
 using Assets.Scripts.Input;
 using Assets.Scripts.Grid;
-using Assets.Scripts.Common;
 using Assets.Scripts.Undo;
 using UnityEngine;
 using MeldeFen.TK2DEasyBinding.MonoView;

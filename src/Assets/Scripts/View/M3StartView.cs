@@ -9,17 +9,13 @@ using MeldeFen.TK2DEasyBinding.MonoView;
 using DG.Tweening;
 using Fx;
 using State;
-using UI.Buttons.Clickable;
 using UnityEngine;
 using Assets.Scripts.View.Handler;
 using Assets.Scripts;
 using Gamelogic.Extensions;
-using Purchasing;
-using Purchasing.Code;
 using UI;
 using View.M3.Items;
 using Assets.Scripts.Domain;
-using Assets.Scripts.LogicMatch3;
 
 namespace Assets.Scripts.View {
     /// <summary>

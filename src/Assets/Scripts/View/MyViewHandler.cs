@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using Assets.Scripts.Domain;
-using Assets.Scripts.State;
+using State;
 using Assets.Scripts.View.Handler;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using DG.Tweening;

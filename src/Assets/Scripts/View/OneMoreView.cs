@@ -3,7 +3,6 @@ using System.Linq.Expressions;
 using Assets.Scripts.View.Attribute;
 using DG.Tweening;
 using Gamelogic.Extensions;
-using TK2DEasyBinding.Bindings;
 using UnityEngine;
 
 namespace Assets.Scripts.View

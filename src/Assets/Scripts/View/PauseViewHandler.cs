@@ -4,7 +4,6 @@ using Assets.MeldeFen.Common.Utils;
 using Assets.Scripts.View.Attribute;
 using DG.Tweening;
 using Gamelogic.Extensions;
-using TK2DEasyBinding.Bindings;
 using UnityEngine;
 using View.PauseViewBahaviour;
 

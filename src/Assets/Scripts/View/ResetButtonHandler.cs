@@ -2,7 +2,6 @@ using System;
 using System.Linq.Expressions;
 using DG.Tweening;
 using UnityEngine;
-using TK2DEasyBinding.Bindings;
 using Assets.Scripts.View.Attribute;
 using MeldeFen.TK2DEasyBinding.MonoView;
 

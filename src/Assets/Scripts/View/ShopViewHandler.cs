@@ -13,7 +13,6 @@ using Gamelogic.Extensions;
 using JetBrains.Annotations;
 using Platform;
 using State;
-using TK2DEasyBinding;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using View;

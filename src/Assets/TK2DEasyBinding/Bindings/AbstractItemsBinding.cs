@@ -285,7 +285,7 @@ namespace Assets.TK2DEasyBinding.Bindings
             return result.Item;
         }
 
-        public tk2dItemBinding InsertItem(int index, object item, Action<AllBindings> handler, int total = 0)
+        public tk2dItemBinding InsertItem(int index, object item, Action<AllBindings> handler = null, int total = 0)
         {
             var t = transform;
 

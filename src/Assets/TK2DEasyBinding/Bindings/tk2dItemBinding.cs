@@ -21,5 +21,13 @@ namespace Assets.TK2DEasyBinding.Bindings
                 return GameObject.bMax - GameObject.bMin;
             }
         }
+
+        /// <summary>
+        /// Pushes the item's public fields to the row's bindings of the same names.
+        /// </summary>
+        public void SetItem(object item)
+        {
+            EasyBinding.SetItem(this, item);
+        }
     }
 }

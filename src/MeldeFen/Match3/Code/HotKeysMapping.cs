@@ -9,7 +9,6 @@ using UnityEngine;
 using Gamelogic.Grids;
 using System.Collections.Generic;
 using Gamelogic.Extensions.Algorithms;
-using MeldeFen.Match3.M3Json;
 using System;
 using MeldeFen.Match3.Code.Json;
 using MeldeFen.Match3.Code;
@@ -17,7 +16,6 @@ using Assets.Scripts.Json;
 using Assets.MeldeFen.Match3;
 using Assets.MeldeFen.Match3.Managers;
 using Gamelogic.Extensions;
-using MeldeFen.Match3.Level;
 using MeldeFen.Match3.Code.Token;
 using Assets.MeldeFen.Common.Utils;
 

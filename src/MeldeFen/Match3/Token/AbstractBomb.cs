@@ -6,7 +6,6 @@ using MeldeFen.Match3.Code.Token;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using DG.Tweening;
 using Gamelogic.Extensions;
-using MeldeFen.Match3.Code.Factory;
 using MeldeFen.Match3.Code.Pool;
 using UnityEngine;
 

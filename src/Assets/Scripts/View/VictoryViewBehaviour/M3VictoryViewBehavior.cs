@@ -2,7 +2,6 @@ using MeldeFen.TK2DEasyBinding.MonoView;
 using State;
 using Fx;
 using UnityEngine;
-using Ads;
 using DG.Tweening;
 using Analytics;
 using Assets.MeldeFen.Common.Utils;

@@ -3,10 +3,6 @@
  * a static shortcut to the core singleton.
  */
 using MeldeFen.Match3.Code.Core;
-using MeldeFen.Match3.Code.Drop;
-using MeldeFen.Match3.Code.Firework;
-using MeldeFen.Match3.Code.Joins;
-using MeldeFen.Match3.Code.Joins.Abstract;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Mechanic.Token;
 using MeldeFen.Match3.Code.Token;

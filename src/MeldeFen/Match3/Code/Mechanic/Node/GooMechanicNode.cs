@@ -4,7 +4,6 @@
  * map and queues it for activation, so at most one honey token is queued per move.
  */
 using System.Linq;
-using MeldeFen.Extensions;
 using MeldeFen.Match3.Code.Control;
 using MeldeFen.Match3.Code.Mechanic.Token;
 using MeldeFen.Match3.Code.Pool;
