@@ -432,7 +432,7 @@ public class DiggerGameController : MonoBehaviour
                                     {
                                         Views.Get<DiggerBoardViewHandler>().Close();
                                 
-                                        Views.Get<TitleViewHandler>().Open();
+                                        Views.Get<View.TitleViewHandler>().Open();
                                     }
                                 }
                             },

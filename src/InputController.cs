@@ -74,7 +74,7 @@ public class InputController : Singleton<InputController>
         // Both UI items are found through EasyBinding paths, so renaming those bindings breaks
         // Start before OnDown and OnUp get subscribed.
         undoButton = ((Component)EasySingleton<Assets.TK2DEasyBinding.Core.EasyBinding>.Instance.bindings.Get("BoardView.Undo")).GetComponent<tk2dUIItem>();
-        boardUIItem = ((Component)EasySingleton<Assets.TK2DEasyBinding.Core.EasyBinding>.Instance.bindings.Get("BoardView.IsVisible")).FindChild("BoardUIItem").GetComponent<tk2dUIItem>();
+        boardUIItem = ((Component)EasySingleton<Assets.TK2DEasyBinding.Core.EasyBinding>.Instance.bindings.Get("BoardView.IsVisible")).transform.Find("BoardUIItem").GetComponent<tk2dUIItem>();
         boardUIItem.OnDown += OnDown;
         boardUIItem.OnUp += OnUp;
     }

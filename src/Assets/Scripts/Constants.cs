@@ -409,7 +409,7 @@ namespace Assets.Scripts {
 			return win.DOScale(new Vector3(endValue, endValue, 1), .35f).SetEase(Ease.OutCirc);
 		}
 
-		public static Sequence ShowCloseAnimation(List<AnimationBundle> animationBundles, Action closeCallback, float duration) {
+		public static Sequence ShowCloseAnimation(List<AnimationBundle> animationBundles, Action closeCallback, float duration = 0.45f) {
 			var sq = DOTween.Sequence();
 			foreach (var animationBundle in animationBundles) {
 				// Each bundle's Duration is overwritten with the shared duration before its tween

@@ -152,7 +152,7 @@ namespace Assets.Scripts.Fx
 			SimpleSingleton<EntitiesController>.Instance.ReparentByPoint(point, MapLayer.Bg);
 
 			// Fades over 0.3 s, then the entity returns to CommonPool.
-			var disappearTween = Constants.DOFadeTransform(mapEntity.transform, 0, time: 0.3f);
+			var disappearTween = Constants.DOFadeTransform(mapEntity.transform, 0, duration: 0.3f);
 
 			disappearTween.OnComplete(() =>
 			{

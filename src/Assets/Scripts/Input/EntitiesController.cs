@@ -23,7 +23,7 @@ namespace Assets.Scripts.Input
         public List<MapEntity> Entities => entities;
 
         /// <summary>
-        /// NotInit matches any layer and a null filter matches everything. Returns the first match
+        /// Any matches any layer and a null filter matches everything. Returns the first match
         /// in list order, or null.
         /// </summary>
         public MapEntity GetByPoint(RectPoint point, MapLayer layer, Func<MapEntity, bool> filter = null)
@@ -31,7 +31,7 @@ namespace Assets.Scripts.Input
             return Entities.FirstOrDefault(entity =>
             {
                 var result = entity.point.Equals(point);
-                if (layer != MapLayer.NotInit)
+                if (layer != MapLayer.Any)
                 {
                     result = result && entity.Layer.Equals(layer);
                 }
@@ -75,7 +75,7 @@ namespace Assets.Scripts.Input
         public void DestroyAllByPoint(RectPoint point, MapLayer layer)
         {
             // ToList takes a snapshot, because removing from Entities while the query enumerates
-            // it would throw. The layer must match exactly here, so NotInit is not a wildcard.
+            // it would throw. The layer must match exactly here, so Any is not a wildcard.
             var items = Entities.Where(entity => entity.point.Equals(point) && entity.Layer.Equals(layer)).ToList();
             foreach (var item in items)
             {

@@ -69,13 +69,13 @@ namespace Assets.Scripts.View
         public GameObject M3Root;
         public M3Core m3Core;
         public tk2dUIItem boardUIItem;
-        public MeldeFen.Match3.Code.M3SoundController soundController;
+        public global::MeldeFen.Match3.Code.M3SoundController soundController;
 
         // for animations
         public Transform Crystal;
         public Transform MovesTarget;
         public tk2dSprite MetaStar;
-        public MeldeFen.Match3.Code.PiggyBankController PiggyBank;
+        public global::MeldeFen.Match3.Code.PiggyBankController PiggyBank;
         public Transform TopPanel;
         public Transform BottomPanelLeft;
         public Transform BottomPanelRight;
@@ -241,7 +241,7 @@ namespace Assets.Scripts.View
             {
                 var root = M3.transform;
                 boardUIItem = root.Find("M3_BoardUIItem").GetComponent<tk2dUIItem>();
-                soundController = root.Find("M3_SOUND").GetComponent<MeldeFen.Match3.Code.M3SoundController>();
+                soundController = root.Find("M3_SOUND").GetComponent<global::MeldeFen.Match3.Code.M3SoundController>();
                 m3Core = root.Find("M3_CORE").GetComponent<M3Core>();
                 M3.SetActive(true);
                 InitM3(boosters);

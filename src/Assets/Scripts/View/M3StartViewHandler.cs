@@ -73,7 +73,7 @@ namespace Assets.Scripts.View
             Constants.ShakeScale(1, gameObject.transform.Find("Center"));
             Constants.ShakeScale(1, gameObject.transform.Find("UpperLeft/LifeBlock"));
 
-            Views.Get<M3BoardViewHandler>().Init();
+            Views.Get<M3BoardViewHandler>().Init(new string[0]);
             AdMob.Instance.HideBanner();
             AdMob.Instance.RequestRewardBasedVideo();
 

@@ -146,7 +146,7 @@ namespace Assets.Scripts.View
 		/// Each bundle's Duration is set before its tween is built. openCallback runs at once, not
 		/// when the sequence ends.
 		/// </summary>
-		protected Sequence ShowOpenAnimation(List<AnimationBundle> animationBundles, Action openCallback, float duration)
+		protected Sequence ShowOpenAnimation(List<AnimationBundle> animationBundles, Action openCallback, float duration = 0.45f)
 		{
 			Sequence seq = DOTween.Sequence();
 			foreach (AnimationBundle bundle in animationBundles)
