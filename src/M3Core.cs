@@ -768,7 +768,7 @@ public class M3Core : Singleton<M3Core>
 
 	public Vector3 GetWorldPosition()
 	{
-		return Transform.gameObject.ScreenToWorld(Input.mousePosition);
+		return Assets.Scripts.Grid.GridBuilderUtils.ScreenToWorld(Transform.gameObject, Input.mousePosition);
 	}
 
 	/// <summary>

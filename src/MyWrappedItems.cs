@@ -1,5 +1,6 @@
 using MeldeFen.TK2DEasyBinding.Extensions;
 using UnityEngine;
+using Assets.MeldeFen.Match3;
 
 public abstract class MyWrappedItems<T> : LibWrappedItems<T>
 {

@@ -6,6 +6,7 @@ using MeldeFen.TK2DEasyBinding.MonoView;
 using Gamelogic.Extensions;
 using State;
 using UnityEngine;
+using Assets.MeldeFen.Match3;
 using System.Linq;
 using System;
 using Assets.TK2DEasyBinding.Bindings;

@@ -10,7 +10,6 @@ using System.Linq;
 using UnityEngine;
 using DG.Tweening;
 using Assets.TK2DEasyBinding.Core;
-using Assets.MeldeFen.Match3.Managers;
 using MeldeFen.Match3.Code.Pool;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using Gamelogic.Extensions;

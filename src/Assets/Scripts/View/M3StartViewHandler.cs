@@ -14,7 +14,7 @@ using DG.Tweening;
 using Fx;
 using Gamelogic.Extensions;
 using Gamelogic.Extensions.Algorithms;
-using Platform.Platf;
+using static Platform.Platf;
 using State;
 using View.Challenge;
 using View.M3;

@@ -14,7 +14,7 @@ using MeldeFen.Match3.Code.Json;
 using MeldeFen.Match3.Code;
 using Assets.Scripts.Json;
 using Assets.MeldeFen.Match3;
-using Assets.MeldeFen.Match3.Managers;
+using Assets.TK2DEasyBinding.Core;
 using Gamelogic.Extensions;
 using MeldeFen.Match3.Code.Token;
 using Assets.MeldeFen.Common.Utils;

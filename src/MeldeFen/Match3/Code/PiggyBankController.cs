@@ -9,7 +9,7 @@ using DG.Tweening;
 using Gamelogic.Extensions;
 using UnityEngine;
 using MonoView = View.MonoView;
-using State = State.StateHolder;
+using StateHolder = State.StateHolder;
 
 namespace MeldeFen.Match3.Code
 {
@@ -61,7 +61,7 @@ namespace MeldeFen.Match3.Code
             _initScale = HintIcon.localScale;
             // Coins in Increment fly to this position, so Show must run before Increment.
             _initPos = transform.position;
-            Value = AbstractLazySingleton<State>.Instance.Save.piggyBankValue;
+            Value = AbstractLazySingleton<StateHolder>.Instance.Save.piggyBankValue;
             AbstractMonoView<M3BoardViewHandler>.Instance.HideTopPanelLeft();
             var ba = new List<AnimationBundle>
             {
@@ -90,13 +90,13 @@ namespace MeldeFen.Match3.Code
                 AbstractMonoView<BoardResourcesViewHandler>.Instance.CloseHints(2.0f);
             }
             offsetZ += AbstractMonoView<BoardResourcesViewHandler>.Instance.HintsTarget.position;
-            var json = AbstractLazySingleton<State>.Instance.Save;
+            var json = AbstractLazySingleton<StateHolder>.Instance.Save;
             // The save is changed at once, before the emit animation; the hint text only catches
             // up in the callback.
             json.piggyBankValue = Value;
             json.hints += hints;
             // OnWin is called from the emitter callback, so the win flow waits on this animation.
-            AbstractMonoView<MonoView.ResourceEmitterView>.Instance.EmitResources(transform.position + Vector3.back*3, offsetZ, "Hints", hints, callback: () =>
+            AbstractMonoView<MonoView.ResourceEmitterView>.Instance.EmitResources(transform.position + Vector3.back*3, offsetZ, "Hints", hints, false, false, callback: () =>
             {
                 Singleton<M3Core>.Instance.UIController.OnWin();
                 AbstractMonoView<BoardResourcesViewHandler>.Instance.HintsText.text = json.hints.ToString();
@@ -105,7 +105,7 @@ namespace MeldeFen.Match3.Code
 
         public void Increment(Vector3 startPos, int amount, Action finalCallback = null)
         {
-            FxUtils.CreateCoins(AbstractMechanicNode<ClassicM3MechanicNode>.Instance.CrystalEnergySphere, startPos, _initPos + Vector3.back, amount, isRandomized: false, finalCallback: finalCallback, updateCallback: () =>
+            FxUtils.CreateCoins(AbstractMechanicNode<ClassicM3MechanicNode>.Instance.CrystalEnergySphere, startPos, _initPos + Vector3.back, amount, callback: finalCallback, innerCallback: () =>
             {
                 ++Value;
                 // Kills the running punch first so quick coins don't stack scales; its OnKill

@@ -1,6 +1,5 @@
 using System.Linq;
 using Assets.MeldeFen.Match3;
-using MeldeFen.Match3.Code.Manager;
 using MeldeFen.Match3.Code.Control;
 using MeldeFen.Match3.Code.Token;
 using MeldeFen.Match3.Code.Mechanic.Node;

@@ -23,7 +23,7 @@ namespace View.M3.Items
         public void Init(PuzzleTargetInst target, TargetItemType type)
         {
             var item = Singleton<M3Prefabs>.Instance.GetGOByTargetTypeInst(target, target.tokenColor);
-            M3UIController.SetPrettyPicture(gameObject, item);
+            M3UIController.SetPrettyPicture(gameObject, item, 1f);
 
             switch (type) {
                 case TargetItemType.Start:

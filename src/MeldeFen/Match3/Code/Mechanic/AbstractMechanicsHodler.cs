@@ -104,6 +104,42 @@ namespace MeldeFen.Match3.Code.Mechanic
             return _mechanics.Values.OfType<T>().First();
         }
 
+        /// <summary>
+        /// The mechanic under key, created on first request like GetMechanic(key), as T.
+        /// </summary>
+        [NotNull]
+        public T GetMechanic<T>([NotNull] string key)
+        {
+            return (T) GetMechanic(key);
+        }
+
+        /// <summary>
+        /// Tells every mechanic that its holder is popped. All of them are asked, and the holder
+        /// may go only if none of them keeps it.
+        /// </summary>
+        public bool PopMechanics()
+        {
+            var result = true;
+            foreach (var mechanic in _mechanics.Values.ToList())
+            {
+                result &= mechanic.OnPop();
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Loads every mechanic that args name, in mechArgs or in the mechanics list, creating the
+        /// missing ones.
+        /// </summary>
+        protected void LoadMechanicsArgs([NotNull] JsonArgs args)
+        {
+            var keys = args.mechanics == null ? args.mechArgs.Keys.ToList() : args.mechArgs.Keys.Union(args.mechanics).ToList();
+            foreach (var key in keys)
+            {
+                GetMechanic(key).LoadArgs(args);
+            }
+        }
+
         public bool ContainsMechanic(string key)
         {
             return _mechanics.ContainsKey(key);

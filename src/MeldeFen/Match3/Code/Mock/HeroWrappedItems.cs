@@ -5,6 +5,7 @@ using MeldeFen.Match3.Code.Mechanic.Token.LineBomb;
 using MeldeFen.Match3.Code.Mock;
 using Gamelogic.Extensions;
 using UnityEngine;
+using Assets.MeldeFen.Match3;
 
 namespace MeldeFen.Match3.Code.Mock
 {

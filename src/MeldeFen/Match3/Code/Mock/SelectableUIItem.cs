@@ -1,6 +1,7 @@
 using System;
 using Gamelogic.Extensions;
 using UnityEngine;
+using Assets.MeldeFen.Match3;
 
 namespace MeldeFen.Match3.Code.Mock
 {

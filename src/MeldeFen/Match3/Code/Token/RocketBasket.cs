@@ -115,7 +115,7 @@ namespace MeldeFen.Match3.Code.Token
 
                 trans.position = Core.map[to].With(z: -5);
 
-                Core.MarkAsMoving(newToken);
+                Core.MarkAsMoving(newToken, "RocketBasket");
 
                 var seq = DOTween.Sequence();
                 seq.SetDelay(.1f);

@@ -15,6 +15,7 @@ using MeldeFen.Match3.Token;
 using Gamelogic.Extensions;
 using System;
 using System.Collections.Generic;
+using MeldeFen.Match3.Code.Mechanic.Token;
 using UnityEngine;
 
 namespace MeldeFen.Match3.Code.Mechanic.IntMechanic

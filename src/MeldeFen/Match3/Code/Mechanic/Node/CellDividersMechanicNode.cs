@@ -140,7 +140,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
             {
                 var cell1 = m3.Cells[p1];
                 var index = Array.IndexOf(CellController.BorderDirections, p2 - p1);
-                cell1.GetMechanic<CellDividersMechanic>().IncBorderIndex(index, delta);
+                cell1.GetMechanic<CellDividersMechanic>(MECH.CellDividers).IncBorderIndex(index, delta);
                 UpdateDividers();
                 M3Core.Instance.UIController.OnChange();
             }
@@ -154,11 +154,11 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
             var p1 = arr[0];
             var p2 = arr[1];
             var m3 = M3Core.Instance;
-            var sourceBorderIndex = m3.Cells[p1].GetMechanic<CellDividersMechanic>().GetBorderWith(p2);
+            var sourceBorderIndex = m3.Cells[p1].GetMechanic<CellDividersMechanic>(MECH.CellDividers).GetBorderWith(p2);
             if (sourceBorderIndex >= 0)
             {
                 var cell = m3.Cells[p1];
-                cell.GetMechanic<CellDividersMechanic>().IncBorderIndex(sourceBorderIndex, delta);
+                cell.GetMechanic<CellDividersMechanic>(MECH.CellDividers).IncBorderIndex(sourceBorderIndex, delta);
                 return true;
             }
             return false;

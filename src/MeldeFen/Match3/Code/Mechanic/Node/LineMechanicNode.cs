@@ -165,7 +165,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
             hero.IncBonusPorgress();
         }
 
-        public void OnChange(string key, JsonMechanic mechanic)
+        public void OnChange(string key, Json.JsonMechanic mechanic)
         {
             // Only the Points mechanic is handled here; other keys are ignored.
             if (!key.Equals("Points"))

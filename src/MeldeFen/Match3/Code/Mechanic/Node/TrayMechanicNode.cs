@@ -1,7 +1,6 @@
 /*
  * Pools the tray token and the tray bug transform; both use PoolIt with its default Preload.
  */
-using MeldeFen.Match3.Code.Contexts;
 using MeldeFen.Match3.Code.Token;
 using UnityEngine;
 using MeldeFen.Match3.Code.Pool;

@@ -9,7 +9,6 @@
 using System.Collections.Generic;
 using Gamelogic.Extensions.Algorithms;
 using MeldeFen.Match3.Code.Pool;
-using MeldeFen.Match3.Code.Contexts;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Token;
 using DG.Tweening;

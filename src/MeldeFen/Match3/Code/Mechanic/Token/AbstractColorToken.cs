@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MeldeFen.Match3.Code.Manager;
 using MeldeFen.Match3.Code.Pool;
 using MeldeFen.Match3.Token;
 using MeldeFen.Match3.Code.Token;

@@ -122,7 +122,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
             Core.RemoveTokenFromModel(Point);
             Core.SoundController.Play(AbstractMechanicNode<CellMechanicNode>.Instance.SavedEvdeRoound, 1);
             sprite.transform.SetLocalRotationZ(-70);
-            FlightTweens.DOSimpleBezierPath(tr, Core.GetFlightTarget(PuzzleTargetType, TokenColor.All), true, 1.5f).setOnComplete(
+            FlightTweens.DOSimpleBezierPath(tr, Core.GetFlightTarget(PuzzleTargetType, TokenColor.All), true, 1.5f).OnComplete(
                     () => { sprite.transform.SetLocalRotationZ(0); Core.Pool.Despawn(tr); });
         }
 

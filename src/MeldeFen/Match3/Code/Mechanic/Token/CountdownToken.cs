@@ -55,7 +55,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
             // Registers the defaults (tFreq 0, newValue 10) under the type name; the next line
             // reads the counter back from whatever entry M3Core holds for that name.
             Singleton<M3Core>.Instance.AddJsonMechanic(GetType().Name,
-                new JsonMechanic
+                new Json.JsonMechanic
                 {
                     Values = new Dictionary<string, int>
                     {

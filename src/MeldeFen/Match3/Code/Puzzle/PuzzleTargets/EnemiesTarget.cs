@@ -45,7 +45,7 @@ namespace MeldeFen.Match3.Code.Puzzle.PuzzleTargets
 			// least amount entries.
 			for (int i = 0; i < amount; i++) {
 				if (i == 0) {
-					print (enemies [0].GetArgs ().ints.Count);
+					UnityEngine.Debug.Log (enemies [0].GetArgs ().ints.Count);
 				}
 				ret.Add (enemies [i].GetArgs ());
 			}
@@ -69,7 +69,7 @@ namespace MeldeFen.Match3.Code.Puzzle.PuzzleTargets
 
 			control.LoadEnemies (enemies);
 
-			print ("LOAD " + enemies.Count);
+			UnityEngine.Debug.Log ("LOAD " + enemies.Count);
 
 			List<EnemyController> enemiesControl = control.Enemies;
 			// Enemies and argsList are paired by index, so argsList needs at least as many entries

@@ -49,7 +49,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Token.ColoredRockets
         public override void Init(M3Core _m3Core)
         {
             base.Init(_m3Core);
-            Core.AddJsonMechanic(GetType().Name, new JsonMechanic
+            Core.AddJsonMechanic(GetType().Name, new Json.JsonMechanic
             {
                 Values = new Dictionary<string, int>
                         {

@@ -2,6 +2,7 @@ using System;
 using MeldeFen.Match3.Token;
 using Gamelogic.Extensions;
 using UnityEngine;
+using Assets.MeldeFen.Match3;
 
 namespace MeldeFen.Match3.Code.Mechanic.Token.ResponsiveUI
 {
