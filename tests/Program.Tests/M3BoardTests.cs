@@ -36,6 +36,7 @@ namespace Program.Tests
             new GameObject("M3_SOUND").AddComponent<M3SoundController>().transform.SetParent(root.transform, false);
             Engine.RegisterPrefab("Mechanics/CellMechanicNode", Node<CellMechanicNode>().gameObject);
             Engine.RegisterPrefab("Mechanics/ClassicM3MechanicNode", Node<ClassicM3MechanicNode>().gameObject);
+            Engine.RegisterPrefab("Mechanics/IceMechanicNode", Node<IceMechanicNode>().gameObject);
 
             root.AddComponent<M3Launcher>();
             Engine.Frame();
@@ -144,6 +145,19 @@ namespace Program.Tests
             Assert.True(Engine.RunUntil(() => IsSettled(core, 9) && core.GoingToPopAttempt.Count == 0, 600));
             Assert.Equal(1, core.currentStep);
             Assert.Empty(reds.Intersect(core.tokens.Values.Select(t => t.id)));
+        }
+
+        [Fact]
+        public void AMechanicLevelIsSavedWithItsTokenAndLoadedBack()
+        {
+            var core = Load(3, Simple(0, 0, TokenColor.Red), Simple(1, 0, TokenColor.Blue));
+            core.tokens[new RectPoint(0, 0)]["Ice"] = 2;
+            var saved = core.tokens.Values.Select(t => t.ToJson()).ToArray();
+
+            core = Load(3, saved);
+
+            Assert.Equal(2, core.tokens[new RectPoint(0, 0)]["Ice"]);
+            Assert.Equal(0, core.tokens[new RectPoint(1, 0)]["Ice"]);
         }
 
         /// <summary>
