@@ -1,5 +1,7 @@
 // The scene files' part: registers one builder per scene with the engine stand-in. The player start
 // registers the game's scenes; the editor start only the designers' scenes.
+using Assets.TK2DEasyBinding.Bindings;
+using PathologicalGames;
 using UnityEngine;
 
 namespace Host
@@ -14,6 +16,13 @@ namespace Host
         public static void RegisterPrefabs()
         {
             Engine.RegisterPrefab("Core/BlackView", Sprite("BlackView", "black"));
+            Engine.RegisterPrefab("Core/GAv4", Prefab("GAv4").AddComponent<GoogleAnalyticsV4>().gameObject);
+
+            var pool = Prefab("SharedPool").AddComponent<SpawnPool>();
+            pool.poolName = "SharedPool";
+            foreach (var text in new[] {"FloatingText", "FloatingTextWhite"})
+                pool.prefabs.Add(Prefab(text).AddComponent<tk2dTextMesh>().transform);
+            Engine.RegisterPrefab("Core/SharedPool", pool.gameObject);
         }
 
         /// <summary>An object with a tk2d sprite: the blank placeholder art, a sprite name only.</summary>
@@ -23,6 +32,49 @@ namespace Host
             if (parent != null) go.transform.SetParent(parent, false);
             go.AddComponent<tk2dSprite>().SetSprite(sprite);
             return go;
+        }
+
+        /// <summary>An empty prefab: out of the scene before its components are added, so none of them wakes.</summary>
+        public static GameObject Prefab(string name)
+        {
+            var go = new GameObject(name);
+            Engine.MakeAsset(go);
+            return go;
+        }
+
+        /// <summary>A prefab of one tk2d sprite, for the inspector fields that spawn sprites.</summary>
+        public static tk2dSprite SpritePrefab(string name, string sprite)
+        {
+            var prefab = Prefab(name).AddComponent<tk2dSprite>();
+            prefab.SetSprite(sprite);
+            return prefab;
+        }
+
+        /// <summary>A silent clip of one second.</summary>
+        public static AudioClip Clip(string name)
+        {
+            return AudioClip.Create(name, 44100, 1, 44100, false);
+        }
+
+        /// <summary>
+        /// A binding object under parent, named after the path's last part: the binding with its Path and
+        /// the tk2d component it drives (a text mesh for texts, a UI item for clicks, a sprite for sprites
+        /// and colours), and a placeholder sprite when one is named.
+        /// </summary>
+        public static T Bind<T>(Transform parent, string path, string sprite = null) where T : tk2dBinding
+        {
+            var go = new GameObject(path.Substring(path.LastIndexOf('.') + 1));
+            go.transform.SetParent(parent, false);
+            var type = typeof(T);
+            if (typeof(tk2dTextBinding).IsAssignableFrom(type))
+                go.AddComponent<tk2dTextMesh>();
+            else if (type == typeof(tk2dOnClickBinding) || type == typeof(tk2dOnClickOnceBinding) || type == typeof(tk2dOnDownBinding) || type == typeof(tk2dOnReleaseBinding))
+                go.AddComponent<tk2dUIItem>();
+            if (sprite != null || type == typeof(tk2dSpriteBinding) || type == typeof(tk2dSpriteColorBinding) || type == typeof(tk2dColorBinding))
+                go.AddComponent<tk2dSprite>().SetSprite(sprite);
+            var binding = go.AddComponent<T>();
+            binding.Path = path;
+            return binding;
         }
 
         public static void RegisterPlayer()

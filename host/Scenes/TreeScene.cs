@@ -1,10 +1,68 @@
 // Builder of the TreeScene scene: creates what the scene file would hold.
+using Assets.Scripts.View;
+using Assets.TK2DEasyBinding.Bindings;
+using Assets.TK2DEasyBinding.Core;
+using UnityEngine;
+using View;
+using View.MonoView;
+
 namespace Host
 {
     public static partial class Scenes
     {
         static void TreeScene()
         {
+            var camera = new GameObject("Main Camera");
+            camera.AddComponent<Camera>();
+            var tk2d = camera.AddComponent<tk2dCamera>();
+            tk2d.nativeResolutionWidth = 1080;
+            tk2d.nativeResolutionHeight = 1920;
+
+            var ui = new GameObject("UI").transform;
+
+            // The title: progress texts, the play buttons, share, sound and music.
+            var title = new GameObject("TitleView").AddComponent<TitleViewHandler>();
+            title.transform.SetParent(ui, false);
+            title.BgMusic = Clip("TitleMusic");
+            var t = title.transform;
+            Bind<tk2dTextBinding>(t, "TitleVM.ProgressText");
+            Bind<tk2dTextBinding>(t, "TitleVM.M3Puzzle");
+            Bind<tk2dTextBinding>(t, "TitleVM.M3Lives");
+            Bind<tk2dTextBinding>(t, "TitleVM.M3Progress");
+            Bind<tk2dVisibilityBinding>(t, "TitleVM.IsEnglish", "TitleEnglish");
+            title.HopoverPlayButton = Bind<tk2dOnClickBinding>(t, "TitleVM.Play", "ButtonHopover").GetComponent<tk2dUIItem>();
+            Bind<tk2dOnClickBinding>(t, "TitleVM.PlayM3", "ButtonM3");
+            var share = Bind<tk2dVisibilityBinding>(t, "SettingsView.IsShareVisible").transform;
+            Bind<tk2dOnClickBinding>(share, "TitleVM.ShareTheGame", "ButtonShare");
+            var sound = Bind<tk2dOnClickBinding>(t, "SettingsView.SoundButton", "ButtonSound").transform;
+            Bind<tk2dVisibilityBinding>(sound, "SettingsView.IsSoundOff", "IconOff");
+            var music = Bind<tk2dOnClickBinding>(t, "SettingsView.MusicButton", "ButtonMusic").transform;
+            Bind<tk2dVisibilityBinding>(music, "SettingsView.IsMusicOff", "IconOff");
+
+            // The message dialog, hidden until a message opens.
+            var message = new GameObject("MessageView");
+            message.transform.SetParent(ui, false);
+            message.SetActive(false);
+            message.AddComponent<MessageViewHandler>();
+            var m = message.transform;
+            Bind<tk2dOnClickBinding>(m, "MessageView.Back", "BlackBg");
+            Bind<tk2dTextBinding>(m, "MessageView.Text");
+            Bind<tk2dVisibilityBinding>(m, "MessageView.HasTextAndPrice");
+            var click = Bind<tk2dOnClickBinding>(m, "MessageView.Click").transform;
+            Bind<tk2dColorBinding>(click, "MessageView.ClickColor", "BasicButtonGreen");
+            Bind<tk2dTextBinding>(click, "MessageView.ClickText");
+            Bind<tk2dSpriteBinding>(Bind<tk2dVisibilityBinding>(click, "MessageView.HasPriceText").transform, "MessageView.PriceIconSprite");
+            var click1 = Bind<tk2dOnClickBinding>(Bind<tk2dVisibilityBinding>(m, "MessageView.Has2Buttons").transform, "MessageView.Click1", "BasicButtonYellow").transform;
+            Bind<tk2dTextBinding>(click1, "MessageView.Click1Text");
+
+            ui.gameObject.AddComponent<EasyBinding>();
+
+            // The flying coins, hints and lives of a reward.
+            var emitter = new GameObject("ResourceEmitterView").AddComponent<ResourceEmitterView>();
+            emitter.CoinSprite = SpritePrefab("Coins", "IconGold");
+            emitter.HintSprite = SpritePrefab("Hints", "IconMagnifyingGlass");
+            emitter.LifeSprite = SpritePrefab("Lives", "LifeSmall");
+            emitter.GetCoinClip = Clip("GetCoin");
         }
     }
 }

@@ -1,0 +1,127 @@
+using System;
+using System.IO;
+using System.Linq;
+using Firebase.Invites;
+using MeldeFen.TK2DEasyBinding.MonoView;
+using State;
+using UnityEngine;
+using View;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class TitleTests
+    {
+        /// <summary>The game started on a data folder that already holds this save.</summary>
+        private static Host.Game StartWithSave(string json)
+        {
+            var data = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            File.WriteAllText(Path.Combine(data, "save.json"), json);
+            return Host.Game.Start(data);
+        }
+
+        private static void Click(Host.Game game, string path)
+        {
+            game.Run("click " + path, TextWriter.Null);
+            game.Run("wait", TextWriter.Null);
+        }
+
+        private static string Text(string path)
+        {
+            var go = GameObject.Find(path);
+            return go == null ? null : go.GetComponent<tk2dTextMesh>().text;
+        }
+
+        [Fact]
+        public void TheTitleShowsTheProgressAndThanksForAnUpdateWithAHint()
+        {
+            var game = StartWithSave("{\"completed\":{\"1-1-0\":true,\"1-2-0\":true},\"currentM3Puzzle\":3,\"lives\":2,\"hints\":3}");
+            Assert.StartsWith("2/0", Text("UI/TitleView/ProgressText"));
+            Assert.Equal("3", Text("UI/TitleView/M3Puzzle"));
+            Assert.Equal("2", Text("UI/TitleView/M3Lives"));
+
+            game.Run("wait", TextWriter.Null);
+            Assert.Equal("Thank you for updating!\nWe love you! Here is a free hint.", Text("UI/MessageView/Text"));
+            Click(game, "UI/MessageView/Click");
+
+            Assert.Null(GameObject.Find("UI/MessageView"));
+            Assert.Equal(4, StateHolder.Instance.Save.hints);
+            Assert.Equal(1, StateHolder.Instance.Save.bunldeVersionCode);
+            Assert.Contains("\"hints\": 4", File.ReadAllText(Path.Combine(Application.persistentDataPath, "save.json")));
+        }
+
+        [Fact]
+        public void PlayGoesToTheLevelsAndPlayM3SaysNewLevelsAreComing()
+        {
+            var game = StartWithSave("{\"completed\":{\"1-1-0\":true},\"bunldeVersionCode\":1}");
+            Click(game, "UI/TitleView/PlayM3");
+            Assert.Equal("New levels are coming soon!", Text("UI/MessageView/Text"));
+            Click(game, "UI/MessageView/Click");
+            Assert.Null(GameObject.Find("UI/MessageView"));
+
+            Click(game, "UI/TitleView/Play");
+            Assert.Equal("HopoverLevelsScene", game.SceneName);
+        }
+
+        [Fact]
+        public void TheSoundAndMusicButtonsFlipTheSavedSwitchesAndTheAudio()
+        {
+            var game = TestGame.Start();
+            var music = AudioManager.Instance.GetComponents<AudioSource>().Single(s => s.clip != null && s.clip.name == "TitleMusic");
+            Assert.True(music.isPlaying);
+
+            Click(game, "UI/TitleView/SoundButton");
+            Click(game, "UI/TitleView/MusicButton");
+            Assert.True(StateHolder.Instance.Save.isSoundOff);
+            Assert.True(StateHolder.Instance.Save.isMusicOff);
+            Assert.True(music.mute);
+            Assert.NotNull(GameObject.Find("UI/TitleView/SoundButton/IsSoundOff"));
+            Assert.Contains("\"isMusicOff\": true", File.ReadAllText(Path.Combine(Application.persistentDataPath, "save.json")));
+
+            Click(game, "UI/TitleView/MusicButton");
+            Assert.False(StateHolder.Instance.Save.isMusicOff);
+            Assert.False(music.mute);
+            Assert.Null(GameObject.Find("UI/TitleView/MusicButton/IsMusicOff"));
+        }
+
+        [Fact]
+        public void ShareInvitesThroughFirebaseAndAReceivedInviteGivesOneHintOnce()
+        {
+            var game = TestGame.Start();
+            Assert.Null(GameObject.Find("UI/TitleView/IsShareVisible"));
+            // As the settings screen does once a run.
+            StateHolder.Instance.PrepareFirebase();
+            Assert.NotNull(GameObject.Find("UI/TitleView/IsShareVisible"));
+
+            Click(game, "UI/TitleView/IsShareVisible/ShareTheGame");
+            Assert.Equal("Invite your friends and get a free hint!", Text("UI/MessageView/Text"));
+            var hints = StateHolder.Instance.Save.hints;
+            Click(game, "UI/MessageView/Click");
+            // The stand-in sends no invitation, so there is no reward and no cooldown.
+            Assert.Equal(hints, StateHolder.Instance.Save.hints);
+            Assert.NotNull(GameObject.Find("UI/TitleView/IsShareVisible"));
+
+            for (int i = 0; i < 2; i++)
+            {
+                FirebaseInvites.ReceiveInvite(new InviteReceivedEventArgs("invite-1", new Uri("http://google.com/abc")));
+                game.Run("wait", TextWriter.Null);
+                if (i == 0)
+                {
+                    Assert.Equal("A friend invited you! Here is a free hint.", Text("UI/MessageView/Text"));
+                    Click(game, "UI/MessageView/Click");
+                }
+                Assert.Null(GameObject.Find("UI/MessageView"));
+            }
+            Assert.Equal(hints + 1, StateHolder.Instance.Save.hints);
+
+            // A rewarded share hides the button for 72 hours.
+            StateHolder.Instance.Save.lastShareDate = DateTime.UtcNow.AddHours(-71);
+            TitleViewHandler.UpdateShareView();
+            Assert.Null(GameObject.Find("UI/TitleView/IsShareVisible"));
+            StateHolder.Instance.Save.lastShareDate = DateTime.UtcNow.AddHours(-73);
+            TitleViewHandler.UpdateShareView();
+            Assert.NotNull(GameObject.Find("UI/TitleView/IsShareVisible"));
+        }
+    }
+}
