@@ -296,6 +296,19 @@ public class DiggerGameController : MonoBehaviour
 
     public void Build()
     {
+        // A second game starts as the first: the last game's parts, items, cat, score and pattern go,
+        // and the grid is back where the parts are laid out.
+        grid.position = Vector3.zero;
+        foreach (var part in items) Destroy(part.gameObject);
+        items.Clear();
+        foreach (var item in testItems.Values) PoolManager.Pools["CommonPool"].Despawn(item);
+        testItems.Clear();
+        catPoint = new FlatHexPoint(0, 997);
+        counterValue = 0;
+        counter.text = "0";
+        pattern = null;
+        patternStep = 0;
+
         for (int i = 0; i < GRID_HEIGHT; i++)
         {
             var tt = Instantiate(Prefabs.Instance.hexGridPart);

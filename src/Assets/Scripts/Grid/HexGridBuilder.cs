@@ -94,14 +94,14 @@ namespace Assets.Scripts.Grid
 		public static void Clear()
 		{
 			BoardViewHandler boardViewHandler = Views.Get<BoardViewHandler>();
-			boardViewHandler.HideTutorial();
+			if (boardViewHandler != null) boardViewHandler.HideTutorial();
 			
 			if (root == null)	root = GameObject.Find("Root");
 				
 			if (grid != null)
 			{
-				// clear each cell
-				grid.Apply(c => { c.Clear(); });
+				// clear each spawned cell
+				grid.Apply(c => { if (c != null) c.Clear(); });
 			}
 			
 				
@@ -117,7 +117,7 @@ namespace Assets.Scripts.Grid
 				pool.Despawn(t);
 			}
 			
-			Singleton<InputController>.Instance.Clear();
+			if (Singleton<InputController>.Instance != null) Singleton<InputController>.Instance.Clear();
 		}
 
 		public static void Build()

@@ -4,15 +4,12 @@ using System.Linq.Expressions;
 namespace Assets.Scripts.View
 {
 	/// <summary>
-	/// The Digger board. Each Open plays a fresh copy of GamePrefab, since DiggerGameController
-	/// keeps its score, cat and rows in fields that Build does not reset; Close drops that copy,
-	/// which also stops it reading input.
+	/// The Digger board. Each Open builds a new game; Close hides the board, which also stops the
+	/// game reading input.
 	/// </summary>
 	public class DiggerBoardViewHandler : MyViewHandler<DiggerBoardViewHandler>
 	{
-		public DiggerGameController GamePrefab;
-
-		private DiggerGameController _game;
+		public DiggerGameController Game;
 
 		protected override Expression<Func<object>> propertyExpression
 		{
@@ -22,19 +19,7 @@ namespace Assets.Scripts.View
 		public override void Open()
 		{
 			base.Open();
-			_game = Instantiate(GamePrefab, transform);
-			_game.gameObject.SetActive(true);
-			_game.Build();
-		}
-
-		public override void Close()
-		{
-			if (_game != null)
-			{
-				Destroy(_game.gameObject);
-				_game = null;
-			}
-			base.Close();
+			Game.Build();
 		}
 
 		private class DiggerBoardView
