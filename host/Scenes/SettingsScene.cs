@@ -1,10 +1,61 @@
 // Builder of the SettingsScene scene: creates what the scene file would hold.
+using Assets.TK2DEasyBinding.Bindings;
+using Assets.TK2DEasyBinding.Core;
+using UnityEngine;
+using View;
+
 namespace Host
 {
     public static partial class Scenes
     {
         static void SettingsScene()
         {
+            var camera = new GameObject("Main Camera");
+            camera.AddComponent<Camera>();
+            var tk2d = camera.AddComponent<tk2dCamera>();
+            tk2d.nativeResolutionWidth = 1080;
+            tk2d.nativeResolutionHeight = 1920;
+
+            var ui = new GameObject("UI").transform;
+
+            // The settings: switches, language, achievements, the link, reset, share, sound and music, back.
+            var settings = new GameObject("SettingsView").AddComponent<SettingsViewHandler>();
+            settings.transform.SetParent(ui, false);
+            var s = settings.transform;
+            settings.BackButton = Bind<tk2dOnClickBinding>(s, "SettingsView.Back", "ButtonBack").GetComponent<tk2dUIItem>();
+            Bind<tk2dTextBinding>(Bind<tk2dOnClickBinding>(s, "SettingsView.ToggleCloudSave", "BasicButtonYellow").transform, "SettingsView.CloudSaveButtonText");
+            Bind<tk2dTextBinding>(Bind<tk2dOnClickBinding>(s, "SettingsView.ToggleNotifications", "BasicButtonYellow").transform, "SettingsView.NotificationsButtonText");
+            Bind<tk2dSpriteBinding>(Bind<tk2dOnClickBinding>(s, "SettingsView.LanguageButton", "BasicButtonYellow").transform, "SettingsView.LanguageSprite");
+            Bind<tk2dOnClickBinding>(s, "SettingsView.AchievmentsButton", "ButtonAchievements");
+            Bind<tk2dOnClickBinding>(s, "SettingsView.CheckAllGames", "ButtonMoreGames");
+            Bind<tk2dOnClickBinding>(s, "SettingsView.ResetGameProgress", "ButtonReset");
+            Bind<tk2dOnClickBinding>(Bind<tk2dVisibilityBinding>(s, "SettingsView.IsShareVisible").transform, "TitleVM.ShareTheGame", "ButtonShare");
+            Bind<tk2dVisibilityBinding>(Bind<tk2dOnClickBinding>(s, "SettingsView.SoundButton", "ButtonSound").transform, "SettingsView.IsSoundOff", "IconOff");
+            Bind<tk2dVisibilityBinding>(Bind<tk2dOnClickBinding>(s, "SettingsView.MusicButton", "ButtonMusic").transform, "SettingsView.IsMusicOff", "IconOff");
+            settings.SyncButton = Sprite("SyncButton", "ButtonSync", s);
+            settings.CloudSaveBlock = new GameObject("CloudSaveBlock");
+            settings.CloudSaveBlock.transform.SetParent(s, false);
+            Bind<tk2dTextBinding>(settings.CloudSaveBlock.transform, "SettingsView.CloudSaveHopover");
+            Bind<tk2dTextBinding>(settings.CloudSaveBlock.transform, "SettingsView.CloudSaveM3");
+            Bind<tk2dTextBinding>(settings.CloudSaveBlock.transform, "SettingsView.CloudSaveDate");
+
+            // The language list over the settings, hidden until the language button opens it: one row a language.
+            var select = new GameObject("LanguageSelectView");
+            select.transform.SetParent(ui, false);
+            select.SetActive(false);
+            select.AddComponent<LanguageSelectViewHandler>();
+            select.AddComponent<tk2dVisibilityBinding>().Path = "SettingsView.IsLanguageSelect";
+            var row = new GameObject("LanguageItem");
+            row.AddComponent<tk2dUILayout>().bMin = new Vector3(0, -120, 0);
+            var click = Bind<tk2dOnClickBinding>(row.transform, "Click", "BasicButtonYellow").transform;
+            Bind<tk2dTextBinding>(click, "Text");
+            Bind<tk2dSpriteBinding>(click, "Flag");
+            Engine.MakeAsset(row);
+            Bind<tk2dItemsBinding>(select.transform, "LanguageSelectView.Languages").PrefabItem = row.GetComponent<tk2dUILayout>();
+
+            AddMessageView(ui);
+
+            ui.gameObject.AddComponent<EasyBinding>();
         }
     }
 }

@@ -40,6 +40,21 @@ namespace Host
             Bind<tk2dVisibilityBinding>(music, "SettingsView.IsMusicOff", "IconOff");
 
             // The message dialog, hidden until a message opens.
+            AddMessageView(ui);
+
+            ui.gameObject.AddComponent<EasyBinding>();
+
+            // The flying coins, hints and lives of a reward.
+            var emitter = new GameObject("ResourceEmitterView").AddComponent<ResourceEmitterView>();
+            emitter.CoinSprite = SpritePrefab("Coins", "IconGold");
+            emitter.HintSprite = SpritePrefab("Hints", "IconMagnifyingGlass");
+            emitter.LifeSprite = SpritePrefab("Lives", "LifeSmall");
+            emitter.GetCoinClip = Clip("GetCoin");
+        }
+
+        /// <summary>The message dialog under ui, hidden until a message opens.</summary>
+        static void AddMessageView(Transform ui)
+        {
             var message = new GameObject("MessageView");
             message.transform.SetParent(ui, false);
             message.SetActive(false);
@@ -54,15 +69,6 @@ namespace Host
             Bind<tk2dSpriteBinding>(Bind<tk2dVisibilityBinding>(click, "MessageView.HasPriceText").transform, "MessageView.PriceIconSprite");
             var click1 = Bind<tk2dOnClickBinding>(Bind<tk2dVisibilityBinding>(m, "MessageView.Has2Buttons").transform, "MessageView.Click1", "BasicButtonYellow").transform;
             Bind<tk2dTextBinding>(click1, "MessageView.Click1Text");
-
-            ui.gameObject.AddComponent<EasyBinding>();
-
-            // The flying coins, hints and lives of a reward.
-            var emitter = new GameObject("ResourceEmitterView").AddComponent<ResourceEmitterView>();
-            emitter.CoinSprite = SpritePrefab("Coins", "IconGold");
-            emitter.HintSprite = SpritePrefab("Hints", "IconMagnifyingGlass");
-            emitter.LifeSprite = SpritePrefab("Lives", "LifeSmall");
-            emitter.GetCoinClip = Clip("GetCoin");
         }
     }
 }
