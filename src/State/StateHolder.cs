@@ -347,10 +347,9 @@ namespace State
             {
                 return;
             }
-            if(Save.lives <= 4)
             {
                 // Five seconds are added so the notification fires just after the lives are full.
-                // The clamp keeps the delay at zero or more.
+                // The clamp keeps the delay at zero or more; full lives give 0, so none is scheduled.
                 LocalNotifications["lives"] = Mathf.Clamp(GetSecondsTillAllLivesRestored() + 5, 0, int.MaxValue);
             }
 
