@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -36,7 +37,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void EscapeOnTheTitleEndsTheProgramAsOnAPhone()
+        public async Task EscapeOnTheTitleEndsTheProgramAsOnAPhone()
         {
             // The title kills its own process, so the host runs apart, and its input stays open.
             var data = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
@@ -59,7 +60,7 @@ namespace Program.Tests
                 if (!ended) host.Kill();
                 Assert.True(ended);
                 Assert.Equal(137, host.ExitCode);
-                Assert.StartsWith("scene TreeScene", output.Result);
+                Assert.StartsWith("scene TreeScene", await output);
             }
         }
     }
