@@ -90,6 +90,11 @@ namespace Program.Tests
             Assert.Equal(2, fresh.purchases);
             Assert.Equal(1, fresh.currentM3Puzzle);
             Assert.NotEqual(40, fresh.hints);
+
+            Click(game, "UI/SettingsView/Back");
+            Assert.Equal("1", Text("UI/TitleView/M3Puzzle"));
+            Assert.Contains("\"currentM3Puzzle\": 1,", SavedJson());
+            Assert.Contains("\"purchases\": 2,", SavedJson());
         }
     }
 }
