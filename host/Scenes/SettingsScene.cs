@@ -22,7 +22,8 @@ namespace Host
             var settings = new GameObject("SettingsView").AddComponent<SettingsViewHandler>();
             settings.transform.SetParent(ui, false);
             var s = settings.transform;
-            settings.BackButton = Bind<tk2dOnClickBinding>(s, "SettingsView.Back", "ButtonBack").GetComponent<tk2dUIItem>();
+            settings.BackButton = Sprite("BackButton", "ButtonBack", s).AddComponent<tk2dUIItem>();
+            Bind<tk2dOnClickBinding>(s, "SettingsView.Back", "ButtonClose");
             Bind<tk2dTextBinding>(Bind<tk2dOnClickBinding>(s, "SettingsView.ToggleCloudSave", "BasicButtonYellow").transform, "SettingsView.CloudSaveButtonText");
             Bind<tk2dTextBinding>(Bind<tk2dOnClickBinding>(s, "SettingsView.ToggleNotifications", "BasicButtonYellow").transform, "SettingsView.NotificationsButtonText");
             Bind<tk2dSpriteBinding>(Bind<tk2dOnClickBinding>(s, "SettingsView.LanguageButton", "BasicButtonYellow").transform, "SettingsView.LanguageSprite");

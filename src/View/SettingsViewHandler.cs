@@ -77,6 +77,7 @@ namespace View
                 Platf.Inst.InitGameServicesAsk();
             }
 
+            binding.SetOnClick(()=>SettingsView.Back, () => OnBackButton());
             binding.SetOnClick(()=>TitleVM.ShareTheGame, TitleViewHandler.ShareTheGame);
             binding.SetOnClick(()=>SettingsView.CheckAllGames, () => Application.OpenURL("https://play.google.com/store/apps/dev?id=DEVELOPER_ID"));
             binding.SetOnClick(
