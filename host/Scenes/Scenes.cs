@@ -92,5 +92,24 @@ namespace Host
             Engine.RegisterScene(M3LineEditorScene, M3LineEditor);
             Engine.RegisterScene(HopoverEditorScene, HopoverEditor);
         }
+
+        /// <summary>The message dialog, hidden until a message opens, for the scenes that open one.</summary>
+        public static void MessageView(Transform ui)
+        {
+            var message = new GameObject("MessageView");
+            message.transform.SetParent(ui, false);
+            message.SetActive(false);
+            message.AddComponent<Assets.Scripts.View.MessageViewHandler>();
+            var m = message.transform;
+            Bind<tk2dOnClickBinding>(m, "MessageView.Back", "BlackBg");
+            Bind<tk2dTextBinding>(m, "MessageView.Text");
+            Bind<tk2dVisibilityBinding>(m, "MessageView.HasTextAndPrice");
+            var click = Bind<tk2dOnClickBinding>(m, "MessageView.Click").transform;
+            Bind<tk2dColorBinding>(click, "MessageView.ClickColor", "BasicButtonGreen");
+            Bind<tk2dTextBinding>(click, "MessageView.ClickText");
+            Bind<tk2dSpriteBinding>(Bind<tk2dVisibilityBinding>(click, "MessageView.HasPriceText").transform, "MessageView.PriceIconSprite");
+            var click1 = Bind<tk2dOnClickBinding>(Bind<tk2dVisibilityBinding>(m, "MessageView.Has2Buttons").transform, "MessageView.Click1", "BasicButtonYellow").transform;
+            Bind<tk2dTextBinding>(click1, "MessageView.Click1Text");
+        }
     }
 }

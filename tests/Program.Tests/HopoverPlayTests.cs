@@ -1,0 +1,101 @@
+using System.IO;
+using System.Linq;
+using Assets.MeldeFen.Common.Utils;
+using Assets.Scripts;
+using Assets.Scripts.Grid;
+using Assets.Scripts.Input;
+using Gamelogic.Grids;
+using State;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>The HopOver board: playing a level, winning it and undoing a jump, as the host drives them.</summary>
+    public class HopoverPlayTests
+    {
+        /// <summary>The board scene on the given level, after its opening tweens.</summary>
+        private static Host.Game StartLevel(int level)
+        {
+            var game = TestGame.Start("HopoverScene");
+            Settings.Instance.levelNumber = level;
+            game.Run("scene HopoverScene", TextWriter.Null);
+            game.Run("wait", TextWriter.Null);
+            return game;
+        }
+
+        /// <summary>Press on the cell from, move to the cell to and release there.</summary>
+        private static void Jump(Host.Game game, int x1, int y1, int x2, int y2)
+        {
+            foreach (var step in new[] {"mouse " + Screen(x1, y1), "press UI/BoardView/BoardUIItem", "mouse " + Screen(x2, y2), "release UI/BoardView/BoardUIItem", "wait"})
+                game.Run(step, TextWriter.Null);
+        }
+
+        private static string Screen(int x, int y)
+        {
+            var world = GridBuilder.root.transform.TransformPoint(GridBuilder.map[new RectPoint(x, y)]);
+            return (world.x + UnityEngine.Screen.width / 2f) + " " + (world.y + UnityEngine.Screen.height / 2f);
+        }
+
+        private static string[] Cats()
+        {
+            return SimpleSingleton<EntitiesController>.Instance.Entities.OfType<CatController>()
+                .Select(c => c.GetName() + c.point).OrderBy(s => s).ToArray();
+        }
+
+        [Fact]
+        public void AJumpOverACatPuffsItAndADoubleCatLosesItsHelmetFirst()
+        {
+            var game = StartLevel(2);
+            Assert.Equal(new[] {"Cat(0, 0)", "Cat(1, 1)", "Cat(2, 1)"}, Cats());
+            // Nothing in the middle: no jump. Releasing on the cat next to it jumps over it.
+            Jump(game, 0, 0, 0, 2);
+            Assert.Equal(3, Cats().Length);
+            Jump(game, 0, 0, 1, 1);
+            Assert.Equal(new[] {"Cat(2, 1)", "Cat(2, 2)"}, Cats());
+
+            game = StartLevel(3);
+            Jump(game, 0, 0, 2, 0);
+            Assert.Equal(new[] {"Cat(2, 0)", "DoubleCat(1, 0)"}, Cats());
+            Assert.True(((DoubleCatController)SimpleSingleton<EntitiesController>.Instance.GetByPoint(new RectPoint(1, 0), MapLayer.Top)).IsHatTaken());
+            Jump(game, 2, 0, 0, 0);
+            Assert.Equal(new[] {"Cat(0, 0)"}, Cats());
+        }
+
+        [Fact]
+        public void TheLastCatOnTheFinishWinsCoinsAndNextOpensTheNextLevel()
+        {
+            var game = StartLevel(1);
+            var coins = StateHolder.Instance.Save.coins;
+            Jump(game, 0, 0, 2, 0);
+            Assert.NotNull(GameObject.Find("UI/VictoryView"));
+            Assert.True(StateHolder.Instance.Save.completed.ContainsKey("1-1-0"));
+            Assert.True(StateHolder.Instance.Save.coins > coins);
+            Assert.Equal("IconStarFull", GameObject.Find("UI/VictoryView/VictoryPlate/StarsRoot/Star").GetComponent<tk2dSprite>().CurrentSprite.name);
+            Assert.Contains("\"1-1-0\"", File.ReadAllText(Path.Combine(Application.persistentDataPath, "save.json")));
+
+            game.Run("click UI/VictoryView/Bottom1/Click", TextWriter.Null);
+            game.Run("wait", TextWriter.Null);
+            Assert.Null(GameObject.Find("UI/VictoryView"));
+            Assert.Equal(2, Settings.Instance.levelNumber);
+            Assert.Equal(3, Cats().Length);
+        }
+
+        [Fact]
+        public void UndoPutsTheLastJumpBackWithThePuffedCatAndTheHelmet()
+        {
+            var game = StartLevel(2);
+            Jump(game, 0, 0, 2, 2);
+            game.Run("click UI/BoardView/IsUndoVisible/Undo", TextWriter.Null);
+            game.Run("wait", TextWriter.Null);
+            Assert.Equal(new[] {"Cat(0, 0)", "Cat(1, 1)", "Cat(2, 1)"}, Cats());
+
+            game = StartLevel(3);
+            Jump(game, 0, 0, 2, 0);
+            game.Run("key Backspace", TextWriter.Null);
+            game.Run("wait", TextWriter.Null);
+            Assert.Equal(new[] {"Cat(0, 0)", "DoubleCat(1, 0)"}, Cats());
+            Assert.False(((DoubleCatController)SimpleSingleton<EntitiesController>.Instance.GetByPoint(new RectPoint(1, 0), MapLayer.Top)).IsHatTaken());
+        }
+    }
+}
