@@ -120,6 +120,8 @@ namespace Host
                 Bind<tk2dOnClickBinding>(upperLeft, "PauseView.Levels", "ButtonLevels").transform,
                 Bind<tk2dOnClickBinding>(upperLeft, "PauseView.Restart", "ButtonRestart").transform,
             };
+            Bind<tk2dVisibilityBinding>(Bind<tk2dOnClickBinding>(p, "SettingsView.SoundButton", "ButtonSound").transform, "SettingsView.IsSoundOff", "IconOff");
+            Bind<tk2dVisibilityBinding>(Bind<tk2dOnClickBinding>(p, "SettingsView.MusicButton", "ButtonMusic").transform, "SettingsView.IsMusicOff", "IconOff");
 
             // "One more step" of the walkthrough.
             var oneMore = new GameObject("OneMoreView");

@@ -1,0 +1,102 @@
+using System.IO;
+using System.Linq;
+using Assets.MeldeFen.Common.Utils;
+using Assets.Scripts;
+using Assets.Scripts.Grid;
+using Assets.Scripts.Input;
+using Gamelogic.Grids;
+using State;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>The HopOver board's hint button and pause view.</summary>
+    public class HopoverHintsPauseTests
+    {
+        private static Host.Game StartLevel(int level)
+        {
+            var game = TestGame.Start("HopoverScene");
+            Settings.Instance.levelNumber = level;
+            Run(game, "scene HopoverScene");
+            return game;
+        }
+
+        private static void Run(Host.Game game, params string[] commands)
+        {
+            foreach (var command in commands)
+            {
+                game.Run(command, TextWriter.Null);
+                game.Run("wait", TextWriter.Null);
+            }
+        }
+
+        private static void Jump(Host.Game game, int x1, int y1, int x2, int y2)
+        {
+            Run(game, "mouse " + Screen(x1, y1), "press UI/BoardView/BoardUIItem", "mouse " + Screen(x2, y2), "release UI/BoardView/BoardUIItem");
+        }
+
+        private static string Screen(int x, int y)
+        {
+            var world = GridBuilder.root.transform.TransformPoint(GridBuilder.map[new RectPoint(x, y)]);
+            return (world.x + UnityEngine.Screen.width / 2f) + " " + (world.y + UnityEngine.Screen.height / 2f);
+        }
+
+        private static MapEntity At(int x, int y, MapLayer layer)
+        {
+            return SimpleSingleton<EntitiesController>.Instance.GetByPoint(new RectPoint(x, y), layer);
+        }
+
+        [Fact]
+        public void EachHintSpendsOneFirstPuttingACatToSleepThenShowingTheNextStepAndOneMoreOffersTheNext()
+        {
+            var game = StartLevel(2);
+            var save = StateHolder.Instance.Save;
+            var hints = save.hints;
+
+            Run(game, "click UI/BoardView/Hint");
+            Assert.Equal("Get a hint", GameObject.Find("UI/MessageView/Text").GetComponent<tk2dTextMesh>().text);
+            Run(game, "click UI/MessageView/Click");
+            Assert.Single(save.sleepyLists["1-2-0"].list);
+
+            // The two cats that never jump in the solution sleep first, then the steps show.
+            Run(game, "click UI/BoardView/Hint", "click UI/MessageView/Click");
+            Assert.IsType<FixedCatController>(At(1, 1, MapLayer.Top));
+            Assert.IsType<FixedCatController>(At(2, 1, MapLayer.Top));
+            Assert.Equal(2, save.sleepyLists["1-2-0"].list.Count);
+            Run(game, "click UI/BoardView/Hint", "click UI/MessageView/Click");
+            Assert.IsType<HintArrowController>(At(2, 2, MapLayer.HintOverlay));
+            Assert.True(((CatController)At(0, 0, MapLayer.Top)).IsSelected());
+            Assert.Equal(hints - 3, save.hints);
+            Assert.Equal((hints - 3).ToString(), GameObject.Find("UI/BoardView/HintsText").GetComponent<tk2dTextMesh>().text);
+
+            Jump(game, 0, 0, 2, 2);
+            Assert.NotNull(GameObject.Find("UI/OneMoreView"));
+            Run(game, "click UI/OneMoreView/Click");
+            Assert.IsType<HintArrowController>(At(2, 0, MapLayer.HintOverlay));
+            Assert.Equal(hints - 4, save.hints);
+        }
+
+        [Fact]
+        public void PauseResumesRestartsTheLevelAndGoesBackToTheLevels()
+        {
+            var game = StartLevel(2);
+            Jump(game, 0, 0, 2, 2);
+            Assert.Null(At(1, 1, MapLayer.Top));
+
+            Run(game, "click UI/BoardView/Pause");
+            Assert.NotNull(GameObject.Find("UI/PauseView"));
+            Run(game, "click UI/PauseView/UpperLeft/ResumeButton/Resume");
+            Assert.Null(GameObject.Find("UI/PauseView"));
+            Assert.Null(At(1, 1, MapLayer.Top));
+
+            Run(game, "click UI/BoardView/Pause", "click UI/PauseView/UpperLeft/Restart");
+            Assert.Null(GameObject.Find("UI/PauseView"));
+            Assert.NotNull(At(1, 1, MapLayer.Top));
+            Assert.NotNull(At(0, 0, MapLayer.Top));
+
+            Run(game, "click UI/BoardView/Pause", "click UI/PauseView/UpperLeft/Levels");
+            Assert.Equal("HopoverLevelsScene", game.SceneName);
+        }
+    }
+}
