@@ -57,24 +57,20 @@ namespace Program.Tests
             Run(game, "click UI/BoardView/Hint");
             Assert.Equal("Get a hint", GameObject.Find("UI/MessageView/Text").GetComponent<tk2dTextMesh>().text);
             Run(game, "click UI/MessageView/Click");
-            Assert.Single(save.sleepyLists["1-2-0"].list);
-
-            // The two cats that never jump in the solution sleep first, then the steps show.
-            Run(game, "click UI/BoardView/Hint", "click UI/MessageView/Click");
+            // The cat that never jumps in the first solution sleeps first, then the steps show.
             Assert.IsType<FixedCatController>(At(1, 1, MapLayer.Top));
-            Assert.IsType<FixedCatController>(At(2, 1, MapLayer.Top));
-            Assert.Equal(2, save.sleepyLists["1-2-0"].list.Count);
+            Assert.Equal(new[] {1, 1}, save.sleepyLists["1-2-0"].list.Single());
             Run(game, "click UI/BoardView/Hint", "click UI/MessageView/Click");
-            Assert.IsType<HintArrowController>(At(2, 2, MapLayer.HintOverlay));
-            Assert.True(((CatController)At(0, 0, MapLayer.Top)).IsSelected());
-            Assert.Equal(hints - 3, save.hints);
-            Assert.Equal((hints - 3).ToString(), GameObject.Find("UI/BoardView/HintsText").GetComponent<tk2dTextMesh>().text);
+            Assert.IsType<HintArrowController>(At(0, 1, MapLayer.HintOverlay));
+            Assert.True(((CatController)At(2, 1, MapLayer.Top)).IsSelected());
+            Assert.Equal(hints - 2, save.hints);
+            Assert.Equal((hints - 2).ToString(), GameObject.Find("UI/BoardView/HintsText").GetComponent<tk2dTextMesh>().text);
 
-            Jump(game, 0, 0, 2, 2);
+            Jump(game, 2, 1, 0, 1);
             Assert.NotNull(GameObject.Find("UI/OneMoreView"));
             Run(game, "click UI/OneMoreView/Click");
-            Assert.IsType<HintArrowController>(At(2, 0, MapLayer.HintOverlay));
-            Assert.Equal(hints - 4, save.hints);
+            Assert.IsType<HintArrowController>(At(0, 2, MapLayer.HintOverlay));
+            Assert.Equal(hints - 3, save.hints);
         }
 
         [Fact]

@@ -79,6 +79,24 @@ namespace Program.Tests
             Assert.Null(GameObject.Find("UI/VictoryView"));
             Assert.Equal(2, Settings.Instance.levelNumber);
             Assert.Equal(3, Cats().Length);
+
+            // More stars: the finish moves to the next solution's end and the level reloads.
+            Jump(game, 2, 1, 0, 1);
+            Jump(game, 0, 0, 0, 2);
+            Assert.True(StateHolder.Instance.Save.completed.ContainsKey("1-2-0"));
+            game.Run("click UI/VictoryView/Bottom1/ClickMoreStars", TextWriter.Null);
+            game.Run("wait", TextWriter.Null);
+            Assert.Equal(1, Settings.Instance.solutionVariant);
+            Assert.Equal(3, Cats().Length);
+            Assert.Equal(new RectPoint(2, 0), SimpleSingleton<EntitiesController>.Instance.Entities.OfType<FinishController>().Single().point);
+
+            // Next after the pack's last level goes back to the levels screen.
+            game = StartLevel(3);
+            Jump(game, 0, 0, 2, 0);
+            Jump(game, 2, 0, 0, 0);
+            game.Run("click UI/VictoryView/Bottom1/Click", TextWriter.Null);
+            game.Run("wait", TextWriter.Null);
+            Assert.Equal("HopoverLevelsScene", game.SceneName);
         }
 
         [Fact]
