@@ -63,6 +63,26 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ASleepyCatCannotMoveAndADeadEndHighlightsRestart()
+        {
+            var game = StartLevel(2);
+            SimpleSingleton<EntitiesController>.Instance.ReplaceWithFixed(new RectPoint(2, 1));
+            game.Run("mouse " + Screen(2, 1), TextWriter.Null);
+            game.Run("press UI/BoardView/BoardUIItem", TextWriter.Null);
+            Assert.Contains(Object.FindObjectsOfType<tk2dTextMesh>(), t => t.name == "FloatingTextWhite" && t.text.EndsWith("can't move"));
+            Jump(game, 2, 1, 0, 1);
+            Assert.Equal(new[] {"Cat(0, 0)", "Cat(1, 1)", "FixedCat(2, 1)"}, Cats());
+
+            game = StartLevel(2);
+            Assert.Null(GameObject.Find("UI/BoardView/IsRestartHighlighted"));
+            Jump(game, 0, 0, 2, 2);
+            Jump(game, 2, 2, 2, 0);
+            Assert.Equal(new[] {"Cat(2, 0)"}, Cats());
+            Assert.Null(GameObject.Find("UI/VictoryView"));
+            Assert.NotNull(GameObject.Find("UI/BoardView/IsRestartHighlighted"));
+        }
+
+        [Fact]
         public void TheLastCatOnTheFinishWinsCoinsAndNextOpensTheNextLevel()
         {
             var game = StartLevel(1);
