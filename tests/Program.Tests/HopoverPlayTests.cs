@@ -60,6 +60,13 @@ namespace Program.Tests
             Assert.True(((DoubleCatController)SimpleSingleton<EntitiesController>.Instance.GetByPoint(new RectPoint(1, 0), MapLayer.Top)).IsHatTaken());
             Jump(game, 2, 0, 0, 0);
             Assert.Equal(new[] {"Cat(0, 0)"}, Cats());
+
+            // A cat landing on a simple arrow follows it, and the arrow is used up.
+            game = StartLevel(4);
+            Jump(game, 0, 0, 2, 0);
+            Assert.Equal(new[] {"Cat(3, 0)"}, Cats());
+            Assert.Empty(SimpleSingleton<EntitiesController>.Instance.Entities.OfType<SimpleArrowController>());
+            Assert.NotNull(GameObject.Find("UI/VictoryView"));
         }
 
         [Fact]
@@ -111,9 +118,8 @@ namespace Program.Tests
             Assert.Equal(new RectPoint(2, 0), SimpleSingleton<EntitiesController>.Instance.Entities.OfType<FinishController>().Single().point);
 
             // Next after the pack's last level goes back to the levels screen.
-            game = StartLevel(3);
+            game = StartLevel(4);
             Jump(game, 0, 0, 2, 0);
-            Jump(game, 2, 0, 0, 0);
             game.Run("click UI/VictoryView/Bottom1/Click", TextWriter.Null);
             game.Run("wait", TextWriter.Null);
             Assert.Equal("HopoverLevelsScene", game.SceneName);
