@@ -155,7 +155,7 @@ namespace Host
             prefabs.arrow = Arrow<ArrowController>("Arrow");
             prefabs.fixedArrow = Arrow<FixedArrowController>("FixedArrow");
             prefabs.simpleArrow = Arrow<SimpleArrowController>("SimpleArrow");
-            prefabs.gun = Gun<SimpleGunController>("Gun");
+            prefabs.gun = Gun<SimpleGunController>("SimpleGun");
             prefabs.heavyGun = Gun<HeavyGunController>("HeavyGun");
             prefabs.finish = Prefab("Finish").AddComponent<FinishController>();
             Sprite("Finish", "Finish", prefabs.finish.transform);

@@ -39,12 +39,12 @@ namespace Program.Tests
             Assert.Equal("IconCrown", Level(0, "Stars").transform.GetChild(0).GetComponent<tk2dSprite>().CurrentSprite.name);
             Assert.Equal("IconStarHollow", Level(1, "Stars").transform.GetChild(0).GetComponent<tk2dSprite>().CurrentSprite.name);
             Assert.Null(Level(2, "IsLocked"));
-            Assert.NotNull(Level(4, "IsLocked"));
+            Assert.NotNull(Level(5, "IsLocked"));
 
             // The page buttons stay on the only pack; a locked level does not open.
             game.Run("click UI/LevelsView/Levels/NextButton", TextWriter.Null);
             game.Run("click UI/LevelsView/Levels/PrevButton", TextWriter.Null);
-            Level(4, "OnClick").GetComponent<tk2dUIItem>().SimulateClick();
+            Level(5, "OnClick").GetComponent<tk2dUIItem>().SimulateClick();
             game.Run("wait", TextWriter.Null);
             Assert.Equal("HopoverLevelsScene", game.SceneName);
 

@@ -67,6 +67,13 @@ namespace Program.Tests
             Assert.Equal(new[] {"Cat(3, 0)"}, Cats());
             Assert.Empty(SimpleSingleton<EntitiesController>.Instance.Entities.OfType<SimpleArrowController>());
             Assert.NotNull(GameObject.Find("UI/VictoryView"));
+
+            // A gun jumped over fires along its facing and puffs the first cat there.
+            game = StartLevel(5);
+            Assert.Equal("CannonUp", GameObject.Find("CommonPool/SimpleGun/Cannon").GetComponent<tk2dSprite>().CurrentSprite.name);
+            Jump(game, 0, 0, 2, 0);
+            Assert.Equal(new[] {"Cat(2, 0)"}, Cats());
+            Assert.NotNull(GameObject.Find("UI/VictoryView"));
         }
 
         [Fact]
@@ -118,7 +125,7 @@ namespace Program.Tests
             Assert.Equal(new RectPoint(2, 0), SimpleSingleton<EntitiesController>.Instance.Entities.OfType<FinishController>().Single().point);
 
             // Next after the pack's last level goes back to the levels screen.
-            game = StartLevel(4);
+            game = StartLevel(5);
             Jump(game, 0, 0, 2, 0);
             game.Run("click UI/VictoryView/Bottom1/Click", TextWriter.Null);
             game.Run("wait", TextWriter.Null);

@@ -37,7 +37,7 @@ namespace Program.Tests
         public void TheTitleShowsTheProgressAndThanksForAnUpdateWithAHint()
         {
             var game = StartWithSave("{\"completed\":{\"1-1-0\":true,\"1-2-0\":true},\"currentM3Puzzle\":3,\"lives\":2,\"hints\":3}");
-            Assert.StartsWith("2/5", Text("UI/TitleView/ProgressText"));
+            Assert.StartsWith("2/6", Text("UI/TitleView/ProgressText"));
             Assert.Equal("3", Text("UI/TitleView/M3Puzzle"));
             Assert.Equal("2", Text("UI/TitleView/M3Lives"));
 
