@@ -54,7 +54,7 @@ namespace Host
             Engine.MakeAsset(row);
             Bind<tk2dItemsBinding>(select.transform, "LanguageSelectView.Languages").PrefabItem = row.GetComponent<tk2dUILayout>();
 
-            AddMessageView(ui);
+            MessageView(ui);
 
             ui.gameObject.AddComponent<EasyBinding>();
         }

@@ -43,7 +43,7 @@ namespace Host
             Bind<tk2dVisibilityBinding>(music, "SettingsView.IsMusicOff", "IconOff");
 
             // The message dialog, hidden until a message opens.
-            AddMessageView(ui);
+            MessageView(ui);
 
             // The Digger board, hidden until PlayDigger opens it: a screen-wide touch area (a press on it is
             // the finger down that the game reads through Input), the scrolling grid with the cat, and the
@@ -85,25 +85,6 @@ namespace Host
             emitter.HintSprite = SpritePrefab("Hints", "IconMagnifyingGlass");
             emitter.LifeSprite = SpritePrefab("Lives", "LifeSmall");
             emitter.GetCoinClip = Clip("GetCoin");
-        }
-
-        /// <summary>The message dialog under ui, hidden until a message opens.</summary>
-        static void AddMessageView(Transform ui)
-        {
-            var message = new GameObject("MessageView");
-            message.transform.SetParent(ui, false);
-            message.SetActive(false);
-            message.AddComponent<MessageViewHandler>();
-            var m = message.transform;
-            Bind<tk2dOnClickBinding>(m, "MessageView.Back", "BlackBg");
-            Bind<tk2dTextBinding>(m, "MessageView.Text");
-            Bind<tk2dVisibilityBinding>(m, "MessageView.HasTextAndPrice");
-            var click = Bind<tk2dOnClickBinding>(m, "MessageView.Click").transform;
-            Bind<tk2dColorBinding>(click, "MessageView.ClickColor", "BasicButtonGreen");
-            Bind<tk2dTextBinding>(click, "MessageView.ClickText");
-            Bind<tk2dSpriteBinding>(Bind<tk2dVisibilityBinding>(click, "MessageView.HasPriceText").transform, "MessageView.PriceIconSprite");
-            var click1 = Bind<tk2dOnClickBinding>(Bind<tk2dVisibilityBinding>(m, "MessageView.Has2Buttons").transform, "MessageView.Click1", "BasicButtonYellow").transform;
-            Bind<tk2dTextBinding>(click1, "MessageView.Click1Text");
         }
     }
 }
