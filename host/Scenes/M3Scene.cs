@@ -1,10 +1,255 @@
 // Builder of the M3Scene scene: creates what the scene file would hold.
+using System.Linq;
+using System.Reflection;
+using Assets.MeldeFen.Match3;
+using Assets.Scripts.View;
+using Assets.TK2DEasyBinding.Bindings;
+using Assets.TK2DEasyBinding.Core;
+using MeldeFen.Match3.Code;
+using MeldeFen.Match3.Code.Mechanic.Node;
+using MeldeFen.Match3.Code.Token;
+using UnityEngine;
+using View;
+using View.M3;
+using View.M3.Items;
+using View.MonoView;
+
 namespace Host
 {
     public static partial class Scenes
     {
         static void M3Scene()
         {
+            var camera = new GameObject("Main Camera");
+            camera.AddComponent<Camera>();
+            var tk2d = camera.AddComponent<tk2dCamera>();
+            tk2d.nativeResolutionWidth = 1080;
+            tk2d.nativeResolutionHeight = 1920;
+            new GameObject("TrashMan").AddComponent<TrashMan>();
+            new GameObject("DepthMask");
+            new GameObject("M3Prefabs").AddComponent<M3Prefabs>();
+
+            // The board: input item, sounds and core under M3_HOLDER/M3; the tokens' root beside it.
+            var holder = new GameObject("M3_HOLDER").transform;
+            var m3 = new GameObject("M3");
+            m3.transform.SetParent(holder, false);
+            new GameObject("MECHANICS").transform.SetParent(m3.transform, false);
+            new GameObject("M3_BoardUIItem").AddComponent<tk2dUIItem>().transform.SetParent(m3.transform, false);
+            var sound = new GameObject("M3_SOUND").AddComponent<M3SoundController>();
+            sound.transform.SetParent(m3.transform, false);
+            sound.Source = sound.gameObject.AddComponent<AudioSource>();
+            new GameObject("M3_CORE").AddComponent<M3Core>().transform.SetParent(m3.transform, false);
+            var root = new GameObject("M3_ROOT");
+            root.transform.SetParent(holder, false);
+            Engine.RegisterPrefab("Mechanics/CellMechanicNode", Node<CellMechanicNode>().gameObject);
+            Engine.RegisterPrefab("Mechanics/ClassicM3MechanicNode", Node<ClassicM3MechanicNode>().gameObject);
+
+            var ui = new GameObject("UI").transform;
+
+            // The board's panels: goals, moves, rainbow meter, pause and pickaxe.
+            var board = View<M3BoardViewHandler>(ui, "M3BoardView", true);
+            board.M3 = m3;
+            board.M3Root = root;
+            board.BgMusic = Clip("M3Music");
+            board.M3MusicList = new[] {Clip("M3Music1"), Clip("M3Music2")};
+            board.M3Victory = Clip("M3Victory");
+            board.MetalAudioClip = Clip("Metal");
+            var b = board.transform;
+            board.TopPanel = new GameObject("TopPanel").transform;
+            board.TopPanel.SetParent(b, false);
+            board.BottomPanelLeft = new GameObject("BottomPanelLeft").transform;
+            board.BottomPanelLeft.SetParent(b, false);
+            board.BottomPanelRight = new GameObject("BottomPanelRight").transform;
+            board.BottomPanelRight.SetParent(b, false);
+            var top = Bind<tk2dVisibilityBinding>(board.TopPanel, "M3BoardView.IsUIVisible").transform;
+            Bind<tk2dTextBinding>(top, "M3BoardView.Steps");
+            Bind<tk2dVisibilityBinding>(top, "M3BoardView.HasTimeLimit", "IconClock");
+            Bind<tk2dSpriteBinding>(top, "M3BoardView.Rainbow", "RainbowMeter").gameObject.AddComponent<tk2dUIProgressBar>();
+            Items(top, "M3BoardView.Targets", false, "Value", "IsChecked");
+            board.Crystal = Sprite("Crystal", "Crystal", top).transform;
+            board.MovesTarget = Sprite("MovesTarget", "IconMoves", top).transform;
+            board.MetaStar = Sprite("MetaStar", "Star", top).GetComponent<tk2dSprite>();
+            Bind<tk2dOnClickBinding>(board.BottomPanelLeft, "M3BoardView.Pause", "ButtonPause");
+            var pickaxe = Bind<tk2dOnClickBinding>(board.BottomPanelRight, "M3BoardView.Pickaxe").transform;
+            Bind<tk2dSpriteBinding>(pickaxe, "M3BoardView.PickaxeSprite");
+            Bind<tk2dTextBinding>(pickaxe, "M3BoardView.PickaxeCount");
+            board.Pickaxe = Prefab("Pickaxe").AddComponent<Assets.Scripts.View.Pickaxe.PickaxeController>();
+            var piggy = Sprite("PiggyBank", "PiggyBank", b).AddComponent<PiggyBankController>();
+            piggy.Text = new GameObject("Text").AddComponent<tk2dTextMesh>();
+            piggy.Text.transform.SetParent(piggy.transform, false);
+            piggy.HintIcon = Sprite("HintIcon", "IconMagnifyingGlass", piggy.transform).transform;
+            piggy.Drop = Clip("Drop");
+            piggy.ProgressBar = piggy.gameObject.AddComponent<tk2dUIProgressBar>();
+            piggy.gameObject.SetActive(false);
+            board.PiggyBank = piggy;
+
+            // The start screen: level name, goals, boosters, lives, shop and daily boxes.
+            var start = View<M3StartViewHandler>(ui, "M3StartView");
+            var s = start.transform;
+            start.CrownClip = Clip("Crown");
+            start.Center = new GameObject("Center").transform;
+            start.Center.SetParent(s, false);
+            Bind<tk2dTextBinding>(start.Center, "M3StartView.LevelName");
+            Bind<tk2dOnClickBinding>(start.Center, "M3StartView.Click", "ButtonPlay");
+            Bind<tk2dOnClickBinding>(start.Center, "M3StartView.Back", "ButtonClose");
+            Items(start.Center, "M3StartView.Boosters", false, "Value", "OnClick", "IsChecked");
+            var targets = new GameObject("Targets").AddComponent<TargetItemsController>();
+            targets.transform.SetParent(start.Center, false);
+            var target = Prefab("TargetItem").AddComponent<TargetItemController>();
+            target.Text = new GameObject("Text").AddComponent<tk2dTextMesh>();
+            target.Text.transform.SetParent(target.transform, false);
+            new GameObject("Sprite").transform.SetParent(target.transform, false);
+            target.Checked = Sprite("Checked", "Tick", target.transform);
+            targets.Prefab = target;
+            start.TargetItems = targets;
+            var lives = Path(s, "UpperLeft/LifeBlock");
+            start.lifeTextMesh = new GameObject("LifeTime").AddComponent<tk2dTextMesh>();
+            start.lifeTextMesh.transform.SetParent(lives, false);
+            start.lifeCountTextMesh = new GameObject("LifeCount").AddComponent<tk2dTextMesh>();
+            start.lifeCountTextMesh.transform.SetParent(lives, false);
+            start.addLivesButton = Bind<tk2dOnClickBinding>(lives, "M3StartView.AddLives", "ButtonPlus").GetComponent<tk2dUIItem>();
+            start.restoreLifeButton = Bind<tk2dOnClickBinding>(s, "M3StartView.RestoreLife", "ButtonVideo").GetComponent<tk2dUIItem>();
+            var resources = Path(s, "UpperRight/Resources");
+            Bind<tk2dTextBinding>(resources, "LevelsView.Hints");
+            Bind<tk2dTextBinding>(resources, "LevelsView.Coins");
+            var shop = Bind<tk2dOnClickBinding>(Path(s, "BottomRight/ShopButton"), "LevelsView.OpenShop", "ButtonShop").transform;
+            Bind<tk2dTextBinding>(Bind<tk2dVisibilityBinding>(shop, "LevelsView.IsShopCounterVisible", "Counter").transform, "LevelsView.ShopCounterText");
+            var dls = Path(s, "BottomLeft/DLSButton");
+            Bind<tk2dOnClickBinding>(dls, "M3StartView.OpenDSLView", "ButtonDLS");
+            typeof(M3StartViewHandler).GetField("DLSButton", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(start, dls.gameObject);
+
+            // Out of lives (5 for 250 coins) and a booster bought with hints.
+            var outOfLives = View<M3OutOfLivesViewHandler>(ui, "M3OutOfLivesView").transform;
+            Sprite("Bg", "BlackBg", outOfLives);
+            var window = new GameObject("Window").transform;
+            window.SetParent(outOfLives, false);
+            Bind<tk2dOnClickBinding>(window, "M3OutOfLivesView.Click", "ButtonBuy");
+            Bind<tk2dOnClickBinding>(window, "M3OutOfLivesView.Back", "ButtonClose");
+            var purchase = View<M3BoosterPurchaseViewHandler>(ui, "M3BoosterPurchaseView");
+            purchase.Pivot = new GameObject("Pivot").transform;
+            purchase.Pivot.SetParent(purchase.transform, false);
+            Bind<tk2dTextBinding>(purchase.transform, "M3BoosterPurchaseView.Price");
+            Bind<tk2dTextBinding>(purchase.transform, "M3BoosterPurchaseView.Amount");
+            Bind<tk2dOnClickBinding>(purchase.transform, "M3BoosterPurchaseView.Click", "ButtonBuy");
+            Bind<tk2dOnClickBinding>(purchase.transform, "M3BoosterPurchaseView.Back", "ButtonClose");
+
+            // The coins or hints counter shown beside a purchase.
+            var counter = View<BoardResourcesViewHandler>(ui, "BoardResourcesView");
+            counter.BoardResources = new GameObject("BoardResources").transform;
+            counter.BoardResources.SetParent(counter.transform, false);
+            Bind<tk2dSpriteBinding>(counter.BoardResources, "BoardResourcesView.Sprite");
+            Bind<tk2dTextBinding>(counter.BoardResources, "BoardResourcesView.Amount");
+            counter.Anchor = counter.gameObject.AddComponent<tk2dCameraAnchor>();
+            counter.CoinsTarget = counter.M3CoinsTarget = counter.HintsTarget = counter.BoardResources;
+            counter.Hints = Sprite("Hints", "IconMagnifyingGlass", counter.transform).transform;
+            counter.HintsText = new GameObject("HintsText").AddComponent<tk2dTextMesh>();
+            counter.HintsText.transform.SetParent(counter.Hints, false);
+
+            // Screens the start screen and the board reach but these jobs do not open yet.
+            View<ShopViewHandler>(ui, "ShopView");
+            View<VictoryViewHandler>(ui, "VictoryView");
+            Message(ui);
+
+            ui.gameObject.AddComponent<EasyBinding>();
+
+            var emitter = new GameObject("ResourceEmitterView").AddComponent<ResourceEmitterView>();
+            emitter.CoinSprite = SpritePrefab("Coins", "IconGold");
+            emitter.HintSprite = SpritePrefab("Hints", "IconMagnifyingGlass");
+            emitter.LifeSprite = SpritePrefab("Lives", "LifeSmall");
+            emitter.GetCoinClip = Clip("GetCoin");
+        }
+
+        /// <summary>A view under the UI root, hidden until it opens unless shown.</summary>
+        static T View<T>(Transform ui, string name, bool shown = false) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(ui, false);
+            go.SetActive(shown);
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>The object at a "a/b" path under parent, made on the way.</summary>
+        static Transform Path(Transform parent, string path)
+        {
+            foreach (var part in path.Split('/'))
+            {
+                var child = parent.Find(part);
+                if (child == null)
+                {
+                    child = new GameObject(part).transform;
+                    child.SetParent(parent, false);
+                }
+                parent = child;
+            }
+            return parent;
+        }
+
+        /// <summary>An item list at path; each row holds a picture "Sprite", a text and the given row bindings.</summary>
+        static tk2dItemsBinding Items(Transform parent, string path, bool text, params string[] rows)
+        {
+            var items = Bind<tk2dItemsBinding>(parent, path);
+            var row = Prefab("Item").AddComponent<tk2dUILayout>();
+            new GameObject("Sprite").transform.SetParent(row.transform, false);
+            if (text) new GameObject("Text").AddComponent<tk2dTextMesh>().transform.SetParent(row.transform, false);
+            foreach (var binding in rows)
+            {
+                if (binding == "OnClick") Bind<tk2dOnClickBinding>(row.transform, binding, "ButtonBooster");
+                else if (binding.StartsWith("Is")) Bind<tk2dVisibilityBinding>(row.transform, binding, "Tick");
+                else Bind<tk2dTextBinding>(row.transform, binding);
+            }
+            items.PrefabItem = row;
+            return items;
+        }
+
+        /// <summary>The message dialog, hidden until a message opens.</summary>
+        static void Message(Transform ui)
+        {
+            var message = View<MessageViewHandler>(ui, "MessageView").transform;
+            Bind<tk2dOnClickBinding>(message, "MessageView.Back", "BlackBg");
+            Bind<tk2dTextBinding>(message, "MessageView.Text");
+            Bind<tk2dVisibilityBinding>(message, "MessageView.HasTextAndPrice");
+            var click = Bind<tk2dOnClickBinding>(message, "MessageView.Click").transform;
+            Bind<tk2dColorBinding>(click, "MessageView.ClickColor", "BasicButtonGreen");
+            Bind<tk2dTextBinding>(click, "MessageView.ClickText");
+            Bind<tk2dSpriteBinding>(Bind<tk2dVisibilityBinding>(click, "MessageView.HasPriceText").transform, "MessageView.PriceIconSprite");
+            var click1 = Bind<tk2dOnClickBinding>(Bind<tk2dVisibilityBinding>(message, "MessageView.Has2Buttons").transform, "MessageView.Click1", "BasicButtonYellow").transform;
+            Bind<tk2dTextBinding>(click1, "MessageView.Click1Text");
+        }
+
+        /// <summary>
+        /// A mechanic node prefab: every part it holds is a placeholder sprite prefab; a token field gets
+        /// a token of the type it is named after, the cell a match-three CellController, a clip a silent clip.
+        /// </summary>
+        static T Node<T>() where T : MonoBehaviour
+        {
+            var node = Prefab(typeof(T).Name).AddComponent<T>();
+            foreach (var field in typeof(T).GetFields())
+            {
+                if (field.Name == "Cell")
+                {
+                    var cell = SpritePrefab("Cell", "Cell").gameObject.AddComponent<MeldeFen.Match3.CellController>();
+                    cell.sprite = Sprite("Sprite", "Cell", cell.transform).GetComponent<tk2dSprite>();
+                    field.SetValue(node, cell.transform);
+                }
+                else if (field.Name == "Text")
+                    field.SetValue(node, Prefab("Text").AddComponent<tk2dTextMesh>().transform);
+                else if (field.FieldType == typeof(Transform))
+                    field.SetValue(node, SpritePrefab(field.Name, field.Name).transform);
+                else if (field.FieldType == typeof(Transform[]))
+                    field.SetValue(node, Enumerable.Range(0, 4).Select(i => SpritePrefab(field.Name + i, field.Name + i).transform).ToArray());
+                else if (field.FieldType == typeof(AbstractToken))
+                {
+                    var type = typeof(M3Core).Assembly.GetTypes().First(t => t.Name == field.Name);
+                    var token = (AbstractToken) SpritePrefab(field.Name, field.Name).gameObject.AddComponent(type);
+                    token.sprite = token.GetComponent<tk2dSprite>();
+                    field.SetValue(node, token);
+                }
+                else if (field.FieldType == typeof(AudioClip))
+                    field.SetValue(node, Clip(field.Name));
+                else if (field.FieldType == typeof(Material))
+                    field.SetValue(node, new Material((Shader) null));
+            }
+            return node;
         }
     }
 }
