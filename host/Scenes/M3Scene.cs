@@ -146,6 +146,7 @@ namespace Host
             counter.HintsText.transform.SetParent(counter.Hints, false);
 
             // Screens the start screen and the board reach but these jobs do not open yet.
+            Sprite("Center", "ChooseCellHint", View<M3ChooseCellViewHandler>(ui, "M3ChooseCellView").transform);
             View<ShopViewHandler>(ui, "ShopView");
             View<VictoryViewHandler>(ui, "VictoryView");
             Message(ui);
