@@ -8,6 +8,7 @@ using Assets.TK2DEasyBinding.Core;
 using MeldeFen.Match3.Code;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Token;
+using PathologicalGames;
 using UnityEngine;
 using View;
 using View.M3;
@@ -148,7 +149,7 @@ namespace Host
             // Screens the start screen and the board reach but these jobs do not open yet.
             Sprite("Center", "ChooseCellHint", View<M3ChooseCellViewHandler>(ui, "M3ChooseCellView").transform);
             View<ShopViewHandler>(ui, "ShopView");
-            View<VictoryViewHandler>(ui, "VictoryView");
+            Victory(ui);
             Message(ui);
 
             ui.gameObject.AddComponent<EasyBinding>();
@@ -158,6 +159,40 @@ namespace Host
             emitter.HintSprite = SpritePrefab("Hints", "IconMagnifyingGlass");
             emitter.LifeSprite = SpritePrefab("Lives", "LifeSmall");
             emitter.GetCoinClip = Clip("GetCoin");
+        }
+
+        /// <summary>The victory plate with its stars or crown, the reward and Next; the stars come from CommonPool.</summary>
+        static void Victory(Transform ui)
+        {
+            var victory = View<VictoryViewHandler>(ui, "VictoryView");
+            var v = victory.transform;
+            victory.VictoryPlate = new GameObject("VictoryPlate").transform;
+            victory.VictoryPlate.SetParent(v, false);
+            victory.StarsRoot = new GameObject("Stars").transform;
+            victory.StarsRoot.SetParent(victory.VictoryPlate, false);
+            Bind<tk2dTextBinding>(victory.VictoryPlate, "VictoryView.Coins");
+            Bind<tk2dOnClickBinding>(victory.VictoryPlate, "VictoryView.Click", "ButtonNext");
+            Bind<tk2dOnClickBinding>(victory.VictoryPlate, "VictoryView.Back", "ButtonClose");
+            victory.MoreSolutionsButton = Bind<tk2dOnClickBinding>(victory.VictoryPlate, "VictoryView.ClickMoreStars", "ButtonMoreStars").gameObject;
+            victory.VictoryBottomStars = new GameObject("BottomStars").transform;
+            victory.VictoryBottomStars.SetParent(v, false);
+            victory.BottomParts = new[] {Sprite("BottomLeft", "VictoryBottom", v).transform, Sprite("BottomRight", "VictoryBottom", v).transform};
+            victory.Shine = Sprite("Shine", "Shine", v).transform;
+            victory.ShineShadow = Sprite("ShineShadow", "ShineShadow", v).transform;
+            victory.Confetti = new GameObject("Confetti").AddComponent<ParticleSystem>();
+            victory.Confetti.transform.SetParent(v, false);
+            victory.CrownExplosion = new GameObject("CrownExplosion").AddComponent<ParticleSystem>();
+            victory.CrownExplosion.transform.SetParent(v, false);
+            victory.Star = SpritePrefab("Star", "IconStarFull");
+            victory.Crown = SpritePrefab("Crown", "IconCrown");
+
+            var pool = new GameObject("CommonPool");
+            pool.SetActive(false);
+            var spawn = pool.AddComponent<SpawnPool>();
+            spawn.poolName = "CommonPool";
+            spawn.prefabs.Add(victory.Star.transform);
+            spawn.prefabs.Add(victory.Crown.transform);
+            pool.SetActive(true);
         }
 
         /// <summary>A view under the UI root, hidden until it opens unless shown.</summary>

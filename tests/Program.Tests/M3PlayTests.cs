@@ -14,7 +14,7 @@ namespace Program.Tests
     {
         private static readonly RectPoint[] Sides = {new RectPoint(1, 0), new RectPoint(0, 1)};
 
-        private static Host.Game StartLevel()
+        internal static Host.Game StartLevel()
         {
             var game = TestGame.Start("M3Scene");
             game.Run("wait", TextWriter.Null);
@@ -23,7 +23,7 @@ namespace Program.Tests
             return game;
         }
 
-        private static string Steps()
+        internal static string Steps()
         {
             return GameObject.Find("UI/M3BoardView/TopPanel/IsUIVisible/Steps").GetComponent<tk2dTextMesh>().text;
         }
@@ -36,7 +36,7 @@ namespace Program.Tests
         }
 
         /// <summary>Press on a, drag to b, release.</summary>
-        private static void Drag(Host.Game game, RectPoint a, RectPoint b)
+        internal static void Drag(Host.Game game, RectPoint a, RectPoint b)
         {
             Mouse(game, a);
             game.Run("press M3_HOLDER/M3/M3_BoardUIItem", TextWriter.Null);
@@ -65,8 +65,8 @@ namespace Program.Tests
             return false;
         }
 
-        /// <summary>The first neighbour swap that does (or does not) make a line.</summary>
-        private static RectPoint[] FindSwap(bool matches)
+        /// <summary>The first neighbour swap that does (or does not) make a line, of the given colour if any.</summary>
+        internal static RectPoint[] FindSwap(bool matches, TokenColor? color = null)
         {
             var colors = Colors();
             foreach (var a in colors.Keys.OrderBy(p => p.Y).ThenBy(p => p.X))
@@ -75,6 +75,7 @@ namespace Program.Tests
                 var b = a + side;
                 if (!colors.ContainsKey(b) || colors[a] == colors[b]) continue;
                 var swapped = new Dictionary<RectPoint, TokenColor>(colors) {[a] = colors[b], [b] = colors[a]};
+                if (color != null && swapped[a] != color && swapped[b] != color) continue;
                 if ((LineAt(swapped, a) || LineAt(swapped, b)) == matches) return new[] {a, b};
             }
             return null;

@@ -24,8 +24,8 @@ namespace Assets.Scripts.View.VictoryViewBehaviour
             boardView.m3Core.puzzleName = boardView.m3Core.EditorUtils.GetNextName();
 
             JsonSave save = StateHolder.Instance.Save;
-            // Reaching the total of match-3 puzzles returns to the tree scene.
-            if (save.currentM3Puzzle >= StateHolder.Instance.Index.totalM3Puzzles)
+            // Passing the total of match-3 puzzles (the last one won) returns to the tree scene.
+            if (save.currentM3Puzzle > StateHolder.Instance.Index.totalM3Puzzles)
             {
                 DOTween.KillAll();
                 Fader.Instance.LoadScene("TreeScene");
