@@ -11,6 +11,7 @@ using MeldeFen.Match3.Code.Token;
 using PathologicalGames;
 using UnityEngine;
 using View;
+using Fx;
 using View.M3;
 using View.M3.Items;
 using View.MonoView;
@@ -150,6 +151,7 @@ namespace Host
             Sprite("Center", "ChooseCellHint", View<M3ChooseCellViewHandler>(ui, "M3ChooseCellView").transform);
             View<ShopViewHandler>(ui, "ShopView");
             Victory(ui);
+            Lose(ui);
             Message(ui);
 
             ui.gameObject.AddComponent<EasyBinding>();
@@ -193,6 +195,60 @@ namespace Host
             spawn.prefabs.Add(victory.Star.transform);
             spawn.prefabs.Add(victory.Crown.transform);
             pool.SetActive(true);
+        }
+
+        /// <summary>Out of moves or time (more for hints, with bonus badges), try again, and pause.</summary>
+        static void Lose(Transform ui)
+        {
+            new GameObject("SharedSounds").AddComponent<SharedSounds>().StopAudioClip = Clip("Stop");
+            var moves = View<M3OutOfMovesViewHandler>(ui, "M3OutOfMovesView");
+            var o = moves.transform;
+            Bind<tk2dVisibilityBinding>(o, "M3OutOfMovesView.IsOutOfTime", "IconClock");
+            Bind<tk2dTextBinding>(o, "M3OutOfMovesView.Title");
+            Bind<tk2dTextBinding>(o, "M3OutOfMovesView.Price");
+            Bind<tk2dOnClickBinding>(o, "M3OutOfMovesView.Click", "ButtonBuy");
+            Bind<tk2dOnClickBinding>(o, "M3OutOfMovesView.Back", "ButtonClose");
+            moves.Badge = Sprite("Badge", "BadgeMoves", o);
+            moves.BadgePosInit = Sprite("BadgePosInit", null, o).transform;
+            moves.BadgePosLeft = Sprite("BadgePosLeft", null, o).transform;
+            moves.BadgePosRight = Sprite("BadgePosRight", null, o).transform;
+            moves.BoosterBadge1 = SpritePrefab("BoosterBadge1", "BadgeBomb5").gameObject;
+            moves.BoosterBadge2 = SpritePrefab("BoosterBadge2", "BadgeBomb6").gameObject;
+            moves.BoosterBadgePlus = SpritePrefab("BoosterBadgePlus", "BadgePlus").gameObject;
+            moves.Pivot = new GameObject("Pivot").transform;
+            moves.Pivot.SetParent(o, false);
+            var targets = new GameObject("Targets").AddComponent<TargetItemsController>();
+            targets.transform.SetParent(o, false);
+            var target = Prefab("TargetItem").AddComponent<TargetItemController>();
+            target.Text = new GameObject("Text").AddComponent<tk2dTextMesh>();
+            target.Text.transform.SetParent(target.transform, false);
+            new GameObject("Sprite").transform.SetParent(target.transform, false);
+            target.Checked = Sprite("Checked", "Tick", target.transform);
+            targets.Prefab = target;
+            moves.TargetItems = targets;
+
+            var again = View<M3TryAgainViewHandler>(ui, "M3TryAgainView").transform;
+            Bind<tk2dVisibilityBinding>(again, "M3TryAgainView.IsSimple", "TryAgain");
+            Bind<tk2dVisibilityBinding>(again, "M3TryAgainView.IsBallonFlewAway", "BalloonFlewAway");
+            Bind<tk2dVisibilityBinding>(again, "M3TryAgainView.IsBombsBlew", "BombsBlew");
+            Bind<tk2dOnClickBinding>(again, "M3TryAgainView.Click", "ButtonRetry");
+            Bind<tk2dOnClickBinding>(again, "M3TryAgainView.Back", "ButtonClose");
+
+            var pause = View<PauseViewHandler>(ui, "PauseView");
+            var p = pause.transform;
+            pause.Anchor = pause.gameObject.AddComponent<tk2dCameraAnchor>();
+            Sprite("BlackBG", "BlackBg", p);
+            var resume = Bind<tk2dOnClickBinding>(Path(p, "UpperLeft"), "PauseView.Resume", "ButtonResume");
+            resume.name = "ResumeButton";
+            pause.Buttons = new[]
+            {
+                Bind<tk2dOnClickBinding>(p, "PauseView.Levels", "ButtonLevels").transform,
+                Bind<tk2dOnClickBinding>(p, "PauseView.Restart", "ButtonRestart").transform
+            };
+            var sound = Bind<tk2dOnClickBinding>(p, "SettingsView.SoundButton", "ButtonSound").transform;
+            Bind<tk2dVisibilityBinding>(sound, "SettingsView.IsSoundOff", "IconOff");
+            var music = Bind<tk2dOnClickBinding>(p, "SettingsView.MusicButton", "ButtonMusic").transform;
+            Bind<tk2dVisibilityBinding>(music, "SettingsView.IsMusicOff", "IconOff");
         }
 
         /// <summary>A view under the UI root, hidden until it opens unless shown.</summary>

@@ -65,11 +65,11 @@ namespace Program.Tests
             return false;
         }
 
-        /// <summary>The first neighbour swap that does (or does not) make a line, of the given colour if any.</summary>
-        internal static RectPoint[] FindSwap(bool matches, TokenColor? color = null)
+        /// <summary>The first neighbour swap from the bottom (or top) that does (or does not) make a line, of the given colour if any.</summary>
+        internal static RectPoint[] FindSwap(bool matches, TokenColor? color = null, bool fromTop = false)
         {
             var colors = Colors();
-            foreach (var a in colors.Keys.OrderBy(p => p.Y).ThenBy(p => p.X))
+            foreach (var a in colors.Keys.OrderBy(p => fromTop ? -p.Y : p.Y).ThenBy(p => p.X))
             foreach (var side in Sides)
             {
                 var b = a + side;

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    /// <summary>Levels won by collecting their goal colour; Next goes on to the next level, and after the last to the tree.</summary>
+    /// <summary>Levels won by collecting their goal colour; Next goes on to the next level.</summary>
     public class M3WinTests
     {
         /// <summary>Swaps lines of the goal colour first, until the victory view opens.</summary>
@@ -32,7 +32,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void WinningOpensTheVictoryWithTheCrownAndNextOpensTheNextLevelOrTheTreeAfterTheLast()
+        public void WinningOpensTheVictoryWithTheCrownAndNextOpensTheNextLevel()
         {
             var game = M3PlayTests.StartLevel();
             Win(game, TokenColor.Red);
@@ -46,8 +46,7 @@ namespace Program.Tests
 
             Play(game);
             Win(game, TokenColor.Green);
-            Assert.Equal(4, StateHolder.Instance.Save.currentM3Puzzle);
-            Assert.Equal("TreeScene", game.SceneName);
+            Assert.Equal("Level 4", GameObject.Find("UI/M3StartView/Center/LevelName").GetComponent<tk2dTextMesh>().text);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace Program.Tests
         [Fact]
         public void PlayGoesToTheLevelsAndPlayM3SaysNewLevelsAreComing()
         {
-            var game = StartWithSave("{\"completed\":{\"1-1-0\":true},\"currentM3Puzzle\":4,\"bunldeVersionCode\":1}");
+            var game = StartWithSave("{\"completed\":{\"1-1-0\":true},\"currentM3Puzzle\":5,\"bunldeVersionCode\":1}");
             Click(game, "UI/TitleView/PlayM3");
             Assert.Equal("New levels are coming soon!", Text("UI/MessageView/Text"));
             Click(game, "UI/MessageView/Click");
