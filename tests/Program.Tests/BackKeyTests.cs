@@ -19,6 +19,7 @@ namespace Program.Tests
         public void EscapeClosesTheTopViewFirstAndLeavesTheSettingsForTheTree()
         {
             var game = TestGame.Start();
+            State.StateHolder.Instance.Save.currentM3Puzzle = 5;
             Run(game, "click UI/TitleView/PlayM3");
             Assert.NotNull(GameObject.Find("UI/MessageView"));
             Run(game, "key Escape");
