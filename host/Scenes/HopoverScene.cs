@@ -13,11 +13,7 @@ namespace Host
     {
         static void HopoverScene()
         {
-            var camera = new GameObject("Main Camera");
-            camera.AddComponent<Camera>();
-            var tk2d = camera.AddComponent<tk2dCamera>();
-            tk2d.nativeResolutionWidth = 1080;
-            tk2d.nativeResolutionHeight = 1920;
+            Camera2D();
 
             new GameObject("Root");
             HopoverPool();
@@ -209,17 +205,8 @@ namespace Host
 
         static ParticleSystem Particles(string path, Transform parent)
         {
-            foreach (var part in path.Split('/'))
-            {
-                var child = parent.Find(part);
-                if (child == null)
-                {
-                    child = new GameObject(part).transform;
-                    child.SetParent(parent, false);
-                }
-                parent = child;
-            }
-            return parent.GetComponent<ParticleSystem>() ?? parent.gameObject.AddComponent<ParticleSystem>();
+            var t = Path(parent, path);
+            return t.GetComponent<ParticleSystem>() ?? t.gameObject.AddComponent<ParticleSystem>();
         }
 
         static void Animations(GameObject go, params string[] clips)

@@ -22,11 +22,7 @@ namespace Host
     {
         static void M3Scene()
         {
-            var camera = new GameObject("Main Camera");
-            camera.AddComponent<Camera>();
-            var tk2d = camera.AddComponent<tk2dCamera>();
-            tk2d.nativeResolutionWidth = 1080;
-            tk2d.nativeResolutionHeight = 1920;
+            Camera2D();
             new GameObject("TrashMan").AddComponent<TrashMan>();
             new GameObject("DepthMask");
             new GameObject("M3Prefabs").AddComponent<M3Prefabs>();
@@ -258,22 +254,6 @@ namespace Host
             go.transform.SetParent(ui, false);
             go.SetActive(shown);
             return go.AddComponent<T>();
-        }
-
-        /// <summary>The object at a "a/b" path under parent, made on the way.</summary>
-        static Transform Path(Transform parent, string path)
-        {
-            foreach (var part in path.Split('/'))
-            {
-                var child = parent.Find(part);
-                if (child == null)
-                {
-                    child = new GameObject(part).transform;
-                    child.SetParent(parent, false);
-                }
-                parent = child;
-            }
-            return parent;
         }
 
         /// <summary>An item list at path; each row holds a picture "Sprite", a text and the given row bindings.</summary>

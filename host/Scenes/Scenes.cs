@@ -111,5 +111,31 @@ namespace Host
             var click1 = Bind<tk2dOnClickBinding>(Bind<tk2dVisibilityBinding>(m, "MessageView.Has2Buttons").transform, "MessageView.Click1", "BasicButtonYellow").transform;
             Bind<tk2dTextBinding>(click1, "MessageView.Click1Text");
         }
+
+        /// <summary>The main camera with the tk2d camera's native resolution.</summary>
+        static void Camera2D()
+        {
+            var camera = new GameObject("Main Camera");
+            camera.AddComponent<Camera>();
+            var tk2d = camera.AddComponent<tk2dCamera>();
+            tk2d.nativeResolutionWidth = 1080;
+            tk2d.nativeResolutionHeight = 1920;
+        }
+
+        /// <summary>The object at a "a/b" path under parent, made on the way.</summary>
+        public static Transform Path(Transform parent, string path)
+        {
+            foreach (var part in path.Split('/'))
+            {
+                var child = parent.Find(part);
+                if (child == null)
+                {
+                    child = new GameObject(part).transform;
+                    child.SetParent(parent, false);
+                }
+                parent = child;
+            }
+            return parent;
+        }
     }
 }

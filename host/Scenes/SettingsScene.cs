@@ -10,11 +10,7 @@ namespace Host
     {
         static void SettingsScene()
         {
-            var camera = new GameObject("Main Camera");
-            camera.AddComponent<Camera>();
-            var tk2d = camera.AddComponent<tk2dCamera>();
-            tk2d.nativeResolutionWidth = 1080;
-            tk2d.nativeResolutionHeight = 1920;
+            Camera2D();
 
             var ui = new GameObject("UI").transform;
 
