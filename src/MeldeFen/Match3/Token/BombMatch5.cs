@@ -17,13 +17,21 @@ namespace MeldeFen.Match3.Token
         /// </summary>
         public override OrderedSet<RectPoint> SelectVictims()
         {
-            var victims = new OrderedSet<RectPoint> { Point };
-            for (var dx = -Radius; dx <= Radius; dx++)
+            return SquareAround(this, Radius);
+        }
+
+        /// <summary>
+        /// The bomb's own cell first, then the cells of the board at most radius steps away.
+        /// </summary>
+        internal static OrderedSet<RectPoint> SquareAround(AbstractBomb bomb, int radius)
+        {
+            var victims = new OrderedSet<RectPoint> { bomb.Point };
+            for (var dx = -radius; dx <= radius; dx++)
             {
-                for (var dy = -Radius; dy <= Radius; dy++)
+                for (var dy = -radius; dy <= radius; dy++)
                 {
-                    var point = Point + new RectPoint(dx, dy);
-                    if (Core.IsOnGrid(point))
+                    var point = bomb.Point + new RectPoint(dx, dy);
+                    if (bomb.Core.IsOnGrid(point))
                     {
                         victims.Add(point);
                     }

@@ -17,19 +17,7 @@ namespace MeldeFen.Match3.Token
         /// </summary>
         public override OrderedSet<RectPoint> SelectVictims()
         {
-            var victims = new OrderedSet<RectPoint> { Point };
-            for (var dx = -Radius; dx <= Radius; dx++)
-            {
-                for (var dy = -Radius; dy <= Radius; dy++)
-                {
-                    var point = Point + new RectPoint(dx, dy);
-                    if (Core.IsOnGrid(point))
-                    {
-                        victims.Add(point);
-                    }
-                }
-            }
-            return victims;
+            return BombMatch5.SquareAround(this, Radius);
         }
 
         protected override void OnPop()
