@@ -1,4 +1,5 @@
 // Builder of the M3Scene scene: creates what the scene file would hold.
+using System;
 using System.Linq;
 using System.Reflection;
 using Assets.MeldeFen.Match3;
@@ -39,8 +40,9 @@ namespace Host
             new GameObject("M3_CORE").AddComponent<M3Core>().transform.SetParent(m3.transform, false);
             var root = new GameObject("M3_ROOT");
             root.transform.SetParent(holder, false);
-            Engine.RegisterPrefab("Mechanics/CellMechanicNode", Node<CellMechanicNode>().gameObject);
-            Engine.RegisterPrefab("Mechanics/ClassicM3MechanicNode", Node<ClassicM3MechanicNode>().gameObject);
+            foreach (var type in typeof(CellMechanicNode).Assembly.GetTypes()
+                .Where(t => t.Namespace == typeof(CellMechanicNode).Namespace && t.Name.EndsWith("MechanicNode") && !t.IsAbstract))
+                Engine.RegisterPrefab("Mechanics/" + type.Name, Node(type).gameObject);
 
             var ui = new GameObject("UI").transform;
 
@@ -277,10 +279,10 @@ namespace Host
         /// A mechanic node prefab: every part it holds is a placeholder sprite prefab; a token field gets
         /// a token of the type it is named after, the cell a match-three CellController, a clip a silent clip.
         /// </summary>
-        static T Node<T>() where T : MonoBehaviour
+        static Component Node(Type type)
         {
-            var node = Prefab(typeof(T).Name).AddComponent<T>();
-            foreach (var field in typeof(T).GetFields())
+            var node = Prefab(type.Name).AddComponent(type);
+            foreach (var field in type.GetFields())
             {
                 if (field.Name == "Cell")
                 {
@@ -296,8 +298,11 @@ namespace Host
                     field.SetValue(node, Enumerable.Range(0, 4).Select(i => SpritePrefab(field.Name + i, field.Name + i).transform).ToArray());
                 else if (field.FieldType == typeof(AbstractToken))
                 {
-                    var type = typeof(M3Core).Assembly.GetTypes().First(t => t.Name == field.Name);
-                    var token = (AbstractToken) SpritePrefab(field.Name, field.Name).gameObject.AddComponent(type);
+                    // "Token" holds the node's own token: GunMechanicNode.Token is a GunToken.
+                    var name = field.Name == "Token" ? type.Name.Replace("MechanicNode", "Token") : field.Name;
+                    var tokenType = typeof(M3Core).Assembly.GetTypes().FirstOrDefault(t => t.Name == name);
+                    if (tokenType == null) continue;
+                    var token = (AbstractToken) SpritePrefab(field.Name, field.Name).gameObject.AddComponent(tokenType);
                     token.sprite = token.GetComponent<tk2dSprite>();
                     field.SetValue(node, token);
                 }
