@@ -1,5 +1,5 @@
 // The host's engine session: starts the Unity stand-in with the scene builders and carries out the
-// typed commands (frames, wait, press, release, click, mouse, key, scene, dump, quit).
+// typed commands (frames, wait, press, release, click, mouse, button, key, scroll, scene, dump, quit).
 using System;
 using System.Globalization;
 using System.IO;
@@ -61,7 +61,9 @@ namespace Host
                 case "release": Item(arg).SimulateUp(); Engine.Frame(); break;
                 case "click": Item(arg).SimulateClick(); Engine.Frame(); break;
                 case "mouse": Engine.SetMouse(F(words[1]), F(words[2])); Engine.Frame(); break;
-                case "key": Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true)); Engine.Frame(); break;
+                case "key": foreach (var key in words.Skip(1)) Engine.PressKey(Key(key)); Engine.Frame(); break;
+                case "button": Engine.SetMouseButton(int.Parse(words[1]), true); Engine.Frame(); Engine.SetMouseButton(int.Parse(words[1]), false); Engine.Frame(); break;
+                case "scroll": Engine.SetScroll(F(words[1])); foreach (var key in words.Skip(2)) Engine.PressKey(Key(key)); Engine.Frame(); break;
                 case "scene": SceneManager.LoadScene(words[1]); Engine.Frame(); break;
                 case "dump": output.Write(Dump(arg)); break;
                 case "quit": Quit = true; break;
@@ -71,6 +73,8 @@ namespace Host
         }
 
         static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+
+        static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }
 
         static tk2dUIItem Item(string path)
         {

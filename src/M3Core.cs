@@ -1483,6 +1483,8 @@ public class M3Core : Singleton<M3Core>
 			}
 		}
 
+		if (Input.GetAxis("Mouse ScrollWheel") != 0) { OnMouseScrollEvent(Input.GetAxis("Mouse ScrollWheel") > 0 ? 1 : -1, new SomeState()); }
+
 		// Right click repeats the last placed object while a toolbar tile is chosen, after turning
 		// off cell selection.
 		if (Input.GetMouseButtonDown(1))

@@ -76,10 +76,10 @@ namespace MeldeFen.Match3.Code
 
         public static NewPuzzleJson LoadPuzzleFile(string puzzleName)
         {
-            // Resources paths take no extension. Loading reads from Resources, while saving writes
-            // under the persistent data path.
+            // Resources paths take no extension. A level saved under the persistent data path
+            // comes before the one in Resources.
             var path = Singleton<M3Core>.Instance.Control.FolderName + "/" + puzzleName;
-            NewPuzzleJson puzzleJson = null;
+            NewPuzzleJson puzzleJson = LoadAndDeserializeFromDropbox<NewPuzzleJson>(path + ".json");
 
             if (puzzleJson == null)
             {
