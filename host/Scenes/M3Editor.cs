@@ -62,7 +62,7 @@ namespace Host
             buttons[7].OnClick += () => c.AddTime(+10);
             buttons[8].OnClick += launcher.GetComponentInChildren<M3Core>(true).NextMove;
             var levels = EditorItem<tk2dUIItem>(view, "Levels");
-            levels.OnClick += () => c.transform.parent.Find("LevelsView").gameObject.SetActive(true);
+            levels.OnClick += () => c.transform.parent.Find("LevelsView").gameObject.SetActive(!c.transform.parent.Find("LevelsView").gameObject.activeSelf);
             c.popView = EditorItem<Transform>(view, "PopView").gameObject;
             c.popView.SetActive(false);
             c.EastPanel = EditorItem<Transform>(view, "EastPanel").gameObject;
@@ -88,7 +88,7 @@ namespace Host
         }
 
         /// <summary>
-        /// The board under M3_HOLDER/M3 (input item, sounds, core, mechanic nodes), held inactive
+        /// The board under M3_HOLDER/M3 (input item, sounds, core, mechanic nodes, token chooser), held inactive
         /// until EditorUI joins it to the editor UI; the core loads the level named.
         /// </summary>
         internal static M3Launcher EditorBoard(string level)
@@ -97,7 +97,7 @@ namespace Host
             GameObject.Find("Main Camera").AddComponent<tk2dUICamera>();
             new GameObject("TrashMan").AddComponent<TrashMan>();
             new GameObject("DepthMask");
-            new GameObject("M3Prefabs").AddComponent<M3Prefabs>();
+            var prefabs = new GameObject("M3Prefabs").AddComponent<M3Prefabs>();
             foreach (var type in typeof(CellMechanicNode).Assembly.GetTypes()
                 .Where(t => t.Namespace == typeof(CellMechanicNode).Namespace && t.Name.EndsWith("MechanicNode") && !t.IsAbstract))
                 Engine.RegisterPrefab("Mechanics/" + type.Name, EditorParts(Node(type)).gameObject);
@@ -111,6 +111,9 @@ namespace Host
             var m3 = Path(new GameObject("M3_HOLDER").transform, "M3");
             m3.gameObject.SetActive(false);
             Path(m3, "MECHANICS");
+            prefabs.ChooseTokenView = Path(m3, "CHOOSE_TOKEN_VIEW").gameObject;
+            Path(EditorList(prefabs.ChooseTokenView.transform, "Items", "IsSelected", "OnClick").PrefabItem.transform, "Item");
+            prefabs.ChooseTokenView.SetActive(false);
             EditorItem<tk2dUIItem>(m3, "M3_BoardUIItem");
             var sound = EditorItem<M3SoundController>(m3, "M3_SOUND");
             sound.Source = sound.gameObject.AddComponent<AudioSource>();

@@ -117,7 +117,7 @@ namespace UI
         {
             var json = M3Core.Instance.Control;
             var d = new DirectoryInfo(M3EditorUtils.GetPuzzlesPersistentDataPath() + "/" + json.FolderName);
-            var allLevels = d.GetFiles("*.json");
+            var allLevels = d.Exists ? d.GetFiles("*.json") : new FileInfo[0];
             var prefix = M3Core.Instance.puzzleName.Split('-')[0];
             var list =
                 allLevels

@@ -50,7 +50,10 @@ namespace Program.Tests
             Assert.Equal("puzzle-1", Text("M3UIView/Level"));
             Assert.Equal("0/6", Text("M3UIView/Targets/0/Value"));
 
-            Run(game, "click UI/M3UIView/Items/3/OnPlus", "click UI/M3UIView/IsSaveVisible/Save", "key N");
+            const string list = "LevelsView/ScrollArea/Content/Page(Clone)/Levels/";
+            Run(game, "click UI/M3UIView/Levels");
+            Assert.Equal("", Text(list + "0/Text"));
+            Run(game, "click UI/M3UIView/Levels", "click UI/M3UIView/Items/3/OnPlus", "click UI/M3UIView/IsSaveVisible/Save", "key N");
             Assert.Null(GameObject.Find("UI/M3UIView/IsSaveVisible"));
             Assert.Equal("Ходы: 0/12", Text("M3UIView/Steps"));
             Run(game, "key B");
@@ -71,7 +74,6 @@ namespace Program.Tests
             Assert.Equal("puzzle-3", Text("M3UIView/Level"));
 
             Run(game, "click UI/M3UIView/Levels");
-            const string list = "LevelsView/ScrollArea/Content/Page(Clone)/Levels/";
             Assert.Equal("puzzle-2", Text(list + "1/Text"));
             Run(game, "click UI/" + list + "0/OnClick");
             Assert.Null(GameObject.Find("UI/LevelsView"));
@@ -90,8 +92,15 @@ namespace Program.Tests
             Assert.Equal(new RectPoint(3, 2), cell.Point);
             Assert.Equal(2, cell.Token["Crate"]);
             Assert.Equal(1, cell["ProductiveCell"]);
-            Assert.NotEqual(0, cell.BorderMask);
+            var mask = cell.BorderMask;
+            Assert.NotEqual(0, mask);
+            Run(game, "key R");
+            Assert.NotEqual(mask, cell.BorderMask);
             Assert.NotNull(GameObject.Find("UI/M3UIView/IsSaveVisible"));
+
+            Run(game, "key LeftArrow", "key Alpha1", "click M3_HOLDER/M3/CHOOSE_TOKEN_VIEW/Items/2/OnClick");
+            Assert.IsType<MeldeFen.Match3.Code.Mechanic.Token.StoneToken>(Core.tokens[new RectPoint(2, 2)]);
+            Assert.Null(GameObject.Find("M3_HOLDER/M3/CHOOSE_TOKEN_VIEW"));
 
             var tiles = GameObject.Find("UI/M3UIView/Toolbar").transform;
             tiles.GetChild(4).GetComponent<tk2dUIItem>().SimulateClick();
