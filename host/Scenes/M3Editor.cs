@@ -62,7 +62,11 @@ namespace Host
             buttons[7].OnClick += () => c.AddTime(+10);
             buttons[8].OnClick += launcher.GetComponentInChildren<M3Core>(true).NextMove;
             var levels = EditorItem<tk2dUIItem>(view, "Levels");
-            levels.OnClick += () => c.transform.parent.Find("LevelsView").gameObject.SetActive(!c.transform.parent.Find("LevelsView").gameObject.activeSelf);
+            levels.OnClick += () =>
+            {
+                var list = c.transform.parent.Find("LevelsView").gameObject;
+                list.SetActive(!list.activeSelf);
+            };
             c.popView = EditorItem<Transform>(view, "PopView").gameObject;
             c.popView.SetActive(false);
             c.EastPanel = EditorItem<Transform>(view, "EastPanel").gameObject;
@@ -88,8 +92,8 @@ namespace Host
         }
 
         /// <summary>
-        /// The board under M3_HOLDER/M3 (input item, sounds, core, mechanic nodes, token chooser), held inactive
-        /// until EditorUI joins it to the editor UI; the core loads the level named.
+        /// The board under M3_HOLDER/M3 (input item, sounds, core, mechanic nodes, token chooser),
+        /// held inactive until EditorUI joins it to the editor UI; the core loads the level named.
         /// </summary>
         internal static M3Launcher EditorBoard(string level)
         {
@@ -185,8 +189,8 @@ namespace Host
 
         /// <summary>
         /// An editor list at path; a row holds a "Sprite" picture and one binding a field: a click for
-        /// OnX and Remove (a selectable one, highlight under "0,0", for OnClick), a visibility for IsX,
-        /// a list of values for Items, a text else.
+        /// OnX and Remove (a selectable one, highlight under "0,0", for the OnClick of a checked row),
+        /// a visibility for IsX, a list of values for Items, a text else.
         /// </summary>
         static tk2dItemsBinding EditorList(Transform parent, string path, params string[] fields)
         {
@@ -197,7 +201,7 @@ namespace Host
                 if (field == "Items") EditorList(row.transform, field, "Title", "Value", "OnLess", "OnMore");
                 else if (field.StartsWith("Is")) Bind<tk2dVisibilityBinding>(row.transform, field, "Tick");
                 else if (!field.StartsWith("On") && field != "Remove") Bind<tk2dTextBinding>(row.transform, field);
-                else if (field != "OnClick" || fields.Length < 3) Bind<tk2dOnClickBinding>(row.transform, field, "Button" + field);
+                else if (field != "OnClick" || !fields.Contains("IsChecked")) Bind<tk2dOnClickBinding>(row.transform, field, "Button" + field);
                 else
                 {
                     var click = Bind<tk2dOnClickBinding>(row.transform, field, "Row").transform;
