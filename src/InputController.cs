@@ -335,7 +335,7 @@ public class InputController : Singleton<InputController>
 
     private void SavePuzzleWithPath(string path)
     {
-        FileUtils_Evdero.SafeWriteToFile(StateHolder.Instance.HopoverPuzzle, path);
+        FileUtils_Evdero.SafeWriteToFile(StateHolder.Instance.HopoverPuzzle, "Puzzles/" + path);
         // Written both to the persistent file and into Resources, which players load from.
         FileUtils_Evdero.SaveToResources(StateHolder.Instance.HopoverPuzzle, "Puzzles/" + path);
     }
@@ -769,8 +769,7 @@ public class InputController : Singleton<InputController>
 
     /// <summary>
     /// Depth-first search in random move order, capped at 15000 tried moves, or 500 once a win on a
-    /// finish cell was found. Only works when mouseHandler is the in-game handler, since the cast
-    /// gives null otherwise.
+    /// finish cell was found.
     /// </summary>
     public void LookUp(Node parentNode)
     {
@@ -806,7 +805,7 @@ public class InputController : Singleton<InputController>
                 return;
             }
             
-            var inGameMouseHandler = this.mouseHandler as InGameMouseHandler;
+            var inGameMouseHandler = this.mouseHandler as InGameMouseHandler ?? new InGameMouseHandler();
             inGameMouseHandler.MoveTo(node.moveAction.point1, node.moveAction.point2, null, false, () => {});
             var finish = inGameMouseHandler.CheckWin(true, false);
             node.mapEntities =
@@ -841,7 +840,7 @@ public class InputController : Singleton<InputController>
         LoadPuzzle(true);
         print("start testing " + AbstractLazySingleton<Settings>.Instance.GetLevelName());
         fxController = new NullFxController();
-        var inGameMouseHandler = this.mouseHandler as InGameMouseHandler;
+        var inGameMouseHandler = this.mouseHandler as InGameMouseHandler ?? new InGameMouseHandler();
         // One release per non-jumping cat, the most a player can get; a solution step starting on
         // a fixed cat then means the stored data disagree.
         var toOpenCount = GetNotJumpingMapEntities().Count;
