@@ -39,8 +39,7 @@ namespace Host
             Bind<tk2dVisibilityBinding>(b, "BoardView.IsHintsUsed");
             Bind<tk2dVisibilityBinding>(b, "BoardView.IsRestartHighlighted", "RestartHighlight");
             var undo = Bind<tk2dVisibilityBinding>(b, "BoardView.IsUndoVisible").transform;
-            Bind<tk2dOnClickBinding>(undo, "BoardView.Undo", "ButtonUndo");
-            Bind<tk2dOnReleaseBinding>(undo, "BoardView.UndoRelease");
+            Bind<tk2dOnClickBinding>(undo, "BoardView.Undo", "ButtonUndo").gameObject.AddComponent<tk2dOnReleaseBinding>().Path = "BoardView.UndoRelease";
             Sprite("Stars", "Blank", Sprite("LevelTitle", "LevelTitle", b).transform);
             new GameObject("TopPanel").transform.SetParent(b, false);
             var fireworks = new GameObject("Fireworks").transform;

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Assets.Scripts;
 using Assets.TK2DEasyBinding.Bindings;
 using UnityEngine;
@@ -53,6 +54,24 @@ namespace Program.Tests
             Assert.Equal("HopoverScene", game.SceneName);
             Assert.Equal(2, Settings.Instance.levelNumber);
             Assert.Equal("1-2", GameObject.Find("UI/BoardView/LevelNameText").GetComponent<tk2dTextMesh>().text);
+        }
+
+        [Fact]
+        public void NextAndPreviousMoveBetweenThePacksPages()
+        {
+            var game = HopoverEditorTests.StartOnCopy("HopoverLevelsScene", false, "src/Assets/Resources/index.json", "{\"totalPuzzles\":21}");
+            game.Run("wait", TextWriter.Null);
+            var pageText = GameObject.Find("UI/LevelsView/Levels/PageText").GetComponent<tk2dTextMesh>();
+            Assert.Equal("1/2", pageText.text);
+
+            game.Run("click UI/LevelsView/Levels/NextButton", TextWriter.Null);
+            Assert.Equal("2/2", pageText.text);
+            var pack2 = GameObject.Find("UI/LevelsView/Levels/ScrollArea/Content").GetComponentsInChildren<tk2dItemsBinding>().Single(items => items.Path == "2");
+            Assert.Equal("1", pack2.transform.Find("0/Text").GetComponent<tk2dTextMesh>().text);
+            Assert.True(pack2.transform.Find("0/IsLocked").gameObject.activeSelf);
+
+            game.Run("click UI/LevelsView/Levels/PrevButton", TextWriter.Null);
+            Assert.Equal("1/2", pageText.text);
         }
     }
 }

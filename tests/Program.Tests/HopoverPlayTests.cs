@@ -148,5 +148,36 @@ namespace Program.Tests
             Assert.Equal(new[] {"Cat(0, 0)", "DoubleCat(1, 0)"}, Cats());
             Assert.False(((DoubleCatController)SimpleSingleton<EntitiesController>.Instance.GetByPoint(new RectPoint(1, 0), MapLayer.Top)).IsHatTaken());
         }
+
+        [Fact]
+        public void AJumpedHeavyGunSlidesAgainstItsFacingAndAHeldUndoPutsItBack()
+        {
+            var game = HopoverEditorTests.StartOnCopy("HopoverScene", false, "src/Assets/Resources/Puzzles/v1-puzzle-1.json",
+                "{\"gridX\":3,\"gridY\":3,\"mapEntities\":[{\"name\":\"Cat\",\"position\":[0,0]},{\"name\":\"HeavyGun\",\"position\":[1,0],\"arrowAngle\":90}," +
+                "{\"name\":\"Cat\",\"position\":[0,2]},{\"name\":\"Cat\",\"position\":[1,2]}]}");
+            game.Run("wait", TextWriter.Null);
+            Jump(game, 0, 2, 2, 2);
+            Jump(game, 0, 0, 2, 0);
+            System.Func<RectPoint> gun = () => SimpleSingleton<EntitiesController>.Instance.Entities.OfType<HeavyGunController>().Single().point;
+            Assert.Equal(new RectPoint(1, 1), gun());
+
+            // A short hold does nothing; past 0.27 s the last jump goes back, and lifting the finger stops the repeat.
+            game.Run("press UI/BoardView/IsUndoVisible/Undo", TextWriter.Null);
+            game.Run("frames 10", TextWriter.Null);
+            Assert.Equal(new RectPoint(1, 1), gun());
+            game.Run("frames 10", TextWriter.Null);
+            game.Run("release UI/BoardView/IsUndoVisible/Undo", TextWriter.Null);
+            game.Run("wait", TextWriter.Null);
+            Assert.Equal(new RectPoint(1, 0), gun());
+            Assert.Equal(new[] {"Cat(0, 0)", "Cat(2, 2)"}, Cats());
+
+            // The release reset the hold: a short press after it undoes once, on release.
+            game.Run("press UI/BoardView/IsUndoVisible/Undo", TextWriter.Null);
+            game.Run("frames 5", TextWriter.Null);
+            Assert.Equal(new[] {"Cat(0, 0)", "Cat(2, 2)"}, Cats());
+            game.Run("release UI/BoardView/IsUndoVisible/Undo", TextWriter.Null);
+            game.Run("wait", TextWriter.Null);
+            Assert.Equal(new[] {"Cat(0, 0)", "Cat(0, 2)", "Cat(1, 2)"}, Cats());
+        }
     }
 }
