@@ -18,15 +18,14 @@ namespace Program.Tests
         [Fact]
         public void EscapeClosesTheTopViewFirstAndLeavesTheSettingsForTheTree()
         {
-            var game = TestGame.Start();
-            State.StateHolder.Instance.Save.currentM3Puzzle = 5;
-            Run(game, "click UI/TitleView/PlayM3");
+            // In TreeScene the tree claims Escape and ends the program, so the message is opened here.
+            var game = TestGame.Start("SettingsScene");
+            Run(game, "click UI/SettingsView/ResetGameProgress");
             Assert.NotNull(GameObject.Find("UI/MessageView"));
             Run(game, "key Escape");
             Assert.Null(GameObject.Find("UI/MessageView"));
-            Assert.NotNull(GameObject.Find("UI/TitleView"));
+            Assert.NotNull(GameObject.Find("UI/SettingsView"));
 
-            Run(game, "scene SettingsScene");
             Run(game, "click UI/SettingsView/LanguageButton");
             Assert.NotNull(GameObject.Find("UI/LanguageSelectView"));
             Run(game, "key Escape");
