@@ -187,7 +187,7 @@ namespace Host
             cleared.Chest = Button("Chest", "Chest", cleared.transform);
             Sprite("Bg", "ChestBg", cleared.Chest.transform);
             cleared.Prizes = new List<DLSProduct>();
-            foreach (var prize in new[] {"Hints", "Coins", "Lives"})
+            foreach (var prize in new[] {"Hints", "Coins"})
             {
                 var product = SpritePrefab(prize, "Icon" + prize).gameObject.AddComponent<DLSProduct>();
                 product.Resource = prize;

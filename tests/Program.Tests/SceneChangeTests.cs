@@ -23,6 +23,7 @@ namespace Program.Tests
             var keys = KeyListener.Instance;
             var fader = Fader.Instance;
             var tracker = GATracker.Instance;
+            var emitter = ResourceEmitterViewHolder.Instance;
 
             // As the tree's settings button does.
             fader.LoadScene("SettingsScene");
@@ -41,6 +42,8 @@ namespace Program.Tests
             Assert.Same(fader, Object.FindObjectsOfType<Fader>().Single());
             Assert.Same(tracker, Object.FindObjectsOfType<GATracker>().Single());
             Assert.Single(Object.FindObjectsOfType<EasyBinding>());
+            Assert.Same(emitter, Object.FindObjectsOfType<ResourceEmitterViewHolder>().Single());
+            Assert.Same(emitter.transform, Object.FindObjectsOfType<View.MonoView.ResourceEmitterView>().Single().transform.parent);
             Assert.Single(audio.GetComponents<AudioSource>(), s => s.isPlaying && s.clip.name == "TitleMusic");
             Assert.False(fader.transform.Find("BlackView").gameObject.activeSelf);
 

@@ -13,7 +13,7 @@ namespace Program.Tests
     public class TitleTests
     {
         /// <summary>The game started on a data folder that already holds this save.</summary>
-        private static Host.Game StartWithSave(string json)
+        internal static Host.Game StartWithSave(string json)
         {
             var data = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
@@ -21,13 +21,13 @@ namespace Program.Tests
             return Host.Game.Start(data);
         }
 
-        private static void Click(Host.Game game, string path)
+        internal static void Click(Host.Game game, string path)
         {
             game.Run("click " + path, TextWriter.Null);
             game.Run("wait", TextWriter.Null);
         }
 
-        private static string Text(string path)
+        internal static string Text(string path)
         {
             var go = GameObject.Find(path);
             return go == null ? null : go.GetComponent<tk2dTextMesh>().text;

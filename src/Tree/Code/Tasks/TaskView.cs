@@ -35,6 +35,7 @@ namespace Tree.Code.Tasks
             _floorKey = floorKey;
             Icon.gameObject.SetActive(false);
             Text.text = StateHolder.GetTranslation("Tree/invite_evdero");
+            name = "Invite";
             Button.OnClick += Invite;
         }
 
