@@ -97,6 +97,7 @@ namespace Program.Tests
 
             Click(game, "Tree/Buttons/TasksButton");
             Assert.Null(GameObject.Find("Tree/TasksView/Tasks/Invite"));
+            Assert.Equal(1f, GameObject.Find("Tree/TasksView/Close").GetComponent<tk2dSprite>().color.a);
             Click(game, "Tree/TasksView/Close");
             Assert.Null(GameObject.Find("Tree/TasksView"));
             Assert.NotNull(GameObject.Find("UI/TitleView/PlayM3"));

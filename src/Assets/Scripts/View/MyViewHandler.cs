@@ -217,7 +217,7 @@ namespace Assets.Scripts.View
 			if (KeepSpriteValues)
 			{
 				_values = new Dictionary<tk2dBaseSprite, float>();
-				foreach (tk2dBaseSprite sprite in Transform.GetComponentsInChildren<tk2dBaseSprite>())
+				foreach (tk2dBaseSprite sprite in Transform.GetComponentsInChildren<tk2dBaseSprite>(true))
 				{
 					_values.Add(sprite, sprite.color.a);
 				}
@@ -246,13 +246,13 @@ namespace Assets.Scripts.View
 
 		private void MakeVisible()
 		{
-			foreach (tk2dBaseSprite sprite in Transform.GetComponentsInChildren<tk2dBaseSprite>())
+			foreach (tk2dBaseSprite sprite in Transform.GetComponentsInChildren<tk2dBaseSprite>(true))
 			{
 				// Throws if a sprite was added under Transform after Tween() recorded the alphas.
 				float alpha = KeepSpriteValues ? _values[sprite] : 1f;
 				Constants.SetAlpha(sprite, alpha);
 			}
-			foreach (tk2dTextMesh text in Transform.GetComponentsInChildren<tk2dTextMesh>())
+			foreach (tk2dTextMesh text in Transform.GetComponentsInChildren<tk2dTextMesh>(true))
 			{
 				Constants.SetAlpha(text, 1f);
 			}
