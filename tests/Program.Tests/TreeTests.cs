@@ -118,7 +118,8 @@ namespace Program.Tests
             Assert.Null(GameObject.Find(Basement + "/BasementBad(Clone)"));
             Assert.Contains(Social.Reported, r => r.Key == GPGSIds.achievement_basement);
             Assert.Contains("event UI/CompleteFloor/Basement/1", GoogleAnalyticsV4.Hits);
-            Assert.True(TreeView.IsLocked);
+            Click(game, "Tree/Buttons/TasksButton");
+            Assert.Null(GameObject.Find("Tree/TasksView"));
 
             var prizes = save.hints + save.coins;
             Click(game, "Tree/FloorClearedView/Chest");
