@@ -555,6 +555,7 @@ namespace MeldeFen.Match3.Code.Control
                 {
                     token.OnLostSelection();
                     token.IsSelected = false;
+                    (token as LineConverterToken)?.UnConvertAround();
                 }
             }
             _tokens.Clear();

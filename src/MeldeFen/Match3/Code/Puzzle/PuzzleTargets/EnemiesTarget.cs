@@ -41,9 +41,8 @@ namespace MeldeFen.Match3.Code.Puzzle.PuzzleTargets
 			List<JsonTargetArgs> ret = base.GetArgsList ();
 			List<EnemyController> enemies = AbstractMonoView<LineControl>.Instance.Enemies;
 
-			// The loop runs amount times and reads enemies by index, so the Enemies list needs at
-			// least amount entries.
-			for (int i = 0; i < amount; i++) {
+			// The loop reads enemies by index, at most amount of them and no more than are left.
+			for (int i = 0; i < amount && i < enemies.Count; i++) {
 				if (i == 0) {
 					UnityEngine.Debug.Log (enemies [0].GetArgs ().ints.Count);
 				}

@@ -1,0 +1,93 @@
+using System.Globalization;
+using System.IO;
+using Gamelogic.Grids;
+using MeldeFen.Match3.Code.Mechanic.Token.LineBomb;
+using MeldeFen.Match3.Token;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>Line mode in the designers' start: lines dragged with the mouse over line-1.</summary>
+    public class M3LineTests
+    {
+        private static Host.Game Start()
+        {
+            var game = TestGame.Start(Host.Scenes.M3LineEditorScene, true);
+            game.Run("wait", TextWriter.Null);
+            return game;
+        }
+
+        /// <summary>Press on the first cell and drag through the others (x, y pairs), without releasing.</summary>
+        private static void Drag(Host.Game game, params int[] xy)
+        {
+            for (var i = 0; i < xy.Length; i += 2)
+            {
+                var world = M3Core.Instance.Transform.TransformPoint(M3Core.Instance.map[new RectPoint(xy[i], xy[i + 1])]);
+                game.Run(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", 540 + world.x, 960 + world.y), TextWriter.Null);
+                if (i == 0) game.Run("press M3/M3_BoardUIItem", TextWriter.Null);
+                game.Run("frames 2", TextWriter.Null);
+            }
+        }
+
+        private static void Release(Host.Game game)
+        {
+            game.Run("release M3/M3_BoardUIItem", TextWriter.Null);
+            game.Run("wait", TextWriter.Null);
+        }
+
+        private static string Text(string path)
+        {
+            return GameObject.Find(path).GetComponent<tk2dTextMesh>().text;
+        }
+
+        private static string Health()
+        {
+            return GameObject.Find("UI/M3LineUI/EnemySpot").transform.GetChild(0).Find("Health").GetComponent<tk2dTextMesh>().text;
+        }
+
+        private static AbstractLineBonus Token(int x, int y)
+        {
+            return M3Core.Instance.tokens[new RectPoint(x, y)] as AbstractLineBonus;
+        }
+
+        [Fact]
+        public void LinePopsHeroAttacksAndBombRidesAtItsHead()
+        {
+            var game = Start();
+            Assert.Equal("1500", Health());
+            Drag(game, 0, 2, 1, 2, 2, 2);
+            Assert.IsType<HorLineBombToken>(Token(2, 2));
+            Assert.IsType<VertLineBombToken>(Token(4, 2));
+            Release(game);
+            Assert.Equal("1/2", Text("UI/M3UIView/Targets/0/Value"));
+            Assert.Equal("1400", Health());
+
+            Drag(game, 0, 0, 1, 0, 2, 0);
+            Release(game);
+            Assert.Equal("1100", Health());
+            Assert.Equal("6/16", Text("UI/M3UIView/Heroes/2/Value"));
+            Assert.Equal("2/20", Text("UI/M3UIView/UpItems/0/Value"));
+        }
+
+        [Fact]
+        public void ShortLinesCancel_DraggingBackAWallAndAConverter()
+        {
+            var game = Start();
+            var third = M3Core.Instance.tokens[new RectPoint(2, 0)];
+            Drag(game, 0, 0, 1, 0, 2, 0, 1, 0);
+            Assert.False(third.IsSelected);
+            Release(game);
+            Drag(game, 1, 0, 2, 0, 3, 0);
+            Release(game);
+            Assert.Same(third, M3Core.Instance.tokens[new RectPoint(2, 0)]);
+            Assert.Equal("1500", Health());
+            Assert.Equal("0/20", Text("UI/M3UIView/UpItems/0/Value"));
+
+            Drag(game, 0, 4, 1, 4);
+            Assert.Equal(TokenColor.Green, M3Core.Instance.tokens[new RectPoint(1, 3)].Color);
+            Release(game);
+            Assert.Equal(TokenColor.Purple, M3Core.Instance.tokens[new RectPoint(1, 3)].Color);
+        }
+    }
+}
