@@ -52,22 +52,26 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void LinePopsHeroAttacksAndBombRidesAtItsHead()
+        public void DiagonalLinePops_HeroAttacks_BombRidesAtItsHead_EnemiesRegenerate()
         {
             var game = Start();
             Assert.Equal("1500", Health());
-            Drag(game, 0, 2, 1, 2, 2, 2);
+            Drag(game, 0, 3, 1, 2, 2, 2);
             Assert.IsType<HorLineBombToken>(Token(2, 2));
             Assert.IsType<VertLineBombToken>(Token(4, 2));
             Release(game);
             Assert.Equal("1/2", Text("UI/M3UIView/Targets/0/Value"));
-            Assert.Equal("1400", Health());
+            Assert.Equal("1200", Health());
 
             Drag(game, 0, 0, 1, 0, 2, 0);
             Release(game);
-            Assert.Equal("1100", Health());
-            Assert.Equal("6/16", Text("UI/M3UIView/Heroes/2/Value"));
+            Assert.Equal("900", Health());
+            Assert.Equal("7/16", Text("UI/M3UIView/Heroes/2/Value"));
             Assert.Equal("2/20", Text("UI/M3UIView/UpItems/0/Value"));
+
+            game.Run("click UI/M3UIView/ClearEnemies", TextWriter.Null);
+            Assert.Equal("1500", Health());
+            Assert.Equal("1500", Text("UI/M3UIView/Enemies/1/Value"));
         }
 
         [Fact]

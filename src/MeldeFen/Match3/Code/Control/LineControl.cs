@@ -351,6 +351,7 @@ namespace MeldeFen.Match3.Code.Control
         public void KillEnemy(EnemyController enemy, int leftDmg)
         {
             Enemies.Remove(enemy);
+            if (Enemies.Count > 0 && Enemies[0].Points == 0) Enemies[0].SetPoints(enemy.Points);
             Destroy(enemy.gameObject);
             M3LineUIController.Instance.UpdateEnemyView(Enemies, leftDmg);
             Core.PuzzleValues.IncTarget(PuzzleTargetType.Enemies, TokenColor.All, 1);
