@@ -133,7 +133,10 @@ namespace Host
             foreach (var name in new[] {"Restart", "Exit", "ToggleSound", "ToggleEast"}) Bind<tk2dOnClickBinding>(e, "M3UIView." + name, "Button" + name);
             Bind<tk2dTextBinding>(e, "M3UIView.SoundText");
             Bind<tk2dOnClickBinding>(Bind<tk2dVisibilityBinding>(e, "M3UIView.IsSaveVisible").transform, "M3UIView.Save", "ButtonSave");
-            foreach (var list in new[] {"UpItems", "BoardItems", "Targets", "Enemies"}) Items(e, "M3UIView." + list, false, "Value", "OnClick", "IsChecked");
+            foreach (var list in new[] {"UpItems", "BoardItems", "Targets"}) Items(e, "M3UIView." + list, false, "Value", "OnClick", "IsChecked");
+            var enemy = Items(e, "M3UIView.Enemies", false, "Value").PrefabItem.transform.Find("Sprite").gameObject;
+            enemy.AddComponent<tk2dUIItem>();
+            enemy.AddComponent<tk2dOnClickBinding>().Path = "OnClick";
             Items(e, "M3UIView.RightItems", false, "Title", "OnClick");
             Items(e, "M3UIView.Mechanics", false, "Title");
             Items(e, "M3LineView.Heroes", false, "Value");
