@@ -84,6 +84,10 @@ namespace Host
             Engine.RegisterScene("HopoverLevelsScene", HopoverLevelsScene);
             Engine.RegisterScene("HopoverScene", HopoverScene);
             Engine.RegisterScene("M3Scene", M3Scene);
+            Engine.RegisterScene("TestVictoryScene", TestVictoryScene);
+            Engine.RegisterScene("TestTweenScene", TestTweenScene);
+            Engine.RegisterScene("Benchmark03Scene", Benchmark03Scene);
+            Engine.RegisterScene("SignInSampleScene", SignInSampleScene);
         }
 
         public static void RegisterEditor()

@@ -30,6 +30,8 @@ namespace Host
             Bind<tk2dVisibilityBinding>(Bind<tk2dOnClickBinding>(s, "SettingsView.SoundButton", "ButtonSound").transform, "SettingsView.IsSoundOff", "IconOff");
             Bind<tk2dVisibilityBinding>(Bind<tk2dOnClickBinding>(s, "SettingsView.MusicButton", "ButtonMusic").transform, "SettingsView.IsMusicOff", "IconOff");
             settings.SyncButton = Sprite("SyncButton", "ButtonSync", s);
+            settings.SyncButton.AddComponent<tk2dUIItem>().OnClick += settings.OnSyncButton;
+            SignInSample(settings.gameObject);
             settings.CloudSaveBlock = new GameObject("CloudSaveBlock");
             settings.CloudSaveBlock.transform.SetParent(s, false);
             Bind<tk2dTextBinding>(settings.CloudSaveBlock.transform, "SettingsView.CloudSaveHopover");

@@ -1,7 +1,9 @@
 // Stand-in for Firebase Auth (namespace Firebase.Auth). Firebase sign-in is not rebuilt here: nobody is
-// signed in, every sign-in task faults with "sign-in is not available here", signing out does nothing.
+// signed in unless a test sets StandInUserId, every sign-in task faults with "sign-in is not available
+// here", signing out does nothing.
 using System;
 using System.Threading.Tasks;
+using UnityEngine;
 
 namespace Firebase.Auth
 {
@@ -11,7 +13,16 @@ namespace Firebase.Auth
 
         public static FirebaseAuth DefaultInstance { get { return s_DefaultInstance; } }
 
-        public FirebaseUser CurrentUser { get { return null; } }
+        // Stand-in only, and set only by tests' code: the id of a user signed in before the test (CurrentUser).
+        // Null, nobody signed in, by default and on every Engine.Reset.
+        public static string StandInUserId;
+
+        static FirebaseAuth()
+        {
+            Engine.Resetting += () => StandInUserId = null;
+        }
+
+        public FirebaseUser CurrentUser { get { return StandInUserId == null ? null : new FirebaseUser(StandInUserId); } }
 
         public Task<FirebaseUser> SignInAnonymouslyAsync()
         {
@@ -35,8 +46,9 @@ namespace Firebase.Auth
 
     public class FirebaseUser
     {
-        private FirebaseUser()
+        internal FirebaseUser(string userId)
         {
+            UserId = userId;
         }
 
         public string UserId { get; private set; }

@@ -23,7 +23,7 @@ namespace Assets.Scripts.Ads
         {
             // Ad initialisation runs once, when the singleton is first built, before any banner or
             // interstitial request.
-            State.StateHolder.Instance.InitializeAdMob();
+            State.StateHolder.Instance.UpdateAdsVolume();
         }
 
         public void RequestBanner()
