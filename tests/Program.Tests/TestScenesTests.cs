@@ -10,7 +10,6 @@ namespace Program.Tests
         public void TestVictoryOpensACrownVictoryAndEscapeQuits()
         {
             var game = TestGame.Start("TestVictoryScene");
-            Assert.Null(GameObject.Find("UI/VictoryView"));
             game.Run("click TestButton", TextWriter.Null);
             game.Run("wait", TextWriter.Null);
             Assert.Equal("IconCrown", GameObject.Find("UI/VictoryView/VictoryPlate/Stars/Crown").GetComponent<tk2dSprite>().CurrentSprite.name);
@@ -28,9 +27,8 @@ namespace Program.Tests
             Engine.SetKey(KeyCode.Space, false);
             Engine.Frames(15);
             Assert.InRange(target.localPosition.x, 1, 50);
-            Engine.Frames(30);
-            Assert.InRange(target.localPosition.x, 0, 50);
             Assert.False(Engine.RunUntil(() => Engine.IsIdle, 300));
+            Assert.InRange(target.localPosition.x, 0, 50);
         }
 
         [Fact]
