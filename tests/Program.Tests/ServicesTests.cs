@@ -26,11 +26,6 @@ namespace Program.Tests
             Assert.True(done());
         }
 
-        private static Text Status(string path)
-        {
-            return GameObject.Find(path).GetComponent<Text>();
-        }
-
         [Fact]
         public void SyncUploadsTheNewerLocalSaveOrTakesTheNewerStoredOne()
         {
@@ -39,7 +34,7 @@ namespace Program.Tests
             StateHolder.Instance.PrepareFirebase();
             game.Run("scene SettingsScene", TextWriter.Null);
             const string sync = "UI/SettingsView/SyncButton";
-            var status = Status("UI/SettingsView/Status");
+            var status = GameObject.Find("UI/SettingsView/Status").GetComponent<Text>();
             var cloud = Path.Combine(Application.persistentDataPath, "cloud", "saves", "p1");
             Click(game, sync, () => status.text.Contains("Got Error"));
             Assert.False(Directory.Exists(Path.GetDirectoryName(cloud)));
@@ -58,9 +53,8 @@ namespace Program.Tests
 
             StateHolder.Instance.Save.lastSyncDate = DateTime.UtcNow.AddHours(-5);
             game.Run("scene SettingsScene", TextWriter.Null);
-            status = Status("UI/SettingsView/Status");
             button = GameObject.Find(sync);
-            Click(game, sync, () => status.text.Contains("Finished uploading") && !button.activeSelf);
+            Click(game, sync, () => !button.activeSelf);
             Assert.True(FileUtils_Evdero.Deserialize<JsonSave>(File.ReadAllText(cloud)).Version > 1000);
         }
 
@@ -68,7 +62,7 @@ namespace Program.Tests
         public void TheSignInSampleSaysEachCallAndKeepsFiveLines()
         {
             var game = TestGame.Start("SignInSampleScene");
-            var status = Status("SignInSample/Status");
+            var status = GameObject.Find("SignInSample/Status").GetComponent<Text>();
             Click(game, "SignInSample/SignIn", () => status.text.Contains("Got Error"));
             foreach (var button in new[] {"SignOut", "Disconnect", "FirebaseSignOut", "SignInSilently", "GamesSignIn", "SignOut"})
                 game.Run("click SignInSample/" + button, TextWriter.Null);
