@@ -7,6 +7,7 @@ using Assets.Scripts.View;
 using Assets.TK2DEasyBinding.Bindings;
 using Assets.TK2DEasyBinding.Core;
 using MeldeFen.Match3.Code;
+using MeldeFen.Match3.Code.Mechanic.Behaviour;
 using MeldeFen.Match3.Code.Mechanic.Node;
 using MeldeFen.Match3.Code.Token;
 using PathologicalGames;
@@ -310,6 +311,17 @@ namespace Host
                     field.SetValue(node, Clip(field.Name));
                 else if (field.FieldType == typeof(Material))
                     field.SetValue(node, new Material((Shader) null));
+                else if (field.FieldType == typeof(tk2dSprite) || field.FieldType == typeof(FlasherBehaviour))
+                {
+                    var part = SpritePrefab(field.Name, field.Name);
+                    field.SetValue(node, part.GetComponent(field.FieldType) ?? part.gameObject.AddComponent(field.FieldType));
+                }
+                if (field.Name == "Crates" || field.Name == "Treasures")
+                    foreach (var part in (Transform[]) field.GetValue(node))
+                    {
+                        var sprite = Sprite("Sprite", part.name, part).GetComponent<tk2dSprite>();
+                        if (field.Name == "Crates") part.gameObject.AddComponent<CratePartsController>().Box = sprite;
+                    }
             }
             return node;
         }

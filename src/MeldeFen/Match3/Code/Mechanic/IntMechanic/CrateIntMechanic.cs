@@ -159,14 +159,14 @@ namespace MeldeFen.Match3.Code.Mechanic.IntMechanic
 		{
 			get { return _color; }
 			set {
-				// Any real colour is clamped; None or lower becomes All.
+				// Any real colour is clamped; None or lower leaves the crate plain.
 				if ( value > TokenColor.None )
 				{
 					_color = M3Common.ClampColor( value );
 				}
 				else
 				{
-					_color = TokenColor.All;
+					_color = TokenColor.None;
 				}
 				UpdateColor();
 			}
@@ -183,10 +183,10 @@ namespace MeldeFen.Match3.Code.Mechanic.IntMechanic
 		public override void SetArgs ( JsonArgs args )
 		{
 			base.SetArgs( args );
-			// Assigns a new map, so only color is stored under this key.
+			// Assigns a new map holding the level and the colour.
 			args.mechArgs[MechanicKey] = new Dictionary<string, int>()
 			{
-				{ "color", (int)Color }
+				{ "level", IntValue }, { "color", (int)Color }
 			};
 		}
 

@@ -1,7 +1,7 @@
 /*
  * Adds a flashing part to a token, driven by a FlasherBehaviour that is given the token as its
  * host. The level is 0 or 1, and turning it on in the editor registers level settings with freq 5.
- * The level loads from the FlasherLevel int. The part is created only once and is removed when the
+ * The level loads from its saved level or the FlasherLevel int. The part is created only once and is removed when the
  * level drops to 0.
  */
 using Assets.Scripts.Json;
@@ -84,6 +84,7 @@ namespace MeldeFen.Match3.Code.Mechanic.IntMechanic
 
 		protected override void LoadArgsInternal ( JsonArgs args )
 		{
+			base.LoadArgsInternal( args );
 			string key = MechanicKey + "Level";
 			if ( !args.ints.ContainsKey( key ) )
 				return;
