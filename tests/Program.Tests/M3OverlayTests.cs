@@ -54,7 +54,7 @@ namespace Program.Tests
         [Fact]
         public void OverlaysTakeTheirHitsCountTheirGoalsAndSaveBack()
         {
-            var overlays = "{'0,0':{mechArgs:{Ice:{level:2}}},'3,0':{mechArgs:{Crate:{level:1,color:0}}},'4,0':{mechArgs:{Flasher:{level:1}}}," +
+            var overlays = "{'0,0':{mechArgs:{Ice:{level:2}}},'3,0':{mechArgs:{Crate:{level:1,color:0}}},'1,1':{mechArgs:{Crate:{level:2,color:3}}},'4,0':{mechArgs:{Flasher:{level:1}}}," +
                 "'2,4':{mechArgs:{Fixator:{level:1}}},'3,4':{mechArgs:{Beetle:{level:1}}},'3,3':{mechArgs:{Snow:{level:2}},flags:{HasBlackie:false}}," +
                 "'2,3':{mechArgs:{Snow:{level:1}},flags:{HasBlackie:true}}}";
             var game = Play(new[] {"BPGGB", "GBSSG", "BGPBP", "PBRPG", "RRGBP"}, overlays,
@@ -64,6 +64,8 @@ namespace Program.Tests
                 var xy = overlay.Name.Split(',').Select(int.Parse).ToArray();
                 Assert.Equal(overlay.Value["mechArgs"].ToString(), JsonConvert.SerializeObject(At(xy[0], xy[1]).ToJson().args.mechArgs, Formatting.Indented));
             }
+            var boxed = At(1, 1).parts["crate"];
+            Assert.Equal("Crates1/ColoredBox_Blue", boxed.name + "/" + boxed.Find("Sprite").GetComponent<tk2dSprite>().CurrentSprite.name);
             var chained = At(2, 4);
             var flasherColor = At(4, 0).Color;
 
@@ -81,6 +83,7 @@ namespace Program.Tests
             Assert.Same(ice, At(0, 0));
             Assert.Equal(1, ice["Ice"]);
             Assert.Equal(0, At(3, 0)["Crate"]);
+            Assert.False(At(1, 1).parts.ContainsKey("crate"));
             Assert.Equal(1, Goal(PuzzleTargetType.Crates));
             Assert.True(Engine.RunUntil(() => GameObject.Find("UI/VictoryView") != null, 3000));
         }
