@@ -1,5 +1,6 @@
 // Builder of the M3Scene scene: creates what the scene file would hold.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Assets.MeldeFen.Match3;
@@ -8,6 +9,7 @@ using Assets.TK2DEasyBinding.Bindings;
 using Assets.TK2DEasyBinding.Core;
 using MeldeFen.Match3.Code;
 using MeldeFen.Match3.Code.Mechanic.Node;
+using MeldeFen.Match3.Code.Mechanic.Token.ColoredRockets;
 using MeldeFen.Match3.Code.Token;
 using PathologicalGames;
 using UnityEngine;
@@ -74,6 +76,7 @@ namespace Host
             Bind<tk2dSpriteBinding>(pickaxe, "M3BoardView.PickaxeSprite");
             Bind<tk2dTextBinding>(pickaxe, "M3BoardView.PickaxeCount");
             board.Pickaxe = Prefab("Pickaxe").AddComponent<Assets.Scripts.View.Pickaxe.PickaxeController>();
+            Sprite("Center", "Pickaxe", board.Pickaxe.transform);
             var piggy = Sprite("PiggyBank", "PiggyBank", b).AddComponent<PiggyBankController>();
             piggy.Text = new GameObject("Text").AddComponent<tk2dTextMesh>();
             piggy.Text.transform.SetParent(piggy.transform, false);
@@ -296,22 +299,76 @@ namespace Host
                     field.SetValue(node, SpritePrefab(field.Name, field.Name).transform);
                 else if (field.FieldType == typeof(Transform[]))
                     field.SetValue(node, Enumerable.Range(0, 4).Select(i => SpritePrefab(field.Name + i, field.Name + i).transform).ToArray());
-                else if (field.FieldType == typeof(AbstractToken))
+                else if (typeof(AbstractToken).IsAssignableFrom(field.FieldType))
                 {
                     // "Token" holds the node's own token: GunMechanicNode.Token is a GunToken.
                     var name = field.Name == "Token" ? type.Name.Replace("MechanicNode", "Token") : field.Name;
+                    if (TokenNames.ContainsKey(name)) name = TokenNames[name];
                     var tokenType = typeof(M3Core).Assembly.GetTypes().FirstOrDefault(t => t.Name == name);
                     if (tokenType == null) continue;
                     var token = (AbstractToken) SpritePrefab(field.Name, field.Name).gameObject.AddComponent(tokenType);
                     token.sprite = token.GetComponent<tk2dSprite>();
                     field.SetValue(node, token);
+                    Fill(token);
                 }
                 else if (field.FieldType == typeof(AudioClip))
                     field.SetValue(node, Clip(field.Name));
                 else if (field.FieldType == typeof(Material))
                     field.SetValue(node, new Material((Shader) null));
+                else if (field.FieldType == typeof(OneColoredRocket))
+                    field.SetValue(node, Fill(Prefab(field.Name).AddComponent<OneColoredRocket>()));
             }
             return node;
+        }
+
+        /// <summary>Token types whose name is not the node's or the field's.</summary>
+        static readonly Dictionary<string, string> TokenNames = new Dictionary<string, string>
+        {
+            {"BugsToken", "BugsJarToken"}, {"GooToken", "HoneyToken"}, {"JarToken", "HoneyJarToken"}, {"RocketBasketToken", "RocketBasket"}
+        };
+
+        /// <summary>Children a token finds by name or index: the gun's four facings, the nut.</summary>
+        static readonly Dictionary<Type, string[]> TokenChildren = new Dictionary<Type, string[]>
+        {
+            {typeof(GunToken), new[] {"South", "East", "North", "West"}}, {typeof(NutToken), new[] {"Nut"}}
+        };
+
+        /// <summary>
+        /// The game's own inspector fields of a token or part left empty: a part token is a prefab of its own,
+        /// a clip a silent clip, any other object or component a placeholder sprite child (four for a list).
+        /// </summary>
+        static T Fill<T>(T c) where T : Component
+        {
+            string[] children;
+            if (TokenChildren.TryGetValue(c.GetType(), out children))
+                foreach (var child in children) Sprite(child, child, c.transform);
+            foreach (var field in c.GetType().GetFields().Where(f => f.DeclaringType.Assembly == typeof(M3Core).Assembly
+                && !f.FieldType.IsValueType && f.FieldType != typeof(string) && f.GetValue(c) == null))
+            {
+                var t = field.FieldType;
+                var element = t.IsArray ? t.GetElementType() : t.IsGenericType ? t.GetGenericArguments()[0] : t;
+                if (t == typeof(AudioClip))
+                    field.SetValue(c, Clip(field.Name));
+                else if (typeof(AbstractToken).IsAssignableFrom(t))
+                    field.SetValue(c, Fill(Prefab(field.Name).AddComponent(t)));
+                else if (t.IsArray || t.IsGenericType)
+                {
+                    var parts = Array.CreateInstance(element, 4);
+                    for (int i = 0; i < 4; i++) parts.SetValue(Part(c.transform, element, field.Name + i), i);
+                    field.SetValue(c, t.IsArray ? parts : Activator.CreateInstance(t, parts));
+                }
+                else if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
+                    field.SetValue(c, Part(c.transform, t, field.Name));
+            }
+            return c;
+        }
+
+        /// <summary>A placeholder sprite child of parent as the object, transform or component type asked for.</summary>
+        static object Part(Transform parent, Type type, string name)
+        {
+            var go = Sprite(name, name, parent);
+            if (type == typeof(GameObject)) return go;
+            return Fill(go.GetComponent(type) ?? go.AddComponent(type));
         }
     }
 }

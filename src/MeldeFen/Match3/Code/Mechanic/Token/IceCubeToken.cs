@@ -70,6 +70,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
             // Chooses RockCell1, RockCell2 or RockCell3, because Random.Range with ints excludes
             // the upper bound.
             sprite.SetSprite("RockCell" + UnityEngine.Random.Range(1, 4));
+            Level = 1;
 
         }
 

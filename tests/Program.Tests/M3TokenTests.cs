@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Gamelogic.Grids;
+using Xunit;
+
+namespace Program.Tests
+{
+    using MeldeFen.Match3.Code;
+    using MeldeFen.Match3.Code.Mechanic.Token;
+    using MeldeFen.Match3.Code.Token;
+    using MeldeFen.Match3.Token;
+    using UnityEngine;
+    using Assets.Scripts.View;
+
+    /// <summary>Each special token in a level of its own ("Name-1"), played with lines beside it until it shows its behaviour.</summary>
+    public class M3TokenTests
+    {
+        private static readonly RectPoint[] Sides = {new RectPoint(1, 0), new RectPoint(0, 1)};
+
+        private static M3Core Core { get { return M3Core.Instance; } }
+
+        /// <summary>The level file started on the board as the start screen does.</summary>
+        internal static Host.Game Load(string level)
+        {
+            var game = M3PlayTests.StartLevel();
+            Core.puzzleName = level;
+            Views.Get<M3BoardViewHandler>().StartGame(M3EditorUtils.LoadPuzzleFile(level), new string[0]);
+            game.Run("wait", TextWriter.Null);
+            return game;
+        }
+
+        /// <summary>The cells of the lines of one colour through p.</summary>
+        private static IEnumerable<RectPoint> Line(Dictionary<RectPoint, TokenColor> colors, RectPoint p)
+        {
+            foreach (var side in Sides)
+            {
+                var run = new List<RectPoint> {p};
+                for (var q = p + side; colors.ContainsKey(q) && colors[q] == colors[p]; q += side) run.Add(q);
+                for (var q = p - side; colors.ContainsKey(q) && colors[q] == colors[p]; q -= side) run.Add(q);
+                if (run.Count >= 3) foreach (var q in run) yield return q;
+            }
+        }
+
+        /// <summary>One drag that makes a line, beside target (or away from it) when there is one.</summary>
+        internal static void Move(Host.Game game, RectPoint target, bool near = true)
+        {
+            var colors = Core.tokens.Where(t => t.Value.IsInteractive && t.Value.Color > TokenColor.None && t.Value.Color < TokenColor.All)
+                .ToDictionary(t => t.Key, t => t.Value.Color);
+            RectPoint[] chosen = null;
+            int best = int.MinValue;
+            foreach (var a in colors.Keys)
+            foreach (var b in Sides.Select(side => a + side).Where(b => colors.ContainsKey(b) && colors[a] != colors[b]))
+            {
+                var swapped = new Dictionary<RectPoint, TokenColor>(colors) {[a] = colors[b], [b] = colors[a]};
+                var line = Line(swapped, a).Concat(Line(swapped, b)).ToList();
+                if (line.Count == 0) continue;
+                var score = near ? line.Max(p => 2 - (p - target).Magnitude()) : -line.Count(p => (p - target).Magnitude() <= 1);
+                if (score > best) { best = score; chosen = new[] {a, b}; }
+            }
+            if (chosen != null) M3PlayTests.Drag(game, chosen[0], chosen[1]);
+            else game.Run("frames 60", TextWriter.Null);
+        }
+
+        private static AbstractToken Find(string type)
+        {
+            return Core.tokens.Values.FirstOrDefault(t => t.GetType().Name == type);
+        }
+
+        /// <summary>What each token shows once lines popped beside it.</summary>
+        private static readonly Dictionary<string, Func<AbstractToken, bool>> Shows = new Dictionary<string, Func<AbstractToken, bool>>
+        {
+            {"won", token => Core.PuzzleValues.IsComplete},
+            {"gone", token => !Core.tokens.Values.Contains(token)},
+            {"stays", token => Core.tokens.Values.Contains(token) && Core.currentStep >= 3},
+            {"honey", token => Find("HoneyToken") != null},
+            {"spreads", token => Core.tokens.Values.Count(t => t is HoneyToken) > 1},
+            {"blown", token => Core.PuzzleValues.IsFailed && GameObject.Find("UI/M3TryAgainView/IsBombsBlew") != null},
+            {"moves", token => !Core.tokens.Values.Contains(token) && Core.maxSteps == 25},
+            {"counts", token => ((DuplicatorToken) token).TimerText.text != "3"},
+            {"petals", token => ((ColorMatchToken) token).Sprites.Any(s => s.CurrentSprite.name == "PetalNeutral")}
+        };
+
+        [Theory]
+        [InlineData("StoneToken", "stays")]
+        [InlineData("GlassBlockToken", "stays")]
+        [InlineData("NutToken", "won")]
+        [InlineData("ConeToken", "won")]
+        [InlineData("EggToken", "won")]
+        [InlineData("HoneyJarToken", "honey")]
+        [InlineData("HoneyToken", "won")]
+        [InlineData("HoneyToken", "spreads")]
+        [InlineData("CountdownToken", "blown")]
+        [InlineData("MovesAdditionToken", "moves")]
+        [InlineData("RocketBasket", "gone")]
+        [InlineData("DuplicatorToken", "counts")]
+        [InlineData("GunToken", "gone")]
+        [InlineData("AmanitaToken", "gone")]
+        [InlineData("ButterflyToken", "won")]
+        [InlineData("BugsJarToken", "won")]
+        [InlineData("JamJarToken", "won")]
+        [InlineData("MysterySackToken", "won")]
+        [InlineData("ColorMatchToken", "petals")]
+        [InlineData("SmartRocketPackToken", "won")]
+        [InlineData("TrayToken", "won")]
+        [InlineData("ColoredTractorToken", "gone")]
+        public void ATokenShowsItsBehaviourWhenLinesPopBesideIt(string type, string shows)
+        {
+            var game = Load(type + "-1");
+            var token = Find(type);
+            Assert.NotNull(token);
+            var point = token.Point;
+            for (int i = 0; i < 8 && !Shows[shows](token); i++) Move(game, point, shows != "blown" && shows != "spreads");
+            Assert.True(Shows[shows](token));
+        }
+    
+        /// <summary>A tap on a cell with a pickaxe the player has.</summary>
+        private static void Pickaxe(Host.Game game, RectPoint p)
+        {
+            State.StateHolder.Instance.Save.pickaxes = 1;
+            game.Run("click UI/M3BoardView/BottomPanelRight/Pickaxe", TextWriter.Null);
+            M3PlayTests.Drag(game, p, p);
+        }
+
+        [Fact]
+        public void OnlyThePickaxeBreaksAStoneAndCracksAnIceCubeThatLinesThenClearAndThePoolRenews()
+        {
+            var game = Load("StoneToken-1");
+            var stone = Find("StoneToken");
+            Move(game, stone.Point);
+            Assert.Contains(stone, Core.tokens.Values);
+            Pickaxe(game, stone.Point);
+            Assert.DoesNotContain(stone, Core.tokens.Values);
+
+            game = Load("IceCubeToken-1");
+            var cube = (IceCubeToken) Find("IceCubeToken");
+            var whole = cube.CrackSprite.CurrentSprite.name;
+            Move(game, cube.Point);
+            Assert.Equal(whole, cube.CrackSprite.CurrentSprite.name);
+            Pickaxe(game, cube.Point);
+            Assert.Contains(cube, Core.tokens.Values);
+            Assert.NotEqual(whole, cube.CrackSprite.CurrentSprite.name);
+            for (int i = 0; i < 8 && Core.tokens.Values.Contains(cube); i++) Move(game, cube.Point);
+            Assert.Equal(1, Core.PuzzleValues.GetValue(Assets.MeldeFen.Match3.PuzzleTargetType.IceCubes));
+            for (int i = 0; i < 8 && !Core.tokens.Values.Contains(cube); i++) Move(game, new RectPoint(-9, -9));
+            Assert.Contains(cube, Core.tokens.Values);
+            Assert.Equal(whole, cube.CrackSprite.CurrentSprite.name);
+        }
+    }
+}
