@@ -59,8 +59,10 @@ namespace Program.Tests
                 var score = near ? line.Max(p => 2 - (p - target).Magnitude()) : -line.Count(p => (p - target).Magnitude() <= 1);
                 if (score > best) { best = score; chosen = new[] {a, b}; }
             }
+            var bomb = Core.tokens.Values.Where(t => t.IsBomb && t.IsInteractive).OrderBy(t => (t.Point - target).Magnitude()).FirstOrDefault();
+            var mate = bomb == null ? null : Core.tokens.Values.FirstOrDefault(t => (t.Point - bomb.Point).Magnitude() == 1 && t.IsInteractive && !t.IsBomb);
+            if (chosen == null && mate != null) chosen = new[] {bomb.Point, mate.Point};
             if (chosen != null) M3PlayTests.Drag(game, chosen[0], chosen[1]);
-            else game.Run("frames 60", TextWriter.Null);
         }
 
         private static AbstractToken Find(string type)
