@@ -70,7 +70,6 @@ namespace Program.Tests
             return Core.tokens.Values.FirstOrDefault(t => t.GetType().Name == type);
         }
 
-        /// <summary>What each token shows once lines popped beside it.</summary>
         private static readonly Dictionary<string, Func<AbstractToken, bool>> Shows = new Dictionary<string, Func<AbstractToken, bool>>
         {
             {"won", token => Core.PuzzleValues.IsComplete},
@@ -85,7 +84,6 @@ namespace Program.Tests
         };
 
         [Theory]
-        [InlineData("StoneToken", "stays")]
         [InlineData("GlassBlockToken", "stays")]
         [InlineData("NutToken", "won")]
         [InlineData("ConeToken", "won")]
@@ -107,16 +105,14 @@ namespace Program.Tests
         [InlineData("SmartRocketPackToken", "won")]
         [InlineData("TrayToken", "won")]
         [InlineData("ColoredTractorToken", "gone")]
-        public void ATokenShowsItsBehaviourWhenLinesPopBesideIt(string type, string shows)
+        public void ATokenShowsItsWayWhenLinesPopBesideIt(string type, string shows)
         {
             var game = Load(type + "-1");
             var token = Find(type);
-            Assert.NotNull(token);
-            var point = token.Point;
-            for (int i = 0; i < 8 && !Shows[shows](token); i++) Move(game, point, shows != "blown" && shows != "spreads");
+            for (int i = 0; i < 8 && !Shows[shows](token); i++) Move(game, token.Point, shows != "blown" && shows != "spreads");
             Assert.True(Shows[shows](token));
         }
-    
+
         /// <summary>A tap on a cell with a pickaxe the player has.</summary>
         private static void Pickaxe(Host.Game game, RectPoint p)
         {
@@ -126,7 +122,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void OnlyThePickaxeBreaksAStoneAndCracksAnIceCubeThatLinesThenClearAndThePoolRenews()
+        public void OnlyThePickaxeBreaksAStoneOrCracksAnIceCubeAndAPooledCubeIsWhole()
         {
             var game = Load("StoneToken-1");
             var stone = Find("StoneToken");
