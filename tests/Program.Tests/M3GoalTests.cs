@@ -15,6 +15,9 @@ namespace Program.Tests
         [InlineData(PuzzleTargetType.Evdero)]
         [InlineData(PuzzleTargetType.CountdownTokens)]
         [InlineData(PuzzleTargetType.BombsMatch4)]
+        [InlineData(PuzzleTargetType.BombsMatch5)]
+        [InlineData(PuzzleTargetType.BombsMatch6)]
+        [InlineData(PuzzleTargetType.BombsMatch7)]
         public void AGoalCountsItsThingAndWins(PuzzleTargetType goal)
         {
             var game = M3TokenTests.Load(goal + "-1");
