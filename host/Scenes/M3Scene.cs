@@ -309,14 +309,14 @@ namespace Host
                     var token = (AbstractToken) SpritePrefab(field.Name, field.Name).gameObject.AddComponent(tokenType);
                     token.sprite = token.GetComponent<tk2dSprite>();
                     field.SetValue(node, token);
-                    Fill(token);
+                    FillParts(token);
                 }
                 else if (field.FieldType == typeof(AudioClip))
                     field.SetValue(node, Clip(field.Name));
                 else if (field.FieldType == typeof(Material))
                     field.SetValue(node, new Material((Shader) null));
                 else if (field.FieldType == typeof(OneColoredRocket))
-                    field.SetValue(node, Fill(Prefab(field.Name).AddComponent<OneColoredRocket>()));
+                    field.SetValue(node, FillParts(Prefab(field.Name).AddComponent<OneColoredRocket>()));
             }
             return node;
         }
@@ -337,7 +337,7 @@ namespace Host
         /// The game's own inspector fields of a token or part left empty: a part token is a prefab of its own,
         /// a clip a silent clip, any other object or component a placeholder sprite child (four for a list).
         /// </summary>
-        static T Fill<T>(T c) where T : Component
+        static T FillParts<T>(T c) where T : Component
         {
             string[] children;
             if (TokenChildren.TryGetValue(c.GetType(), out children))
@@ -350,25 +350,25 @@ namespace Host
                 if (t == typeof(AudioClip))
                     field.SetValue(c, Clip(field.Name));
                 else if (typeof(AbstractToken).IsAssignableFrom(t))
-                    field.SetValue(c, Fill(Prefab(field.Name).AddComponent(t)));
+                    field.SetValue(c, FillParts(Prefab(field.Name).AddComponent(t)));
                 else if (t.IsArray || t.IsGenericType)
                 {
                     var parts = Array.CreateInstance(element, 4);
-                    for (int i = 0; i < 4; i++) parts.SetValue(Part(c.transform, element, field.Name + i), i);
+                    for (int i = 0; i < 4; i++) parts.SetValue(PartOf(c.transform, element, field.Name + i), i);
                     field.SetValue(c, t.IsArray ? parts : Activator.CreateInstance(t, parts));
                 }
                 else if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
-                    field.SetValue(c, Part(c.transform, t, field.Name));
+                    field.SetValue(c, PartOf(c.transform, t, field.Name));
             }
             return c;
         }
 
         /// <summary>A placeholder sprite child of parent as the object, transform or component type asked for.</summary>
-        static object Part(Transform parent, Type type, string name)
+        static object PartOf(Transform parent, Type type, string name)
         {
             var go = Sprite(name, name, parent);
             if (type == typeof(GameObject)) return go;
-            return Fill(go.GetComponent(type) ?? go.AddComponent(type));
+            return FillParts(go.GetComponent(type) ?? go.AddComponent(type));
         }
     }
 }
