@@ -153,26 +153,11 @@ namespace Host
             EditorItem<tk2dUIItem>(levels.transform, "NextButton");
         }
 
-        /// <summary>
-        /// The toolbar shows every token and mechanic: the node parts that the node builder cannot
-        /// name after their class get one of the class the token makers name, and every part a
-        /// "Sprite" picture.
-        /// </summary>
+        /// <summary>The toolbar shows every token and mechanic: every part of a node gets a "Sprite" picture.</summary>
         static Component EditorParts(Component node)
         {
-            var name = node.GetType().Name.Replace("MechanicNode", "") + ".";
             foreach (var field in node.GetType().GetFields())
             {
-                var fix = new[] {"Goo.Token=HoneyToken", "Goo.JarToken=HoneyJarToken", "RocketBasket.Token=RocketBasket", "Butterfly.Token=ButterflyToken",
-                    "SmartRocketPack.OneRocket=OneColoredRocket", "Flasher.Flasher=FlasherBehaviour", "Bugs.Token=BugsJarToken"}.FirstOrDefault(f => f.StartsWith(name + field.Name + "="));
-                if (fix != null)
-                {
-                    var type = typeof(M3Core).Assembly.GetTypes().First(t => t.Name == fix.Split('=')[1]);
-                    var part = SpritePrefab(type.Name, type.Name).gameObject.AddComponent(type);
-                    var token = part as AbstractToken;
-                    if (token != null) token.sprite = token.GetComponent<tk2dSprite>();
-                    field.SetValue(node, part);
-                }
                 var parts = field.GetValue(node) as Transform[] ?? new[] {field.GetValue(node) as Transform};
                 foreach (var part in parts.Where(p => p != null && p.Find("Sprite") == null))
                     Sprite("Sprite", part.name, part);
