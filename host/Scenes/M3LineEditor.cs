@@ -17,19 +17,14 @@ namespace Host
 {
     public static partial class Scenes
     {
-        /// <summary>The line-mode editor: the board under M3 with LineControl, the damage and enemy spot, the editor panel; opens line-1.</summary>
+        /// <summary>The line-mode editor: the editor's board and panel with LineControl, the damage and enemy spot, the enemy and hero lists; opens line-1.</summary>
         static void M3LineEditor()
         {
-            Camera2D();
-            new GameObject("TrashMan").AddComponent<TrashMan>();
-            new GameObject("DepthMask");
-            new GameObject("M3Prefabs").AddComponent<M3Prefabs>();
-            foreach (var type in typeof(CellMechanicNode).Assembly.GetTypes()
-                .Where(t => t.Namespace == typeof(CellMechanicNode).Namespace && t.Name.EndsWith("MechanicNode") && !t.IsAbstract && t != typeof(LineMechanicNode)))
-                Engine.RegisterPrefab("Mechanics/" + type.Name, Node(type).gameObject);
+            var launcher = EditorBoard("line-1");
             Engine.RegisterPrefab("M3LineMechanics/LineMechanicNode", LineNode().gameObject);
-
-            var ui = new GameObject("UI").transform;
+            launcher.GetComponentInChildren<M3Core>(true).loadColors = true;
+            var editor = EditorUI(launcher);
+            var ui = editor.transform.parent;
             var control = new GameObject("LineControl").AddComponent<MeldeFen.Match3.Code.Control.LineControl>();
             control.transform.SetParent(ui, false);
             control.ConnectClip = Clip("Connect");
@@ -39,22 +34,10 @@ namespace Host
             line.DamageText = new GameObject("Damage").AddComponent<tk2dTextMesh>();
             line.DamageText.transform.SetParent(line.transform, false);
             line.EnemySpot = Path(line.transform, "EnemySpot");
-            var editor = LineEditorPanel(ui);
-            ui.gameObject.AddComponent<EasyBinding>();
-
-            var m3 = new GameObject("M3");
-            m3.SetActive(false);
-            new GameObject("MECHANICS").transform.SetParent(m3.transform, false);
-            new GameObject("M3_BoardUIItem").AddComponent<tk2dUIItem>().transform.SetParent(m3.transform, false);
-            var sound = new GameObject("M3_SOUND").AddComponent<M3SoundController>();
-            sound.transform.SetParent(m3.transform, false);
-            sound.Source = sound.gameObject.AddComponent<AudioSource>();
-            var core = new GameObject("M3_CORE").AddComponent<M3Core>();
-            core.transform.SetParent(m3.transform, false);
-            core.puzzleName = "line-1";
-            core.loadColors = true;
-            m3.AddComponent<M3Launcher>().uiController = editor;
-            m3.SetActive(true);
+            var enemy = EditorList(editor.transform, "M3UIView.Enemies", "Value").PrefabItem.transform.Find("Sprite").gameObject;
+            enemy.AddComponent<tk2dUIItem>();
+            enemy.AddComponent<tk2dOnClickBinding>().Path = "OnClick";
+            EditorList(editor.transform, "M3LineView.Heroes", "Value");
         }
 
         /// <summary>The line-mode node: line bombs, converter, plasma, selection, goal icons, a hero a colour and the four enemy kinds.</summary>
@@ -100,50 +83,6 @@ namespace Host
             var weak = enemy as Enemies.ColorWeakEnemy;
             if (weak != null) weak.ColorSprite = Sprite("ColorSprite", null, picture.transform).GetComponent<tk2dSprite>();
             return enemy;
-        }
-
-        /// <summary>The line editor's panel (M3UIController): texts, enemy buttons, toolbar and the M3UIView lists it fills.</summary>
-        static M3UIController LineEditorPanel(Transform ui)
-        {
-            var editor = View<M3UIController>(ui, "M3UIView", true);
-            var e = editor.transform;
-            Func<string, tk2dTextMesh> text = name => new GameObject(name).AddComponent<tk2dTextMesh>();
-            editor.stepsText = text("Steps");
-            editor.timeText = text("Time");
-            editor.levelText = text("Level");
-            editor.EstPointsText = text("EstPoints");
-            foreach (var t in new[] {editor.stepsText, editor.timeText, editor.levelText, editor.EstPointsText}) t.transform.SetParent(e, false);
-            Func<string, tk2dUIItem> button = name => Sprite(name, "Button" + name, e).AddComponent<tk2dUIItem>();
-            editor.nextButton = button("Next");
-            editor.CreateEnemiesButton = button("CreateEnemies");
-            editor.ClearEnemiesButton = button("ClearEnemies");
-            editor.WOFxButton = button("WOFx");
-            editor.textInput = new GameObject("TextInput").AddComponent<tk2dUITextInput>();
-            editor.textInput.transform.SetParent(e, false);
-            editor.popView = Path(e, "PopView").gameObject;
-            editor.popView.SetActive(false);
-            editor.EastPanel = Path(e, "EastPanel").gameObject;
-            editor.Clipboard = Path(e, "Clipboard");
-            editor.ToolbarTiles = Path(e, "Toolbar").gameObject.AddComponent<Mock._2018.ToolbarTiles>();
-            var tile = Prefab("Tile").AddComponent<Mock._2018.ToolbarTile>();
-            tile.UIItem = tile.gameObject.AddComponent<tk2dUIItem>();
-            tile.Selection = Sprite("Selection", "Selection", tile.transform);
-            new GameObject("Item").transform.SetParent(tile.transform, false);
-            editor.ToolbarTiles.Prefab = tile;
-            foreach (var name in new[] {"Restart", "Exit", "ToggleSound", "ToggleEast"}) Bind<tk2dOnClickBinding>(e, "M3UIView." + name, "Button" + name);
-            Bind<tk2dTextBinding>(e, "M3UIView.SoundText");
-            Bind<tk2dOnClickBinding>(Bind<tk2dVisibilityBinding>(e, "M3UIView.IsSaveVisible").transform, "M3UIView.Save", "ButtonSave");
-            foreach (var list in new[] {"UpItems", "BoardItems", "Targets"}) Items(e, "M3UIView." + list, false, "Value", "OnClick", "IsChecked");
-            var enemy = Items(e, "M3UIView.Enemies", false, "Value").PrefabItem.transform.Find("Sprite").gameObject;
-            enemy.AddComponent<tk2dUIItem>();
-            enemy.AddComponent<tk2dOnClickBinding>().Path = "OnClick";
-            Items(e, "M3UIView.RightItems", false, "Title", "OnClick");
-            Items(e, "M3UIView.Mechanics", false, "Title");
-            Items(e, "M3LineView.Heroes", false, "Value");
-            var dialog = Bind<tk2dVisibilityBinding>(e, "PuzzleDialog.IsVisible").transform;
-            Bind<tk2dOnClickBinding>(dialog, "PuzzleDialog.Open", "ButtonOpen");
-            Bind<tk2dOnClickBinding>(dialog, "PuzzleDialog.Close", "ButtonClose");
-            return editor;
         }
     }
 }
