@@ -74,6 +74,7 @@ namespace Host
             Bind<tk2dSpriteBinding>(pickaxe, "M3BoardView.PickaxeSprite");
             Bind<tk2dTextBinding>(pickaxe, "M3BoardView.PickaxeCount");
             board.Pickaxe = Prefab("Pickaxe").AddComponent<Assets.Scripts.View.Pickaxe.PickaxeController>();
+            Pickaxe(ui, board.Pickaxe.transform);
             var piggy = Sprite("PiggyBank", "PiggyBank", b).AddComponent<PiggyBankController>();
             piggy.Text = new GameObject("Text").AddComponent<tk2dTextMesh>();
             piggy.Text.transform.SetParent(piggy.transform, false);
@@ -247,6 +248,16 @@ namespace Host
             Bind<tk2dVisibilityBinding>(sound, "SettingsView.IsSoundOff", "IconOff");
             var music = Bind<tk2dOnClickBinding>(p, "SettingsView.MusicButton", "ButtonMusic").transform;
             Bind<tk2dVisibilityBinding>(music, "SettingsView.IsMusicOff", "IconOff");
+        }
+
+        /// <summary>The pickaxe's swinging head and out-of-pickaxes (3 for 14 hints).</summary>
+        static void Pickaxe(Transform ui, Transform pickaxe)
+        {
+            Sprite("Center", "Pickaxe", pickaxe);
+            var o = View<M3OutOfPickaxesViewHandler>(ui, "M3OutOfPickaxesView").transform;
+            Bind<tk2dTextBinding>(o, "M3OutOfPickaxesView.Price");
+            Bind<tk2dOnClickBinding>(o, "M3OutOfPickaxesView.Click", "ButtonBuy");
+            Bind<tk2dOnClickBinding>(o, "M3OutOfPickaxesView.Back", "ButtonClose");
         }
 
         /// <summary>A view under the UI root, hidden until it opens unless shown.</summary>
