@@ -148,7 +148,7 @@ namespace Host
 
             // Screens the start screen and the board reach but these jobs do not open yet.
             Sprite("Center", "ChooseCellHint", View<M3ChooseCellViewHandler>(ui, "M3ChooseCellView").transform);
-            View<ShopViewHandler>(ui, "ShopView");
+            ShopView(ui);
             Victory(ui);
             Lose(ui);
             MessageView(ui);

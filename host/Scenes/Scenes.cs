@@ -137,5 +137,41 @@ namespace Host
             }
             return parent;
         }
+
+        /// <summary>The shop: the player's hints and coins, and a row a pack (free, paid or the offer), hidden until it opens.</summary>
+        internal static void ShopView(Transform ui)
+        {
+            var shop = View<Assets.Scripts.View.ShopViewHandler>(ui, "ShopView");
+            var s = shop.transform;
+            Sprite("Bg", "BlackBg", s);
+            var window = Path(s, "Window");
+            Bind<tk2dOnClickBinding>(window, "ShopView.Back", "ButtonClose");
+            shop.RemoveAllAdsNote = Sprite("RemoveAllAdsNote", "RemoveAdsNote", window);
+            shop.RemoveAllAdsNote.SetActive(false);
+            var items = Bind<tk2dItemsBinding>(window, "ShopView.Items");
+            shop.Items = items.transform;
+            var row = Prefab("ShopItem").AddComponent<tk2dUILayout>().transform;
+            Bind<tk2dColorBinding>(row, "Color", "ShopItemBg");
+            Bind<tk2dSpriteBinding>(row, "Sprite");
+            new GameObject("TimerText").AddComponent<tk2dTextMesh>().transform.SetParent(row, false);
+            var button = Bind<tk2dOnClickBinding>(row, "Click");
+            button.name = "Button";
+            button.gameObject.AddComponent<tk2dVisibilityBinding>().Path = "IsAvailable";
+            Bind<tk2dSpriteBinding>(button.transform, "ButtonSprite");
+            Bind<tk2dTextBinding>(button.transform, "ButtonText");
+            var offer = Bind<tk2dVisibilityBinding>(row, "IsSpecialOffer", "SpecialOffer").transform;
+            offer.name = "SpecOffer";
+            foreach (var text in new[] {"TimerText", "Text"})
+                new GameObject(text).AddComponent<tk2dTextMesh>().transform.SetParent(offer, false);
+            Bind<tk2dVisibilityBinding>(row, "IsShining", "Shine");
+            items.PrefabItem = row.GetComponent<tk2dUILayout>();
+            foreach (var resource in new[] {"Hints", "Coins"})
+            foreach (var parent in new[] {s, row})
+            {
+                var place = Path(parent, "Resources/" + resource);
+                Sprite("Sprite", resource == "Hints" ? "IconMagnifyingGlass" : "IconGold", place);
+                Bind<tk2dTextBinding>(place, parent == s ? "ShopView." + resource : resource);
+            }
+        }
     }
 }

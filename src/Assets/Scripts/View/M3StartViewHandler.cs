@@ -127,7 +127,7 @@ namespace Assets.Scripts.View
             Constants.UpdateRestoreLiveButton();
             
             SetOnClick(() => LevelsView.OpenShop,
-                () => Views.Get<ShopViewHandler>().Open());
+                () => Views.Get<ShopViewHandler>().Open(false));
             
             Constants.UpdateResourcesView();
         }

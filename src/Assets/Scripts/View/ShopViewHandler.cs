@@ -159,10 +159,10 @@ namespace Assets.Scripts.View
             if (StateHolder.Instance.Offer != null)
             {
                 orderedItems.RemoveAt(3);
-                // RemoveAt runs first, so Count is 4 here and the index is Offer.number + 4:
-                // number 1 gives items[5] ($1.99 offer) and 3 gives items[7]. The offer always
+                // RemoveAt runs first, so Count is 4 here and the index is Offer.number + 5:
+                // number 0 gives items[5] ($1.99 offer) and 2 gives items[7]. The offer always
                 // replaces slot 3.
-                orderedItems.Insert(3, items[StateHolder.Instance.Offer.number + orderedItems.Count]);
+                orderedItems.Insert(3, items[StateHolder.Instance.Offer.number + orderedItems.Count + 1]);
             }
             
             for (var i = 0; i < orderedItems.Count; i++)
