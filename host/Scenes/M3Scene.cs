@@ -149,6 +149,7 @@ namespace Host
             // Screens the start screen and the board reach but these jobs do not open yet.
             Sprite("Center", "ChooseCellHint", View<M3ChooseCellViewHandler>(ui, "M3ChooseCellView").transform);
             ShopView(ui);
+            LuckyBoxes(ui);
             Victory(ui);
             Lose(ui);
             MessageView(ui);
@@ -258,6 +259,29 @@ namespace Host
             Bind<tk2dTextBinding>(o, "M3OutOfPickaxesView.Price");
             Bind<tk2dOnClickBinding>(o, "M3OutOfPickaxesView.Click", "ButtonBuy");
             Bind<tk2dOnClickBinding>(o, "M3OutOfPickaxesView.Back", "ButtonClose");
+        }
+
+        /// <summary>The daily lucky boxes: nine chests, a tap on its sprite opens one, over nine prizes.</summary>
+        static void LuckyBoxes(Transform ui)
+        {
+            var boxes = View<M3DSLViewHandler>(ui, "M3DSLView");
+            var d = boxes.transform;
+            boxes.Pivot = Path(d, "Pivot");
+            boxes.TextMesh = new GameObject("Text").AddComponent<tk2dTextMesh>();
+            boxes.TextMesh.transform.SetParent(d, false);
+            boxes.BackButton = Bind<tk2dOnClickBinding>(d, "M3DSLView.Back", "ButtonClose").gameObject;
+            boxes.OpenChest = Clip("OpenChest");
+            boxes.Chest = Prefab("Chest").AddComponent<View.M3.DLS.DLSChest>();
+            boxes.Chest.Shadow = Sprite("Shadow", "ChestShadow", boxes.Chest.transform).GetComponent<tk2dSprite>();
+            boxes.Chest.Sprite = Sprite("Sprite", "Chest", boxes.Chest.transform).GetComponent<tk2dSprite>();
+            boxes.Chest.Sprite.gameObject.AddComponent<tk2dUIItem>();
+            foreach (var prize in new[] {"Hints 1", "Hints 2", "Hints 3", "Hints 5", "Coins 10", "Coins 25", "Coins 50", "Lives 1", "Lives 2"})
+            {
+                var product = SpritePrefab(prize, prize.Split(' ')[0]).gameObject.AddComponent<View.M3.DLS.DLSProduct>();
+                product.Resource = prize.Split(' ')[0];
+                product.Amount = int.Parse(prize.Split(' ')[1]);
+                boxes.List.Add(product);
+            }
         }
 
         /// <summary>A view under the UI root, hidden until it opens unless shown.</summary>

@@ -10,11 +10,6 @@ namespace Program.Tests
     /// <summary>The pickaxe on level 1: bought with hints when none is left, then one tap pops a cell.</summary>
     public class M3PickaxeTests
     {
-        private static string Text(string path)
-        {
-            return GameObject.Find(path).GetComponent<tk2dTextMesh>().text;
-        }
-
         [Fact]
         public void NoPickaxeOpensOutOfPickaxesThenTheChooseCellViewAndTheNextTapPopsThatCell()
         {
@@ -24,12 +19,12 @@ namespace Program.Tests
             game.Run(pickaxe, TextWriter.Null);
             game.Run("wait", TextWriter.Null);
             Assert.Null(GameObject.Find("UI/M3ChooseCellView"));
-            Assert.Equal("14", Text("UI/M3OutOfPickaxesView/Price"));
+            Assert.Equal("14", M3StartTests.Text("UI/M3OutOfPickaxesView/Price"));
             game.Run("click UI/M3OutOfPickaxesView/Click", TextWriter.Null);
             game.Run("wait", TextWriter.Null);
             Assert.Equal(3, save.pickaxes);
             Assert.Equal(1, save.hints);
-            Assert.Equal("3", Text("UI/M3BoardView/BottomPanelRight/Pickaxe/PickaxeCount"));
+            Assert.Equal("3", M3StartTests.Text("UI/M3BoardView/BottomPanelRight/Pickaxe/PickaxeCount"));
 
             game.Run(pickaxe, TextWriter.Null);
             game.Run("wait", TextWriter.Null);
@@ -41,7 +36,7 @@ namespace Program.Tests
             Assert.NotEqual(id, M3Core.Instance.tokens[cell].id);
             Assert.Equal(25, M3Core.Instance.tokens.Count);
             Assert.Equal(2, save.pickaxes);
-            Assert.Equal("2", Text("UI/M3BoardView/BottomPanelRight/Pickaxe/PickaxeCount"));
+            Assert.Equal("2", M3StartTests.Text("UI/M3BoardView/BottomPanelRight/Pickaxe/PickaxeCount"));
             Assert.Equal("10", M3PlayTests.Steps());
         }
     }

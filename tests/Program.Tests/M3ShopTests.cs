@@ -12,46 +12,35 @@ namespace Program.Tests
     {
         private const string Items = "UI/ShopView/Window/Items/";
 
-        private static void Click(Host.Game game, string path)
-        {
-            game.Run("click " + path, TextWriter.Null);
-            game.Run("wait", TextWriter.Null);
-        }
-
-        private static string Text(string path)
-        {
-            return GameObject.Find(path).GetComponent<tk2dTextMesh>().text;
-        }
-
         [Fact]
         public void TheFreePackGivesOnceInFourHoursAndAnUnpaidPurchaseGivesNothing()
         {
             var game = TestGame.Start("M3Scene");
             game.Run("wait", TextWriter.Null);
             var save = StateHolder.Instance.Save;
-            Click(game, "UI/M3StartView/BottomRight/ShopButton/OpenShop");
-            Assert.Equal("Free", Text(Items + "0/Button/ButtonText"));
-            Assert.Equal("$1.99", Text(Items + "1/Button/ButtonText"));
+            M3StartTests.Click(game, "UI/M3StartView/BottomRight/ShopButton/OpenShop");
+            Assert.Equal("Free", M3StartTests.Text(Items + "0/Button/ButtonText"));
+            Assert.Equal("$1.99", M3StartTests.Text(Items + "1/Button/ButtonText"));
             Assert.Null(GameObject.Find(Items + "3/SpecOffer"));
 
-            Click(game, Items + "0/Button");
+            M3StartTests.Click(game, Items + "0/Button");
             Assert.Equal(16, save.hints);
             Assert.Equal(10, save.coins);
             Assert.Null(GameObject.Find(Items + "0/Button"));
-            Assert.StartsWith("Next in 3h 59m", Text(Items + "0/TimerText"));
-            Assert.Equal("16", Text("UI/ShopView/Resources/Hints/Hints"));
+            Assert.StartsWith("Next in 3h 59m", M3StartTests.Text(Items + "0/TimerText"));
+            Assert.Equal("16", M3StartTests.Text("UI/ShopView/Resources/Hints/Hints"));
 
             // The billing stand-in answers unpaid.
-            Click(game, Items + "1/Button");
+            M3StartTests.Click(game, Items + "1/Button");
             Assert.Equal(16, save.hints);
             Assert.Equal(0, save.purchases);
 
-            Click(game, "UI/ShopView/Window/Back");
+            M3StartTests.Click(game, "UI/ShopView/Window/Back");
             Assert.Null(GameObject.Find("UI/ShopView"));
-            Assert.Equal("10", Text("UI/M3StartView/UpperRight/Resources/Coins"));
+            Assert.Equal("10", M3StartTests.Text("UI/M3StartView/UpperRight/Resources/Coins"));
 
             save.lastFreeDate = DateTime.UtcNow.AddHours(-4);
-            Click(game, "UI/M3StartView/BottomRight/ShopButton/OpenShop");
+            M3StartTests.Click(game, "UI/M3StartView/BottomRight/ShopButton/OpenShop");
             Assert.NotNull(GameObject.Find(Items + "0/Button"));
         }
 
@@ -72,10 +61,10 @@ namespace Program.Tests
             game.Run("scene M3Scene", TextWriter.Null);
             game.Run("wait", TextWriter.Null);
             // Two news: the free pack and the offer.
-            Assert.Equal("2", Text("UI/M3StartView/BottomRight/ShopButton/OpenShop/IsShopCounterVisible/ShopCounterText"));
-            Click(game, "UI/M3StartView/BottomRight/ShopButton/OpenShop");
-            Assert.Equal(ShopViewHandler.items[5 + offer.number].dummyPrice, Text(Items + "3/Button/ButtonText"));
-            Assert.StartsWith("Offer ends in 11h 59m", Text(Items + "3/SpecOffer/TimerText"));
+            Assert.Equal("2", M3StartTests.Text("UI/M3StartView/BottomRight/ShopButton/OpenShop/IsShopCounterVisible/ShopCounterText"));
+            M3StartTests.Click(game, "UI/M3StartView/BottomRight/ShopButton/OpenShop");
+            Assert.Equal(ShopViewHandler.items[5 + offer.number].dummyPrice, M3StartTests.Text(Items + "3/Button/ButtonText"));
+            Assert.StartsWith("Offer ends in 11h 59m", M3StartTests.Text(Items + "3/SpecOffer/TimerText"));
         }
     }
 }

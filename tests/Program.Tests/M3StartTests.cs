@@ -10,13 +10,13 @@ namespace Program.Tests
     /// <summary>The match-three start screen of level 1, started from M3Scene.</summary>
     public class M3StartTests
     {
-        private static void Click(Host.Game game, string path)
+        internal static void Click(Host.Game game, string path)
         {
             game.Run("click " + path, TextWriter.Null);
             game.Run("wait", TextWriter.Null);
         }
 
-        private static string Text(string path)
+        internal static string Text(string path)
         {
             var go = GameObject.Find(path);
             return go == null ? null : go.GetComponent<tk2dTextMesh>().text;
