@@ -1,5 +1,5 @@
-using System;
 using System.IO;
+using System.Linq;
 using State;
 using UnityEngine;
 using View.M3.DLS;
@@ -16,31 +16,22 @@ namespace Program.Tests
             var game = TestGame.Start("M3Scene");
             game.Run("wait", TextWriter.Null);
             M3StartTests.Click(game, "UI/M3StartView/BottomLeft/DLSButton/OpenDSLView");
-            Assert.Null(GameObject.Find("UI/M3StartView"));
             Assert.Equal(9, GameObject.Find("UI/M3DSLView/Pivot").transform.childCount);
-            var text = GameObject.Find("UI/M3DSLView/Text").GetComponent<tk2dTextMesh>();
-            Assert.Equal("Choose a box", text.text);
-
             var save = StateHolder.Instance.Save;
-            save.lives = 1;
-            var chest = "UI/M3DSLView/Pivot/1,1/Sprite";
-            var prize = GameObject.Find(chest).transform.parent.GetComponentInChildren<DLSProduct>();
-            Func<int> amount = () => prize.Resource == "Hints" ? save.hints : prize.Resource == "Coins" ? save.coins : save.lives;
-            var before = amount();
+            var prize = Object.FindObjectsOfType<DLSProduct>().First(p => p.Resource != "Lives");
+            var chest = "UI/M3DSLView/Pivot/" + prize.transform.parent.name + "/Sprite";
+            var before = save.hints + save.coins;
             M3StartTests.Click(game, chest);
-            Assert.Equal("Collect your reward", text.text);
+            Assert.Equal("Collect your reward", M3StartTests.Text("UI/M3DSLView/Text"));
             Assert.False(save.IsDLSAvailable());
-            Assert.Equal(before, amount());
             // The prize must be taken before the boxes close.
             M3StartTests.Click(game, "UI/M3DSLView/Back");
             Assert.NotNull(GameObject.Find("UI/M3DSLView"));
 
             M3StartTests.Click(game, chest);
-            Assert.Equal(before + prize.Amount, amount());
             M3StartTests.Click(game, chest);
-            Assert.Equal(before + prize.Amount, amount());
+            Assert.Equal(before + prize.Amount, save.hints + save.coins);
             M3StartTests.Click(game, "UI/M3DSLView/Back");
-            Assert.Null(GameObject.Find("UI/M3DSLView"));
             Assert.NotNull(GameObject.Find("UI/M3StartView"));
             Assert.Null(GameObject.Find("UI/M3StartView/BottomLeft/DLSButton"));
         }

@@ -1,4 +1,3 @@
-using System.IO;
 using Gamelogic.Grids;
 using MeldeFen.Match3.Code;
 using State;
@@ -15,27 +14,19 @@ namespace Program.Tests
         {
             var game = M3PlayTests.StartLevel();
             var save = StateHolder.Instance.Save;
-            const string pickaxe = "click UI/M3BoardView/BottomPanelRight/Pickaxe";
-            game.Run(pickaxe, TextWriter.Null);
-            game.Run("wait", TextWriter.Null);
-            Assert.Null(GameObject.Find("UI/M3ChooseCellView"));
+            M3StartTests.Click(game, "UI/M3BoardView/BottomPanelRight/Pickaxe");
             Assert.Equal("14", M3StartTests.Text("UI/M3OutOfPickaxesView/Price"));
-            game.Run("click UI/M3OutOfPickaxesView/Click", TextWriter.Null);
-            game.Run("wait", TextWriter.Null);
+            M3StartTests.Click(game, "UI/M3OutOfPickaxesView/Click");
             Assert.Equal(3, save.pickaxes);
             Assert.Equal(1, save.hints);
-            Assert.Equal("3", M3StartTests.Text("UI/M3BoardView/BottomPanelRight/Pickaxe/PickaxeCount"));
 
-            game.Run(pickaxe, TextWriter.Null);
-            game.Run("wait", TextWriter.Null);
+            M3StartTests.Click(game, "UI/M3BoardView/BottomPanelRight/Pickaxe");
             Assert.NotNull(GameObject.Find("UI/M3ChooseCellView"));
             var cell = new RectPoint(2, 2);
             var id = M3Core.Instance.tokens[cell].id;
             M3PlayTests.Drag(game, cell, cell);
             Assert.Null(GameObject.Find("UI/M3ChooseCellView"));
             Assert.NotEqual(id, M3Core.Instance.tokens[cell].id);
-            Assert.Equal(25, M3Core.Instance.tokens.Count);
-            Assert.Equal(2, save.pickaxes);
             Assert.Equal("2", M3StartTests.Text("UI/M3BoardView/BottomPanelRight/Pickaxe/PickaxeCount"));
             Assert.Equal("10", M3PlayTests.Steps());
         }

@@ -29,7 +29,7 @@ namespace Program.Tests
         }
 
         /// <summary>The mouse on a cell: the screen's centre is the world's origin.</summary>
-        private static void Mouse(Host.Game game, RectPoint p)
+        internal static void Mouse(Host.Game game, RectPoint p)
         {
             var world = M3Core.Instance.Transform.TransformPoint(M3Core.Instance.map[p]);
             game.Run("mouse " + (540 + world.x) + " " + (960 + world.y), TextWriter.Null);
