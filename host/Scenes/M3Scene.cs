@@ -146,7 +146,7 @@ namespace Host
             counter.HintsText = new GameObject("HintsText").AddComponent<tk2dTextMesh>();
             counter.HintsText.transform.SetParent(counter.Hints, false);
 
-            // Screens the start screen and the board reach but these jobs do not open yet.
+            // The screens the start screen and the board open over themselves.
             Sprite("Center", "ChooseCellHint", View<M3ChooseCellViewHandler>(ui, "M3ChooseCellView").transform);
             ShopView(ui);
             LuckyBoxes(ui);
@@ -261,7 +261,7 @@ namespace Host
             Bind<tk2dOnClickBinding>(o, "M3OutOfPickaxesView.Back", "ButtonClose");
         }
 
-        /// <summary>The daily lucky boxes: nine chests, a tap on its sprite opens one, over nine prizes.</summary>
+        /// <summary>The daily lucky boxes: nine chests over nine prizes; a tap on a chest's sprite opens it.</summary>
         static void LuckyBoxes(Transform ui)
         {
             var boxes = View<M3DSLViewHandler>(ui, "M3DSLView");
