@@ -63,8 +63,11 @@ namespace Host
             handler.Crown = SpritePrefab("Crown", "IconCrown");
             levels.SetActive(true);
 
+            BoardResources(ui);
+            ShopView(ui);
             MessageView(ui);
             ui.gameObject.AddComponent<EasyBinding>();
+            ResourceEmitterHolder();
         }
     }
 }

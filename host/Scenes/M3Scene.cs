@@ -77,7 +77,7 @@ namespace Host
             Bind<tk2dSpriteBinding>(pickaxe, "M3BoardView.PickaxeSprite");
             Bind<tk2dTextBinding>(pickaxe, "M3BoardView.PickaxeCount");
             board.Pickaxe = Prefab("Pickaxe").AddComponent<Assets.Scripts.View.Pickaxe.PickaxeController>();
-            Sprite("Center", "Pickaxe", board.Pickaxe.transform);
+            Pickaxe(ui, board.Pickaxe.transform);
             var piggy = Sprite("PiggyBank", "PiggyBank", b).AddComponent<PiggyBankController>();
             piggy.Text = new GameObject("Text").AddComponent<tk2dTextMesh>();
             piggy.Text.transform.SetParent(piggy.transform, false);
@@ -137,32 +137,18 @@ namespace Host
             Bind<tk2dOnClickBinding>(purchase.transform, "M3BoosterPurchaseView.Click", "ButtonBuy");
             Bind<tk2dOnClickBinding>(purchase.transform, "M3BoosterPurchaseView.Back", "ButtonClose");
 
-            // The coins or hints counter shown beside a purchase.
-            var counter = View<BoardResourcesViewHandler>(ui, "BoardResourcesView");
-            counter.BoardResources = new GameObject("BoardResources").transform;
-            counter.BoardResources.SetParent(counter.transform, false);
-            Bind<tk2dSpriteBinding>(counter.BoardResources, "BoardResourcesView.Sprite");
-            Bind<tk2dTextBinding>(counter.BoardResources, "BoardResourcesView.Amount");
-            counter.Anchor = counter.gameObject.AddComponent<tk2dCameraAnchor>();
-            counter.CoinsTarget = counter.M3CoinsTarget = counter.HintsTarget = counter.BoardResources;
-            counter.Hints = Sprite("Hints", "IconMagnifyingGlass", counter.transform).transform;
-            counter.HintsText = new GameObject("HintsText").AddComponent<tk2dTextMesh>();
-            counter.HintsText.transform.SetParent(counter.Hints, false);
+            BoardResources(ui);
 
-            // Screens the start screen and the board reach but these jobs do not open yet.
+            // The screens the start screen and the board open over themselves.
             Sprite("Center", "ChooseCellHint", View<M3ChooseCellViewHandler>(ui, "M3ChooseCellView").transform);
-            View<ShopViewHandler>(ui, "ShopView");
+            ShopView(ui);
+            LuckyBoxes(ui);
             Victory(ui);
             Lose(ui);
             MessageView(ui);
 
             ui.gameObject.AddComponent<EasyBinding>();
-
-            var emitter = new GameObject("ResourceEmitterView").AddComponent<ResourceEmitterView>();
-            emitter.CoinSprite = SpritePrefab("Coins", "IconGold");
-            emitter.HintSprite = SpritePrefab("Hints", "IconMagnifyingGlass");
-            emitter.LifeSprite = SpritePrefab("Lives", "LifeSmall");
-            emitter.GetCoinClip = Clip("GetCoin");
+            ResourceEmitterHolder();
         }
 
         /// <summary>The victory plate with its stars or crown, the reward and Next; the stars come from CommonPool.</summary>
@@ -251,6 +237,54 @@ namespace Host
             Bind<tk2dVisibilityBinding>(sound, "SettingsView.IsSoundOff", "IconOff");
             var music = Bind<tk2dOnClickBinding>(p, "SettingsView.MusicButton", "ButtonMusic").transform;
             Bind<tk2dVisibilityBinding>(music, "SettingsView.IsMusicOff", "IconOff");
+        }
+
+        /// <summary>The pickaxe's swinging head and out-of-pickaxes (3 for 14 hints).</summary>
+        static void Pickaxe(Transform ui, Transform pickaxe)
+        {
+            Sprite("Center", "Pickaxe", pickaxe);
+            var o = View<M3OutOfPickaxesViewHandler>(ui, "M3OutOfPickaxesView").transform;
+            Bind<tk2dTextBinding>(o, "M3OutOfPickaxesView.Price");
+            Bind<tk2dOnClickBinding>(o, "M3OutOfPickaxesView.Click", "ButtonBuy");
+            Bind<tk2dOnClickBinding>(o, "M3OutOfPickaxesView.Back", "ButtonClose");
+        }
+
+        /// <summary>The daily lucky boxes: nine chests over nine prizes; a tap on a chest's sprite opens it.</summary>
+        static void LuckyBoxes(Transform ui)
+        {
+            var boxes = View<M3DSLViewHandler>(ui, "M3DSLView");
+            var d = boxes.transform;
+            boxes.Pivot = Path(d, "Pivot");
+            boxes.TextMesh = new GameObject("Text").AddComponent<tk2dTextMesh>();
+            boxes.TextMesh.transform.SetParent(d, false);
+            boxes.BackButton = Bind<tk2dOnClickBinding>(d, "M3DSLView.Back", "ButtonClose").gameObject;
+            boxes.OpenChest = Clip("OpenChest");
+            boxes.Chest = Prefab("Chest").AddComponent<View.M3.DLS.DLSChest>();
+            boxes.Chest.Shadow = Sprite("Shadow", "ChestShadow", boxes.Chest.transform).GetComponent<tk2dSprite>();
+            boxes.Chest.Sprite = Sprite("Sprite", "Chest", boxes.Chest.transform).GetComponent<tk2dSprite>();
+            boxes.Chest.Sprite.gameObject.AddComponent<tk2dUIItem>();
+            foreach (var prize in new[] {"Hints 1", "Hints 2", "Hints 3", "Hints 5", "Coins 10", "Coins 25", "Coins 50", "Lives 1", "Lives 2"})
+            {
+                var product = SpritePrefab(prize, prize.Split(' ')[0]).gameObject.AddComponent<View.M3.DLS.DLSProduct>();
+                product.Resource = prize.Split(' ')[0];
+                product.Amount = int.Parse(prize.Split(' ')[1]);
+                boxes.List.Add(product);
+            }
+        }
+
+        /// <summary>The coins or hints counter shown beside a purchase.</summary>
+        internal static void BoardResources(Transform ui)
+        {
+            var counter = View<BoardResourcesViewHandler>(ui, "BoardResourcesView");
+            counter.BoardResources = new GameObject("BoardResources").transform;
+            counter.BoardResources.SetParent(counter.transform, false);
+            Bind<tk2dSpriteBinding>(counter.BoardResources, "BoardResourcesView.Sprite");
+            Bind<tk2dTextBinding>(counter.BoardResources, "BoardResourcesView.Amount");
+            counter.Anchor = counter.gameObject.AddComponent<tk2dCameraAnchor>();
+            counter.CoinsTarget = counter.M3CoinsTarget = counter.HintsTarget = counter.BoardResources;
+            counter.Hints = Sprite("Hints", "IconMagnifyingGlass", counter.transform).transform;
+            counter.HintsText = new GameObject("HintsText").AddComponent<tk2dTextMesh>();
+            counter.HintsText.transform.SetParent(counter.Hints, false);
         }
 
         /// <summary>A view under the UI root, hidden until it opens unless shown.</summary>

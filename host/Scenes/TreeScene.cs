@@ -84,14 +84,7 @@ namespace Host
             pool.prefabs.Add(prefabs.coin.transform);
             pool.prefabs.Add(prefabs.gun.transform);
 
-            // The flying coins, hints and lives of a reward, kept across scenes by their holder.
-            var emitter = Prefab("ResourceEmitterView").AddComponent<ResourceEmitterView>();
-            emitter.CoinSprite = SpritePrefab("Coins", "IconGold");
-            emitter.HintSprite = SpritePrefab("Hints", "IconMagnifyingGlass");
-            emitter.LifeSprite = SpritePrefab("Lives", "LifeSmall");
-            emitter.GetCoinClip = Clip("GetCoin");
-            Engine.RegisterPrefab("Core/ResourceEmitterView", emitter.gameObject);
-            new GameObject("ResourceEmitterViewHolder").AddComponent<ResourceEmitterViewHolder>();
+            ResourceEmitterHolder();
 
             Tree(t);
         }

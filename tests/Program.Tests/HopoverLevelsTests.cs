@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    /// <summary>The HopOver levels screen: locks and stars from the save, and opening a level.</summary>
+    /// <summary>The HopOver levels screen: locks and stars from the save, its shop, and opening a level.</summary>
     public class HopoverLevelsTests
     {
         /// <summary>The item of the level on the page view showing pack 1 (both page views share a name).</summary>
@@ -48,6 +48,16 @@ namespace Program.Tests
             Level(5, "OnClick").GetComponent<tk2dUIItem>().SimulateClick();
             game.Run("wait", TextWriter.Null);
             Assert.Equal("HopoverLevelsScene", game.SceneName);
+
+            // The shop button opens the shop; its free pack adds a hint and 10 coins to the screen's totals.
+            var hints = int.Parse(GameObject.Find("UI/LevelsView/Hints").GetComponent<tk2dTextMesh>().text);
+            foreach (var path in new[] {"UI/LevelsView/OpenShop", "UI/ShopView/Window/Items/0/Button", "UI/ShopView/Window/Back"})
+            {
+                game.Run("click " + path, TextWriter.Null);
+                game.Run("wait", TextWriter.Null);
+            }
+            Assert.Equal((hints + 1).ToString(), GameObject.Find("UI/LevelsView/Hints").GetComponent<tk2dTextMesh>().text);
+            Assert.Equal("10", GameObject.Find("UI/LevelsView/Coins").GetComponent<tk2dTextMesh>().text);
 
             Level(1, "OnClick").GetComponent<tk2dUIItem>().SimulateClick();
             game.Run("wait", TextWriter.Null);

@@ -131,7 +131,7 @@ namespace Program.Tests
             Assert.Contains("event UI/OpenApp/IsByNotification/0", GoogleAnalyticsV4.Hits);
             Debug.LogError("not an exception");
             Debug.LogException(new InvalidOperationException("boom"));
-            Assert.StartsWith("exception Exception_InvalidOperationException: boom_", Assert.Single(GoogleAnalyticsV4.Hits.Where(h => h.StartsWith("exception"))));
+            Assert.StartsWith("exception Exception_InvalidOperationException: boom_", Assert.Single(GoogleAnalyticsV4.Hits, h => h.StartsWith("exception")));
         }
 
         [Fact]
