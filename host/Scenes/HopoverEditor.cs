@@ -1,6 +1,5 @@
 // Builder of the HopoverEditor scene: creates what the scene file would hold.
 using Assets.Scripts;
-using Tree.Nodes;
 using UnityEngine;
 
 namespace Host
@@ -16,15 +15,7 @@ namespace Host
             Settings.Instance.isEditor = true;
             HopoverScene();
             new GameObject("HopoverEditorButtons").AddComponent<HopoverEditorButtons>();
-            foreach (var floor in RoomHanlder.FLOORS)
-            {
-                var node = Prefab(floor + "BadMechanicNode");
-                var objects = Path(Prefab(floor + "Bad").transform, "Objects");
-                for (int i = 1; i <= 4; i++) Sprite(i + "_Bad", i + "_Bad", objects);
-                var type = typeof(AttickBadMechanicNode).Assembly.GetType("Tree.Nodes." + node.name);
-                type.GetField("Prefab").SetValue(node.AddComponent(type), objects.parent);
-                Engine.RegisterPrefab(node.name, node);
-            }
+            TreeNodes();
         }
     }
 

@@ -89,6 +89,22 @@ namespace Host
             Tree(t);
         }
 
+        /// <summary>Each floor's bad and good layer, as the node prefabs Resources.Load finds: one thing a floor's size.</summary>
+        internal static void TreeNodes()
+        {
+            foreach (var floor in RoomHanlder.FLOORS)
+                foreach (var kind in new[] {"Bad", "Good"})
+                {
+                    var layer = Prefab(floor + kind).transform;
+                    for (var n = 1; n <= StateHolder.Instance.Index.floorSizes[floor]; n++)
+                        Sprite(n + "_" + kind, n + "_" + kind, Path(layer, "Objects")).transform.localPosition = new Vector3(n * 200 - 500, 0);
+                    var type = typeof(RoomHanlder).Assembly.GetType("Tree.Nodes." + floor + kind + "MechanicNode");
+                    var node = Prefab(type.Name);
+                    type.GetField("Prefab").SetValue(node.AddComponent(type), layer);
+                    Engine.RegisterPrefab(type.Name, node);
+                }
+        }
+
         /// <summary>
         /// The tree: the floor items and node prefabs, the scroll area, the cat, the stars, the tasks and
         /// settings buttons and the tree's views; woken together once every field is set.
@@ -101,17 +117,7 @@ namespace Host
             var tree = root.AddComponent<TreeView>();
 
             var floors = RoomHanlder.FLOORS;
-            foreach (var floor in floors)
-                foreach (var kind in new[] {"Bad", "Good"})
-                {
-                    var layer = Prefab(floor + kind).transform;
-                    for (var n = 1; n <= StateHolder.Instance.Index.floorSizes[floor]; n++)
-                        Sprite(n + "_" + kind, n + "_" + kind, Path(layer, "Objects")).transform.localPosition = new Vector3(n * 200 - 500, 0);
-                    var type = typeof(RoomHanlder).Assembly.GetType("Tree.Nodes." + floor + kind + "MechanicNode");
-                    var node = Prefab(type.Name);
-                    type.GetField("Prefab").SetValue(node.AddComponent(type), layer);
-                    Engine.RegisterPrefab(type.Name, node);
-                }
+            TreeNodes();
 
             var area = new GameObject("Scroll").AddComponent<tk2dUIScrollableArea>();
             area.transform.SetParent(r, false);
