@@ -13,6 +13,8 @@ namespace Program.Tests
         [InlineData(PuzzleTargetType.Tiles)]
         [InlineData(PuzzleTargetType.Beetles)]
         [InlineData(PuzzleTargetType.Evdero)]
+        [InlineData(PuzzleTargetType.Crates)]
+        [InlineData(PuzzleTargetType.Treasures)]
         [InlineData(PuzzleTargetType.CountdownTokens)]
         [InlineData(PuzzleTargetType.BombsMatch4)]
         [InlineData(PuzzleTargetType.BombsMatch5)]

@@ -43,8 +43,8 @@ namespace Program.Tests
             }
         }
 
-        /// <summary>One drag that makes a line, beside target (or away from it) when there is one.</summary>
-        internal static void Move(Host.Game game, RectPoint target, bool near = true)
+        /// <summary>One drag that makes a line (of color, when one is asked and can be made), beside target (or away from it) when there is one.</summary>
+        internal static void Move(Host.Game game, RectPoint target, bool near = true, TokenColor? color = null)
         {
             var colors = Core.tokens.Where(t => t.Value.IsInteractive && t.Value.Color > TokenColor.None && t.Value.Color < TokenColor.All)
                 .ToDictionary(t => t.Key, t => t.Value.Color);
@@ -55,20 +55,25 @@ namespace Program.Tests
             {
                 var swapped = new Dictionary<RectPoint, TokenColor>(colors) {[a] = colors[b], [b] = colors[a]};
                 var line = Line(swapped, a).Concat(Line(swapped, b)).ToList();
-                if (line.Count == 0) continue;
+                if (line.Count == 0 || color != null && swapped[line[0]] != color) continue;
                 var score = near ? line.Max(p => 2 - (p - target).Magnitude()) : -line.Count(p => (p - target).Magnitude() <= 1);
                 if (score > best) { best = score; chosen = new[] {a, b}; }
             }
             var bomb = Core.tokens.Values.Where(t => t.IsBomb && t.IsInteractive).OrderBy(t => (t.Point - target).Magnitude()).FirstOrDefault();
             var mate = bomb == null ? null : Core.tokens.Values.FirstOrDefault(t => (t.Point - bomb.Point).Magnitude() == 1 && t.IsInteractive && !t.IsBomb);
+            if (chosen == null && color != null) { Move(game, target, near); return; }
             if (chosen == null && mate != null) chosen = new[] {bomb.Point, mate.Point};
             if (chosen != null) M3PlayTests.Drag(game, chosen[0], chosen[1]);
         }
 
+        /// <summary>The token of that type or under that overlay.</summary>
         private static AbstractToken Find(string type)
         {
-            return Core.tokens.Values.FirstOrDefault(t => t.GetType().Name == type);
+            return Core.tokens.Values.FirstOrDefault(t => t.GetType().Name == type || t[type] > 0);
         }
+
+        /// <summary>Each cell's token id and beetle before the last move.</summary>
+        private static Dictionary<RectPoint, (int id, int beetle)> _before;
 
         private static readonly Dictionary<string, Func<AbstractToken, bool>> Shows = new Dictionary<string, Func<AbstractToken, bool>>
         {
@@ -79,8 +84,12 @@ namespace Program.Tests
             {"spreads", token => Core.tokens.Values.Count(t => t is HoneyToken) > 1},
             {"blown", token => Core.PuzzleValues.IsFailed && GameObject.Find("UI/M3TryAgainView/IsBombsBlew") != null},
             {"moves", token => !Core.tokens.Values.Contains(token) && Core.maxSteps == 25},
-            {"counts", token => ((DuplicatorToken) token).TimerText.text != "3"},
-            {"petals", token => ((ColorMatchToken) token).Sprites.Any(s => s.CurrentSprite.name == "PetalNeutral")}
+            {"recolours", token => ((DuplicatorToken) token).TimerText.text == "3" && Core.currentStep > 0
+                && Core.tokens.Values.Count(t => t is SimpleToken && t.Color == ((DuplicatorToken) token).DuplicatorColor) == 4},
+            {"fires", token => ((GunToken) token).ChargesText.text == "1" && Enumerable.Range(1, 4).All(y => _before.Values.All(b => b.id != Core.tokens[new RectPoint(2, y)].id))},
+            {"hops", token => Core.currentStep == 2 && _before.Values.Count(b => b.beetle > 0) == 2 && _before[token.Point].beetle == 1 && token["Beetle"] == 0
+                && Core.tokens.Values.Count(t => t["Beetle"] > 0) == 2},
+            {"flies", token => Core.PuzzleValues.IsComplete && !Core.tokens.Values.Contains(token) && ((ColorMatchToken) token).Sprites.All(s => s.CurrentSprite.name == "PetalNeutral")}
         };
 
         [Theory]
@@ -94,14 +103,16 @@ namespace Program.Tests
         [InlineData("CountdownToken", "blown")]
         [InlineData("MovesAdditionToken", "moves")]
         [InlineData("RocketBasket", "gone")]
-        [InlineData("DuplicatorToken", "counts")]
+        [InlineData("DuplicatorToken", "recolours")]
+        [InlineData("GunToken", "fires")]
         [InlineData("GunToken", "gone")]
+        [InlineData("Beetle", "hops")]
         [InlineData("AmanitaToken", "gone")]
         [InlineData("ButterflyToken", "won")]
         [InlineData("BugsJarToken", "won")]
         [InlineData("JamJarToken", "won")]
         [InlineData("MysterySackToken", "won")]
-        [InlineData("ColorMatchToken", "petals")]
+        [InlineData("ColorMatchToken", "flies")]
         [InlineData("SmartRocketPackToken", "won")]
         [InlineData("TrayToken", "won")]
         [InlineData("ColoredTractorToken", "gone")]
@@ -109,7 +120,13 @@ namespace Program.Tests
         {
             var game = Load(type + "-1");
             var token = Find(type);
-            for (int i = 0; i < 8 && !Shows[shows](token); i++) Move(game, token.Point, shows != "blown" && shows != "spreads");
+            for (int i = 0; i < 8 && !Shows[shows](token); i++)
+            {
+                _before = Core.tokens.ToDictionary(p => p.Key, p => (p.Value.id, p.Value["Beetle"]));
+                // A flower's petal goes only to a neighbour of its colour.
+                var petal = (token as ColorMatchToken)?.Sprites.Select(s => s.CurrentSprite.name).FirstOrDefault(name => name.StartsWith("Petal_"));
+                Move(game, token.Point, shows != "blown" && shows != "spreads" && shows != "hops", petal == null ? (TokenColor?) null : Enum.Parse<TokenColor>(petal.Substring(6)));
+            }
             Assert.True(Shows[shows](token));
         }
 
