@@ -50,8 +50,6 @@ namespace Host
                 token.sprite = token.GetComponent<tk2dSprite>();
                 field.SetValue(node, token);
             }
-            node.Plasma = Prefab("Plasma").transform;
-            new GameObject("Ray").AddComponent<tk2dTiledSprite>().transform.SetParent(node.Plasma, false);
             node.EnemyTargetIcon = SpritePrefab("EnemyTargetIcon", "IconEnemy").gameObject;
             node.PointsTargetIcon = SpritePrefab("PointsTargetIcon", "IconPoints").gameObject;
             var bonuses = new Line.AbstractLineBonus[] {node.HorLineBombToken, node.VertLineBombToken, node.XLineBombToken, node.CrossLineBombToken, node.AreaLineBombToken};

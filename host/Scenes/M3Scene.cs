@@ -357,6 +357,8 @@ namespace Host
                 }
                 else if (field.FieldType == typeof(OneColoredRocket))
                     field.SetValue(node, FillParts(Prefab(field.Name).AddComponent<OneColoredRocket>()));
+                if (field.Name == "Plasma")
+                    new GameObject("Ray").AddComponent<tk2dTiledSprite>().transform.SetParent((Transform) field.GetValue(node), false);
                 if (field.Name == "Crates" || field.Name == "Treasures")
                     foreach (var part in (Transform[]) field.GetValue(node))
                     {
