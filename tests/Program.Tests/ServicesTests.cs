@@ -80,7 +80,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void AdsAreMutedWithSoundAndMusicAndNeverFilledAndTheVideoHandlersRunOnce()
+        public void AdsAreMutedWithSoundAndMusicNeverFilledTheBannerWaitsForSevenLevelsAndTheVideoHandlersRunOnce()
         {
             var game = TestGame.Start("SettingsScene");
             var logs = new System.Collections.Generic.List<string>();
@@ -99,6 +99,14 @@ namespace Program.Tests
             StateHolder.Instance.Save.purchases = 1;
             SimpleSingleton<AdMob>.Instance.ShowInterstitial();
             Assert.Single(logs, l => l.StartsWith("HandleOnAdFailedToLoad"));
+
+            // The banner is asked for only once seven levels are done, with no purchase.
+            StateHolder.Instance.Save.purchases = 0;
+            var ads = new AdMob();
+            ads.ShowBanner();
+            for (var i = 1; i <= 7; i++) StateHolder.Instance.Save.completed["1-" + i + "-0"] = true;
+            ads.ShowBanner();
+            Assert.Equal(2, logs.Count(l => l.StartsWith("HandleOnAdFailedToLoad")));
 
             // No video to restore a life with: its button stays hidden.
             StateHolder.Instance.Save.lives = 3;
