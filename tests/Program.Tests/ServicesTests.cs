@@ -100,7 +100,9 @@ namespace Program.Tests
             SimpleSingleton<AdMob>.Instance.ShowInterstitial();
             Assert.Single(logs, l => l.StartsWith("HandleOnAdFailedToLoad"));
 
-            // The banner is asked for only once seven levels are done, with no purchase.
+            // The banner is asked for only once seven levels are done, with no purchase; it is static,
+            // so the process's earlier games are forgotten first, as on a fresh start.
+            typeof(AdMob).GetField("bannerView", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             StateHolder.Instance.Save.purchases = 0;
             var ads = new AdMob();
             ads.ShowBanner();
