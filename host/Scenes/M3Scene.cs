@@ -97,15 +97,7 @@ namespace Host
             Bind<tk2dOnClickBinding>(start.Center, "M3StartView.Click", "ButtonPlay");
             Bind<tk2dOnClickBinding>(start.Center, "M3StartView.Back", "ButtonClose");
             Items(start.Center, "M3StartView.Boosters", false, "Value", "OnClick", "IsChecked");
-            var targets = new GameObject("Targets").AddComponent<TargetItemsController>();
-            targets.transform.SetParent(start.Center, false);
-            var target = Prefab("TargetItem").AddComponent<TargetItemController>();
-            target.Text = new GameObject("Text").AddComponent<tk2dTextMesh>();
-            target.Text.transform.SetParent(target.transform, false);
-            new GameObject("Sprite").transform.SetParent(target.transform, false);
-            target.Checked = Sprite("Checked", "Tick", target.transform);
-            targets.Prefab = target;
-            start.TargetItems = targets;
+            start.TargetItems = Targets(start.Center);
             var lives = Path(s, "UpperLeft/LifeBlock");
             start.lifeTextMesh = new GameObject("LifeTime").AddComponent<tk2dTextMesh>();
             start.lifeTextMesh.transform.SetParent(lives, false);
@@ -205,15 +197,7 @@ namespace Host
             moves.BoosterBadgePlus = SpritePrefab("BoosterBadgePlus", "BadgePlus").gameObject;
             moves.Pivot = new GameObject("Pivot").transform;
             moves.Pivot.SetParent(o, false);
-            var targets = new GameObject("Targets").AddComponent<TargetItemsController>();
-            targets.transform.SetParent(o, false);
-            var target = Prefab("TargetItem").AddComponent<TargetItemController>();
-            target.Text = new GameObject("Text").AddComponent<tk2dTextMesh>();
-            target.Text.transform.SetParent(target.transform, false);
-            new GameObject("Sprite").transform.SetParent(target.transform, false);
-            target.Checked = Sprite("Checked", "Tick", target.transform);
-            targets.Prefab = target;
-            moves.TargetItems = targets;
+            moves.TargetItems = Targets(o);
 
             var again = View<M3TryAgainViewHandler>(ui, "M3TryAgainView").transform;
             Bind<tk2dVisibilityBinding>(again, "M3TryAgainView.IsSimple", "TryAgain");
@@ -285,6 +269,20 @@ namespace Host
             counter.Hints = Sprite("Hints", "IconMagnifyingGlass", counter.transform).transform;
             counter.HintsText = new GameObject("HintsText").AddComponent<tk2dTextMesh>();
             counter.HintsText.transform.SetParent(counter.Hints, false);
+        }
+
+        /// <summary>A level's goal list: each goal an item with its picture, text and tick.</summary>
+        static TargetItemsController Targets(Transform parent)
+        {
+            var targets = new GameObject("Targets").AddComponent<TargetItemsController>();
+            targets.transform.SetParent(parent, false);
+            var target = Prefab("TargetItem").AddComponent<TargetItemController>();
+            target.Text = new GameObject("Text").AddComponent<tk2dTextMesh>();
+            target.Text.transform.SetParent(target.transform, false);
+            new GameObject("Sprite").transform.SetParent(target.transform, false);
+            target.Checked = Sprite("Checked", "Tick", target.transform);
+            targets.Prefab = target;
+            return targets;
         }
 
         /// <summary>A view under the UI root, hidden until it opens unless shown.</summary>

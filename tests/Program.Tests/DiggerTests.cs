@@ -3,18 +3,13 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Program.Tests.TestGame;
 
 namespace Program.Tests
 {
     public class DiggerTests
     {
         private const string Board = "UI/DiggerBoardView";
-
-        private static string Text(string path)
-        {
-            var go = GameObject.Find(path);
-            return go == null ? null : go.GetComponent<tk2dTextMesh>().text;
-        }
 
         private static Transform Grid
         {

@@ -8,20 +8,13 @@ using Gamelogic.Grids;
 using State;
 using UnityEngine;
 using Xunit;
+using static Program.Tests.HopoverPlayTests;
 
 namespace Program.Tests
 {
     /// <summary>The HopOver board's hint button and pause view.</summary>
     public class HopoverHintsPauseTests
     {
-        private static Host.Game StartLevel(int level)
-        {
-            var game = TestGame.Start("HopoverScene");
-            Settings.Instance.levelNumber = level;
-            Run(game, "scene HopoverScene");
-            return game;
-        }
-
         private static void Run(Host.Game game, params string[] commands)
         {
             foreach (var command in commands)
@@ -29,17 +22,6 @@ namespace Program.Tests
                 game.Run(command, TextWriter.Null);
                 game.Run("wait", TextWriter.Null);
             }
-        }
-
-        private static void Jump(Host.Game game, int x1, int y1, int x2, int y2)
-        {
-            Run(game, "mouse " + Screen(x1, y1), "press UI/BoardView/BoardUIItem", "mouse " + Screen(x2, y2), "release UI/BoardView/BoardUIItem");
-        }
-
-        private static string Screen(int x, int y)
-        {
-            var world = GridBuilder.root.transform.TransformPoint(GridBuilder.map[new RectPoint(x, y)]);
-            return (world.x + UnityEngine.Screen.width / 2f) + " " + (world.y + UnityEngine.Screen.height / 2f);
         }
 
         private static MapEntity At(int x, int y, MapLayer layer)

@@ -15,7 +15,7 @@ namespace Program.Tests
     public class HopoverPlayTests
     {
         /// <summary>The board scene on the given level, after its opening tweens.</summary>
-        private static Host.Game StartLevel(int level)
+        internal static Host.Game StartLevel(int level)
         {
             var game = TestGame.Start("HopoverScene");
             Settings.Instance.levelNumber = level;
@@ -25,13 +25,13 @@ namespace Program.Tests
         }
 
         /// <summary>Press on the cell from, move to the cell to and release there.</summary>
-        private static void Jump(Host.Game game, int x1, int y1, int x2, int y2)
+        internal static void Jump(Host.Game game, int x1, int y1, int x2, int y2)
         {
             foreach (var step in new[] {"mouse " + Screen(x1, y1), "press UI/BoardView/BoardUIItem", "mouse " + Screen(x2, y2), "release UI/BoardView/BoardUIItem", "wait"})
                 game.Run(step, TextWriter.Null);
         }
 
-        private static string Screen(int x, int y)
+        internal static string Screen(int x, int y)
         {
             var world = GridBuilder.root.transform.TransformPoint(GridBuilder.map[new RectPoint(x, y)]);
             return (world.x + UnityEngine.Screen.width / 2f) + " " + (world.y + UnityEngine.Screen.height / 2f);

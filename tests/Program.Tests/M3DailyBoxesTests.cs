@@ -15,23 +15,23 @@ namespace Program.Tests
         {
             var game = TestGame.Start("M3Scene");
             game.Run("wait", TextWriter.Null);
-            M3StartTests.Click(game, "UI/M3StartView/BottomLeft/DLSButton/OpenDSLView");
+            TestGame.Click(game, "UI/M3StartView/BottomLeft/DLSButton/OpenDSLView");
             Assert.Equal(9, GameObject.Find("UI/M3DSLView/Pivot").transform.childCount);
             var save = StateHolder.Instance.Save;
             var prize = Object.FindObjectsOfType<DLSProduct>().First(p => p.Resource != "Lives");
             var chest = "UI/M3DSLView/Pivot/" + prize.transform.parent.name + "/Sprite";
             var before = save.hints + save.coins;
-            M3StartTests.Click(game, chest);
-            Assert.Equal("Collect your reward", M3StartTests.Text("UI/M3DSLView/Text"));
+            TestGame.Click(game, chest);
+            Assert.Equal("Collect your reward", TestGame.Text("UI/M3DSLView/Text"));
             Assert.False(save.IsDLSAvailable());
             // The prize must be taken before the boxes close.
-            M3StartTests.Click(game, "UI/M3DSLView/Back");
+            TestGame.Click(game, "UI/M3DSLView/Back");
             Assert.NotNull(GameObject.Find("UI/M3DSLView"));
 
-            M3StartTests.Click(game, chest);
-            M3StartTests.Click(game, chest);
+            TestGame.Click(game, chest);
+            TestGame.Click(game, chest);
             Assert.Equal(before + prize.Amount, save.hints + save.coins);
-            M3StartTests.Click(game, "UI/M3DSLView/Back");
+            TestGame.Click(game, "UI/M3DSLView/Back");
             Assert.NotNull(GameObject.Find("UI/M3StartView"));
             Assert.Null(GameObject.Find("UI/M3StartView/BottomLeft/DLSButton"));
         }

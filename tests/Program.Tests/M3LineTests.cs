@@ -5,6 +5,7 @@ using MeldeFen.Match3.Code.Mechanic.Token.LineBomb;
 using MeldeFen.Match3.Token;
 using UnityEngine;
 using Xunit;
+using static Program.Tests.TestGame;
 
 namespace Program.Tests
 {
@@ -34,11 +35,6 @@ namespace Program.Tests
         {
             game.Run("release M3/M3_BoardUIItem", TextWriter.Null);
             game.Run("wait", TextWriter.Null);
-        }
-
-        private static string Text(string path)
-        {
-            return GameObject.Find(path).GetComponent<tk2dTextMesh>().text;
         }
 
         private static string Health()

@@ -5,6 +5,7 @@ using MeldeFen.Match3.Token;
 using State;
 using UnityEngine;
 using Xunit;
+using static Program.Tests.TestGame;
 
 namespace Program.Tests
 {
@@ -12,12 +13,6 @@ namespace Program.Tests
     public class M3LoseTests
     {
         private static readonly TokenColor[] NotRed = {TokenColor.Green, TokenColor.Red, TokenColor.Purple, TokenColor.Blue};
-
-        private static string Text(string path)
-        {
-            var go = GameObject.Find(path);
-            return go == null ? null : go.GetComponent<tk2dTextMesh>().text;
-        }
 
         private static void PlayOutOfMoves(Host.Game game)
         {
@@ -27,12 +22,6 @@ namespace Program.Tests
                 M3PlayTests.Drag(game, swap[0], swap[1]);
                 game.Run("wait", TextWriter.Null);
             }
-        }
-
-        private static void Click(Host.Game game, string path)
-        {
-            game.Run("click " + path, TextWriter.Null);
-            game.Run("wait", TextWriter.Null);
         }
 
         [Fact]

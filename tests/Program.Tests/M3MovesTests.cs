@@ -32,7 +32,7 @@ namespace Program.Tests
             StateHolder.Instance.Save.currentM3Puzzle = 2;
             game.Run("scene M3Scene", TextWriter.Null);
             game.Run("wait", TextWriter.Null);
-            M3StartTests.Click(game, "UI/M3StartView/Center/Click");
+            TestGame.Click(game, "UI/M3StartView/Center/Click");
             // The board falls in frame by frame, past what "wait" waits for.
             game.Run("frames 120", TextWriter.Null);
             var core = M3Core.Instance;

@@ -1,18 +1,13 @@
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static Program.Tests.TestGame;
 
 namespace Program.Tests
 {
     /// <summary>The pause view over a level of M3Scene.</summary>
     public class M3PauseTests
     {
-        private static void Click(Host.Game game, string path)
-        {
-            game.Run("click " + path, TextWriter.Null);
-            game.Run("wait", TextWriter.Null);
-        }
-
         [Fact]
         public void PauseResumesRestartsTheLevelOrGoesBackToTheTree()
         {

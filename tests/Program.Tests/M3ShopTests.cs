@@ -18,25 +18,25 @@ namespace Program.Tests
             var game = TestGame.Start("M3Scene");
             game.Run("wait", TextWriter.Null);
             var save = StateHolder.Instance.Save;
-            M3StartTests.Click(game, Shop);
-            M3StartTests.Click(game, Items + "0/Button");
+            TestGame.Click(game, Shop);
+            TestGame.Click(game, Items + "0/Button");
             Assert.Equal(16, save.hints);
             Assert.Equal(10, save.coins);
-            Assert.StartsWith("Next in 3h 59m", M3StartTests.Text(Items + "0/TimerText"));
+            Assert.StartsWith("Next in 3h 59m", TestGame.Text(Items + "0/TimerText"));
             // The billing stand-in answers unpaid.
-            Assert.Equal("$1.99", M3StartTests.Text(Items + "1/Button/ButtonText"));
-            M3StartTests.Click(game, Items + "1/Button");
+            Assert.Equal("$1.99", TestGame.Text(Items + "1/Button/ButtonText"));
+            TestGame.Click(game, Items + "1/Button");
             Assert.Equal(16, save.hints);
             // Paid (set by the test alone), the pack reaches the shop through StateHolder.OnPurchaseDone.
             UnityEngine.Purchasing.UnityPurchasing.StandInPaid = true;
-            M3StartTests.Click(game, Items + "1/Button");
+            TestGame.Click(game, Items + "1/Button");
             Assert.Equal(36, save.hints);
             Assert.Equal(85, save.coins);
 
-            M3StartTests.Click(game, "UI/ShopView/Window/Back");
-            Assert.Equal("85", M3StartTests.Text("UI/M3StartView/UpperRight/Resources/Coins"));
+            TestGame.Click(game, "UI/ShopView/Window/Back");
+            Assert.Equal("85", TestGame.Text("UI/M3StartView/UpperRight/Resources/Coins"));
             save.lastFreeDate = DateTime.UtcNow.AddHours(-4);
-            M3StartTests.Click(game, Shop);
+            TestGame.Click(game, Shop);
             Assert.NotNull(GameObject.Find(Items + "0/Button"));
         }
 
@@ -54,9 +54,9 @@ namespace Program.Tests
                 game.Run("wait", TextWriter.Null);
             }
             Assert.InRange(save.currentOffer.EndsIn(), 12 * 3600 - 60, 12 * 3600);
-            M3StartTests.Click(game, Shop);
-            Assert.Equal(ShopViewHandler.items[5 + save.currentOffer.number].dummyPrice, M3StartTests.Text(Items + "3/Button/ButtonText"));
-            Assert.StartsWith("Offer ends in 11h 59m", M3StartTests.Text(Items + "3/SpecOffer/TimerText"));
+            TestGame.Click(game, Shop);
+            Assert.Equal(ShopViewHandler.items[5 + save.currentOffer.number].dummyPrice, TestGame.Text(Items + "3/Button/ButtonText"));
+            Assert.StartsWith("Offer ends in 11h 59m", TestGame.Text(Items + "3/SpecOffer/TimerText"));
         }
     }
 }

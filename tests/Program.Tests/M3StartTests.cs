@@ -4,24 +4,13 @@ using MeldeFen.Match3.Code;
 using State;
 using UnityEngine;
 using Xunit;
+using static Program.Tests.TestGame;
 
 namespace Program.Tests
 {
     /// <summary>The match-three start screen of level 1, started from M3Scene.</summary>
     public class M3StartTests
     {
-        internal static void Click(Host.Game game, string path)
-        {
-            game.Run("click " + path, TextWriter.Null);
-            game.Run("wait", TextWriter.Null);
-        }
-
-        internal static string Text(string path)
-        {
-            var go = GameObject.Find(path);
-            return go == null ? null : go.GetComponent<tk2dTextMesh>().text;
-        }
-
         [Fact]
         public void TheStartScreenShowsTheLevelSellsABoosterAndPlaySpendsALifeAndStartsTheBoard()
         {

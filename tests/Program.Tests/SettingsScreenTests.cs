@@ -5,22 +5,12 @@ using State;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Program.Tests.TestGame;
 
 namespace Program.Tests
 {
     public class SettingsScreenTests
     {
-        private static void Click(Host.Game game, string path)
-        {
-            game.Run("click " + path, TextWriter.Null);
-            game.Run("wait", TextWriter.Null);
-        }
-
-        private static string Text(string path)
-        {
-            return GameObject.Find(path).GetComponent<tk2dTextMesh>().text;
-        }
-
         private static string SavedJson()
         {
             return File.ReadAllText(Path.Combine(Application.persistentDataPath, "save.json"));

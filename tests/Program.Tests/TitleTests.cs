@@ -7,6 +7,7 @@ using State;
 using UnityEngine;
 using View;
 using Xunit;
+using static Program.Tests.TestGame;
 
 namespace Program.Tests
 {
@@ -19,18 +20,6 @@ namespace Program.Tests
             Directory.CreateDirectory(data);
             File.WriteAllText(Path.Combine(data, "save.json"), json);
             return Host.Game.Start(data);
-        }
-
-        internal static void Click(Host.Game game, string path)
-        {
-            game.Run("click " + path, TextWriter.Null);
-            game.Run("wait", TextWriter.Null);
-        }
-
-        internal static string Text(string path)
-        {
-            var go = GameObject.Find(path);
-            return go == null ? null : go.GetComponent<tk2dTextMesh>().text;
         }
 
         [Fact]

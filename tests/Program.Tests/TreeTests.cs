@@ -6,6 +6,7 @@ using Tree;
 using UnityEngine;
 using Xunit;
 using static Program.Tests.TitleTests;
+using static Program.Tests.TestGame;
 
 namespace Program.Tests
 {
