@@ -38,7 +38,6 @@ namespace UnityEngine
             SceneManager.ApplyPending();
             Time.frameCount++;
             Time.time += Time.deltaTime;
-            Time.unscaledTime += Time.unscaledDeltaTime;
 
             RunStarts();
             while (Time.fixedDeltaTime > 0f && Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-5f)
@@ -119,7 +118,6 @@ namespace UnityEngine
             if (Input.s_Mouse[button] == down) return;
             Input.s_Mouse[button] = down;
             if (down) Input.s_MouseDown[button] = true;
-            else Input.s_MouseUp[button] = true;
         }
 
         public static void PressKey(KeyCode key)

@@ -9,7 +9,6 @@ namespace UnityEngine
         internal static Vector3 s_MousePosition;
         internal static readonly bool[] s_Mouse = new bool[3];
         internal static readonly bool[] s_MouseDown = new bool[3];
-        internal static readonly bool[] s_MouseUp = new bool[3];
         internal static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
@@ -20,7 +19,6 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button) { return s_Mouse[button]; }
         public static bool GetMouseButtonDown(int button) { return s_MouseDown[button]; }
-        public static bool GetMouseButtonUp(int button) { return s_MouseUp[button]; }
 
         public static bool GetKey(KeyCode key) { return s_Held.Contains(key) || s_Pressed.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
@@ -35,10 +33,7 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             for (int i = 0; i < s_Mouse.Length; i++)
-            {
                 s_MouseDown[i] = false;
-                s_MouseUp[i] = false;
-            }
             s_Down.Clear();
             s_Up.Clear();
             s_Pressed.Clear();

@@ -21,16 +21,6 @@ namespace UnityEngine
             return Scheduler.Start(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) routine.Stop();
-        }
-
-        public void StopAllCoroutines()
-        {
-            Scheduler.StopCoroutines(this);
-        }
-
         public void Invoke(string methodName, float time)
         {
             Scheduler.AddInvoke(this, methodName, time, -1f);

@@ -31,7 +31,6 @@ namespace UnityEngine
         }
 
         public static void SetString(string key, string value) { Set(key, "s", value); }
-        public static void SetInt(string key, int value) { Set(key, "i", value.ToString(CultureInfo.InvariantCulture)); }
         public static void SetFloat(string key, float value) { Set(key, "f", value.ToString("R", CultureInfo.InvariantCulture)); }
 
         public static string GetString(string key) { return GetString(key, ""); }
@@ -53,20 +52,6 @@ namespace UnityEngine
         {
             string[] v;
             return Values.TryGetValue(key, out v) && v[0] == "f" ? float.Parse(v[1], CultureInfo.InvariantCulture) : defaultValue;
-        }
-
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
-            Save();
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
         }
 
         public static void Save()

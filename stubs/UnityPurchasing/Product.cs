@@ -20,7 +20,6 @@ namespace UnityEngine.Purchasing
         }
 
         public string id { get; private set; }
-        public string storeSpecificId { get { return id; } }
         public ProductType type { get; private set; }
     }
 
@@ -39,7 +38,6 @@ namespace UnityEngine.Purchasing
 
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
-        public bool availableToPurchase { get { return true; } }
         public string transactionID { get; internal set; }
     }
 
