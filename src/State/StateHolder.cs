@@ -347,10 +347,16 @@ namespace State
             {
                 return;
             }
+            if(Save.lives <= 4)
             {
                 // Five seconds are added so the notification fires just after the lives are full.
-                // The clamp keeps the delay at zero or more; full lives give 0, so none is scheduled.
+                // The clamp keeps the delay at zero or more.
                 LocalNotifications["lives"] = Mathf.Clamp(GetSecondsTillAllLivesRestored() + 5, 0, int.MaxValue);
+            }
+            else
+            {
+                // Full lives leave no delay, so no stale lives notification is scheduled.
+                LocalNotifications["lives"] = 0;
             }
 
             LocalNotifications["dls"] = Mathf.Clamp(Save.SecondsTillDLS() + 5, 0, int.MaxValue);

@@ -46,7 +46,7 @@ namespace Program.Tests
         /// <summary>One drag that makes a line (of color, when one is asked and can be made), beside target (or away from it) when there is one.</summary>
         internal static void Move(Host.Game game, RectPoint target, bool near = true, TokenColor? color = null)
         {
-            var colors = Core.tokens.Where(t => t.Value.IsInteractive && t.Value.Color > TokenColor.None && t.Value.Color < TokenColor.All)
+            var colors = Core.tokens.Where(t => t.Value.IsInteractive && t.Value.Color > TokenColor.None && t.Value.Color <= TokenColor.Orange)
                 .ToDictionary(t => t.Key, t => t.Value.Color);
             RectPoint[] chosen = null;
             int best = int.MinValue;

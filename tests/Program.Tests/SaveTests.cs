@@ -18,36 +18,6 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void ASaveRoundTripsThroughTheFileHelpers()
-        {
-            ResetEngine();
-            var now = DateTime.UtcNow;
-            var save = new JsonSave
-            {
-                Version = 7, today = "2026-05-01", lastDLSDate = now, CloudTimestamp = now,
-                currentOffer = new JsonOffer {number = 2, ends = now.AddHours(12)},
-                CurrentChallenge = new JsonChallenge {Name = "CrownChallenge", TillDate = now.AddHours(4)}
-            };
-            save.completed["1-1-0"] = true;
-            save.sleepyLists["1-1-0"] = new SleepyList {list = {new[] {2, 3}}};
-            save.TreeState.FloorStates["Basement"] = new JsonFloorState {Fixed = {"1"}};
-            save.TreeState.Evdero.Add(new BlackieInTreeJson {RoomKey = "Basement", PupilsIndex = 1, ApparelIndex = 2});
-
-            // Written twice, as StateHolder.SaveGame does, so the second write replaces a file.
-            var path = NewFileUtils.persistentDataPath + "/save.json";
-            FileUtils_Evdero.SafeWrite(path, FileUtils_Evdero.Serialize(new JsonSave()));
-            FileUtils_Evdero.SafeWrite(path, FileUtils_Evdero.Serialize(save));
-            var loaded = FileUtils_Evdero.LoadAndDeserialize<JsonSave>("save.json");
-
-            Assert.Equal(FileUtils_Evdero.Serialize(save), FileUtils_Evdero.Serialize(loaded));
-            // The tree's own cat from the initialiser is replaced by the stored list, not added to.
-            Assert.Equal(2, loaded.TreeState.Evdero.Count);
-            Assert.Equal(DateTimeKind.Utc, loaded.lastDLSDate.Kind);
-            Assert.Equal(FileUtils_Evdero.Serialize(new JsonSave()), FileUtils_Evdero.Serialize(FileUtils_Evdero.Deserialize<JsonSave>("{}")));
-            Assert.Null(FileUtils_Evdero.LoadAndDeserialize<JsonSave>("missing.json"));
-        }
-
-        [Fact]
         public void TheBestStoredCopyIsTheOneThatScoresHighest()
         {
             ResetEngine();

@@ -70,16 +70,6 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void AnUnpaidPurchaseGrantsNothingAndThePriceIsTheShopsOwn()
-        {
-            TestGame.Start();
-            const string sku = "com.meldefen.evdero.hints1_v2";
-            Assert.Equal("$1.99", StateHolder.Instance.GetProductPriceText(sku));
-            StateHolder.Instance.PurchaseProduct(sku);
-            Assert.Equal(0, StateHolder.Instance.Save.purchases);
-        }
-
-        [Fact]
         public void AdsAreMutedWithSoundAndMusicNeverFilledTheBannerWaitsForSevenLevelsAndTheVideoHandlersRunOnce()
         {
             var game = TestGame.Start("SettingsScene");

@@ -155,8 +155,10 @@ namespace MeldeFen.Match3.Code.Control
                 Core.UITargets.UpdateItems(Core.targets);
 
                 // Needs at least one enemy in the queue; the Points amount is taken from the front
-                // enemy.
+                // enemy, or from the level as loaded once a kill has taken the front enemy's.
                 var firstEnemyPoints = colorWeakLines.Enemies[0].Points;
+                var loaded = Core.Puzzle.targets.FirstOrDefault(t => t.type == PuzzleTargetType.Points);
+                if (firstEnemyPoints == 0 && loaded != null) firstEnemyPoints = loaded.amount;
                 var puzzleTargetInst = PuzzleTargetInst.GetByType(PuzzleTargetType.Points);
                 puzzleTargetInst.amount = firstEnemyPoints;
                 puzzleTargetInst.argsList = enemiesTarget.GetArgsList();
@@ -351,7 +353,6 @@ namespace MeldeFen.Match3.Code.Control
         public void KillEnemy(EnemyController enemy, int leftDmg)
         {
             Enemies.Remove(enemy);
-            if (Enemies.Count > 0 && Enemies[0].Points == 0) Enemies[0].SetPoints(enemy.Points);
             Destroy(enemy.gameObject);
             M3LineUIController.Instance.UpdateEnemyView(Enemies, leftDmg);
             Core.PuzzleValues.IncTarget(PuzzleTargetType.Enemies, TokenColor.All, 1);

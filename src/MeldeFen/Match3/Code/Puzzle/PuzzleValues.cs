@@ -45,11 +45,11 @@ namespace MeldeFen.Match3.Code.Puzzle {
         }
 
         /// <summary>
-        /// Returns 0 when nothing has been recorded for the type and colour. With TokenColor.All (or None, a goal of no colour) it
+        /// Returns 0 when nothing has been recorded for the type and colour. With TokenColor.All it
         /// returns the first entry of that type.
         /// </summary>
         public int GetValue(PuzzleTargetType type, TokenColor tokenColor = TokenColor.All) {
-            var target = _list.Find(t => t.type == type && (tokenColor == TokenColor.All || tokenColor == TokenColor.None || t.tokenColor == tokenColor));
+            var target = _list.Find(t => t.type == type && (tokenColor == TokenColor.All || t.tokenColor == tokenColor));
             return target == null ? 0 : target.amount;
         }
 

@@ -37,11 +37,11 @@ namespace MeldeFen.Match3.Code.Utils
         }
 
         /// <summary>
-        /// Keeps a colour read from a level between Red and All, the colours a crate can ask for.
+        /// Keeps a colour read from a level between Red and Orange, the colours a crate can ask for.
         /// </summary>
         public static TokenColor ClampColor(TokenColor color)
         {
-            return (TokenColor) Mathf.Clamp((int) color, (int) TokenColor.Red, (int) TokenColor.All);
+            return (TokenColor) Mathf.Clamp((int) color, (int) TokenColor.Red, (int) TokenColor.Orange);
         }
     }
 }

@@ -159,14 +159,14 @@ namespace MeldeFen.Match3.Code.Mechanic.IntMechanic
 		{
 			get { return _color; }
 			set {
-				// Any real colour is clamped; None or lower leaves the crate plain.
+				// Any real colour is clamped; None or lower becomes All.
 				if ( value > TokenColor.None )
 				{
 					_color = M3Common.ClampColor( value );
 				}
 				else
 				{
-					_color = TokenColor.None;
+					_color = TokenColor.All;
 				}
 				UpdateColor();
 			}
