@@ -126,8 +126,10 @@ namespace Host
             Bind<tk2dOnClickBinding>(oneMore.transform, "OneMoreView.Back", "BlackBg");
             Bind<tk2dOnClickBinding>(oneMore.transform, "OneMoreView.Click", "ButtonGreen");
 
+            ShopView(ui);
             MessageView(ui);
             ui.gameObject.AddComponent<EasyBinding>();
+            ResourceEmitterHolder();
         }
 
         /// <summary>The board's pool: the cell, the pieces and the effects, all placeholder sprites.</summary>

@@ -37,8 +37,8 @@ namespace Host
             Bind<tk2dTextBinding>(t, "TitleVM.M3Lives");
             Bind<tk2dTextBinding>(t, "TitleVM.M3Progress");
             Bind<tk2dVisibilityBinding>(t, "TitleVM.IsEnglish", "TitleEnglish");
-            title.HopoverPlayButton = Bind<tk2dOnClickBinding>(t, "TitleVM.Play", "ButtonHopover").GetComponent<tk2dUIItem>();
-            Bind<tk2dOnClickBinding>(t, "TitleVM.PlayM3", "ButtonM3");
+            title.HopoverPlayButton = Bind<tk2dOnClickBinding>(Path(t, "Hopover"), "TitleVM.Play", "ButtonHopover").GetComponent<tk2dUIItem>();
+            Bind<tk2dOnClickBinding>(Path(t, "M3"), "TitleVM.PlayM3", "ButtonM3");
             Bind<tk2dOnClickBinding>(t, "TitleVM.PlayDigger", "ButtonDigger");
             var share = Bind<tk2dVisibilityBinding>(t, "SettingsView.IsShareVisible").transform;
             Bind<tk2dOnClickBinding>(share, "TitleVM.ShareTheGame", "ButtonShare");
@@ -156,8 +156,8 @@ namespace Host
             tree.SettingsButton = Button("SettingsButton", "ButtonSettings", tree.Buttons);
             tree.TasksButton.gameObject.AddComponent<CircleCollider2D>();
             tree.SettingsButton.gameObject.AddComponent<CircleCollider2D>();
-            tree.M3 = title.Find("PlayM3");
-            tree.Hopover = title.Find("Play");
+            tree.M3 = title.Find("M3");
+            tree.Hopover = title.Find("Hopover");
             Path(tree.M3, "DownFingerPos");
             Path(tree.M3, "TasksFingerPos");
 

@@ -145,6 +145,7 @@ namespace State
             }
             UpdateOffer();
             UpdateAudioSettings();
+            UpdateLivesCount();
         }
 
         private void UpdateAudioSettings()

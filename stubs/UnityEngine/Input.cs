@@ -36,6 +36,7 @@ namespace UnityEngine
                 s_MouseDown[i] = false;
             s_Down.Clear();
             s_Up.Clear();
+            s_Up.UnionWith(s_Pressed); // a key pressed for one frame is up on the next
             s_Pressed.Clear();
             s_Scroll = 0f;
         }
@@ -43,6 +44,7 @@ namespace UnityEngine
         internal static void Clear()
         {
             EndFrame();
+            s_Up.Clear();
             for (int i = 0; i < s_Mouse.Length; i++) s_Mouse[i] = false;
             s_Held.Clear();
             s_MousePosition = Vector3.zero;

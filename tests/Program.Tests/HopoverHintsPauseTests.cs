@@ -50,9 +50,14 @@ namespace Program.Tests
 
             Jump(game, 2, 1, 0, 1);
             Assert.NotNull(GameObject.Find("UI/OneMoreView"));
+            // None left: the shop opens, and its free pack gives one.
+            save.hints = 0;
+            Run(game, "click UI/OneMoreView/Click", "click UI/ShopView/Window/Items/0/Button");
+            Assert.Null(GameObject.Find("UI/ShopView"));
+            Assert.Equal("1", GameObject.Find("UI/BoardView/HintsText").GetComponent<tk2dTextMesh>().text);
             Run(game, "click UI/OneMoreView/Click");
             Assert.IsType<HintArrowController>(At(0, 2, MapLayer.HintOverlay));
-            Assert.Equal(hints - 3, save.hints);
+            Assert.Equal(0, save.hints);
         }
 
         [Fact]

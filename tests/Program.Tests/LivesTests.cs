@@ -28,8 +28,7 @@ namespace Program.Tests
             var lives = NotificationManager.Scheduled.Single(n => n.Message == "Your lives are restored. Come and play!");
             Assert.InRange(lives.Delay.TotalSeconds, 2895, 2906);
 
-            // The title shows the lives when it opens again.
-            game.Run("scene TreeScene", TextWriter.Null);
+            // The title shows the lives that came back from the start.
             Assert.Equal("3", GameObject.Find("UI/TitleView/M3Lives").GetComponent<tk2dTextMesh>().text);
 
             // Another hour and a half: full, never more than five.

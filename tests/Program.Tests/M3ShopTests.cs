@@ -38,6 +38,11 @@ namespace Program.Tests
             save.lastFreeDate = DateTime.UtcNow.AddHours(-4);
             TestGame.Click(game, Shop);
             Assert.NotNull(GameObject.Find(Items + "0/Button"));
+            // The back key closes the shop, not the start screen under it.
+            game.Run("key Escape", TextWriter.Null);
+            game.Run("wait", TextWriter.Null);
+            Assert.Null(GameObject.Find("UI/ShopView"));
+            Assert.NotNull(GameObject.Find("UI/M3StartView"));
         }
 
         [Fact]

@@ -50,6 +50,12 @@ namespace Program.Tests
             Click(game, "UI/M3StartView/Center/Click");
             Assert.NotNull(GameObject.Find("UI/M3OutOfLivesView"));
             Assert.Equal(0, save.lives);
+            // The back key closes the dialog, not the screen under it.
+            game.Run("key Escape", TextWriter.Null);
+            game.Run("wait", TextWriter.Null);
+            Assert.Null(GameObject.Find("UI/M3OutOfLivesView"));
+            Assert.NotNull(GameObject.Find("UI/M3StartView"));
+            Click(game, "UI/M3StartView/Center/Click");
             Click(game, "UI/M3OutOfLivesView/Window/Click");
             Assert.Equal(5, save.lives);
             Assert.Equal(50, save.coins);

@@ -20,11 +20,9 @@ namespace Program.Tests
         [Fact]
         public void TestTweenMovesItsTargetBackAndForthWithoutEndAfterSpace()
         {
-            TestGame.Start("TestTweenScene");
+            var game = TestGame.Start("TestTweenScene");
             var target = GameObject.Find("Target").transform;
-            Engine.SetKey(KeyCode.Space, true);
-            Engine.Frame();
-            Engine.SetKey(KeyCode.Space, false);
+            game.Run("key Space", TextWriter.Null);
             Engine.Frames(15);
             Assert.InRange(target.localPosition.x, 1, 50);
             Assert.False(Engine.RunUntil(() => Engine.IsIdle, 300));

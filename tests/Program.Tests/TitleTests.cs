@@ -25,7 +25,7 @@ namespace Program.Tests
         [Fact]
         public void TheTitleShowsTheProgressAndThanksForAnUpdateWithAHint()
         {
-            var game = StartWithSave("{\"completed\":{\"1-1-0\":true,\"1-2-0\":true},\"currentM3Puzzle\":3,\"lives\":2,\"hints\":3}");
+            var game = StartWithSave("{\"completed\":{\"1-1-0\":true,\"1-2-0\":true},\"currentM3Puzzle\":3,\"lives\":2,\"lastSpentLifeDate\":\"" + DateTime.UtcNow.ToString("o") + "\",\"hints\":3}");
             Assert.StartsWith("2/6", Text("UI/TitleView/ProgressText"));
             Assert.Equal("3", Text("UI/TitleView/M3Puzzle"));
             Assert.Equal("2", Text("UI/TitleView/M3Lives"));
@@ -44,12 +44,12 @@ namespace Program.Tests
         public void PlayGoesToTheLevelsAndPlayM3SaysNewLevelsAreComing()
         {
             var game = StartWithSave("{\"completed\":{\"1-1-0\":true},\"currentM3Puzzle\":5,\"bunldeVersionCode\":1}");
-            Click(game, "UI/TitleView/PlayM3");
+            Click(game, "UI/TitleView/M3/PlayM3");
             Assert.Equal("New levels are coming soon!", Text("UI/MessageView/Text"));
             Click(game, "UI/MessageView/Click");
             Assert.Null(GameObject.Find("UI/MessageView"));
 
-            Click(game, "UI/TitleView/Play");
+            Click(game, "UI/TitleView/Hopover/Play");
             Assert.Equal("HopoverLevelsScene", game.SceneName);
         }
 

@@ -54,7 +54,7 @@ namespace Program.Tests
             Click(game, "Tree/IntroView/Next");
             Assert.Null(GameObject.Find("Tree/IntroView"));
             Assert.Equal("Click the button to start!", TreeView.Instance.Blackie.MessageText.text.TrimEnd());
-            Assert.NotNull(GameObject.Find("UI/TitleView/PlayM3/DownFingerPos/Finger(Clone)"));
+            Assert.NotNull(GameObject.Find("UI/TitleView/M3/DownFingerPos/Finger(Clone)"));
         }
 
         [Fact]
@@ -101,7 +101,8 @@ namespace Program.Tests
             Assert.Equal(1f, GameObject.Find("Tree/TasksView/Close").GetComponent<tk2dSprite>().color.a);
             Click(game, "Tree/TasksView/Close");
             Assert.Null(GameObject.Find("Tree/TasksView"));
-            Assert.NotNull(GameObject.Find("UI/TitleView/PlayM3"));
+            Assert.NotNull(GameObject.Find("UI/TitleView/M3/PlayM3"));
+            Assert.Null(GameObject.Find("UI/TitleView/Hopover/Play"));
         }
 
         [Fact]
@@ -135,7 +136,7 @@ namespace Program.Tests
         {
             var game = Start("");
             Swipe(game, 540, 200);
-            Run(game, "click Tree/Buttons/SettingsButton", "click Tree/Buttons/TasksButton", "click UI/TitleView/PlayM3", "frames 30");
+            Run(game, "click Tree/Buttons/SettingsButton", "click Tree/Buttons/TasksButton", "click UI/TitleView/M3/PlayM3", "frames 30");
             Assert.Equal("TreeScene", game.SceneName);
             Assert.Null(GameObject.Find("Tree/TasksView"));
             Assert.False(TreeView.IsLocked);

@@ -57,7 +57,7 @@ namespace Assets.Scripts.View
 
         public override int ZOrder
         {
-            get { return 2; }
+            get { return 1; }
         }
 
         public event Action CloseViewEvent;

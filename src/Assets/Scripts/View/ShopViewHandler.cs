@@ -120,7 +120,7 @@ namespace Assets.Scripts.View
 
         public override int ZOrder
         {
-            get { return 1; }
+            get { return 3; }
         }
 
 
