@@ -93,7 +93,7 @@ public class M3Scanner
     [NotNull]
     public OrderedSet<AbstractToken> ScanFor3(AbstractToken token)
     {
-        if (token == null || token.Color == TokenColor.None || !m3Core.tokens.ContainsKey(token.Point) || token.IsMoving)
+        if (token == null || token.Color == TokenColor.None || !m3Core.tokens.ContainsKey(token.Point) || !token.IsReadyForMatching)
         {
             return EmptyHashSet;
         }

@@ -343,6 +343,8 @@ namespace Host
                     token.sprite = token.GetComponent<tk2dSprite>();
                     field.SetValue(node, token);
                     FillParts(token);
+                    // A bug jar's prefab holds its bugs, for levels that save no bugsCount.
+                    if (token is MeldeFen.Match3.Code.Mechanic.Token.BugsJarToken jar) jar.InitCount = 3;
                 }
                 else if (field.FieldType == typeof(AudioClip))
                     field.SetValue(node, Clip(field.Name));

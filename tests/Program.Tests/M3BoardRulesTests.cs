@@ -14,7 +14,7 @@ namespace Program.Tests
     /// <summary>The board's own rules on levels held here: rainbow meter, idle hint, reshuffle and time limit.</summary>
     public class M3BoardRulesTests
     {
-        /// <summary>Swapping (2,0) and (2,1) makes two lines of four, so two bombs, one over the other.</summary>
+        /// <summary>Swapping (2,0) and (2,1) makes two lines of four, so two bombs, one over the other (the lower one of the goal's colour).</summary>
         private static readonly string[] TwoBombs = {"BPBPB", "PBPBG", "BPBPR", "GGRGP", "RRGRB"};
 
         private static M3Core Core { get { return M3Core.Instance; } }
@@ -43,7 +43,7 @@ namespace Program.Tests
         [Fact]
         public void BombPopsFillTheRainbowMeterAndTheRainbowPopsTheColourItIsSwappedWith()
         {
-            var game = Play(TwoBombs, "{}", "maxRainbowValue:2," + Targets("Crates"));
+            var game = Play(TwoBombs, "{}", "maxRainbowValue:2,targets:[{type:'CollectTokens',amount:99,tokenColor:'Red'}]");
             var meter = GameObject.Find("UI/M3BoardView/TopPanel/IsUIVisible/Rainbow").GetComponent<tk2dUIProgressBar>();
             Swap(game, new RectPoint(2, 0), new RectPoint(2, 1));
             var bombs = Core.tokens.Values.Where(t => t.IsNormalBomb).OrderBy(t => t.Point.Y).ToList();

@@ -21,7 +21,7 @@ namespace Program.Tests
         {
             var level = JObject.Parse("{width:" + rows[0].Length + ",height:" + rows.Length + ",colors:4,maxSteps:10,maxRainbowValue:5," + rest + "}");
             level["tokens"] = new JArray(rows.SelectMany((row, i) => row.Select((c, x) => JObject.FromObject(new
-                {x, y = rows.Length - 1 - i, name = c == 'S' ? "SnowToken" : c == 'E' ? "EggToken" : "SimpleToken", color = " RGBP".IndexOf(c)}))));
+                {x, y = rows.Length - 1 - i, name = c == 'S' ? "SnowToken" : c == 'E' ? "EggToken" : c == 'T' ? "ColoredTractorToken" : "SimpleToken", color = " RGBP".IndexOf(c)}))));
             foreach (var overlay in JObject.Parse(overlays).Properties())
                 level["tokens"].First(t => t["x"] + "," + t["y"] == overlay.Name)["args"] = overlay.Value;
             var game = TestGame.Start("M3Scene");

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using MeldeFen.Match3.Code;
 using State;
 using UnityEngine;
@@ -34,6 +35,7 @@ namespace Program.Tests
             Assert.Equal(4, StateHolder.Instance.Save.lives);
             Assert.Equal(2, StateHolder.Instance.Save.Boosters["Bombs"]);
             Assert.Equal(25, M3Core.Instance.tokens.Count);
+            Assert.Equal(2, M3Core.Instance.tokens.Values.Count(t => t is MeldeFen.Match3.Token.BombMatch5));
             Assert.Equal("10", Text("UI/M3BoardView/TopPanel/IsUIVisible/Steps"));
         }
 

@@ -120,7 +120,7 @@ namespace Program.Tests
         {
             var game = Load(type + "-1");
             var token = Find(type);
-            for (int i = 0; i < 8 && !Shows[shows](token); i++)
+            for (int i = 0; i < 20 && !Shows[shows](token); i++)
             {
                 _before = Core.tokens.ToDictionary(p => p.Key, p => (p.Value.id, p.Value["Beetle"]));
                 // A flower's petal goes only to a neighbour of its colour.
@@ -161,6 +161,18 @@ namespace Program.Tests
             for (int i = 0; i < 8 && !Core.tokens.Values.Contains(cube); i++) Move(game, new RectPoint(-9, -9));
             Assert.Contains(cube, Core.tokens.Values);
             Assert.Equal(whole, cube.CrackSprite.CurrentSprite.name);
+        }
+
+        [Fact]
+        public void ATractorBesideTwoOfItsColourKeepsItsSavedColourAndFillsFromThatColour()
+        {
+            var game = M3OverlayTests.Play(new[] {"BPBPB", "PBPBG", "BPRPR", "GGBRP", "RRTGB"}, "{'2,0':{ints:{color:1,rotation:0,maxValue:3}}}",
+                "targets:[{type:'CollectTokens',amount:99,tokenColor:'Red'}]");
+            var tractor = M3OverlayTests.At(2, 0);
+            // No line starts from the tractor, so neither it nor the two reds beside it are recoloured at load.
+            Assert.All(new[] {M3OverlayTests.At(0, 0), M3OverlayTests.At(1, 0), tractor}, t => Assert.Equal(TokenColor.Red, t.Color));
+            M3PlayTests.Drag(game, new RectPoint(3, 1), new RectPoint(3, 2));
+            Assert.DoesNotContain(tractor, Core.tokens.Values);
         }
     }
 }

@@ -83,7 +83,7 @@ namespace MeldeFen.Match3.Token
             }
 
             // The token is removed and counted at once, before its flight starts.
-            Core.RemoveTokenFromModel(Point);
+            RemoveFromModelOnPop();
 
             Core.SoundController.Play(AbstractMechanicNode<CellMechanicNode>.Instance.SavedEvdeRoound);
 

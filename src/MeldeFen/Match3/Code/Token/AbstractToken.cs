@@ -430,7 +430,7 @@ namespace MeldeFen.Match3.Code.Token
             return true;
         }
 
-        private void RemoveFromModelOnPop()
+        protected void RemoveFromModelOnPop()
         {
             AbstractToken token;
             if (Core.tokens.TryGetValue(Point, out token) && token == this)
