@@ -99,24 +99,7 @@ namespace Host
             Bind<tk2dOnClickBinding>(vh.BottomParts[1], "VictoryView.Click", "ButtonNext");
             vh.MoreSolutionsButton = Bind<tk2dOnClickBinding>(vh.BottomParts[1], "VictoryView.ClickMoreStars", "ButtonMoreStars").gameObject;
 
-            // The pause view: resume, levels, restart.
-            var pause = new GameObject("PauseView");
-            pause.transform.SetParent(ui, false);
-            pause.SetActive(false);
-            var ph = pause.AddComponent<PauseViewHandler>();
-            ph.Anchor = pause.AddComponent<tk2dCameraAnchor>();
-            var p = pause.transform;
-            Sprite("BlackBG", "BlackBg", p);
-            var upperLeft = new GameObject("UpperLeft").transform;
-            upperLeft.SetParent(p, false);
-            Bind<tk2dOnClickBinding>(new GameObject("ResumeButton").transform, "PauseView.Resume", "ButtonResume").transform.parent.SetParent(upperLeft, false);
-            ph.Buttons = new[]
-            {
-                Bind<tk2dOnClickBinding>(upperLeft, "PauseView.Levels", "ButtonLevels").transform,
-                Bind<tk2dOnClickBinding>(upperLeft, "PauseView.Restart", "ButtonRestart").transform,
-            };
-            Bind<tk2dVisibilityBinding>(Bind<tk2dOnClickBinding>(p, "SettingsView.SoundButton", "ButtonSound").transform, "SettingsView.IsSoundOff", "IconOff");
-            Bind<tk2dVisibilityBinding>(Bind<tk2dOnClickBinding>(p, "SettingsView.MusicButton", "ButtonMusic").transform, "SettingsView.IsMusicOff", "IconOff");
+            PauseView(ui);
 
             // "One more step" of the walkthrough.
             var oneMore = new GameObject("OneMoreView");

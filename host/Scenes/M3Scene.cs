@@ -206,21 +206,7 @@ namespace Host
             Bind<tk2dOnClickBinding>(again, "M3TryAgainView.Click", "ButtonRetry");
             Bind<tk2dOnClickBinding>(again, "M3TryAgainView.Back", "ButtonClose");
 
-            var pause = View<PauseViewHandler>(ui, "PauseView");
-            var p = pause.transform;
-            pause.Anchor = pause.gameObject.AddComponent<tk2dCameraAnchor>();
-            Sprite("BlackBG", "BlackBg", p);
-            var resume = Bind<tk2dOnClickBinding>(Path(p, "UpperLeft"), "PauseView.Resume", "ButtonResume");
-            resume.name = "ResumeButton";
-            pause.Buttons = new[]
-            {
-                Bind<tk2dOnClickBinding>(p, "PauseView.Levels", "ButtonLevels").transform,
-                Bind<tk2dOnClickBinding>(p, "PauseView.Restart", "ButtonRestart").transform
-            };
-            var sound = Bind<tk2dOnClickBinding>(p, "SettingsView.SoundButton", "ButtonSound").transform;
-            Bind<tk2dVisibilityBinding>(sound, "SettingsView.IsSoundOff", "IconOff");
-            var music = Bind<tk2dOnClickBinding>(p, "SettingsView.MusicButton", "ButtonMusic").transform;
-            Bind<tk2dVisibilityBinding>(music, "SettingsView.IsMusicOff", "IconOff");
+            PauseView(ui);
         }
 
         /// <summary>The pickaxe's swinging head and out-of-pickaxes (3 for 14 hints).</summary>

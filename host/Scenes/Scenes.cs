@@ -116,6 +116,29 @@ namespace Host
             Bind<tk2dTextBinding>(click1, "MessageView.Click1Text");
         }
 
+        /// <summary>The pause view: resume, levels, restart and the sound switches, hidden until it opens.</summary>
+        internal static void PauseView(Transform ui)
+        {
+            var pause = View<Assets.Scripts.View.PauseViewHandler>(ui, "PauseView");
+            var p = pause.transform;
+            pause.Anchor = pause.gameObject.AddComponent<tk2dCameraAnchor>();
+            Sprite("BlackBG", "BlackBg", p);
+            Bind<tk2dOnClickBinding>(Path(p, "UpperLeft"), "PauseView.Resume", "ButtonResume").name = "ResumeButton";
+            pause.Buttons = new[]
+            {
+                Bind<tk2dOnClickBinding>(p, "PauseView.Levels", "ButtonLevels").transform,
+                Bind<tk2dOnClickBinding>(p, "PauseView.Restart", "ButtonRestart").transform
+            };
+            SoundButtons(p);
+        }
+
+        /// <summary>The sound and music switches, each with its "off" icon.</summary>
+        internal static void SoundButtons(Transform parent)
+        {
+            Bind<tk2dVisibilityBinding>(Bind<tk2dOnClickBinding>(parent, "SettingsView.SoundButton", "ButtonSound").transform, "SettingsView.IsSoundOff", "IconOff");
+            Bind<tk2dVisibilityBinding>(Bind<tk2dOnClickBinding>(parent, "SettingsView.MusicButton", "ButtonMusic").transform, "SettingsView.IsMusicOff", "IconOff");
+        }
+
         /// <summary>The main camera with the tk2d camera's native resolution.</summary>
         static void Camera2D()
         {

@@ -27,8 +27,7 @@ namespace Host
             Bind<tk2dOnClickBinding>(s, "SettingsView.CheckAllGames", "ButtonMoreGames");
             Bind<tk2dOnClickBinding>(s, "SettingsView.ResetGameProgress", "ButtonReset");
             Bind<tk2dOnClickBinding>(Bind<tk2dVisibilityBinding>(s, "SettingsView.IsShareVisible").transform, "TitleVM.ShareTheGame", "ButtonShare");
-            Bind<tk2dVisibilityBinding>(Bind<tk2dOnClickBinding>(s, "SettingsView.SoundButton", "ButtonSound").transform, "SettingsView.IsSoundOff", "IconOff");
-            Bind<tk2dVisibilityBinding>(Bind<tk2dOnClickBinding>(s, "SettingsView.MusicButton", "ButtonMusic").transform, "SettingsView.IsMusicOff", "IconOff");
+            SoundButtons(s);
             settings.SyncButton = Sprite("SyncButton", "ButtonSync", s);
             settings.SyncButton.AddComponent<tk2dUIItem>().OnClick += settings.OnSyncButton;
             SignInSample(settings.gameObject);

@@ -42,10 +42,7 @@ namespace Host
             Bind<tk2dOnClickBinding>(t, "TitleVM.PlayDigger", "ButtonDigger");
             var share = Bind<tk2dVisibilityBinding>(t, "SettingsView.IsShareVisible").transform;
             Bind<tk2dOnClickBinding>(share, "TitleVM.ShareTheGame", "ButtonShare");
-            var sound = Bind<tk2dOnClickBinding>(t, "SettingsView.SoundButton", "ButtonSound").transform;
-            Bind<tk2dVisibilityBinding>(sound, "SettingsView.IsSoundOff", "IconOff");
-            var music = Bind<tk2dOnClickBinding>(t, "SettingsView.MusicButton", "ButtonMusic").transform;
-            Bind<tk2dVisibilityBinding>(music, "SettingsView.IsMusicOff", "IconOff");
+            SoundButtons(t);
 
             // The message dialog, hidden until a message opens.
             MessageView(ui);
@@ -161,7 +158,7 @@ namespace Host
             Path(tree.M3, "DownFingerPos");
             Path(tree.M3, "TasksFingerPos");
 
-            var tasks = tree.TasksView = View<TreeTasksView>("TasksView", r);
+            var tasks = tree.TasksView = View<TreeTasksView>(r, "TasksView");
             tasks.BgButton = Button("Bg", "BlackBg", tasks.transform);
             tasks.OkButton = Button("Ok", "BasicButtonGreen", tasks.transform);
             tasks.CloseButton = Button("Close", "ButtonClose", tasks.transform);
@@ -175,13 +172,13 @@ namespace Host
             row.Icon = Sprite("Icon", null, row.transform).GetComponent<tk2dSprite>();
             row.Text = Text<tk2dTextMesh>("Text", row.transform);
 
-            var fix = tree.FixView = View<FixView>("FixView", r);
+            var fix = tree.FixView = View<FixView>(r, "FixView");
             fix.Button = Button("Fix", "BasicButtonGreen", fix.transform);
             fix.ProgressBar = Path(fix.transform, "Progress").gameObject.AddComponent<tk2dUIProgressBar>();
             fix.WoodenHit = Clip("WoodenHit");
             fix.DoneClip = Clip("Done");
 
-            var cleared = tree.FloorClearedView = View<FloorClearedView>("FloorClearedView", r);
+            var cleared = tree.FloorClearedView = View<FloorClearedView>(r, "FloorClearedView");
             cleared.Text = Text<TextMeshPro>("Text", cleared.transform);
             cleared.Chest = Button("Chest", "Chest", cleared.transform);
             Sprite("Bg", "ChestBg", cleared.Chest.transform);
@@ -195,7 +192,7 @@ namespace Host
             }
             cleared.HappySound = Clip("Happy");
 
-            var intro = tree.IntroView = View<IntroView>("IntroView", r);
+            var intro = tree.IntroView = View<IntroView>(r, "IntroView");
             intro.Pages = new[] {Sprite("Page1", "IntroPage1", intro.transform), Sprite("Page2", "IntroPage2", intro.transform)};
             foreach (var page in intro.Pages) page.SetActive(false);
             Button("Next", "BlackBg", intro.transform).OnClick += intro.Next;
@@ -213,14 +210,6 @@ namespace Host
         static T Text<T>(string name, Transform parent) where T : Component
         {
             return Path(parent, name).gameObject.AddComponent<T>();
-        }
-
-        /// <summary>A view hidden until it opens.</summary>
-        static T View<T>(string name, Transform parent) where T : Component
-        {
-            var view = Path(parent, name);
-            view.gameObject.SetActive(false);
-            return view.gameObject.AddComponent<T>();
         }
     }
 }

@@ -69,16 +69,16 @@ namespace Program.Tests
 
             Run(game, "click UI/BoardView/Pause");
             Assert.NotNull(GameObject.Find("UI/PauseView"));
-            Run(game, "click UI/PauseView/UpperLeft/ResumeButton/Resume");
+            Run(game, "click UI/PauseView/UpperLeft/ResumeButton");
             Assert.Null(GameObject.Find("UI/PauseView"));
             Assert.Null(At(1, 1, MapLayer.Top));
 
-            Run(game, "click UI/BoardView/Pause", "click UI/PauseView/UpperLeft/Restart");
+            Run(game, "click UI/BoardView/Pause", "click UI/PauseView/Restart");
             Assert.Null(GameObject.Find("UI/PauseView"));
             Assert.NotNull(At(1, 1, MapLayer.Top));
             Assert.NotNull(At(0, 0, MapLayer.Top));
 
-            Run(game, "click UI/BoardView/Pause", "click UI/PauseView/UpperLeft/Levels");
+            Run(game, "click UI/BoardView/Pause", "click UI/PauseView/Levels");
             Assert.Equal("HopoverLevelsScene", game.SceneName);
         }
     }
