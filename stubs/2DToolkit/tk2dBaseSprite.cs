@@ -26,12 +26,6 @@ public abstract class tk2dBaseSprite : MonoBehaviour, ISpriteCollectionForceBuil
         }
     }
 
-    public int spriteId
-    {
-        get { return _spriteId; }
-        set { _spriteId = value; }
-    }
-
     /// <summary>
     /// The definition of the current sprite, null while no sprite was set.
     /// </summary>

@@ -56,7 +56,7 @@ namespace Firebase.Storage
             {
                 string file = FilePath;
                 if (!File.Exists(file))
-                    throw new FileNotFoundException("Object does not exist at location: " + m_Path, file);
+                    throw new FileNotFoundException("No cloud file at " + m_Path, file);
                 File.Copy(file, destinationFilePath, true);
                 return Task.CompletedTask;
             }

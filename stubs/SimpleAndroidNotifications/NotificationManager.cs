@@ -27,17 +27,8 @@ namespace SimpleAndroidNotifications
         // Returns the notification's id.
         public static int SendWithAppIcon(TimeSpan delay, string title, string message, Color smallIconColor, NotificationIcon smallIcon = NotificationIcon.Bell)
         {
-            ScheduledNotification notification = new ScheduledNotification
-            {
-                Id = ++s_LastId,
-                Delay = delay,
-                Title = title,
-                Message = message,
-                SmallIconColor = smallIconColor,
-                SmallIcon = smallIcon
-            };
-            Scheduled.Add(notification);
-            return notification.Id;
+            Scheduled.Add(new ScheduledNotification { Delay = delay, Title = title, Message = message });
+            return ++s_LastId;
         }
 
         public static void CancelAll()
@@ -49,11 +40,8 @@ namespace SimpleAndroidNotifications
     // Stand-in only: one recorded notification.
     public class ScheduledNotification
     {
-        public int Id;
         public TimeSpan Delay;
         public string Title;
         public string Message;
-        public Color SmallIconColor;
-        public NotificationIcon SmallIcon;
     }
 }

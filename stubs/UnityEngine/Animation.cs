@@ -1,5 +1,5 @@
 // Stand-in for Unity's legacy Animation, AnimationClip and AnimationState: clips are named and kept, a state
-// per clip holds time and speed, Play marks one state playing; nothing is animated or sampled.
+// per clip holds time and speed; nothing is animated or sampled.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -36,18 +36,12 @@ namespace UnityEngine
             }
         }
 
-        // Plays the named clip and stops the others; false (and an error) when there is no such clip.
+        // Plays the named clip (nothing is animated); false (and an error) when there is no such clip.
         public bool Play(string animation)
         {
-            AnimationState state = this[animation];
-            if (state == null)
-            {
-                Debug.LogError("The animation state " + animation + " could not be played because it couldn't be found!");
-                return false;
-            }
-            foreach (AnimationState s in m_States.Values)
-                s.enabled = s == state;
-            return true;
+            if (this[animation] != null) return true;
+            Debug.LogError("Animation.Play: " + name + " has no clip called " + animation + ".");
+            return false;
         }
     }
 
@@ -66,8 +60,6 @@ namespace UnityEngine
             speed = 1f;
         }
 
-        // True for the state Play started last.
-        public bool enabled { get; set; }
         public float time { get; set; }
         public float speed { get; set; }
     }

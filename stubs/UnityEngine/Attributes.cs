@@ -19,10 +19,7 @@ namespace UnityEngine
     {
         public ContextMenu(string itemName)
         {
-            menuItem = itemName;
         }
-
-        public readonly string menuItem;
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -35,9 +32,9 @@ namespace UnityEngine
     {
         public RequireComponent(Type requiredComponent)
         {
-            m_Type0 = requiredComponent;
+            Required = requiredComponent;
         }
 
-        public Type m_Type0;
+        internal readonly Type Required;
     }
 }

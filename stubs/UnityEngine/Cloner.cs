@@ -17,7 +17,7 @@ namespace UnityEngine
 
         internal static Object Instantiate(Object original, Transform parent, Vector3? position, Quaternion? rotation)
         {
-            if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (!original) throw new ArgumentException("Instantiate: nothing to copy (null or destroyed).");
             GameObject go = original as GameObject;
             if (go == null && original is Component) go = ((Component)original).gameObject;
             if (go == null)

@@ -1,15 +1,11 @@
-// Stand-in for Unity's Coroutine and yield instructions (WaitForSeconds, WaitForEndOfFrame).
+// Stand-in for Unity's Coroutine and the WaitForSeconds yield instruction.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal readonly MonoBehaviour Owner;
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
@@ -66,16 +62,15 @@ namespace UnityEngine
                 }
                 Wait = y;
                 ResumeFrame = Time.frameCount + 1;
-                if (y is WaitForSeconds) ResumeTime = Time.time + ((WaitForSeconds)y).m_Seconds;
+                if (y is WaitForSeconds) ResumeTime = Time.time + ((WaitForSeconds)y).Seconds;
                 return;
             }
         }
 
-        // Whether the coroutine phase may resume it now (end of frame waits go on in their own phase).
-        internal bool Ready(bool endOfFrame)
+        // Whether the coroutine phase may resume it now.
+        internal bool Ready()
         {
-            if (Wait is WaitForEndOfFrame) return endOfFrame;
-            if (endOfFrame || Time.frameCount < ResumeFrame) return false;
+            if (Time.frameCount < ResumeFrame) return false;
             if (Wait is WaitForSeconds) return Time.time >= ResumeTime;
             if (Wait is Coroutine) return ((Coroutine)Wait).Done;
             if (Wait is AsyncOperation) return ((AsyncOperation)Wait).isDone;
@@ -83,17 +78,13 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
-        internal readonly float m_Seconds;
+        internal readonly float Seconds;
 
         public WaitForSeconds(float seconds)
         {
-            m_Seconds = seconds;
+            Seconds = seconds;
         }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
     }
 }

@@ -17,16 +17,15 @@ namespace UnityEngine
 
         private static void Write(object message, LogType type)
         {
-            Application.RaiseLog(message == null ? "Null" : message.ToString(), type == LogType.Error ? Environment.StackTrace : "", type);
+            Application.RaiseLog(message == null ? "null" : message.ToString(), type == LogType.Error ? Environment.StackTrace : "", type);
         }
     }
 
     public enum LogType
     {
-        Error = 0,
-        Assert = 1,
-        Warning = 2,
-        Log = 3,
-        Exception = 4
+        Error,
+        Warning,
+        Log,
+        Exception
     }
 }

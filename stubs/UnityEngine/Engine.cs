@@ -32,7 +32,7 @@ namespace UnityEngine
         }
 
         // One frame: a pending scene load, pending Starts, FixedUpdate, Update, coroutines and invokes,
-        // the tween update, LateUpdate, end-of-frame coroutines, pending destroys.
+        // the tween update, LateUpdate, pending destroys.
         public static void Frame()
         {
             SceneManager.ApplyPending();
@@ -46,12 +46,11 @@ namespace UnityEngine
                 SendToStarted("FixedUpdate");
             }
             SendToStarted("Update");
-            Scheduler.RunCoroutines(false);
+            Scheduler.RunCoroutines();
             Scheduler.RunInvokes();
             Action tween = TweenUpdate;
             if (tween != null) tween();
             SendToStarted("LateUpdate");
-            Scheduler.RunCoroutines(true);
             World.ProcessDestroys();
             Input.EndFrame();
         }

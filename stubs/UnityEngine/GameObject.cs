@@ -13,23 +13,16 @@ namespace UnityEngine
         internal bool m_DontDestroyOnLoad;
         internal bool m_IsAssetRoot;
 
-        public GameObject() : this("New Game Object")
+        public GameObject() : this("GameObject")
         {
         }
 
-        public GameObject(string name) : this(name, Type.EmptyTypes)
-        {
-        }
-
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name)
         {
             this.name = name;
             tag = "Untagged";
-            Type transformType = Array.Find(components, t => typeof(Transform).IsAssignableFrom(t)) ?? typeof(Transform);
-            Init(transformType);
+            Init(typeof(Transform));
             World.AddRoot(this);
-            foreach (Type t in components)
-                if (t != transformType) AddComponent(t);
         }
 
         // Clone constructor: no scene registration, the Cloner places it.
@@ -84,7 +77,7 @@ namespace UnityEngine
         public Component AddComponent(Type componentType)
         {
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
+                if (GetComponent(req.Required) == null) AddComponent(req.Required);
             Component c = (Component)Activator.CreateInstance(componentType, true);
             AttachComponent(c);
             Lifecycle.ComponentAdded(c);
@@ -141,17 +134,6 @@ namespace UnityEngine
             List<T> found = new List<T>();
             CollectInChildren(found, includeInactive, false);
             return found.ToArray();
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_Transform; t != null; t = t.parent)
-            {
-                if (!t.gameObject.ActiveInTree) continue;
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
         }
 
         private void Collect<T>(List<T> found)

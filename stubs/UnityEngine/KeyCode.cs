@@ -1,35 +1,28 @@
-// Stand-in for Unity's KeyCode: key identifiers with Unity's values.
+// Stand-in for Unity's KeyCode: the keys the game, the host and the tests name.
 namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
-        Escape = 27,
-        Space = 32,
-        Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52,
-        Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
-        LeftBracket = 91,
-        RightBracket = 93,
-        A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106, K = 107, L = 108, M = 109,
-        N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116, U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122,
-        Delete = 127,
-        KeypadMinus = 269,
-        KeypadPlus = 270,
-        UpArrow = 273,
-        DownArrow = 274,
-        RightArrow = 275,
-        LeftArrow = 276,
-        PageUp = 280,
-        PageDown = 281,
-        RightShift = 303,
-        LeftShift = 304,
-        RightControl = 305,
-        LeftControl = 306,
-        Mouse0 = 323,
-        Mouse1 = 324,
-        Mouse2 = 325
+        Backspace,
+        Return,
+        Escape,
+        Space,
+        Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        LeftBracket,
+        RightBracket,
+        A, B, C, D, E, F, H, I, K, L, M, N, O, Q, R, S, T, U, V, Z,
+        Delete,
+        KeypadMinus,
+        KeypadPlus,
+        UpArrow,
+        DownArrow,
+        RightArrow,
+        LeftArrow,
+        PageUp,
+        PageDown,
+        RightShift,
+        LeftShift,
+        RightControl,
+        LeftControl
     }
 }

@@ -177,7 +177,7 @@ namespace UnityEngine
             if (mb != null)
             {
                 Scheduler.StopCoroutines(mb);
-                Scheduler.CancelInvokes(mb, null);
+                Scheduler.CancelInvokes(mb);
                 World.Behaviours.Remove(mb);
             }
         }

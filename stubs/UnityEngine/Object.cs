@@ -9,7 +9,7 @@ namespace UnityEngine
     {
         private static int s_NextId = 1;
 
-        private int m_InstanceID = s_NextId++;
+        private int m_Id = s_NextId++;
         private string m_Name = "";
         internal bool m_Destroyed;
 
@@ -24,11 +24,6 @@ namespace UnityEngine
             get { return !m_Destroyed; }
         }
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().FullName + ")";
-        }
-
         public override bool Equals(object other)
         {
             Object o = other as Object;
@@ -38,7 +33,7 @@ namespace UnityEngine
 
         public override int GetHashCode()
         {
-            return m_InstanceID;
+            return m_Id;
         }
 
         public static bool operator ==(Object x, Object y)
@@ -63,7 +58,7 @@ namespace UnityEngine
         internal virtual Object CloneAsset()
         {
             Object copy = (Object)MemberwiseClone();
-            copy.m_InstanceID = s_NextId++;
+            copy.m_Id = s_NextId++;
             return copy;
         }
 
@@ -74,21 +69,6 @@ namespace UnityEngine
             return Cloner.Instantiate(original, null, null, null);
         }
 
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Instantiate(original, null, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, position, rotation);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Instantiate(original, null, null, null);
@@ -97,11 +77,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             return (T)Cloner.Instantiate(original, parent, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Cloner.Instantiate(original, null, position, rotation);
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object

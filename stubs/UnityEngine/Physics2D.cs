@@ -1,13 +1,11 @@
-// Stand-in for Unity's colliders and Physics2D: 2D colliders have a world-space shape, and OverlapPoint tests
-// a point against the active, enabled ones on the masked layers. The 3D BoxCollider keeps `enabled` only.
+// Stand-in for Unity's colliders and Physics2D: 2D colliders have a world-space shape (the game never sizes
+// one, so a box is one unit square and a circle one unit across, around the object's origin, in its own
+// space), and OverlapPoint tests a point against the active, enabled ones on the masked layers. The 3D
+// BoxCollider keeps `enabled` only.
 namespace UnityEngine
 {
     public class Collider2D : Behaviour
     {
-        [SerializeField] private Vector2 m_Offset;
-
-        public Vector2 offset { get { return m_Offset; } set { m_Offset = value; } }
-
         internal virtual bool OverlapPoint(Vector2 point)
         {
             return false;
@@ -16,32 +14,22 @@ namespace UnityEngine
 
     public sealed class BoxCollider2D : Collider2D
     {
-        [SerializeField] private Vector2 m_Size = Vector2.one;
-
-        public Vector2 size { get { return m_Size; } set { m_Size = value; } }
-
         // The point in the box's own space is inside the box (so rotation and scale count).
         internal override bool OverlapPoint(Vector2 point)
         {
             Vector3 local = transform.InverseTransformPoint(new Vector3(point.x, point.y, transform.position.z));
-            Vector2 d = (Vector2)local - offset;
-            return Mathf.Abs(d.x) <= m_Size.x / 2f && Mathf.Abs(d.y) <= m_Size.y / 2f;
+            return Mathf.Abs(local.x) <= 0.5f && Mathf.Abs(local.y) <= 0.5f;
         }
     }
 
     public sealed class CircleCollider2D : Collider2D
     {
-        [SerializeField] private float m_Radius = 0.5f;
-
-        public float radius { get { return m_Radius; } set { m_Radius = value; } }
-
-        // Unity scales the radius by the larger of the X and Y scales.
+        // The radius scales with the larger of the X and Y scales.
         internal override bool OverlapPoint(Vector2 point)
         {
             Vector3 scale = transform.lossyScale;
-            float r = m_Radius * Mathf.Max(Mathf.Abs(scale.x), Mathf.Abs(scale.y));
-            Vector2 centre = transform.TransformPoint(offset);
-            return Vector2.Distance(centre, point) <= r;
+            float r = 0.5f * Mathf.Max(Mathf.Abs(scale.x), Mathf.Abs(scale.y));
+            return Vector2.Distance(transform.position, point) <= r;
         }
     }
 

@@ -22,17 +22,17 @@ namespace UnityEngine
             return (T)Load(path, typeof(T));
         }
 
-        private static Object Load(string path, Type systemTypeInstance)
+        private static Object Load(string path, Type type)
         {
             Object registered;
             if (Prefabs.TryGetValue(path, out registered) && registered)
             {
-                if (systemTypeInstance.IsInstanceOfType(registered)) return registered;
+                if (type.IsInstanceOfType(registered)) return registered;
                 GameObject go = registered as GameObject;
-                if (go != null && typeof(Component).IsAssignableFrom(systemTypeInstance)) return go.GetComponent(systemTypeInstance);
+                if (go != null && typeof(Component).IsAssignableFrom(type)) return go.GetComponent(type);
                 return null;
             }
-            if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
+            if (!type.IsAssignableFrom(typeof(TextAsset))) return null;
             foreach (string ext in s_Extensions)
             {
                 string file = Application.dataPath + "/Resources/" + path + ext;
@@ -65,13 +65,6 @@ namespace UnityEngine
                 int start = m_Bytes.Length >= 3 && m_Bytes[0] == 0xEF && m_Bytes[1] == 0xBB && m_Bytes[2] == 0xBF ? 3 : 0;
                 return Encoding.UTF8.GetString(m_Bytes, start, m_Bytes.Length - start);
             }
-        }
-
-        public byte[] bytes { get { return m_Bytes; } }
-
-        public override string ToString()
-        {
-            return text;
         }
     }
 }

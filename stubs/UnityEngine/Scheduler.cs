@@ -44,10 +44,10 @@ namespace UnityEngine
         }
 
         // One pass of the frame: coroutines whose wait is over go on, then due invokes run.
-        internal static void RunCoroutines(bool endOfFrame)
+        internal static void RunCoroutines()
         {
             foreach (Coroutine co in s_Coroutines.ToArray())
-                if (!co.Done && co.Ready(endOfFrame)) co.Advance();
+                if (!co.Done && co.Ready()) co.Advance();
             s_Coroutines.RemoveAll(c => c.Done);
         }
 
@@ -56,17 +56,10 @@ namespace UnityEngine
             s_Invokes.Add(new PendingInvoke { Owner = owner, Method = method, Due = Time.time + delay, Rate = rate });
         }
 
-        internal static void CancelInvokes(MonoBehaviour owner, string method)
+        internal static void CancelInvokes(MonoBehaviour owner)
         {
             foreach (PendingInvoke i in s_Invokes)
-                if (i.Owner == (object)owner && (method == null || i.Method == method)) i.Cancelled = true;
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            foreach (PendingInvoke i in s_Invokes)
-                if (!i.Cancelled && i.Owner == (object)owner && (method == null || i.Method == method)) return true;
-            return false;
+                if (i.Owner == (object)owner) i.Cancelled = true;
         }
 
         internal static void RunInvokes()
@@ -78,7 +71,7 @@ namespace UnityEngine
                 else i.Cancelled = true;
                 MethodInfo m = Messages.Find(i.Owner.GetType(), i.Method);
                 if (m == null || m.GetParameters().Length != 0)
-                    Debug.LogError("Trying to Invoke method: " + i.Owner.GetType().Name + "." + i.Method + " couldn't be called.");
+                    Debug.LogError("Invoke: " + i.Owner.GetType().Name + " has no method " + i.Method + " without parameters.");
                 else
                     Messages.Call(i.Owner, m, null);
             }

@@ -91,7 +91,7 @@ namespace UnityEngine
             GameObject go = obj as GameObject;
             Component c = obj as Component;
             if (go != null) Lifecycle.DestroyGameObject(go);
-            else if (c is Transform) Debug.LogError("Destroying the transform component is not permitted.");
+            else if (c is Transform) Debug.LogError("Destroy: a Transform goes only with its GameObject.");
             else if (c != null) Lifecycle.DestroyComponent(c);
             else obj.m_Destroyed = true;
         }

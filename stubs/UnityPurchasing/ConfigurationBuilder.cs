@@ -27,7 +27,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            Definitions.Add(new ProductDefinition(id, type));
+            Definitions.Add(new ProductDefinition(id));
             return this;
         }
     }

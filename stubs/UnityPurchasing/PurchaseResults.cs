@@ -14,8 +14,7 @@ namespace UnityEngine.Purchasing
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public enum PurchaseFailureReason
@@ -27,6 +26,5 @@ namespace UnityEngine.Purchasing
     // Never raised here: initialising always succeeds.
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable
     }
 }

@@ -78,8 +78,8 @@ namespace UnityEngine.Purchasing
                 m_Listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
                 return;
             }
-            // Shaped like a Google Play order id, as the game's analytics expects.
-            product.transactionID = "GPA.0000-0000-0000-" + (++m_LastTransaction).ToString("D5");
+            // The game sends only order ids that start with "GPA" to analytics.
+            product.transactionID = "GPA-" + ++m_LastTransaction;
             m_Listener.ProcessPurchase(new PurchaseEventArgs(product));
         }
     }

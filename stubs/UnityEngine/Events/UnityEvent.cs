@@ -1,6 +1,6 @@
-// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent (runtime listeners only).
+// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent. Nothing here clicks a Unity UI
+// button, so an event keeps no listeners.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
@@ -10,22 +10,12 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent
     {
-        [NonSerialized] private List<UnityAction> m_Listeners = new List<UnityAction>();
-
         public void AddListener(UnityAction call)
         {
-            m_Listeners.Add(call);
         }
 
         public void RemoveAllListeners()
         {
-            m_Listeners.Clear();
-        }
-
-        public void Invoke()
-        {
-            foreach (UnityAction call in m_Listeners.ToArray())
-                call();
         }
     }
 }

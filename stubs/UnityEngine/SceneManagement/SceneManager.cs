@@ -22,8 +22,7 @@ namespace UnityEngine.SceneManagement
 
     public enum LoadSceneMode
     {
-        Single = 0,
-        Additive = 1
+        Single
     }
 
     public static class SceneManager
@@ -49,7 +48,7 @@ namespace UnityEngine.SceneManagement
         {
             if (!Builders.ContainsKey(sceneName))
             {
-                Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings.");
+                Debug.LogError("LoadScene: the host has no scene called " + sceneName + ".");
                 return null;
             }
             s_Pending = sceneName;
@@ -62,10 +61,10 @@ namespace UnityEngine.SceneManagement
             get { return s_Pending != null; }
         }
 
-        // At the start of a frame: the pending load, unless its operation holds activation back.
+        // At the start of a frame: the pending load.
         internal static void ApplyPending()
         {
-            if (s_Pending == null || !s_PendingOperation.allowSceneActivation) return;
+            if (s_Pending == null) return;
             string name = s_Pending;
             AsyncOperation op = s_PendingOperation;
             s_Pending = null;
