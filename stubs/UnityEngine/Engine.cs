@@ -125,21 +125,6 @@ namespace UnityEngine
             Input.s_Pressed.Add(key);
         }
 
-        public static void SetKey(KeyCode key, bool held)
-        {
-            if (Input.s_Held.Contains(key) == held) return;
-            if (held)
-            {
-                Input.s_Held.Add(key);
-                Input.s_Down.Add(key);
-            }
-            else
-            {
-                Input.s_Held.Remove(key);
-                Input.s_Up.Add(key);
-            }
-        }
-
         public static void SetScroll(float delta)
         {
             Input.s_Scroll = delta;

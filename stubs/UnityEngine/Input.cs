@@ -9,7 +9,6 @@ namespace UnityEngine
         internal static Vector3 s_MousePosition;
         internal static readonly bool[] s_Mouse = new bool[3];
         internal static readonly bool[] s_MouseDown = new bool[3];
-        internal static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
         internal static readonly HashSet<KeyCode> s_Pressed = new HashSet<KeyCode>(); // held for the next frame only
@@ -20,7 +19,7 @@ namespace UnityEngine
         public static bool GetMouseButton(int button) { return s_Mouse[button]; }
         public static bool GetMouseButtonDown(int button) { return s_MouseDown[button]; }
 
-        public static bool GetKey(KeyCode key) { return s_Held.Contains(key) || s_Pressed.Contains(key); }
+        public static bool GetKey(KeyCode key) { return s_Pressed.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_Down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return s_Up.Contains(key); }
 
@@ -46,7 +45,6 @@ namespace UnityEngine
             EndFrame();
             s_Up.Clear();
             for (int i = 0; i < s_Mouse.Length; i++) s_Mouse[i] = false;
-            s_Held.Clear();
             s_MousePosition = Vector3.zero;
         }
     }
