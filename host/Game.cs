@@ -76,9 +76,28 @@ namespace Host
 
         static KeyCode Key(string name) { return (KeyCode)Enum.Parse(typeof(KeyCode), name, true); }
 
+        /// <summary>
+        /// GameObject.Find, where a part "NAME[N]" after the first is the Nth (from 1) active child so named,
+        /// for same-named siblings such as the toolbar's tiles.
+        /// </summary>
+        static GameObject Find(string path)
+        {
+            var at = path.IndexOf('[');
+            if (at < 0) return GameObject.Find(path);
+            var parent = GameObject.Find(path.Substring(0, path.LastIndexOf('/', at)));
+            var t = parent == null ? null : parent.transform;
+            foreach (var part in path.Substring(path.LastIndexOf('/', at) + 1).Split('/'))
+            {
+                var name = part.Split('[')[0];
+                var n = part.Contains('[') ? int.Parse(part.Split('[')[1].TrimEnd(']')) : 1;
+                t = t == null ? null : t.Cast<Transform>().Where(c => c.gameObject.activeSelf && c.name == name).Skip(n - 1).FirstOrDefault();
+            }
+            return t == null ? null : t.gameObject;
+        }
+
         static tk2dUIItem Item(string path)
         {
-            var go = GameObject.Find(path);
+            var go = Find(path);
             if (go == null) throw new ArgumentException("no active object " + path);
             var item = go.GetComponent<tk2dUIItem>();
             if (item == null) throw new ArgumentException(path + " has no tk2dUIItem");
@@ -93,7 +112,7 @@ namespace Host
                 foreach (var root in Engine.Roots.Where(r => r.activeSelf)) Dump(root.transform, 0, sb);
             else
             {
-                var go = GameObject.Find(path);
+                var go = Find(path);
                 if (go == null) sb.AppendLine("no active object " + path);
                 else Dump(go.transform, 0, sb);
             }

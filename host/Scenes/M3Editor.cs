@@ -85,6 +85,14 @@ namespace Host
             c.textInput = EditorItem<tk2dUITextInput>(dialog, "TextInput");
             c.PuzzleDialog = dialog.gameObject;
             dialog.gameObject.SetActive(false);
+
+            // The play-test's win as the game's: the piggy bank with the board view's left panel it hides,
+            // the hints counter and the emitter it pays into.
+            var board = View<Assets.Scripts.View.M3BoardViewHandler>(ui, "M3BoardView");
+            board.BottomPanelLeft = Path(board.transform, "BottomPanelLeft");
+            launcher.GetComponentInChildren<M3Core>(true).PiggyBankController = PiggyBank(ui);
+            BoardResources(ui);
+            ResourceEmitterHolder();
             ui.gameObject.AddComponent<EasyBinding>();
             launcher.uiController = c;
             launcher.gameObject.SetActive(true);
@@ -123,9 +131,12 @@ namespace Host
             sound.Source = sound.gameObject.AddComponent<AudioSource>();
             var core = EditorItem<M3Core>(m3, "M3_CORE");
             core.puzzleName = level;
-            core.allowChecks = core.allowMatch3 = true;
+            core.allowChecks = core.allowMatch3 = core.loadColors = true;
             core.simulationDurationPerCell = 0.187f;
-            return m3.gameObject.AddComponent<M3Launcher>();
+            var launcher = m3.gameObject.AddComponent<M3Launcher>();
+            launcher.TestHero = "Hero3";
+            launcher.TestLevel = 12;
+            return launcher;
         }
 
         /// <summary>The designers' level list: the saved levels of the loaded level's prefix, 20 a page.</summary>

@@ -22,7 +22,6 @@ namespace Host
         {
             var launcher = EditorBoard("line-1");
             Engine.RegisterPrefab("M3LineMechanics/LineMechanicNode", LineNode().gameObject);
-            launcher.GetComponentInChildren<M3Core>(true).loadColors = true;
             var editor = EditorUI(launcher);
             var ui = editor.transform.parent;
             var control = new GameObject("LineControl").AddComponent<MeldeFen.Match3.Code.Control.LineControl>();
@@ -38,6 +37,17 @@ namespace Host
             enemy.AddComponent<tk2dUIItem>();
             enemy.AddComponent<tk2dOnClickBinding>().Path = "OnClick";
             EditorList(editor.transform, "M3LineView.Heroes", "Value");
+
+            // The Points amount's dialog: its text input and buttons under "Body", hidden until it opens.
+            var dialog = Path(ui, "SimpleDialog").gameObject;
+            dialog.SetActive(false);
+            var simple = dialog.AddComponent<Mock.SimpleDialog>();
+            var body = Path(dialog.transform, "Body");
+            simple.TextInput = EditorItem<tk2dUITextInput>(body, "TextInput");
+            simple.Button = EditorItem<tk2dUIItem>(body, "Button");
+            simple.ButtonClose = EditorItem<tk2dUIItem>(body, "ButtonClose");
+            body.gameObject.SetActive(false);
+            dialog.SetActive(true);
         }
 
         /// <summary>The line-mode node: line bombs, converter, plasma, selection, goal icons, a hero a colour and the four enemy kinds.</summary>

@@ -78,14 +78,7 @@ namespace Host
             Bind<tk2dTextBinding>(pickaxe, "M3BoardView.PickaxeCount");
             board.Pickaxe = Prefab("Pickaxe").AddComponent<Assets.Scripts.View.Pickaxe.PickaxeController>();
             Pickaxe(ui, board.Pickaxe.transform);
-            var piggy = Sprite("PiggyBank", "PiggyBank", b).AddComponent<PiggyBankController>();
-            piggy.Text = new GameObject("Text").AddComponent<tk2dTextMesh>();
-            piggy.Text.transform.SetParent(piggy.transform, false);
-            piggy.HintIcon = Sprite("HintIcon", "IconMagnifyingGlass", piggy.transform).transform;
-            piggy.Drop = Clip("Drop");
-            piggy.ProgressBar = piggy.gameObject.AddComponent<tk2dUIProgressBar>();
-            piggy.gameObject.SetActive(false);
-            board.PiggyBank = piggy;
+            board.PiggyBank = PiggyBank(b);
 
             // The start screen: level name, goals, boosters, lives, shop and daily boxes.
             var start = View<M3StartViewHandler>(ui, "M3StartView");
@@ -330,6 +323,8 @@ namespace Host
                     field.SetValue(node, Prefab("Text").AddComponent<tk2dTextMesh>().transform);
                 else if (field.FieldType == typeof(Transform))
                     field.SetValue(node, SpritePrefab(field.Name, field.Name).transform);
+                else if (field.FieldType == typeof(GameObject))
+                    field.SetValue(node, SpritePrefab(field.Name, field.Name).gameObject);
                 else if (field.FieldType == typeof(Transform[]))
                     field.SetValue(node, Enumerable.Range(0, 4).Select(i => SpritePrefab(field.Name + i, field.Name + i).transform).ToArray());
                 else if (typeof(AbstractToken).IsAssignableFrom(field.FieldType))
@@ -339,7 +334,7 @@ namespace Host
                     if (TokenNames.ContainsKey(name)) name = TokenNames[name];
                     var tokenType = typeof(M3Core).Assembly.GetTypes().FirstOrDefault(t => t.Name == name);
                     if (tokenType == null) continue;
-                    var token = (AbstractToken) SpritePrefab(field.Name, field.Name).gameObject.AddComponent(tokenType);
+                    var token = (AbstractToken) SpritePrefab(tokenType.Name, field.Name).gameObject.AddComponent(tokenType);
                     token.sprite = token.GetComponent<tk2dSprite>();
                     field.SetValue(node, token);
                     FillParts(token);

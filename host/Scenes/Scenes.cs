@@ -178,6 +178,19 @@ namespace Host
             }
         }
 
+        /// <summary>The piggy bank that the unused moves and the bombs popped after the goal fill at a win, hidden until then.</summary>
+        internal static MeldeFen.Match3.Code.PiggyBankController PiggyBank(Transform parent)
+        {
+            var piggy = Sprite("PiggyBank", "PiggyBank", parent).AddComponent<MeldeFen.Match3.Code.PiggyBankController>();
+            piggy.Text = new GameObject("Text").AddComponent<tk2dTextMesh>();
+            piggy.Text.transform.SetParent(piggy.transform, false);
+            piggy.HintIcon = Sprite("HintIcon", "IconMagnifyingGlass", piggy.transform).transform;
+            piggy.Drop = Clip("Drop");
+            piggy.ProgressBar = piggy.gameObject.AddComponent<tk2dUIProgressBar>();
+            piggy.gameObject.SetActive(false);
+            return piggy;
+        }
+
         /// <summary>The flying coins, hints and lives of a reward, kept across scenes by their holder.</summary>
         internal static void ResourceEmitterHolder()
         {

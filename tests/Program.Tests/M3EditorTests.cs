@@ -38,6 +38,12 @@ namespace Program.Tests
             return Engine.Roots.SelectMany(r => r.GetComponentsInChildren<tk2dTextMesh>(true)).Any(t => t.text == text);
         }
 
+        /// <summary>The board's token colours, column by column.</summary>
+        static MeldeFen.Match3.Token.TokenColor[] Colours()
+        {
+            return Core.tokens.OrderBy(t => t.Key.X).ThenBy(t => t.Key.Y).Select(t => t.Value.Color).ToArray();
+        }
+
         [Fact]
         public void TheStartJoinsTheBoardToTheEditorAndLevelsLoadSaveAndOpenByOnePath()
         {
@@ -53,11 +59,13 @@ namespace Program.Tests
             const string list = "LevelsView/ScrollArea/Content/Page(Clone)/Levels/";
             Run(game, "click UI/M3UIView/Levels");
             Assert.Equal("", Text(list + "0/Text"));
+            var colours = Colours();
             Run(game, "click UI/M3UIView/Levels", "click UI/M3UIView/Items/3/OnPlus", "click UI/M3UIView/IsSaveVisible/Save", "key N");
             Assert.Null(GameObject.Find("UI/M3UIView/IsSaveVisible"));
             Assert.Equal("Ходы: 0/12", Text("M3UIView/Steps"));
             Run(game, "key B");
             Assert.Equal("Ходы: 0/11", Text("M3UIView/Steps"));
+            Assert.Equal(colours, Colours());
 
             Run(game, "key LeftShift N");
             Assert.Equal("puzzle-2", Text("M3UIView/Level"));
@@ -98,19 +106,19 @@ namespace Program.Tests
             Assert.NotEqual(mask, cell.BorderMask);
             Assert.NotNull(GameObject.Find("UI/M3UIView/IsSaveVisible"));
 
-            Run(game, "key LeftArrow", "key Alpha1", "click M3_HOLDER/M3/CHOOSE_TOKEN_VIEW/Items/2/OnClick");
+            Run(game, "key LeftArrow", "key Alpha1", "key Alpha1", "key Alpha1");
             Assert.IsType<MeldeFen.Match3.Code.Mechanic.Token.StoneToken>(Core.tokens[new RectPoint(2, 2)]);
+            Run(game, "click M3_HOLDER/M3/CHOOSE_TOKEN_VIEW/Items/3/OnClick");
+            Assert.IsType<NutToken>(Core.tokens[new RectPoint(2, 2)]);
             Assert.Null(GameObject.Find("M3_HOLDER/M3/CHOOSE_TOKEN_VIEW"));
 
             var tiles = GameObject.Find("UI/M3UIView/Toolbar").transform;
-            tiles.GetChild(4).GetComponent<tk2dUIItem>().SimulateClick();
-            Run(game, "mouse 425 960", "button 1");
+            Run(game, "click UI/M3UIView/Toolbar/Tile(Clone)[5]", "mouse 425 960", "button 1");
             Assert.IsType<ConeToken>(Core.tokens[new RectPoint(1, 2)]);
             Assert.Equal("ConeToken", Text("M3UIView/Mechanics/0/Title"));
             Run(game, "click UI/M3UIView/Mechanics/0/Items/0/OnMore");
             Assert.Equal(1, Core.Mechanics["ConeToken"].Values["tFreq"]);
-            tiles.GetChild(tiles.childCount - 9).GetComponent<tk2dUIItem>().SimulateClick();
-            Run(game, "mouse 540 845", "button 1");
+            Run(game, "click UI/M3UIView/Toolbar/Tile(Clone)[" + (tiles.childCount - 8) + "]", "mouse 540 845", "button 1");
             Assert.True(Core.Cells[new RectPoint(2, 1)]["TileCell"] > 0);
 
             Run(game, "key LeftShift H", "key LeftShift V", "click UI/M3UIView/Items/0/OnPlus", "click UI/M3UIView/Items/2/OnMinus");
@@ -120,18 +128,28 @@ namespace Program.Tests
             Assert.Equal("Время: 00:10", Text("M3UIView/Time"));
             Run(game, "click UI/M3UIView/Targets/0/OnClick", "click UI/M3UIView/More");
             Assert.Equal("0/7", Text("M3UIView/Targets/0/Value"));
+            Run(game, "mouse 540 960", "button 2", "key L", "click UI/M3UIView/Targets/1/OnClick");
+            Assert.Equal("0/1", Text("M3UIView/Targets/1/Value"));
+
+            string hero = null;
+            Application.logMessageReceived += (text, stack, type) => hero = text.StartsWith("Hero") ? text : hero;
+            Run(game, "key Z");
+            Assert.StartsWith("Hero3: lvl12", hero);
         }
 
         [Fact]
         public void TryingALevelAutoplaysDetonatesWinsAndRunsOutOfMoves()
         {
             var game = Start();
+            Run(game, "mouse 540 960", "button 2", "key Alpha1", "click M3_HOLDER/M3/CHOOSE_TOKEN_VIEW/Items/17/OnClick");
+            Assert.IsType<MeldeFen.Match3.Token.BombMatch5>(Core.tokens[new RectPoint(2, 2)]);
             for (int i = 0; i < 10 && GameObject.Find("UI/M3UIView/Next") == null; i++)
             {
                 Run(game, "key T");
                 Engine.Frames(120);
             }
             Assert.True(Floated("Victory!"));
+            Assert.NotNull(GameObject.Find("UI/PiggyBank"));
             Run(game, "click UI/M3UIView/Next");
             Assert.Equal("puzzle-2", Text("M3UIView/Level"));
             Assert.Null(GameObject.Find("UI/M3UIView/Next"));

@@ -68,6 +68,12 @@ namespace Program.Tests
             game.Run("click UI/M3UIView/ClearEnemies", TextWriter.Null);
             Assert.Equal("1500", Health());
             Assert.Equal("1500", Text("UI/M3UIView/Enemies/1/Value"));
+
+            game.Run("click UI/M3UIView/Mechanics/0/Items/0/OnMore", TextWriter.Null);
+            GameObject.Find("UI/SimpleDialog/Body/TextInput").GetComponent<tk2dUITextInput>().Text = "250";
+            game.Run("click UI/SimpleDialog/Body/Button", TextWriter.Null);
+            Assert.Null(GameObject.Find("UI/SimpleDialog/Body"));
+            Assert.EndsWith("/250", Text("UI/M3UIView/Targets/1/Value"));
         }
 
         [Fact]

@@ -848,9 +848,9 @@ namespace MeldeFen.Match3.Code.Control
         public void ClearBombsOnWin()
         {
             // Free bombs still on the board are detonated first. Only a board with none left is
-            // marked cleared and paid out, or, with no piggy bank (the editor), shown as won.
+            // marked cleared and paid out.
             int normalBombCount = _m3Core.tokens.Values.Count(t => t.IsBomb && t.IsFree);
-            if (_m3Core.PiggyBankController != null) _m3Core.PiggyBankController.Show();
+            _m3Core.PiggyBankController.Show();
             if (normalBombCount > 0)
             {
                 TryFinalDetonate();
@@ -860,7 +860,7 @@ namespace MeldeFen.Match3.Code.Control
                 _m3Core.PuzzleValues.AllBombsCleared = true;
                 // Unused steps go to the piggy bank. For example, maxSteps 30 and currentStep 22
                 // add 8.
-                if (_m3Core.PiggyBankController == null) _m3Core.UIController.OnWin(); else _m3Core.PiggyBankController.Increment(_m3Core.UIController.GetStepsTarget().position + Vector3.back, _m3Core.maxSteps - _m3Core.currentStep, _m3Core.PiggyBankController.FinalizePiggy);
+                _m3Core.PiggyBankController.Increment(_m3Core.UIController.GetStepsTarget().position + Vector3.back, _m3Core.maxSteps - _m3Core.currentStep, _m3Core.PiggyBankController.FinalizePiggy);
             }
         }
 
