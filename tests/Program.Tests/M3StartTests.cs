@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Assets.TK2DEasyBinding.Bindings;
 using MeldeFen.Match3.Code;
 using State;
 using UnityEngine;
@@ -37,6 +38,27 @@ namespace Program.Tests
             Assert.Equal(25, M3Core.Instance.tokens.Count);
             Assert.Equal(2, M3Core.Instance.tokens.Values.Count(t => t is MeldeFen.Match3.Token.BombMatch5));
             Assert.Equal("10", Text("UI/M3BoardView/TopPanel/IsUIVisible/Steps"));
+        }
+
+        [Fact]
+        public void CentredBoostersStayCentredEachTimeTheStartScreenOpensAndSayWhereTheyStand()
+        {
+            var game = TestGame.Start("M3Scene");
+            game.Run("wait", TextWriter.Null);
+            // A centred list on a centre placed off the origin, as a scene may have them.
+            GameObject.Find("UI/M3StartView/Center").transform.localPosition = new Vector3(0, 100, 0);
+            var boosters = GameObject.Find("UI/M3StartView/Center/Boosters").GetComponent<tk2dItemsBinding>();
+            boosters.IsCentered = true;
+            for (int i = 0; i < 2; i++)
+            {
+                // A booster's purchase closed again reopens the start screen.
+                Click(game, "UI/M3StartView/Center/Boosters/0/OnClick");
+                Click(game, "UI/M3BoosterPurchaseView/Back");
+                // Three rows one apart centre on the list's place.
+                Assert.Equal(101f, boosters.transform.position.y, 3);
+            }
+            var last = boosters.ItemBindings[2];
+            Assert.Equal(last.GameObject.transform.position, boosters.GetItemGlobalPosition(last.Item));
         }
 
         [Fact]

@@ -27,9 +27,19 @@ namespace Assets.TK2DEasyBinding.Bindings
             get { return itemBindings; }
         }
 
+        private Vector3? initialPosition;
+
+        /// <summary>
+        /// The list's local position before its first alignment: each alignment shifts it from there,
+        /// not from where the last one left it.
+        /// </summary>
         public Vector3 InitialPosition
         {
-            get { return transform.position; }
+            get
+            {
+                if (initialPosition == null) initialPosition = transform.localPosition;
+                return initialPosition.Value;
+            }
         }
 
         public float Side { get { return CalcSide(ItemBindings.Count); } }
@@ -212,7 +222,7 @@ namespace Assets.TK2DEasyBinding.Bindings
 
         private void SetStaticTransformPosition(Transform tr, Vector3 position)
         {
-            tr.position = position;
+            tr.localPosition = position;
         }
 
         bool NeedsAlignment
@@ -256,12 +266,13 @@ namespace Assets.TK2DEasyBinding.Bindings
         public Vector3 GetVirtualItemGlobalPosition(int index, int numberOfItems)
         {
             var total = numberOfItems - 1;
-            return PositionAlignment(InitialPosition, total, CalcSide(numberOfItems)) + GetItemPosition(index, CalcSide(numberOfItems));
+            var position = PositionAlignment(InitialPosition, total, CalcSide(numberOfItems)) + GetItemPosition(index, CalcSide(numberOfItems));
+            return transform.parent == null ? position : transform.parent.TransformPoint(position);
         }
 
         public Vector3 GetItemGlobalPosition(object item)
         {
-            return transform.localPosition + GetItemLocalPosition(item);
+            return transform.TransformPoint(GetItemLocalPosition(item));
         }
 
         public GameObject GetItemObject(object item)
@@ -382,7 +393,8 @@ namespace Assets.TK2DEasyBinding.Bindings
                 return new Vector3(initPos.x - side * count / 2, initPos.y, initPos.z);
             }
 
-            return new Vector3(initPos.x, initPos.y - side * count / 2, initPos.z);
+            // A column grows downward, so it moves up instead.
+            return new Vector3(initPos.x, initPos.y + side * count / 2, initPos.z);
         }
 
         //Re-Position
