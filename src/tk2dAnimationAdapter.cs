@@ -19,6 +19,8 @@ public class tk2dAnimationAdapter : MonoBehaviour
 
         if (sprite != null) color = sprite.color;
         if (textMesh != null) color = textMesh.color;
+        if (sprite != null) scale = sprite.scale;
+        if (textMesh != null) scale = textMesh.scale;
     }
 
     void Update()

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using Assets.Scripts.View;
+using Assets.TK2DEasyBinding.Bindings;
+using Assets.TK2DEasyBinding.Core;
 using Firebase.Invites;
 using MeldeFen.TK2DEasyBinding.MonoView;
 using State;
@@ -72,6 +75,52 @@ namespace Program.Tests
             Assert.False(StateHolder.Instance.Save.isMusicOff);
             Assert.False(music.mute);
             Assert.Null(GameObject.Find("UI/TitleView/MusicButton/IsMusicOff"));
+        }
+
+        [Fact]
+        public void AOnceButtonFiresOnceAndItsHandlerMayArmTheNextClick()
+        {
+            var game = TestGame.Start();
+            // A once-click button on the title, as a scene may bind one.
+            EasyBinding.Instance.AddRoot(Host.Scenes.Bind<tk2dOnClickOnceBinding>(GameObject.Find("UI/TitleView").transform, "TitleVM.OpenSettings").gameObject);
+            var clicks = "";
+            EasyBinding.Instance.SetOnClickOnce(() => TitleVM.OpenSettings, () =>
+            {
+                clicks += "1";
+                EasyBinding.Instance.SetOnClickOnce(() => TitleVM.OpenSettings, () => clicks += "2");
+            });
+            for (int i = 0; i < 3; i++) Click(game, "UI/TitleView/OpenSettings");
+            Assert.Equal("12", clicks);
+        }
+
+        /// <summary>A view's key over a bool, as a view class may declare one.</summary>
+        static class BoolKeys { public static class TitleVM { public static bool IsEnglish; } }
+
+        [Fact]
+        public void AKeyOverABoolFindsItsBindingAndReadsItBack()
+        {
+            TestGame.Start();
+            Assert.True(EasyBinding.Instance.HasBinding(() => BoolKeys.TitleVM.IsEnglish));
+            Assert.True(EasyBinding.Instance.Value<bool>(() => BoolKeys.TitleVM.IsEnglish));
+        }
+
+        [Fact]
+        public void AFixedWidthTextAndAnAnimatedSpriteKeepTheirOwnScale()
+        {
+            var game = TestGame.Start();
+            var title = GameObject.Find("UI/TitleView").transform;
+            var progress = Host.Scenes.Bind<tk2dTextFixedWidthBinding>(title, "TitleVM.M3Progress");
+            progress.fixedWidthText = "Completed";
+            EasyBinding.Instance.AddRoot(progress.gameObject);
+            // "Completed: 0%" is 13 wide, so it shrinks to 9/13 however often the title opens.
+            for (int i = 0; i < 2; i++) Views.Get<TitleViewHandler>().Open();
+            Assert.Equal(9f / 13f, progress.GetComponent<tk2dTextMesh>().scale.x, 3);
+
+            var flag = GameObject.Find("UI/TitleView/IsEnglish").GetComponent<tk2dSprite>();
+            flag.scale = new Vector3(2, 2, 1);
+            flag.gameObject.AddComponent<tk2dAnimationAdapter>();
+            game.Run("frames 2", TextWriter.Null);
+            Assert.Equal(new Vector3(2, 2, 1), flag.scale);
         }
 
         [Fact]

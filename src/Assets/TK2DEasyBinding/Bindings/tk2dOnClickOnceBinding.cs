@@ -4,7 +4,7 @@ namespace Assets.TK2DEasyBinding.Bindings
     using System.Collections.Generic;
 
     /// <summary>
-    /// The handler fires on the next click only. Run clears the list afterwards, so later clicks do
+    /// The handler fires on the next click only. Run clears the list as it fires, so later clicks do
     /// nothing until Set is called again.
     /// </summary>
     public class tk2dOnClickOnceBinding : tk2dBinding
@@ -38,11 +38,14 @@ namespace Assets.TK2DEasyBinding.Bindings
 
         private void Run()
         {
-            foreach (var action in delegates)
+            // Runs a copy and clears first, so a handler may call Set during the click to arm the
+            // next one.
+            var temp = new List<Action>(delegates);
+            delegates.Clear();
+            foreach (var action in temp)
             {
                 action();
             }
-            delegates.Clear();
         }
     }
 }

@@ -131,8 +131,11 @@ namespace Assets.TK2DEasyBinding.Core
 
 		string GetPath<T>(Expression<Func<T>> propertyExpression) {
 			var memberExpression = propertyExpression.Body as MemberExpression;
+			// A value-type member read through an object lambda comes wrapped in a conversion.
+			if (propertyExpression.Body.NodeType == ExpressionType.Convert)
+				memberExpression = ((UnaryExpression)propertyExpression.Body).Operand as MemberExpression;
 
-			// Only plain member access yields a path; any other expression gives null.
+			// Only member access, boxed or not, yields a path; any other expression gives null.
 			if (memberExpression == null)
 				return null;
 

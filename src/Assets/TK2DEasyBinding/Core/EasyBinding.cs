@@ -82,12 +82,12 @@ namespace Assets.TK2DEasyBinding.Core
         }
         public void SetOnClickOnce<T>(Expression<Func<T>> propertyExpression, Action action)
         {
-            // The user action runs before the handler is swapped, so if it throws, the button
-            // keeps the one-shot handler and can fire again.
+            // The handler is swapped before the user action runs, so the action may arm the next
+            // click.
             Action onetimeAction = () =>
             {
-                action();
 				bindings.Get(propertyExpression).Set(emptyAction);
+                action();
             };
             SetAll(propertyExpression, onetimeAction);
         }
