@@ -72,6 +72,14 @@ namespace Program.Tests
             Assert.Null(GameObject.Find("UI/MessageView"));
             Assert.Same(save, StateHolder.Instance.Save);
 
+            // Share tapped while the question is still closing shows the invitation, not the question again.
+            Click(game, "UI/SettingsView/ResetGameProgress");
+            game.Run("click UI/MessageView/Has2Buttons/Click1", TextWriter.Null);
+            Click(game, "UI/SettingsView/IsShareVisible/ShareTheGame");
+            Assert.Equal("Invite your friends and get a free hint!", Text("UI/MessageView/Text"));
+            Click(game, "UI/MessageView/Back");
+            Assert.Null(GameObject.Find("UI/MessageView"));
+
             Click(game, "UI/SettingsView/ResetGameProgress");
             Assert.Equal("Reset", Text("UI/MessageView/Click/ClickText"));
             Click(game, "UI/MessageView/Click");

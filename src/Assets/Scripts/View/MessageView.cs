@@ -98,8 +98,12 @@ namespace Assets.Scripts.View
 
         public void Open(MessageViewParams viewParams)
         {
-            // The object is still active during the close animation, so a message opened then also
-            // pushes the closing one, which is reopened later.
+            // Finishes pending tweens on this transform, callbacks included, before the open
+            // animation restarts.
+            gameObject.transform.DOComplete(true);
+
+            // A message in its close animation was hidden just above, so only a shown one is
+            // pushed, to be reopened after the new one closes.
             if (gameObject.activeSelf)
             {
                 _stack.Push(_params);
@@ -111,10 +115,6 @@ namespace Assets.Scripts.View
             {
                 _params.Values=new []{new ButtonValues()};
             }
-
-            // Finishes pending tweens on this transform, callbacks included, before the open
-            // animation restarts.
-            gameObject.transform.DOComplete(true);
 
             base.Open();
             Constants.ShakeScale(1, gameObject.transform);
