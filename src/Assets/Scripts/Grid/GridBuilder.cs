@@ -82,7 +82,7 @@ namespace Assets.Scripts.Grid
 			
 			var pool = PoolManager.Pools["CommonPool"];
 			
-			foreach (Transform child in root.transform)
+			foreach (Transform child in root.transform.GetChildren())
 			{
 				// Inactive children are treated as already despawned.
 				if (!child.gameObject.activeSelf)

@@ -109,7 +109,7 @@ namespace Assets.Scripts.Grid
 	
 			SpawnPool pool = PoolManager.Pools["CommonPool"];
 
-			foreach (Transform t in root.transform)
+			foreach (Transform t in root.transform.GetChildren())
 			{
 				// Inactive children are already back in the pool, so only active ones are
 				// despawned.

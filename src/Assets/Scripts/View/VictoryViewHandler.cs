@@ -217,7 +217,7 @@ namespace Assets.Scripts.View
 
 			SpawnPool pool = PoolManager.Pools["CommonPool"];
 
-            foreach (Transform tr in StarsRoot)
+            foreach (Transform tr in StarsRoot.GetChildren())
             {
                 if (!tr.gameObject.activeSelf)
                     continue;
