@@ -35,12 +35,16 @@ namespace Program.Tests
             var game = StartLevel(2);
             var save = StateHolder.Instance.Save;
             var hints = save.hints;
+            var sleeper = At(1, 1, MapLayer.Top).transform;
+            var stood = sleeper.position;
 
             Run(game, "click UI/BoardView/Hint");
             Assert.Equal("Get a hint", GameObject.Find("UI/MessageView/Text").GetComponent<tk2dTextMesh>().text);
             Run(game, "click UI/MessageView/Click");
             // The cat that never jumps in the first solution sleeps first, then the steps show.
             Assert.IsType<FixedCatController>(At(1, 1, MapLayer.Top));
+            // The cat the nightcap flew to was put back where it stood before it went to the pool.
+            Assert.Equal(stood, sleeper.position);
             Assert.Equal(new[] {1, 1}, save.sleepyLists["1-2-0"].list.Single());
             Run(game, "click UI/BoardView/Hint", "click UI/MessageView/Click");
             Assert.IsType<HintArrowController>(At(0, 1, MapLayer.HintOverlay));

@@ -469,9 +469,10 @@ namespace Assets.Scripts.View {
 			var path = GetTweenPath(NightcapPath).ToList();
 
 			// The path ends 70 units above the target, at the depth of the path's first point.
-			pos.y += 70;
-			pos.z = path[0].z;
-			path.Add(pos);
+			var end = pos;
+			end.y += 70;
+			end.z = path[0].z;
+			path.Add(end);
 			nightCap.position = path[0];
 
 			// Fixed speed of 600 units per second, e.g. a 900-unit path lasts 1.5 s. The scale
