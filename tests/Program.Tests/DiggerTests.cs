@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Gamelogic.Grids;
 using UnityEngine;
 using Xunit;
 using static Program.Tests.TestGame;
@@ -83,6 +84,15 @@ namespace Program.Tests
             var game = TestGame.Start();
             game.Run("wait", TextWriter.Null);
             Assert.Equal(Play(game), Play(game));
+        }
+
+        [Fact]
+        public void TheHexGridsSpiralRingsTheOriginItIsGiven()
+        {
+            var origin = new FlatHexPoint(5, 5);
+            var grid = FlatHexGrid<int>.Hexagon(origin, 3);
+            var ring = FlatHexPoint.MainDirections.Select(d => origin + d);
+            Assert.Equal(new[] {origin}.Concat(ring).OrderBy(p => p.ToString()), grid.GetSpiralIterator(origin, 2).OrderBy(p => p.ToString()));
         }
     }
 }

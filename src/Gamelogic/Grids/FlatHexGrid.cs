@@ -175,7 +175,7 @@ namespace Gamelogic.Grids
 		    
 		    for (int i = 1; i < ringCount; i++)
 		    {
-				loc = new FlatHexPoint(0, 0);
+				loc = origin;
 				// Ring i starts i steps SouthEast and walks six sides of i steps each, so it
 				// visits 6 * i points. Ring 2 visits 12.
 				loc += SpiralIteratorDirections[4] * i;
