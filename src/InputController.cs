@@ -369,6 +369,11 @@ public class InputController : Singleton<InputController>
             settings.levelNumber = number;
             JsonPuzzle level = null;
             level = InputController.DeserializePuzzle();
+            if (level == null)
+            {
+                print(number);
+                continue;
+            }
             
             int packNumber = settings.GetPack();
             int subpackNumber = settings.GetPackPart();
@@ -386,10 +391,6 @@ public class InputController : Singleton<InputController>
             subpackInfo.star3Levels = level.solutions.Count > 2 ? subpackInfo.star3Levels + 1 : subpackInfo.star3Levels;
             subpackInfo.packNumber = packNumber;
             subpackInfo.packPart = subpackNumber;
-            if (level == null)
-            {
-                print(number);
-            }
             _index.solutionsOnLevels.Add(number.ToString(), level.solutions.Count);
         }
         //Сохранение индекса

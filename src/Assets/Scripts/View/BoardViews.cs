@@ -160,6 +160,7 @@ namespace Assets.Scripts.View
             // Completes running tweens, including their callbacks, before the reset so none of
             // them moves the block afterwards.
             BoardResources.DOComplete(true);
+            Hints.DOComplete(true);
             
             Reset(450);
         }
