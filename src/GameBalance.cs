@@ -89,7 +89,7 @@ public class GameBalance : SimpleSingleton<GameBalance>
 
 			currentLvl += PhasesLength[i];
 		}
-		return PhasesLength.Last();
+		return PhasesLength.Length;
 	}
 
 	public int GetTotalCardsNumberOnLevel(int LVL)
@@ -130,12 +130,12 @@ public class GameBalance : SimpleSingleton<GameBalance>
 				continue;
 			}
 
-			// The count is at least 1 here, because level has reached this hero's arrival key.
-			var heroesCount = GetNumberOfHeroesOnLevel(level);
-			var totalCards = GetTotalCardsNumberOnLevel(level);
+			// The count is at least 1 here, because i has reached this hero's arrival key.
+			var heroesCount = GetNumberOfHeroesOnLevel(i);
+			var totalCards = GetPerLevelChest(GetPhase(i));
 			
-			// The same even share, taken at level, is added once for each level from arrival
-			// through level.
+			// Each level from arrival through level adds an even share of that level's chest
+			// among the heroes present on it.
 			totalCardsTaked += ((float)totalCards) / heroesCount;
 		}
 

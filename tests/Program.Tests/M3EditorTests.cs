@@ -134,7 +134,12 @@ namespace Program.Tests
             string hero = null;
             Application.logMessageReceived += (text, stack, type) => hero = text.StartsWith("Hero") ? text : hero;
             Run(game, "key Z");
-            Assert.StartsWith("Hero3: lvl12", hero);
+            Assert.Equal("Hero3: lvl12 cards: 9 CARD-LEVEL: 3", hero);
+            // Levels from 960 on are the last phase, whose chest is 31 a level.
+            M3Launcher.Instance.TestHero = "Hero15";
+            M3Launcher.Instance.TestLevel = 1000;
+            Run(game, "key Z");
+            Assert.EndsWith(" CARD-LEVEL: 11", hero);
         }
 
         [Fact]
