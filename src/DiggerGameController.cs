@@ -95,7 +95,8 @@ public class DiggerGameController : MonoBehaviour
     private int[][] pattern;
 
     /// <summary>
-    /// Build numbers its parts 998 down to 989, so the cat starts one row below the top part.
+    /// Build numbers its parts 989 at the bottom up to 998 at the top, so the cat starts one row
+    /// below the top part.
     /// </summary>
     FlatHexPoint catPoint = new FlatHexPoint(0, 997);
 
@@ -318,7 +319,7 @@ public class DiggerGameController : MonoBehaviour
 
             tt.gameObject.SetActive(true);
 
-            tt.GetComponent<DiggerPartController>().point = new FlatHexPoint(0, 998 - i);
+            tt.GetComponent<DiggerPartController>().point = new FlatHexPoint(0, 989 + i);
             
             items.Add(tt);
         }
