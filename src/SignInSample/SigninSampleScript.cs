@@ -45,7 +45,7 @@ namespace SignInSample
 
             // The task result is the signed-in user, or null on failure or cancel.
             return GoogleSignIn.DefaultInstance.SignIn().ContinueWith<GoogleSignInUser>(
-                    this.OnAuthenticationFinished);
+                    this.OnAuthenticationFinished, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         public void OnSignOut()
@@ -112,8 +112,12 @@ namespace SignInSample
         /// <param name="signInTask">Sign in task.</param>
         public Task<FirebaseUser> FirebaseAuth(Task<GoogleSignInUser> signInTask)
         {
-            // The task must have succeeded with a user. Reading Result on a faulted task throws,
-            // and a null user from OnAuthenticationFinished fails on IdToken.
+            // Reading Result on a faulted task throws. A null user from OnAuthenticationFinished
+            // (a failed or cancelled sign-in) gives a null Firebase user at once.
+            if (signInTask.Result == null)
+            {
+                return Task.FromResult<FirebaseUser>(null);
+            }
             string idToken = signInTask.Result.IdToken;
             Firebase.Auth.FirebaseAuth auth = Firebase.Auth.FirebaseAuth.DefaultInstance;
             Credential credential =

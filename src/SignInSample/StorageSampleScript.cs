@@ -35,7 +35,7 @@ namespace SignInSample {
                     JsonSave loadAndDeserialize = FileUtils_Evdero.LoadAndDeserialize<JsonSave>("tmp/save.json");
                     Log("Content: " + loadAndDeserialize.currentM3Puzzle);
                 }
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         /// <summary>
@@ -92,11 +92,11 @@ namespace SignInSample {
                     signin.OnSignIn().ContinueWith(task1 => {
                         // SyncWithUser runs once the second sign-in step completes, whether or not
                         // it succeeded.
-                        return signin.FirebaseAuth(task1).ContinueWith(task2 => { SyncWithUser(callback); });
-                    });
+                        return signin.FirebaseAuth(task1).ContinueWith(task2 => { SyncWithUser(callback); }, TaskScheduler.FromCurrentSynchronizationContext());
+                    }, TaskScheduler.FromCurrentSynchronizationContext());
 
                     return;
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext());
             }
         }
 
@@ -125,16 +125,18 @@ namespace SignInSample {
                         Log("Versions are the same: do nothing");
                     }
                     
-                    // The callback runs only after a successful download. The upload branch below
-                    // never invokes it.
+                    // The callback runs after a successful download, and after the upload below
+                    // for a user with no stored save yet.
                     callback?.Invoke();
-                } else {
-                    // Any fault or cancellation, not only a missing object, lands here and
-                    // overwrites the stored save.
+                } else if (task.Exception?.InnerException is StorageException notFound
+                           && notFound.ErrorCode == StorageException.ErrorObjectNotFound) {
+                    // Only a missing object uploads; any other fault or a cancellation leaves the
+                    // stored save as it is.
                     Log("No file on server -> upload ");
                     Upload();
+                    callback?.Invoke();
                 }
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         public void Upload() {
@@ -154,12 +156,12 @@ namespace SignInSample {
             var serializeContent = FileUtils_Evdero.Serialize(loadAndDeserialize);
             Log("FileExists: " + (loadAndDeserialize != null));
 
-            // ASCII encoding turns every character above 0x7F into '?'.
-            byte[] saveFileAsByteArr = System.Text.Encoding.ASCII.GetBytes(serializeContent);
+            // UTF-8, the encoding the download is read back with.
+            byte[] saveFileAsByteArr = System.Text.Encoding.UTF8.GetBytes(serializeContent);
             Log("Start uploading... " + userId);
             reference.PutBytesAsync(saveFileAsByteArr).ContinueWith(task => {
                 if (task.IsFaulted || task.IsCanceled) {
-                    UnityEngine.Debug.Log(task.Exception.ToString());
+                    UnityEngine.Debug.Log(task.Exception);
                 }
                 else {
                     var metaData = task.Result;
@@ -168,7 +170,7 @@ namespace SignInSample {
                     UnityEngine.Debug.Log("download url = " + downloadUrl);
                     Log("Finished uploading: " + downloadUrl);
                 }
-            });
+            }, TaskScheduler.FromCurrentSynchronizationContext());
         }
     }
 }

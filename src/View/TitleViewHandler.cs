@@ -151,7 +151,7 @@ namespace View
 						Debug.Log("SendInvite: Invite code: " + id);
 					}
 				}
-			});
+			}, TaskScheduler.FromCurrentSynchronizationContext());
 		}
 
 		public static void ShareTheGame()

@@ -1,6 +1,6 @@
 // Stand-in for Firebase Storage (namespace Firebase.Storage): a folder-backed replacement. A reference
 // "gs://bucket/a/b" is the file Application.persistentDataPath/cloud/a/b; uploads write it, downloads copy
-// it out (faulting when it is missing, as the service does for a missing object). Tasks complete at once.
+// it out (faulting with ErrorObjectNotFound when it is missing, as the service does). Tasks complete at once.
 using System;
 using System.IO;
 using System.Threading.Tasks;
@@ -56,7 +56,7 @@ namespace Firebase.Storage
             {
                 string file = FilePath;
                 if (!File.Exists(file))
-                    throw new FileNotFoundException("No cloud file at " + m_Path, file);
+                    throw new StorageException(StorageException.ErrorObjectNotFound, "No cloud file at " + m_Path);
                 File.Copy(file, destinationFilePath, true);
                 return Task.CompletedTask;
             }
@@ -65,6 +65,18 @@ namespace Firebase.Storage
                 return Task.FromException(e);
             }
         }
+    }
+
+    public class StorageException : Exception
+    {
+        public const int ErrorObjectNotFound = -13010;
+
+        internal StorageException(int errorCode, string message) : base(message)
+        {
+            ErrorCode = errorCode;
+        }
+
+        public int ErrorCode { get; private set; }
     }
 
     public class StorageMetadata

@@ -31,8 +31,8 @@ namespace UnityEngine
             if (handler != null) handler();
         }
 
-        // One frame: a pending scene load, pending Starts, FixedUpdate, Update, coroutines and invokes,
-        // the tween update, LateUpdate, pending destroys.
+        // One frame: a pending scene load, pending Starts, FixedUpdate, Update, coroutines and invokes, work
+        // posted to the main thread, the tween update, LateUpdate, pending destroys.
         public static void Frame()
         {
             SceneManager.ApplyPending();
@@ -48,6 +48,7 @@ namespace UnityEngine
             SendToStarted("Update");
             Scheduler.RunCoroutines();
             Scheduler.RunInvokes();
+            Scheduler.RunPosted();
             Action tween = TweenUpdate;
             if (tween != null) tween();
             SendToStarted("LateUpdate");

@@ -1,7 +1,9 @@
-// Stand-in engine internals (not a Unity type): running coroutines and pending Invoke calls.
+// Stand-in engine internals (not a Unity type): running coroutines, pending Invoke calls, and the work
+// posted to the main thread's SynchronizationContext (Unity has one too), run in the frame like a coroutine.
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -16,8 +18,23 @@ namespace UnityEngine
             internal bool Cancelled;
         }
 
+        private sealed class MainThreadContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                lock (s_Posted) s_Posted.Enqueue(() => d(state));
+            }
+
+            public override SynchronizationContext CreateCopy()
+            {
+                return this;
+            }
+        }
+
         private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         private static readonly List<PendingInvoke> s_Invokes = new List<PendingInvoke>();
+        private static readonly Queue<System.Action> s_Posted = new Queue<System.Action>();
+        private static readonly MainThreadContext s_Context = new MainThreadContext();
 
         internal static bool HasWork
         {
@@ -25,8 +42,21 @@ namespace UnityEngine
             {
                 s_Coroutines.RemoveAll(c => c.Done);
                 s_Invokes.RemoveAll(i => i.Cancelled);
+                lock (s_Posted) if (s_Posted.Count > 0) return true;
                 return s_Coroutines.Count > 0 || s_Invokes.Count > 0;
             }
+        }
+
+        // What was posted to the main thread before this pass runs now; what it posts waits for the next frame.
+        internal static void RunPosted()
+        {
+            System.Action[] posted;
+            lock (s_Posted)
+            {
+                posted = s_Posted.ToArray();
+                s_Posted.Clear();
+            }
+            foreach (System.Action run in posted) run();
         }
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
@@ -78,10 +108,13 @@ namespace UnityEngine
             s_Invokes.RemoveAll(i => i.Cancelled);
         }
 
+        // Also makes the calling thread the main thread, whose SynchronizationContext posts here.
         internal static void Clear()
         {
             s_Coroutines.Clear();
             s_Invokes.Clear();
+            lock (s_Posted) s_Posted.Clear();
+            SynchronizationContext.SetSynchronizationContext(s_Context);
         }
     }
 }

@@ -18,11 +18,15 @@ namespace Program.Tests
 {
     public class ServicesTests
     {
-        /// <summary>Clicks path, then waits for what the game left on task threads.</summary>
+        /// <summary>Clicks path, then runs frames until done, while what the game left on task threads goes on.</summary>
         private static void Click(Host.Game game, string path, Func<bool> done)
         {
             game.Run("click " + path, TextWriter.Null);
-            for (int i = 0; i < 500 && !done(); i++) Thread.Sleep(10);
+            for (int i = 0; i < 500 && !done(); i++)
+            {
+                Thread.Sleep(10);
+                game.Run("frames 1", TextWriter.Null);
+            }
             Assert.True(done());
         }
 
@@ -37,16 +41,30 @@ namespace Program.Tests
             var status = GameObject.Find("UI/SettingsView/Status").GetComponent<Text>();
             var cloud = Path.Combine(Application.persistentDataPath, "cloud", "saves", "p1");
             Click(game, sync, () => status.text.Contains("Got Error"));
+            game.Run("wait", TextWriter.Null);
             Assert.False(Directory.Exists(Path.GetDirectoryName(cloud)));
 
+            // With no stored save yet ours goes up, and that sync counts.
             FirebaseAuth.StandInUserId = "p1";
-            Click(game, sync, () => status.text.Contains("Finished uploading"));
+            var button = GameObject.Find(sync);
+            Click(game, sync, () => status.text.Contains("Finished uploading") && !button.activeSelf);
             Assert.Contains("\"currentM3Puzzle\": 1,", File.ReadAllText(cloud));
 
-            // A newer stored save replaces ours and the tree reloads.
+            // A newer stored save stays when its download fails (here a folder stands where it is written),
+            // then replaces ours, on the main thread, and the tree reloads.
             File.WriteAllText(cloud, FileUtils_Evdero.Serialize(new JsonSave {Version = 1000, currentM3Puzzle = 9}));
-            var button = GameObject.Find(sync);
+            var tmp = Path.Combine(Application.persistentDataPath, "tmp", "save.json");
+            Directory.CreateDirectory(tmp);
+            StateHolder.Instance.Save.lastSyncDate = DateTime.UtcNow.AddHours(-5);
+            game.Run("scene SettingsScene", TextWriter.Null);
+            TestGame.Click(game, sync);
+            Assert.Equal(1000, FileUtils_Evdero.Deserialize<JsonSave>(File.ReadAllText(cloud)).Version);
+            Directory.Delete(tmp);
+            int thread = 0;
+            Application.logMessageReceived += (text, stack, type) => thread = text == "File downloaded." ? Environment.CurrentManagedThreadId : thread;
+            button = GameObject.Find(sync);
             Click(game, sync, () => !button.activeSelf);
+            Assert.Equal(Environment.CurrentManagedThreadId, thread);
             game.Run("wait", TextWriter.Null);
             Assert.Equal("9", GameObject.Find("UI/TitleView/M3Puzzle").GetComponent<tk2dTextMesh>().text);
             Assert.InRange((DateTime.UtcNow - StateHolder.Instance.Save.lastSyncDate).TotalMinutes, 0, 1);
