@@ -93,7 +93,7 @@ namespace Core
 			}
 
 
-			if (Input.GetKeyDown(KeyCode.K))
+			if (Application.isEditor && Input.GetKeyDown(KeyCode.K))
 			{
 				DOTween.KillAll();
 			}

@@ -617,7 +617,7 @@ namespace State
             var itemData = shopViewHandler.GetItemByProductId(purchaseProductId);
             // The first character of the display price is dropped before parsing. For example,
             // "$1.99" becomes 1.99. An empty price is logged as 0.
-            double price = string.IsNullOrEmpty(itemData.dummyPrice) ? 0 : double.Parse(itemData.dummyPrice.Substring(1, itemData.dummyPrice.Length - 1));
+            double price = string.IsNullOrEmpty(itemData.dummyPrice) ? 0 : double.Parse(itemData.dummyPrice.Substring(1, itemData.dummyPrice.Length - 1), System.Globalization.CultureInfo.InvariantCulture);
             GATracker.Instance.GA.LogItem(purchaseOrderId, itemData.values[0] + " Hints", purchaseProductId, "Items", price, 1);
             GATracker.Instance.GA.LogTransaction(purchaseOrderId, "In-Game Store", price, 0, 0);
         }

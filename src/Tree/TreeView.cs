@@ -88,6 +88,8 @@ namespace Tree
 		{
 			TasksButton.OnClick -= ShowTasks;
 			_keyListener.EscapeButtonEvent -= OnEscape;
+			TreeController.InitializedEvent -= OnTreeInitialized;
+			SettingsButton.OnClick -= OpenSettings;
 		}
 
 		private void OnTreeInitialized()
@@ -204,10 +206,7 @@ namespace Tree
 			target = Mathf.Clamp01(target);
 			if (speed < 0)
 			{
-				while (TreeController.scrollableArea.Value > target)
-				{
-					TreeController.scrollableArea.Value -= 0.05f;
-				}
+				TreeController.scrollableArea.Value = target;
 				if (callback != null) callback();
 				return;
 			}

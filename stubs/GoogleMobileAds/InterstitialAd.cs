@@ -27,5 +27,9 @@ namespace GoogleMobileAds.Api
         public void Show()
         {
         }
+
+        public void Destroy()
+        {
+        }
     }
 }

@@ -87,7 +87,9 @@ namespace Assets.Scripts.Ads
         {
             string interstitialId = "YOUR_INTERSTITIAL_AD_UNIT_ID";
 
-
+            // An ad still loading, or one that failed to load, is released before it is replaced.
+            if (interstitial != null)
+                interstitial.Destroy();
             interstitial = new InterstitialAd(interstitialId);
             interstitial.OnAdLoaded += HandleOnAdLoaded;
             interstitial.OnAdFailedToLoad += HandleOnAdFailedToLoad;
