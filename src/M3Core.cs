@@ -440,7 +440,7 @@ public class M3Core : Singleton<M3Core>
 			var pt = new RectPoint(jsonToken.x, jsonToken.y);
 			if (!cells.Contains(pt))
 			{
-				return;
+				continue;
 			}
 			
 			var name = string.IsNullOrEmpty(jsonToken.name) ? "SimpleToken" : jsonToken.name;
@@ -454,7 +454,7 @@ public class M3Core : Singleton<M3Core>
 			var pt = new RectPoint(jsonCell.x, jsonCell.y);
 			if (!cells.Contains(pt))
 			{
-				return;
+				continue;
 			}
 
 			// SEE ME: HACK
@@ -468,7 +468,7 @@ public class M3Core : Singleton<M3Core>
 			var pt = new RectPoint(jsonCell.x, jsonCell.y);
 			if (!cells.Contains(pt))
 			{
-				return;
+				continue;
 			}
 
 			// A tile cell's tile count from JSON becomes the "level" argument of its TileCell
@@ -482,7 +482,7 @@ public class M3Core : Singleton<M3Core>
 			var pt = new RectPoint(jsonCell.x, jsonCell.y);
 			if (!cells.Contains(pt))
 			{
-				return;
+				continue;
 			}
 
 			// Entry and exit teleports carry the same teleportNumber argument, which is how an
@@ -495,7 +495,7 @@ public class M3Core : Singleton<M3Core>
 			var pt = new RectPoint(jsonCell.x, jsonCell.y);
 			if (!cells.Contains(pt))
 			{
-				return;
+				continue;
 			}
 
 			cells[pt].GetMechanic("TeleportExit").LoadArgs(new JsonArgs("TeleportExit", new Dictionary<string, int>{ { "level", 1 }, { "teleportNumber", jsonCell.teleportNumber }}));
@@ -507,7 +507,7 @@ public class M3Core : Singleton<M3Core>
 			var pt = new RectPoint(jsonCell.x, jsonCell.y);
 			if (!cells.Contains(pt))
 			{
-				return;
+				continue;
 			}
 
 			// Egg exits and productive cells are switched on with level 1, using the nested
@@ -526,7 +526,7 @@ public class M3Core : Singleton<M3Core>
 			var pt = new RectPoint(jsonCell.x, jsonCell.y);
 			if (!cells.Contains(pt))
 			{
-				return;
+				continue;
 			}
 
 			cells[pt].GetMechanic("ProductiveCell").LoadArgs(new JsonArgs{ mechArgs = new Dictionary<string, Dictionary<string, int>> { { "ProductiveCell", new Dictionary<string, int>{{ "level", 1 }} } } });
@@ -541,7 +541,7 @@ public class M3Core : Singleton<M3Core>
 			var pt = new RectPoint(jsonCell.x, jsonCell.y);
 			if (!cells.Contains(pt))
 			{
-				return;
+				continue;
 			}
 
 			cells[pt].GetMechanic("FixedColorCell").LoadArgs(new JsonArgs("FixedColorCell", new Dictionary<string, int>{{ "level", 1 }}));

@@ -55,5 +55,18 @@ namespace Program.Tests
             Assert.Same(top, core.tokens[new RectPoint(1, 1)]);
             Assert.DoesNotContain(core.tokens[new RectPoint(1, 2)].id, ids);
         }
+
+        [Fact]
+        public void ARecordOffTheBoardIsSkippedAndTheRestOfTheLevelLoads()
+        {
+            var core = Load(3);
+            core.LoadPuzzle("test-1", new NewPuzzleJson { width = 3, height = 3, colors = 4,
+                tokens = { new JsonToken { x = 3, y = 0 }, new JsonToken { x = 0, y = 0, name = "StoneToken" } },
+                emptyCells = { new JsonCell { x = 0, y = 3 }, new JsonCell { x = 2, y = 2 } } });
+
+            Assert.IsType<MeldeFen.Match3.Code.Mechanic.Token.StoneToken>(core.tokens[new RectPoint(0, 0)]);
+            Assert.False(core.Cells[new RectPoint(2, 2)].IsVisible);
+            Assert.True(M3Core.IsInGame);
+        }
     }
 }
