@@ -48,7 +48,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void DiagonalLinePops_HeroAttacks_BombRidesAtItsHead_EnemiesRegenerate()
+        public void DiagonalLinePops_HeroAttacks_BombRidesAtItsHead_TheNextLineTurnsNoBombBack_EnemiesRegenerate()
         {
             var game = Start();
             Assert.Equal("1500", Health());
@@ -59,7 +59,11 @@ namespace Program.Tests
             Assert.Equal("1/2", Text("UI/M3UIView/Targets/0/Value"));
             Assert.Equal("1200", Health());
 
+            // A bomb that fell where the released line turned one is left as it is by the next line.
+            M3Core.Instance.RemoveByPoint(new RectPoint(4, 2));
+            M3Core.Instance.AddByPoint(new RectPoint(4, 2), Assets.MeldeFen.Match3.M3Prefabs.Instance.GetTokenByName("HorLineBombToken"));
             Drag(game, 0, 0, 1, 0, 2, 0);
+            Assert.IsType<HorLineBombToken>(Token(4, 2));
             Release(game);
             Assert.Equal("900", Health());
             Assert.Equal("7/16", Text("UI/M3UIView/Heroes/2/Value"));

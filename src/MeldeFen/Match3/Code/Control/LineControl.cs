@@ -563,6 +563,7 @@ namespace MeldeFen.Match3.Code.Control
             _tokens.Clear();
             M3LineUIController.Instance.ClearDamageText();
             _swaps.Clear();
+            _rotations.Clear();
             foreach (var ray in _rays)
             {
                 Core.Pool.Despawn(ray);
