@@ -138,6 +138,14 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ATreasureTestedAgainWhileItRisesCountsOnce()
+        {
+            var game = Start();
+            Run(game, "mouse 540 960", "button 2", "key L", "key RightArrow", "key L", "key LeftControl RightBracket", "key H", "key H");
+            Assert.Equal("1/2", Text("M3UIView/Targets/1/Value"));
+        }
+
+        [Fact]
         public void TryingALevelAutoplaysDetonatesWinsAndRunsOutOfMoves()
         {
             var game = Start();

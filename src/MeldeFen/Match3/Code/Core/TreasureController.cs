@@ -12,6 +12,7 @@ namespace MeldeFen.Match3.Code.Core
     public class TreasureController
     {
         readonly HashSet<TreasureCellIntMechanic> _treasureCells = new HashSet<TreasureCellIntMechanic>();
+        readonly HashSet<TreasureCellIntMechanic> _revealing = new HashSet<TreasureCellIntMechanic>();
         private M3Core _m3Core;
 
         public TreasureController(M3Core m3Core)
@@ -67,6 +68,7 @@ namespace MeldeFen.Match3.Code.Core
             }
             
             // Counted toward the Treasures target before the animation plays.
+            if (!_revealing.Add(cell)) return;
             _m3Core.PuzzleValues.IncTarget(PuzzleTargetType.Treasures, TokenColor.All, 1);
             
             var treasure = cell.GetTreasure();
@@ -85,6 +87,7 @@ namespace MeldeFen.Match3.Code.Core
             seq.OnComplete(() => {
                 c.IntValue = 0;
             });
+            seq.OnKill(() => _revealing.Remove(c));
         }
 
         /// <summary>
