@@ -36,7 +36,7 @@ namespace MeldeFen.Match3.Code.Mechanic.IntMechanic
 		{
 			get
 			{
-				return 2;
+				return 3;
 			}
 		}
 
