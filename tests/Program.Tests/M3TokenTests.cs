@@ -164,6 +164,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ABeetleOnALevelLeftWithNoBeetleGoalStillWaitsASecondMoveToHop()
+        {
+            var game = M3OverlayTests.Play(new[] {"BPGGB", "GBRPG", "PGPBP", "BPRRG", "RRGBP"}, "{'4,4':{mechArgs:{Beetle:{level:1}}}}",
+                "targets:[{type:'CollectTokens',amount:99,tokenColor:'Red'}]");
+            Core.targets.RemoveAll(t => t.Type == Assets.MeldeFen.Match3.PuzzleTargetType.Beetles);
+            var beetle = M3OverlayTests.At(4, 4);
+            Move(game, beetle.Point, false);
+            Assert.Equal(1, Core.currentStep);
+            Assert.Equal(1, beetle["Beetle"]);
+            Assert.Empty(Core.ReadyToActivateTokens);
+        }
+
+        [Fact]
         public void ATractorBesideTwoOfItsColourKeepsItsSavedColourAndFillsFromThatColour()
         {
             var game = M3OverlayTests.Play(new[] {"BPBPB", "PBPBG", "BPRPR", "GGBRP", "RRTGB"}, "{'2,0':{ints:{color:1,rotation:0,maxValue:3}}}",

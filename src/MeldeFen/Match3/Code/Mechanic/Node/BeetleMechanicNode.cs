@@ -53,9 +53,12 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
             if (count <= 0) return;
 
             var maxOnField = m3.Mechanics["Beetle"].Values["maxOnField"];
+            var beetlesTarget = m3.targets.FirstOrDefault(inst => inst.Type == Assets.MeldeFen.Match3.PuzzleTargetType.Beetles);
+            // With no beetle goal no new beetle is added.
+            if (beetlesTarget == null) return;
             // Remaining goal is target amount minus beetles already counted: amount 5 with 3
             // counted leaves 2, so with 2 beetles on the field no new one is added.
-            var beetlesTask = m3.targets.First(inst => inst.Type == Assets.MeldeFen.Match3.PuzzleTargetType.Beetles).amount -
+            var beetlesTask = beetlesTarget.amount -
                                    m3.PuzzleValues.GetValue(Assets.MeldeFen.Match3.PuzzleTargetType.Beetles, TokenColor.All);
 
             if (count < maxOnField && count < beetlesTask)
