@@ -14,14 +14,14 @@ namespace Program.Tests
     public class M3OverlayTests
     {
         /// <summary>
-        /// A level of rows (top row first; B G P R a colour, S a snow token, E an egg) played from its start
+        /// A level of rows (top row first; B G P R a colour, S a snow token, E an egg, T a tractor, K a rocket pack) played from its start
         /// screen with the level's colours; overlays are "x,y": {mechArgs}.
         /// </summary>
         internal static Host.Game Play(string[] rows, string overlays, string rest)
         {
             var level = JObject.Parse("{width:" + rows[0].Length + ",height:" + rows.Length + ",colors:4,maxSteps:10,maxRainbowValue:5," + rest + "}");
             level["tokens"] = new JArray(rows.SelectMany((row, i) => row.Select((c, x) => JObject.FromObject(new
-                {x, y = rows.Length - 1 - i, name = c == 'S' ? "SnowToken" : c == 'E' ? "EggToken" : c == 'T' ? "ColoredTractorToken" : "SimpleToken", color = " RGBP".IndexOf(c)}))));
+                {x, y = rows.Length - 1 - i, name = c == 'S' ? "SnowToken" : c == 'E' ? "EggToken" : c == 'T' ? "ColoredTractorToken" : c == 'K' ? "SmartRocketPackToken" : "SimpleToken", color = " RGBP".IndexOf(c)}))));
             foreach (var overlay in JObject.Parse(overlays).Properties())
                 level["tokens"].First(t => t["x"] + "," + t["y"] == overlay.Name)["args"] = overlay.Value;
             var game = TestGame.Start("M3Scene");

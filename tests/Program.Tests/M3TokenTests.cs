@@ -177,6 +177,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ARocketPackAimsOnlyAtGoalsStillOpen()
+        {
+            var cells = "cells:[" + string.Join(",", Enumerable.Range(0, 5).Select(x => "{x:" + x + ",y:4,args:{mechArgs:{TileCell:{level:1}}}}")) +
+                ",{x:3,y:0,args:{mechArgs:{CoverCell:{level:1},TreasureCell:{level:1,treasureDirection:0}}}},{x:3,y:1,args:{mechArgs:{CoverCell:{level:1}}}}" +
+                ",{x:4,y:0,args:{mechArgs:{CoverCell:{level:1},TreasureCell:{level:1,treasureDirection:0}}}},{x:4,y:1,args:{mechArgs:{CoverCell:{level:1}}}}],";
+            var game = M3OverlayTests.Play(new[] {"GGPGB", "PBRBP", "BRGPG", "KRBRG", "GPBGP"}, "{'0,1':{ints:{color:1}}}",
+                cells + "targets:[{type:'Tiles',amount:1,tokenColor:'All'},{type:'Treasures',amount:2,tokenColor:'All'}]");
+            // The first line meets the tile goal; the pack's three rockets then go to three of the four covered treasure cells.
+            M3PlayTests.Drag(game, new RectPoint(2, 4), new RectPoint(3, 4));
+            Assert.Equal(1, M3OverlayTests.Goal(Assets.MeldeFen.Match3.PuzzleTargetType.Tiles));
+            var tiles = Core.Cells.Values.Sum(c => c["TileCell"]);
+            M3PlayTests.Drag(game, new RectPoint(2, 1), new RectPoint(3, 1));
+            Assert.Equal(tiles, Core.Cells.Values.Sum(c => c["TileCell"]));
+            Assert.Equal(1, Core.Cells.Values.Sum(c => c["CoverCell"]));
+        }
+
+        [Fact]
         public void ATractorBesideTwoOfItsColourKeepsItsSavedColourAndFillsFromThatColour()
         {
             var game = M3OverlayTests.Play(new[] {"BPBPB", "PBPBG", "BPRPR", "GGBRP", "RRTGB"}, "{'2,0':{ints:{color:1,rotation:0,maxValue:3}}}",

@@ -211,7 +211,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Token.ColoredRockets
         }
 
         /// <summary>
-        /// Candidate goals are those whose current value is at most their amount. Each pass picks a
+        /// Candidate goals are those whose current value is below their amount. Each pass picks a
         /// random goal and a random unused point of it; a goal with no unused points is dropped and
         /// the pass repeats without advancing i. With no goals left, a random visible cell not in
         /// _used is taken. Example: one goal with two free points gives rockets one and two those
@@ -221,7 +221,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Token.ColoredRockets
         {
             var availableTargetInsts = new List<PuzzleTargetInst>();
             availableTargetInsts.AddRange(Core.targets
-                .Where(inst => Core.PuzzleValues.GetValue(inst.Type, inst.tokenColor) <= inst.amount));
+                .Where(inst => Core.PuzzleValues.GetValue(inst.Type, inst.tokenColor) < inst.amount));
             var result = new List<RectPoint>();
             int i = 0;
             while (i < 3)
