@@ -139,7 +139,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void OnlyThePickaxeBreaksAStoneOrCracksAnIceCubeAndAPooledCubeIsWhole()
+        public void OnlyThePickaxeBreaksAStoneOrCracksAnIceCubeAndAPooledCubeIsWholeAndBreaksAgain()
         {
             var game = Load("StoneToken-1");
             var stone = Find("StoneToken");
@@ -156,11 +156,15 @@ namespace Program.Tests
             Pickaxe(game, cube.Point);
             Assert.Contains(cube, Core.tokens.Values);
             Assert.NotEqual(whole, cube.CrackSprite.CurrentSprite.name);
-            for (int i = 0; i < 8 && Core.tokens.Values.Contains(cube); i++) Move(game, cube.Point);
+            for (int i = 0; i < 8 && Core.PuzzleValues.GetValue(Assets.MeldeFen.Match3.PuzzleTargetType.IceCubes) == 0; i++) Move(game, cube.Point);
             Assert.Equal(1, Core.PuzzleValues.GetValue(Assets.MeldeFen.Match3.PuzzleTargetType.IceCubes));
             for (int i = 0; i < 8 && !Core.tokens.Values.Contains(cube); i++) Move(game, new RectPoint(-9, -9));
             Assert.Contains(cube, Core.tokens.Values);
             Assert.Equal(whole, cube.CrackSprite.CurrentSprite.name);
+            Pickaxe(game, cube.Point);
+            Assert.NotEqual(whole, cube.CrackSprite.CurrentSprite.name);
+            Pickaxe(game, cube.Point);
+            Assert.Equal(2, Core.PuzzleValues.GetValue(Assets.MeldeFen.Match3.PuzzleTargetType.IceCubes));
         }
 
         [Fact]

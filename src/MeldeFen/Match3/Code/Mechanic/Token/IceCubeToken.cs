@@ -66,6 +66,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
         public override void Clear()
 
         {
+            base.Clear();
 
             // Chooses RockCell1, RockCell2 or RockCell3, because Random.Range with ints excludes
             // the upper bound.
