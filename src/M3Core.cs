@@ -1096,9 +1096,10 @@ public class M3Core : Singleton<M3Core>
 	        // both the context and the token allow it.
 	        if (token.CanBeRemovedByThisPop && popContext.affectNeighbours && token.CanAffectNeighbours)
 	        {
+		        var reached = new HashSet<AbstractToken>(neighbourSet);
 		        TryAffectNeighboursOnPop(token, neighbourSet);
 
-		        foreach (var neighbourToken in neighbourSet)
+		        foreach (var neighbourToken in neighbourSet.Except(reached))
 		        {
 			        neighbourToken.NeighbourDelay = delay;
 		        }
@@ -1610,7 +1611,7 @@ public class M3Core : Singleton<M3Core>
 	/// </summary>
 	private void TryAddRainbowTokens()
 	{
-		if (currentRainbowValue < maxRainbowValue) { return; }
+		if (currentRainbowValue < maxRainbowValue || GetTokensForBonusPosition(true, true).Count == 0) { return; }
 
 		currentRainbowValue -= maxRainbowValue;
 		AddRainbowToken();

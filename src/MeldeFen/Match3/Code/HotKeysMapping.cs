@@ -74,8 +74,8 @@ namespace MeldeFen.Match3.Code
         };
 
         /// <summary>
-        /// Bindings for keys pressed with no modifier. Keys 4, 7 and 0 read CurrentCell.Token
-        /// directly, so the current cell must already hold a token; only key 6 goes through
+        /// Bindings for keys pressed with no modifier. Keys 4, 6, 7 and 0 reach the cell's token,
+        /// or an EmptyToken put on a cell with none, through
         /// CurrentTokenOrEmpty. Q reloads the puzzle named by M3Core.puzzleName. The keypad
         /// plus/minus keys and the bracket keys both call Plus and Minus.
         /// </summary>
@@ -154,7 +154,7 @@ namespace MeldeFen.Match3.Code
             new KeyCommand
             {
                 KeyCode = KeyCode.Alpha4,
-                Command = () => Utils.CurrentCell.Token.GetMechanic("Fixator").Toggle()
+                Command = () => CurrentTokenOrEmpty().GetMechanic("Fixator").Toggle()
             },
             new KeyCommand
             {
@@ -210,7 +210,7 @@ namespace MeldeFen.Match3.Code
             new KeyCommand
             {
                 KeyCode = KeyCode.Alpha7,
-                Command = () => Utils.CurrentCell.Token.GetMechanic("Ice").Toggle()
+                Command = () => CurrentTokenOrEmpty().GetMechanic("Ice").Toggle()
             },
             new KeyCommand
             {
@@ -227,7 +227,7 @@ namespace MeldeFen.Match3.Code
             {
                 KeyCode = KeyCode.Alpha0,
                 // Toggle Flasher
-                Command = () => Utils.CurrentCell.Token.GetMechanic("Flasher").Toggle()
+                Command = () => CurrentTokenOrEmpty().GetMechanic("Flasher").Toggle()
             },
             new KeyCommand
             {

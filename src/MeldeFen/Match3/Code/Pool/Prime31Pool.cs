@@ -9,6 +9,9 @@ namespace MeldeFen.Match3.Code.Pool
         public Transform Spawn(Transform prefab)
         {
             var transform = TrashMan.spawn(prefab.gameObject).transform;
+            int count;
+            _spawned.TryGetValue(prefab.name, out count);
+            _spawned[prefab.name] = count + 1;
             // Every spawned object is reparented under the pool's root object.
             transform.parent = TrashMan.instance.transform;
             return transform;

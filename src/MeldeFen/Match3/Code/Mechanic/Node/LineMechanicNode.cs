@@ -197,13 +197,14 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
 
             if (target.amount <= 0) return;
 
-            // The dialog opens filled with the current amount. On confirm, int.Parse reads the
-            // text and throws on non-numeric input. The value is then written to the mechanic and
-            // to the Points target before the UI refresh.
+            // The dialog opens filled with the current amount. On confirm, int.TryParse reads the
+            // text, and non-numeric input leaves the amount as it was. The value is then written to
+            // the mechanic and to the Points target before the UI refresh.
             Singleton<Mock.SimpleDialog>.Instance.Open(mechanic.Values["amount"].ToString(), () =>
             {
 
-                var val = int.Parse(Singleton<Mock.SimpleDialog>.Instance.TextInput.Text);
+                int val;
+                if (!int.TryParse(Singleton<Mock.SimpleDialog>.Instance.TextInput.Text, out val)) return;
                 mechanic.Values["amount"] = val;
                 targets.First(t => t.Type == PuzzleTargetType.Points).amount = mechanic.Values["amount"];
                 Singleton<M3Core>.Instance.SetTargetsText();

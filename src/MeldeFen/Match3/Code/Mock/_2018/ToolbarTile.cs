@@ -46,6 +46,8 @@ namespace MeldeFen.Match3.Code.Mock._2018
 		private void OnDisable()
 		{
 			UIItem.OnClick -= OnClick;
+			UIItem.OnHoverOver -= OnHoverOver;
+			UIItem.OnHoverOut -= OnHoverOut;
 		}
 
 		private void OnClick()
