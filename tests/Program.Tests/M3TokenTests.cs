@@ -139,7 +139,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void OnlyThePickaxeBreaksAStoneOrCracksAnIceCubeAndAPooledCubeIsWhole()
+        public void OnlyThePickaxeBreaksAStoneOrCracksAnIceCubeAndAPooledCubeIsWholeAndBreaksAgain()
         {
             var game = Load("StoneToken-1");
             var stone = Find("StoneToken");
@@ -156,11 +156,45 @@ namespace Program.Tests
             Pickaxe(game, cube.Point);
             Assert.Contains(cube, Core.tokens.Values);
             Assert.NotEqual(whole, cube.CrackSprite.CurrentSprite.name);
-            for (int i = 0; i < 8 && Core.tokens.Values.Contains(cube); i++) Move(game, cube.Point);
+            for (int i = 0; i < 8 && Core.PuzzleValues.GetValue(Assets.MeldeFen.Match3.PuzzleTargetType.IceCubes) == 0; i++) Move(game, cube.Point);
             Assert.Equal(1, Core.PuzzleValues.GetValue(Assets.MeldeFen.Match3.PuzzleTargetType.IceCubes));
             for (int i = 0; i < 8 && !Core.tokens.Values.Contains(cube); i++) Move(game, new RectPoint(-9, -9));
             Assert.Contains(cube, Core.tokens.Values);
             Assert.Equal(whole, cube.CrackSprite.CurrentSprite.name);
+            Pickaxe(game, cube.Point);
+            Assert.NotEqual(whole, cube.CrackSprite.CurrentSprite.name);
+            Pickaxe(game, cube.Point);
+            Assert.Equal(2, Core.PuzzleValues.GetValue(Assets.MeldeFen.Match3.PuzzleTargetType.IceCubes));
+        }
+
+        [Fact]
+        public void ABeetleOnALevelLeftWithNoBeetleGoalStillWaitsASecondMoveToHop()
+        {
+            var game = M3OverlayTests.Play(new[] {"BPGGB", "GBRPG", "PGPBP", "BPRRG", "RRGBP"}, "{'4,4':{mechArgs:{Beetle:{level:1}}}}",
+                "targets:[{type:'CollectTokens',amount:99,tokenColor:'Red'}]");
+            Core.targets.RemoveAll(t => t.Type == Assets.MeldeFen.Match3.PuzzleTargetType.Beetles);
+            var beetle = M3OverlayTests.At(4, 4);
+            Move(game, beetle.Point, false);
+            Assert.Equal(1, Core.currentStep);
+            Assert.Equal(1, beetle["Beetle"]);
+            Assert.Empty(Core.ReadyToActivateTokens);
+        }
+
+        [Fact]
+        public void ARocketPackAimsOnlyAtGoalsStillOpen()
+        {
+            var cells = "cells:[" + string.Join(",", Enumerable.Range(0, 5).Select(x => "{x:" + x + ",y:4,args:{mechArgs:{TileCell:{level:1}}}}")) +
+                ",{x:3,y:0,args:{mechArgs:{CoverCell:{level:1},TreasureCell:{level:1,treasureDirection:0}}}},{x:3,y:1,args:{mechArgs:{CoverCell:{level:1}}}}" +
+                ",{x:4,y:0,args:{mechArgs:{CoverCell:{level:1},TreasureCell:{level:1,treasureDirection:0}}}},{x:4,y:1,args:{mechArgs:{CoverCell:{level:1}}}}],";
+            var game = M3OverlayTests.Play(new[] {"GGPGB", "PBRBP", "BRGPG", "KRBRG", "GPBGP"}, "{'0,1':{ints:{color:1}}}",
+                cells + "targets:[{type:'Tiles',amount:1,tokenColor:'All'},{type:'Treasures',amount:2,tokenColor:'All'}]");
+            // The first line meets the tile goal; the pack's three rockets then go to three of the four covered treasure cells.
+            M3PlayTests.Drag(game, new RectPoint(2, 4), new RectPoint(3, 4));
+            Assert.Equal(1, M3OverlayTests.Goal(Assets.MeldeFen.Match3.PuzzleTargetType.Tiles));
+            var tiles = Core.Cells.Values.Sum(c => c["TileCell"]);
+            M3PlayTests.Drag(game, new RectPoint(2, 1), new RectPoint(3, 1));
+            Assert.Equal(tiles, Core.Cells.Values.Sum(c => c["TileCell"]));
+            Assert.Equal(1, Core.Cells.Values.Sum(c => c["CoverCell"]));
         }
 
         [Fact]
