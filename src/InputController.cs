@@ -73,8 +73,8 @@ public class InputController : Singleton<InputController>
 
         // Both UI items are found through EasyBinding paths, so renaming those bindings breaks
         // Start before OnDown and OnUp get subscribed.
-        undoButton = ((Component)EasySingleton<Assets.TK2DEasyBinding.Core.EasyBinding>.Instance.bindings.Get("BoardView.Undo")).GetComponent<tk2dUIItem>();
-        boardUIItem = ((Component)EasySingleton<Assets.TK2DEasyBinding.Core.EasyBinding>.Instance.bindings.Get("BoardView.IsVisible")).transform.Find("BoardUIItem").GetComponent<tk2dUIItem>();
+        undoButton = EasySingleton<Assets.TK2DEasyBinding.Core.EasyBinding>.Instance.bindings.Get("BoardView.Undo").GetComponent<tk2dUIItem>();
+        boardUIItem = EasySingleton<Assets.TK2DEasyBinding.Core.EasyBinding>.Instance.bindings.Get("BoardView.IsVisible").transform.Find("BoardUIItem").GetComponent<tk2dUIItem>();
         boardUIItem.OnDown += OnDown;
         boardUIItem.OnUp += OnUp;
     }
@@ -228,9 +228,9 @@ public class InputController : Singleton<InputController>
             Debug.LogWarning("Can't add sleepy, game already started");
             return;
         }
-        var notupping = GetNotJumpingMapEntities();
+        var notJumping = GetNotJumpingMapEntities();
         List<JsonMapEntity> sleepCandidates = new List<JsonMapEntity>();
-        foreach (var entity in notupping)
+        foreach (var entity in notJumping)
         {
             var gridPoint = entity.GetPoint();
             var mapEntity = SimpleSingleton<EntitiesController>.Instance.GetByPoint(gridPoint, MapLayer.Top);
@@ -270,14 +270,14 @@ public class InputController : Singleton<InputController>
             if (found != null)
                 jumping.Add(found);
         }
-        var notupping =
+        var notJumping =
             StateHolder.Instance.HopoverPuzzle.mapEntities.Where(
                 entity =>
                     entity.name.Contains("Cat") && !entity.name.Equals("FixedCat") &&
                     !entity.name.Equals("DoubleCat")
                     && !jumping.Contains(entity)
                     && StateHolder.Instance.HopoverPuzzle.GetByPoint(entity.position, "Arrow") == null).ToList();
-        return notupping;
+        return notJumping;
     }
 
     private void Every5Sec()
@@ -342,7 +342,7 @@ public class InputController : Singleton<InputController>
 
     public static void UpdateIndex()
     {
-        JsonIndex _index = new JsonIndex()
+        JsonIndex index = new JsonIndex()
         {
             totalPuzzles = GetTotalPuzzlesCount(),
             totalM3Puzzles = Constants.GetTotalM3PuzzlesCount()
@@ -358,17 +358,16 @@ public class InputController : Singleton<InputController>
             {
                 floorSize++;
             }
-            _index.floorSizes[floor] = floorSize - 1;
+            index.floorSizes[floor] = floorSize - 1;
         }
         Settings settings = AbstractLazySingleton<Settings>.Instance;
-        for (int i = 0; i < _index.totalPuzzles; i++)
+        for (int i = 0; i < index.totalPuzzles; i++)
         {
             var number = i + 1;
             // Each level is read by setting levelNumber, so afterwards settings point at the last
             // level.
             settings.levelNumber = number;
-            JsonPuzzle level = null;
-            level = InputController.DeserializePuzzle();
+            JsonPuzzle level = InputController.DeserializePuzzle();
             if (level == null)
             {
                 print(number);
@@ -378,12 +377,12 @@ public class InputController : Singleton<InputController>
             int packNumber = settings.GetPack();
             int subpackNumber = settings.GetPackPart();
             var subpack = packNumber + "-" + subpackNumber;
-            if (!_index.packPartInfos.ContainsKey(subpack))
+            if (!index.packPartInfos.ContainsKey(subpack))
             {
-                _index.packPartInfos.Add(subpack, new JsonPackPartInfo());
+                index.packPartInfos.Add(subpack, new JsonPackPartInfo());
             }
 
-            var subpackInfo = _index.packPartInfos[subpack];
+            var subpackInfo = index.packPartInfos[subpack];
             subpackInfo.star1Levels++;
             // star2Levels counts levels with at least two solutions, star3Levels those with at
             // least three.
@@ -391,12 +390,12 @@ public class InputController : Singleton<InputController>
             subpackInfo.star3Levels = level.solutions.Count > 2 ? subpackInfo.star3Levels + 1 : subpackInfo.star3Levels;
             subpackInfo.packNumber = packNumber;
             subpackInfo.packPart = subpackNumber;
-            _index.solutionsOnLevels.Add(number.ToString(), level.solutions.Count);
+            index.solutionsOnLevels.Add(number.ToString(), level.solutions.Count);
         }
         //Сохранение индекса
-        FileUtils_Evdero.SafeWriteToFile(_index, "index.json");
+        FileUtils_Evdero.SafeWriteToFile(index, "index.json");
 
-        FileUtils_Evdero.SaveToResources(_index, "index.json");
+        FileUtils_Evdero.SaveToResources(index, "index.json");
     }
 
     public static int GetTotalPuzzlesCount()
@@ -451,8 +450,8 @@ public class InputController : Singleton<InputController>
             {
                 var solutionpair = orders[settings.solutionVariant];
                 var key = solutionpair.Key;
-                string[] parts1 = key.Split(',');
-                point = new RectPoint(int.Parse(parts1[0]), int.Parse(parts1[1]));
+                string[] parts = key.Split(',');
+                point = new RectPoint(int.Parse(parts[0]), int.Parse(parts[1]));
             }
             var cell = GridBuilder.grid[point];
             cell.CreateMapEntity(Prefabs.Instance.GetByName(jsonMapEntity.name), new JsonPuzzleCell()
@@ -525,36 +524,36 @@ public class InputController : Singleton<InputController>
     public static JsonPuzzle DeserializePuzzle()
     {
         var fileName = GetFilePath("v1-");
-        JsonPuzzle _puzzle;
+        JsonPuzzle puzzle;
 
         if (UnityEngine.Application.isEditor)
         {
-            _puzzle = FileUtils_Evdero.LoadAndDeserialize<JsonPuzzle>("Puzzles/" + fileName);
+            puzzle = FileUtils_Evdero.LoadAndDeserialize<JsonPuzzle>("Puzzles/" + fileName);
         }
         else
         {
-            _puzzle =
+            puzzle =
                 FileUtils_Evdero.LoadAndDeserializeFromAsset<JsonPuzzle>(
                     Resources.Load<TextAsset>("Puzzles/" + fileName.Replace(".json", string.Empty)));
         }
-        return _puzzle;
+        return puzzle;
     }
 
     public T DeserializeFile<T> (string fileName)
     {
-        T _puzzle;
+        T result;
 
         if (UnityEngine.Application.isEditor)
         {
-            _puzzle = FileUtils_Evdero.LoadAndDeserialize<T>(fileName);
+            result = FileUtils_Evdero.LoadAndDeserialize<T>(fileName);
         }
         else
         {
-            _puzzle =
+            result =
                 FileUtils_Evdero.LoadAndDeserializeFromAsset<T>(
                     Resources.Load<TextAsset>(fileName.Replace(".json", string.Empty)));
         }
-        return _puzzle;
+        return result;
     }
 
     private static string GetFilePath(string prefix="")
@@ -587,10 +586,10 @@ public class InputController : Singleton<InputController>
 
     public void HighlightSolutionStep()
     {
-        var notupping = GetNotJumpingMapEntities();
+        var notJumping = GetNotJumpingMapEntities();
         // The indexer needs an entry for this level in solutionOnLevels. When non-jumping cats
         // reach that number, a sleepy cat is released instead of a hint.
-        if (notupping.Count >= save.solutionOnLevels[AbstractLazySingleton<Settings>.Instance.GetLevelName()])
+        if (notJumping.Count >= save.solutionOnLevels[AbstractLazySingleton<Settings>.Instance.GetLevelName()])
         {
             print("add sleepy instead");
             AddSleepy();
@@ -683,11 +682,11 @@ public class InputController : Singleton<InputController>
         {
             stepAlongSolutionNumber++;
 
-            var notupping = GetNotJumpingMapEntities();
+            var notJumping = GetNotJumpingMapEntities();
             // Hints still open = the level's solutionOnLevels entry minus the non-jumping cats.
             // With 5 and 2, three steps are open; after the third matching step the one-more view
             // opens if the solution has more steps.
-            var openedSteps = save.solutionOnLevels[AbstractLazySingleton<Settings>.Instance.GetLevelName()] - notupping.Count;
+            var openedSteps = save.solutionOnLevels[AbstractLazySingleton<Settings>.Instance.GetLevelName()] - notJumping.Count;
             if(openedSteps <= stepAlongSolutionNumber && openedSteps < StateHolder.Instance.HopoverPuzzle.solution.Count)
             {
                 print("no more opened steps");
@@ -748,15 +747,15 @@ public class InputController : Singleton<InputController>
         if (!wins.IsEmpty())
         {
             solution = wins.MinBy(node => node.depth).ToSolution();
-            var list = wins.Select(node => node.winPoint).ToList();
-            list = list.Distinct().ToList();
+            var winPoints = wins.Select(node => node.winPoint).ToList();
+            winPoints = winPoints.Distinct().ToList();
             StateHolder.Instance.HopoverPuzzle.solutions.Clear();
-            foreach (var winPoint in list)
+            foreach (var winPoint in winPoints)
             {
                 // For each distinct finish cell the shortest win is stored under "x,y", the key
                 // LoadPuzzle parses.
-                var key = wins.Where(node => node.winPoint == winPoint).MinBy(node => node.depth).ToSolution();
-                StateHolder.Instance.HopoverPuzzle.solutions.Add(winPoint.X+","+winPoint.Y, new JsonSolution{value = key});
+                var shortest = wins.Where(node => node.winPoint == winPoint).MinBy(node => node.depth).ToSolution();
+                StateHolder.Instance.HopoverPuzzle.solutions.Add(winPoint.X+","+winPoint.Y, new JsonSolution{value = shortest});
             }
             SaveSolution();
         }
