@@ -261,7 +261,7 @@ public class InGameMouseHandler : IMouseHandler
             dragMapEntity = null;
             return;
         }
-        // Input stays blocked for the whole animation chain. It is only re-enabled at 289 when no
+        // Input stays blocked for the whole animation chain. It is only re-enabled below when no
         // finish win was found; otherwise the victory sequence in CheckWin turns it back on.
         canDoActions = false;
 
@@ -421,7 +421,7 @@ public class InGameMouseHandler : IMouseHandler
     /// This follows chained arrows one slide at a time. It stops at a cell without an arrow, at the
     /// grid edge, or in front of an obstacle, then runs the callback.
     /// </summary>
-    private void JumpingOnArrows(CellController onUpCell, RectPoint point, CatController closureRef, bool interactive,
+    private void JumpingOnArrows(CellController onUpCell, RectPoint point, CatController cat, bool interactive,
         Action callback)
     {
         if (!onUpCell.HasArrow)
@@ -444,13 +444,13 @@ public class InGameMouseHandler : IMouseHandler
         CellController newPosCell = grid[newPos];
 
         // With no piece to slide, the arrow is ignored and the chain continues.
-        if (closureRef == null)
+        if (cat == null)
         {
             callback();
             return;
         }
 
-        closureRef.Slide(map[newPos], point, newPos, false, () =>
+        cat.Slide(map[newPos], point, newPos, false, () =>
         {
             if (onUpCell.HasSimpleArrow)
             {
@@ -461,7 +461,7 @@ public class InGameMouseHandler : IMouseHandler
 
             if (newPosCell.HasArrow)
             {
-                JumpingOnArrows(newPosCell, newPos, closureRef, interactive, callback);
+                JumpingOnArrows(newPosCell, newPos, cat, interactive, callback);
             }
             else
             {
@@ -588,10 +588,10 @@ public class InGameMouseHandler : IMouseHandler
 
     private CellController GetCellBetween(RectPoint start, RectPoint end)
     {
-        RectPoint result = GetPointBetween(start, end);
-        CellController newOnDownController = grid[result];
+        RectPoint pointBetween = GetPointBetween(start, end);
+        CellController cellBetween = grid[pointBetween];
 
-        return newOnDownController;
+        return cellBetween;
     }
 
     /// <summary>
