@@ -221,13 +221,13 @@ namespace Assets.Scripts.View {
 			}
 			titleSeq = DOTween.Sequence();
 
-			var obj = gameObject.transform.Find("LevelTitle");
+			var levelTitle = gameObject.transform.Find("LevelTitle");
 
-			Constants.FadeTransformNow(obj, 1f);
+			Constants.FadeTransformNow(levelTitle, 1f);
 
 			// Shake for 1 s, hold 2 s, then fade out over 0.6 s.
-			titleSeq.Append(Constants.ShakeScale(1f, obj));
-			titleSeq.Append(Constants.DOFadeTransform(obj, 0f, 0.6f).SetDelay(2f));
+			titleSeq.Append(Constants.ShakeScale(1f, levelTitle));
+			titleSeq.Append(Constants.DOFadeTransform(levelTitle, 0f, 0.6f).SetDelay(2f));
 		}
 
 		public void SetBoardTexture(Texture texture) {
@@ -247,16 +247,16 @@ namespace Assets.Scripts.View {
 		}
 
 		public void UpdateStarsOnLevelTitle() {
-			var obj = gameObject.transform.Find("LevelTitle/Stars");
+			var stars = gameObject.transform.Find("LevelTitle/Stars");
 			var star = Singleton<Prefabs>.Instance.star;
 			var crown = Singleton<Prefabs>.Instance.crown;
 			var number = Settings.Instance.GetNumber();
 			var currentPack = Settings.Instance.GetPack();
-			var puzzlesCount = puzzle.solutions.Count;
+			var solutionsCount = puzzle.solutions.Count;
 			var withTotal = true;
 			var noAnimation = false;
 
-			LevelsViewControllerHandler.DrawStars(currentPack, number, obj, puzzlesCount, star, crown, withTotal, noAnimation);
+			LevelsViewControllerHandler.DrawStars(currentPack, number, stars, solutionsCount, star, crown, withTotal, noAnimation);
 		}
 
 		public void CreateCoins(System.Action callback, bool isWarmUp=false) {

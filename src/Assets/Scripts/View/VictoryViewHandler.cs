@@ -309,12 +309,12 @@ namespace Assets.Scripts.View
 			achieved.transform.position = position;
 			achieved.SetSprite("IconStarFull");
 
-			var sequice = DOTween.Sequence();
+			var sequence = DOTween.Sequence();
 
 			var win = achieved.transform;
 			win.DOComplete(false);
 			win.SetScaleXYZ(0, 0, 1);
-			sequice.Append(win.DOScale(new Vector3(1, 1, 1), 0.9f).SetEase(Ease.OutElastic)
+			sequence.Append(win.DOScale(new Vector3(1, 1, 1), 0.9f).SetEase(Ease.OutElastic)
 				.SetDelay(0.1f).OnStart(() =>
 				{
 					if (puzzle != null)
@@ -329,16 +329,16 @@ namespace Assets.Scripts.View
 			// crown.
 			if (currentStar + 1 == amount)
 			{
-				var sequnceMove = DOTween.Sequence();
+				var moveSequence = DOTween.Sequence();
 				for (int i = 0; i < stars.Count; i++)
 				{
 					var seq = DOTween.Sequence();
 					seq.Append(stars[i].transform.DOLocalMove(center, 0.35f));
 					seq.Append(stars[i].transform.DOScale(Vector3.zero, 0.2f));
-					sequnceMove.Join(seq);
+					moveSequence.Join(seq);
 				}
-				sequice.Append(sequnceMove);
-				sequice.Append(win.DOScale(new Vector3(0, 0, 1), 0.3f).SetEase(Ease.Linear)
+				sequence.Append(moveSequence);
+				sequence.Append(win.DOScale(new Vector3(0, 0, 1), 0.3f).SetEase(Ease.Linear)
 					.OnStart(() =>
 					{
 						var newPosition = center + Vector3.back;
@@ -348,10 +348,10 @@ namespace Assets.Scripts.View
 						if (puzzle != null)
 							BoardViewHandler.Instance.PlayStar(3);
 					}));
-				sequice.Append(win.DOScale(new Vector3(1, 1, 1), 0.8f)
+				sequence.Append(win.DOScale(new Vector3(1, 1, 1), 0.8f)
 					.SetEase(Ease.OutElastic));
 			}
-			return sequice.SetDelay(0.2f);
+			return sequence.SetDelay(0.2f);
 		}
 
 		public override void Close()
