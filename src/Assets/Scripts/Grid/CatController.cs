@@ -39,14 +39,14 @@ namespace Assets.Scripts.Grid
 
 		private void Awake()
 		{
-			Transform go = transform.Find("Body/Eyes");
-			if (go)
+			Transform eyesTransform = transform.Find("Body/Eyes");
+			if (eyesTransform)
 			{
-				eyes = go.GetComponent<tk2dBaseSprite>();
+				eyes = eyesTransform.GetComponent<tk2dBaseSprite>();
 			}
 			
 			// Pupils are looked up only when Body/Eyes exists.
-			if (go)
+			if (eyesTransform)
 			{
 				pupils = transform.Find("Body/Eyes/Pupils").GetComponent<tk2dBaseSprite>();
 			}

@@ -38,9 +38,9 @@ namespace Assets.Scripts.Grid
 					RectPoint p = point;
 					Singleton<InputController>.Instance.steps.Last().AddAction(() =>
 					{
-						var by = SimpleSingleton<EntitiesController>.Instance.GetByPoint(p, MapLayer.Top, null) as DoubleCatController;
-						by.PlayHelmetFallBackwards();
-						by.SetHatTaken(false);
+						var doubleCat = SimpleSingleton<EntitiesController>.Instance.GetByPoint(p, MapLayer.Top, null) as DoubleCatController;
+						doubleCat.PlayHelmetFallBackwards();
+						doubleCat.SetHatTaken(false);
 					});
 				}
 			}
