@@ -142,7 +142,7 @@ namespace Assets.Scripts {
 			var solutionCount = StateHolder.Instance.HopoverPuzzle.solution.Count + notJumpedEntityCount;
 			var jumpedOnLevels = InputController.save.solutionOnLevels.ContainsKey(Settings.Instance.GetLevelName()) ? InputController.save.solutionOnLevels[Settings.Instance.GetLevelName()] : 0;
 			for (int i = 0; i < solutionCount; i++) {
-				var pinInstance = (tk2dSprite)GameObject.Instantiate (Prefabs.Instance.solutionPin);
+				var pinInstance = GameObject.Instantiate (Prefabs.Instance.solutionPin);
 				pinInstance.transform.parent = solutionPinsParent;
 				// Pins sit on a circle of radius 150, 20 degrees apart from 225 degrees. With sine
 				// for x and cosine for y, pin 0 lands near (-106, -106) and pin 1 at 245 degrees.
@@ -182,13 +182,13 @@ namespace Assets.Scripts {
 
 		public static void FadeTransformNow (Transform win, float endValue)
 		{
-			var all2 = win.GetComponentsInChildren<tk2dBaseSprite>();
-			foreach (var child in all2)
+			var sprites = win.GetComponentsInChildren<tk2dBaseSprite>();
+			foreach (var child in sprites)
 			{
 				Fade(child, endValue, 0, 0);
 			}	
-			var all3 = win.GetComponentsInChildren<tk2dTextMesh>();
-			foreach (var child in all3)
+			var textMeshes = win.GetComponentsInChildren<tk2dTextMesh>();
+			foreach (var child in textMeshes)
 			{
 				Fade(child, endValue, 0, 0);
 			}
