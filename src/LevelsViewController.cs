@@ -92,7 +92,7 @@ public class LevelsViewController : Singleton<LevelsViewController>
             {
                 // Copy of k so each click handler keeps its own slot index rather than the loop's
                 // final value.
-                var tmp = k;
+                var slot = k;
                 binding.InsertItem(binding.ItemBindings.Count, new LevelItemView()
                 {
                     OnClick = (onClickBinding) =>
@@ -100,16 +100,16 @@ public class LevelsViewController : Singleton<LevelsViewController>
                         // Path is read at click time because scrolling rebinds this view to
                         // another page. Page 3, slot index 4 encodes level 45.
                         var pageNumber = int.Parse(binding.Path);
-                        var encodedPageNumber = (pageNumber - 1) * 20 + tmp + 1;
-                        var levelInPackIsOpen = handler.IsLevelOpen(pageNumber, tmp + 1);
+                        var levelNumber = (pageNumber - 1) * 20 + slot + 1;
+                        var levelInPackIsOpen = handler.IsLevelOpen(pageNumber, slot + 1);
                         if (!Application.isEditor && !levelInPackIsOpen) // for debugging open all levels
                             return;
-                        handler.OpenLevel(encodedPageNumber);
+                        handler.OpenLevel(levelNumber);
                         // Disabling the item stops a second tap from opening the level again.
                         onClickBinding.gameObject.GetComponent<tk2dUIItem>().enabled = false;
                     },
 
-                    Text = (tmp + 1).ToString(),
+                    Text = (slot + 1).ToString(),
                 });
             }
         }
@@ -257,8 +257,8 @@ public class LevelsViewController : Singleton<LevelsViewController>
         // has a free view to take.
         for (var i = 0; i < 2; i++)
         {
-            var num = usedPages[pages[i]];
-            if (!newPageNumbers.Contains(num))
+            var usedPageNumber = usedPages[pages[i]];
+            if (!newPageNumbers.Contains(usedPageNumber))
             {
                 usedPages.Remove(pages[i]);
                 freePages.Add(pages[i]);
@@ -266,15 +266,15 @@ public class LevelsViewController : Singleton<LevelsViewController>
         }
         for (var i = 0; i < 2; i++)
         {
-            var num = newPageNumbers[i];
-            if (usedPages.ContainsValue(num))
+            var newPageNumber = newPageNumbers[i];
+            if (usedPages.ContainsValue(newPageNumber))
             {
                 continue;
             }
             var page = freePages.ToList()[0];
             freePages.Remove(page);
-            usedPages.Add(page, num);
-            SetUpPage(page, num);
+            usedPages.Add(page, newPageNumber);
+            SetUpPage(page, newPageNumber);
         }
     }
 
