@@ -115,9 +115,9 @@ namespace UI
         [NotNull]
         public static List<FileInfo> GetLevels()
         {
-            var json = M3Core.Instance.Control;
-            var d = new DirectoryInfo(M3EditorUtils.GetPuzzlesPersistentDataPath() + "/" + json.FolderName);
-            var allLevels = d.Exists ? d.GetFiles("*.json") : new FileInfo[0];
+            var control = M3Core.Instance.Control;
+            var folder = new DirectoryInfo(M3EditorUtils.GetPuzzlesPersistentDataPath() + "/" + control.FolderName);
+            var allLevels = folder.Exists ? folder.GetFiles("*.json") : new FileInfo[0];
             var prefix = M3Core.Instance.puzzleName.Split('-')[0];
             var list =
                 allLevels
@@ -134,8 +134,8 @@ namespace UI
             var levels = GetLevels();
             foreach (var info in levels)
             {
-                var load = M3EditorUtils.LoadAndDeserializeFromDropbox<NewPuzzleJson>(M3Core.Instance.Control.FolderName + "/" + info.Name);
-                if (load.maxTime > 0)
+                var puzzle = M3EditorUtils.LoadAndDeserializeFromDropbox<NewPuzzleJson>(M3Core.Instance.Control.FolderName + "/" + info.Name);
+                if (puzzle.maxTime > 0)
                 {
                     print("timed level: " + info.Name);
                 }
