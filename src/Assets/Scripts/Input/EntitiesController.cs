@@ -87,11 +87,11 @@ namespace Assets.Scripts.Input
             }
         }
 
-        public void SelectThisCat(CatController mapEntity)
+        public void SelectThisCat(CatController cat)
         {
             var cats = Entities.OfType<CatController>().ToList();
             cats.ForEach(entity => { entity.EnableHighlight(false); });
-            mapEntity.EnableHighlight(true);
+            cat.EnableHighlight(true);
         }
 
         public void SelectThisCat(RectPoint point)
@@ -123,29 +123,28 @@ namespace Assets.Scripts.Input
         {
             // Pooled instances can be reused, so scale, position and point are set and Init runs
             // on every spawn.
-            var obj = PoolManager.Pools["CommonPool"].Spawn(prefab.transform);
-            var mapEntity = obj.GetComponent<MapEntity>();
+            var spawned = PoolManager.Pools["CommonPool"].Spawn(prefab.transform);
+            var mapEntity = spawned.GetComponent<MapEntity>();
             mapEntity.transform.localScale = GridBuilder.scale;
             mapEntity.transform.position = GridBuilder.map[point];
-            var item = mapEntity.GetComponent<MapEntity>();
-            item.point = point;
-            item.Init();
+            mapEntity.point = point;
+            mapEntity.Init();
             if (cell != null)
             {
                 // Rotation is set here only when cell data is given.
                 SetAngle(mapEntity, cell);
             }
-            Entities.Add(item);
-            return item;
+            Entities.Add(mapEntity);
+            return mapEntity;
         }
 
-        private static void SetAngle(MapEntity go, JsonPuzzleCell cell)
+        private static void SetAngle(MapEntity entity, JsonPuzzleCell cell)
         {
             // localEulerAngles returns a copy, so the edited vector must be assigned back.
-            var angle = go.transform.localEulerAngles;
+            var angle = entity.transform.localEulerAngles;
             angle.z = cell.arrowAngle;
-            go.transform.localEulerAngles = angle;
-            go.UpdateView();
+            entity.transform.localEulerAngles = angle;
+            entity.UpdateView();
         }
 
         public void ReplaceWithFixed(RectPoint point)
