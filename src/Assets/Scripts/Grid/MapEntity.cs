@@ -150,7 +150,7 @@ namespace Assets.Scripts.Grid
 		/// </summary>
 		public RectPoint GetArrowVector()
 		{
-			var degrees = (float)transform.localEulerAngles.z;
+			var degrees = transform.localEulerAngles.z;
 
 			int i = (int)((degrees / 90) % 4);
 			
