@@ -27,10 +27,10 @@ namespace Assets.Scripts.Grid
 		
 			// Four columns fit at full 256-unit size: x=8 gives scale 0.5 and 128-unit cells, and
 			// 4 or fewer stays at 1.
-			var hor = Mathf.Clamp(4.0f / x, 0.0001f, 1f);
-			var cellSize = 256 * hor;
+			var cellScale = Mathf.Clamp(4.0f / x, 0.0001f, 1f);
+			var cellSize = 256 * cellScale;
 
-			scale = new Vector3(hor, hor, 1);
+			scale = new Vector3(cellScale, cellScale, 1);
 			grid = RectGrid<CellController>.Rectangle(x, y);
 			// The grid is centred in the tk2d native screen rectangle.
 			map = new RectMap(new Vector2(cellSize, cellSize))

@@ -122,8 +122,8 @@ namespace Assets.Scripts.Grid
 
 		public static void Build()
 		{
-			Settings domain = Settings.Instance;
-			Build(domain.gridX, domain.gridY);
+			Settings settings = Settings.Instance;
+			Build(settings.gridX, settings.gridY);
 		}
 
 		public static Vector3 GetPosition(FlatHexPoint point)
