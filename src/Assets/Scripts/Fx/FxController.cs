@@ -109,8 +109,7 @@ namespace Assets.Scripts.Fx
 			
 			puffTween.OnComplete(() =>
 			{
-				var poolName = "CommonPool";
-				PoolManager.Pools[poolName].Despawn(transform);
+				PoolManager.Pools["CommonPool"].Despawn(transform);
 			});
 		}
 
