@@ -568,7 +568,7 @@ public class InputController : Singleton<InputController>
         save.playedGames++;
         // An interstitial shows on every fifth level started this way, once at least 8 levels are
         // completed.
-        if (save.playedGames%5 == 0 && save.completed.Count >= 8)
+        if (save.playedGames%Constants.InterstitialInterval == 0 && save.completed.Count >= 8)
         {
             SimpleSingleton<AdMob>.Instance.ShowInterstitial();
         }

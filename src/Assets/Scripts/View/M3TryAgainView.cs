@@ -94,7 +94,7 @@ namespace Assets.Scripts.View
                 // whenever the played-game count is a multiple of 15, including 0.
                 Singleton<M3Core>.Instance.Clear();
                 Close().OnComplete(Views.Get<M3StartViewHandler>().Open);
-                if (save.playedM3Games%15==0)
+                if (save.playedM3Games%Constants.InterstitialIntervalM3==0)
                 {
                     AdMob.Instance.ShowInterstitial();
                 }

@@ -43,7 +43,7 @@ namespace Assets.Scripts.View.VictoryViewBehaviour
                 Views.Get<VictoryViewHandler>().Close();
                 AbstractLazySingleton<AudioManager>.Instance.SmoothStopAllMusic();
                 // An interstitial is shown when playedM3Games is a multiple of 15, e.g. 15 or 30.
-                if (save.playedM3Games % 15 == 0)
+                if (save.playedM3Games % Constants.InterstitialIntervalM3 == 0)
                     SimpleSingleton<Ads.AdMob>.Instance.ShowInterstitial();
             }
         }
