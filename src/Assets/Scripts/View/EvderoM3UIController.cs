@@ -351,14 +351,14 @@ namespace Assets.Scripts.View
 
             DateTime timeTracker = DateTime.MinValue;
 
-            float dif = Singleton<M3Core>.Instance.maxTime - Singleton<M3Core>.Instance.currentTime;
+            float secondsLeft = Singleton<M3Core>.Instance.maxTime - Singleton<M3Core>.Instance.currentTime;
 
-            if (dif < 0)
+            if (secondsLeft < 0)
             {
                 return;
             }
 
-            timeTracker = timeTracker.AddSeconds(dif);
+            timeTracker = timeTracker.AddSeconds(secondsLeft);
 
             EasySingleton<EasyBinding>.Instance.SetText(() => M3BoardView.Steps, timeTracker.ToString("mm:ss"));
         }
@@ -385,16 +385,16 @@ namespace Assets.Scripts.View
         /// </summary>
         public Vector3 GetFlightTarget(PuzzleTargetInst puzzleTargetInst)
         {
-            Transform t = Singleton<M3Core>.Instance.UITargets.GetGOByPuzzleTargetType(puzzleTargetInst);
+            Transform slot = Singleton<M3Core>.Instance.UITargets.GetGOByPuzzleTargetType(puzzleTargetInst);
 
-            Vector3 vector3 = Vector3.zero;
+            Vector3 flightTarget = Vector3.zero;
 
-            if (t != null)
+            if (slot != null)
             {
-                vector3 = t.transform.position + new Vector3(0f, 0f, -5f);
+                flightTarget = slot.transform.position + new Vector3(0f, 0f, -5f);
             }
 
-            return vector3;
+            return flightTarget;
         }
 
         public Transform GetRainbowUIItem()
