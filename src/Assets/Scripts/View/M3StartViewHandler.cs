@@ -51,7 +51,7 @@ namespace Assets.Scripts.View
         {
             UnbindAll();
             Singleton<M3Core>.Instance.Clear();
-            Fader.Instance.LoadScene("TreeScene");
+            Fader.Instance.LoadScene(Constants.TreeScene);
             return true;
         }
 
@@ -89,7 +89,7 @@ namespace Assets.Scripts.View
             // button is bound.
             if (_puzzle == null)
             {
-                Fader.Instance.LoadScene("TreeScene");
+                Fader.Instance.LoadScene(Constants.TreeScene);
                 return;
             }
 
@@ -321,7 +321,7 @@ namespace Assets.Scripts.View
             }
             // The next life comes 1500 s (25 min) after the last spent one. For example, a life
             // spent 600 s ago shows 900 s left.
-            var timeOfEndOfLife = save.lives >= 5 ? DateTime.UtcNow.AddMinutes(1) : save.lastSpentLifeDate.AddSeconds(1500);
+            var timeOfEndOfLife = save.lives >= 5 ? DateTime.UtcNow.AddMinutes(1) : save.lastSpentLifeDate.AddSeconds(Constants.FreeLifeEverySeconds);
             var secondsLeft = (timeOfEndOfLife - DateTime.UtcNow).TotalSeconds;
             SetLivesTimeText(TimeFormat.Format((int)secondsLeft));
             SetLivesCountText();

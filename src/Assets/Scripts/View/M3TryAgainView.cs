@@ -47,7 +47,7 @@ namespace Assets.Scripts.View
             UnbindAll();
             // Clearing M3Core is passed to LoadScene as its callback, unlike the start view, which
             // clears before loading.
-            Fader.Instance.LoadScene("TreeScene", Singleton<M3Core>.Instance.Clear);
+            Fader.Instance.LoadScene(Constants.TreeScene, Singleton<M3Core>.Instance.Clear);
             return true;
         }
 

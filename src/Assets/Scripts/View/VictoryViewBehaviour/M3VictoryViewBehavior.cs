@@ -28,7 +28,7 @@ namespace Assets.Scripts.View.VictoryViewBehaviour
             if (save.currentM3Puzzle > StateHolder.Instance.Index.totalM3Puzzles)
             {
                 DOTween.KillAll();
-                Fader.Instance.LoadScene("TreeScene");
+                Fader.Instance.LoadScene(Constants.TreeScene);
             }
             else
             {
