@@ -190,30 +190,30 @@ namespace Assets.Scripts.Grid
 			}
 			else if (p1.X == p2.X)
 			{
-				float oldy = transform.position.y;
+				float startY = transform.position.y;
 
-				Sequence fordownsequence = DOTween.Sequence();
+				Sequence verticalSequence = DOTween.Sequence();
 				// With duration 0.25, moving from y 0 to 510 reaches 255 after 0.125 s, then 510
 				// with overshoot.
 				float durationDown = duration / 2f;
 
-				float deltaY = newPosition.y - oldy;
+				float deltaY = newPosition.y - startY;
 
-				fordownsequence.Append(transform.DOMoveY(newPosition.y - deltaY / 2f, durationDown).SetEase(Ease.InCirc))
+				verticalSequence.Append(transform.DOMoveY(newPosition.y - deltaY / 2f, durationDown).SetEase(Ease.InCirc))
 				               .Append(transform.DOMoveY(newPosition.y, durationDown).SetEase(Ease.OutBack).OnComplete(done));
 			}
 			else
 			{
 				Sequence sequence = DOTween.Sequence();
-				float oldy = transform.position.y;
+				float startY = transform.position.y;
 
-				float deltaY = newPosition.y - oldy;
+				float deltaY = newPosition.y - startY;
 
 				
 				// y jump
 				Sequence ySequence = DOTween.Sequence();
 				
-				ySequence.Append(transform.DOMoveY(oldy + deltaY, duration).SetEase(Ease.OutFlash));
+				ySequence.Append(transform.DOMoveY(startY + deltaY, duration).SetEase(Ease.OutFlash));
 
 				// x move
 				
@@ -234,7 +234,7 @@ namespace Assets.Scripts.Grid
 
 			JumpSequence.OnKill(() => { JumpSequence = null; });
 
-			float oldy = transform.position.y;
+			float startY = transform.position.y;
 
 
 			// y jump
@@ -244,8 +244,8 @@ namespace Assets.Scripts.Grid
 			float initialJump = 200f;
 
 			float durationHalf = duration / 2f;
-			ySequence.Append(transform.DOMoveY(oldy + initialJump, durationHalf).SetEase(Ease.OutFlash));
-			ySequence.Append(transform.DOMoveY(oldy, durationHalf).SetEase(Ease.InFlash));
+			ySequence.Append(transform.DOMoveY(startY + initialJump, durationHalf).SetEase(Ease.OutFlash));
+			ySequence.Append(transform.DOMoveY(startY, durationHalf).SetEase(Ease.InFlash));
 
 			// x move
 			
