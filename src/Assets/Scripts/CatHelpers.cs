@@ -44,12 +44,12 @@ namespace Assets.Scripts
             var eyes = levels[levelName].eyes;
             if (!eyes.ContainsKey(point))
             {
-                // Pupils are 1 or 2. The eyebrow varies (1–2) only with one pupil, otherwise it is
+                // Eyes are 1 or 2. The pupils vary (1–2) only with eyes 1, otherwise they are
                 // 1.
-                var pupils = UnityEngine.Random.Range(1, 3);
-                var eyeBrow = pupils == 1 ? UnityEngine.Random.Range(1, 3) : 1;
+                var eyesVariant = UnityEngine.Random.Range(1, 3);
+                var pupilsVariant = eyesVariant == 1 ? UnityEngine.Random.Range(1, 3) : 1;
 
-                eyes.Add(point, new int[] { pupils, eyeBrow });
+                eyes.Add(point, new int[] { eyesVariant, pupilsVariant });
             }
 
             return eyes[point];
