@@ -24,9 +24,9 @@ namespace Assets.Scripts.Grid
 			
 			target.SetLocalY(fromY);
 
-			var anim = target.DOLocalMoveY (toY, 1).SetEase(Ease.InExpo);
-			var anim2 = target.DOLocalMoveY (fromY, 1).SetEase(Ease.OutExpo);
-			seq.Append(anim).Append(anim2).SetLoops(-1);
+			var moveDown = target.DOLocalMoveY (toY, 1).SetEase(Ease.InExpo);
+			var moveUp = target.DOLocalMoveY (fromY, 1).SetEase(Ease.OutExpo);
+			seq.Append(moveDown).Append(moveUp).SetLoops(-1);
 		}
 		public override MapLayer Layer
 		{
