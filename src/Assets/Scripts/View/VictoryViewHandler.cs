@@ -228,12 +228,12 @@ namespace Assets.Scripts.View
 
 			var completedDictionary = InputController.save.completed;
 			string baseLevelName = Settings.Instance.GetBaseLevelName();
-			int countLocked = 0;
+			int completedCount = 0;
 			for (int i = 0; i < amount; i++)
 			{
 				if (completedDictionary.ContainsKey(baseLevelName + "-" + i))
 				{
-					countLocked++;
+					completedCount++;
 				}
 			}
 
@@ -241,7 +241,7 @@ namespace Assets.Scripts.View
 
 			// When every variant is already completed, or a crown is forced, a single crown
 			// replaces the stars.
-			if (countLocked == amount || _forceCrown)
+			if (completedCount == amount || _forceCrown)
 			{
 				sprite = Crown;
 				amount = 1;
