@@ -49,8 +49,8 @@ namespace Assets.Scripts.View.VictoryViewBehaviour
             JsonSave save = InputController.save;
 
 			// Asks only on these three exact level names, and never once the player has opted out.
-			bool showRateUsObject = levelName.Equals ("2-1-0") || levelName.Equals ("3-1-0") || levelName.Equals ("4-1-0");
-            if (showRateUsObject && !save.dontAskRateUs)
+			bool isRateUsLevel = levelName.Equals ("2-1-0") || levelName.Equals ("3-1-0") || levelName.Equals ("4-1-0");
+            if (isRateUsLevel && !save.dontAskRateUs)
                 Constants.ShowRateUsPrompt();
         }
 
