@@ -11,7 +11,7 @@ namespace Assets.TK2DEasyBinding.Bindings
 
         public abstract void Set(object value);
 
-        private readonly List<tk2dBinding> list = new List<tk2dBinding>();
+        private readonly List<tk2dBinding> addedBindings = new List<tk2dBinding>();
 
         /// <summary>
         /// Bindings that only write keep this default and report null.
@@ -28,12 +28,12 @@ namespace Assets.TK2DEasyBinding.Bindings
         public void SetAll(object value)
         {
             Set(value);
-            list.ForEach(binding => binding.Set(value));
+            addedBindings.ForEach(binding => binding.Set(value));
         }
 
-        public void Add(tk2dBinding tk2DBinding)
+        public void Add(tk2dBinding binding)
         {
-            list.Add(tk2DBinding);
+            addedBindings.Add(binding);
         }
     }
 }

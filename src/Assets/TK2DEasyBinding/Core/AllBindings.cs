@@ -91,29 +91,27 @@ namespace Assets.TK2DEasyBinding.Core
                 return;
                 
             
-			IList<T> bindingsList = bindings;
-
-			bindingsList.ToList().ForEach(obj => {
+			bindings.ToList().ForEach(binding => {
 				
 			    // With a context, only relative paths are rewritten here; registration happens
 			    // later in SetUp.
 			    if(!string.IsNullOrEmpty(context)) {
-			        if(obj.Path.StartsWith(".")) {
-			            obj.Path = context + obj.Path;
+			        if(binding.Path.StartsWith(".")) {
+			            binding.Path = context + binding.Path;
 			        }
 			        return;
 			    }
 			    
 			    // Init runs before the binding becomes reachable by its path.
-			    obj.Init();
+			    binding.Init();
 
-			    if (allBindings.ContainsKey(obj.Path))
+			    if (allBindings.ContainsKey(binding.Path))
 			    {
-			        allBindings[obj.Path].Add(obj);
+			        allBindings[binding.Path].Add(binding);
 			    }
 			    else
 			    {
-			        allBindings.Add(obj.Path, obj);
+			        allBindings.Add(binding.Path, binding);
 			    }
 			});
         }

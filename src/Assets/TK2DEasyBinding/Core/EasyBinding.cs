@@ -107,10 +107,10 @@ namespace Assets.TK2DEasyBinding.Core
 
 		public void RemoveItem<T, ItemType>(Expression<Func<T>> itemsPathExpression, ItemType item)
 		{
-			var tk2DItemBinding = (tk2dItemsBinding)bindings.Get(itemsPathExpression);
-			tk2DItemBinding.RemoveItemBindingByItem(item);
+			var itemsBinding = (tk2dItemsBinding)bindings.Get(itemsPathExpression);
+			itemsBinding.RemoveItemBindingByItem(item);
 			// Realigns the rows that remain after the removal.
-			tk2DItemBinding.UpdateAlignment(0);
+			itemsBinding.UpdateAlignment(0);
 		}
 
 		public void SetItemsSpawner(GameObject prefabItem, Func<GameObject> spawner, Action<Transform> despawner)
@@ -128,48 +128,48 @@ namespace Assets.TK2DEasyBinding.Core
 
 		public tk2dItemBinding InsertItem<T, ItemType>(Expression<Func<T>> itemsPathExpression, int index, ItemType item, int total = 0, Action<AllBindings> handler = null)
 		{
-			var tk2DItemBinding = (IItemsBinding)bindings.Get(itemsPathExpression);
+			var itemsBinding = (IItemsBinding)bindings.Get(itemsPathExpression);
 		    // A negative index means append after the last row.
-		    index = index < 0 ? tk2DItemBinding.ItemBindings.Count : index;
-		    return tk2DItemBinding.InsertItem(index, item, handler, total);
+		    index = index < 0 ? itemsBinding.ItemBindings.Count : index;
+		    return itemsBinding.InsertItem(index, item, handler, total);
 		}
 		
 		public void RestoreItemPosition<T, ItemType>(Expression<Func<T>> itemsPathExpression, ItemType item)
 		{
-			var tk2DItemBinding = (tk2dItemsBinding)bindings.Get(itemsPathExpression);
-			tk2DItemBinding.RestoreItemPosition(item);
+			var itemsBinding = (tk2dItemsBinding)bindings.Get(itemsPathExpression);
+			itemsBinding.RestoreItemPosition(item);
 		}
 
 		public Vector3 GetItemLocalPosition<T, ItemType>(Expression<Func<T>> itemsPathExpression, ItemType item)
 		{
-			var tk2DItemBinding = (tk2dItemsBinding)bindings.Get(itemsPathExpression);
-			return tk2DItemBinding.GetItemLocalPosition(item);
+			var itemsBinding = (tk2dItemsBinding)bindings.Get(itemsPathExpression);
+			return itemsBinding.GetItemLocalPosition(item);
 		}
 
 		public Vector3 GetItemGlobalPosition<T, ItemType>(Expression<Func<T>> itemsPathExpression, ItemType item)
 		{
-			var tk2DItemBinding = (tk2dItemsBinding)bindings.Get(itemsPathExpression);
-			return tk2DItemBinding.GetItemGlobalPosition(item);
+			var itemsBinding = (tk2dItemsBinding)bindings.Get(itemsPathExpression);
+			return itemsBinding.GetItemGlobalPosition(item);
 		}
 
 		public Vector3 GetNewItemGlobalPosition<T>(Expression<Func<T>> itemsPathExpression)
 		{
-			var tk2DItemBinding = (tk2dItemsBinding)bindings.Get(itemsPathExpression);
+			var itemsBinding = (tk2dItemsBinding)bindings.Get(itemsPathExpression);
 			// Slot a new row would take, e.g. with 3 rows it asks for slot 3 of 4.
-			return tk2DItemBinding.GetVirtualItemGlobalPosition(tk2DItemBinding.ItemBindings.Count, tk2DItemBinding.ItemBindings.Count + 1);
+			return itemsBinding.GetVirtualItemGlobalPosition(itemsBinding.ItemBindings.Count, itemsBinding.ItemBindings.Count + 1);
 		}
 		
 
 		public Vector3 GetVirtualItemGlobalPosition<T>(Expression<Func<T>> itemsPathExpression, int index, int total) 
 		{
-			var tk2DItemBinding = (tk2dItemsBinding)bindings.Get(itemsPathExpression);
-			return tk2DItemBinding.GetVirtualItemGlobalPosition(index, total);
+			var itemsBinding = (tk2dItemsBinding)bindings.Get(itemsPathExpression);
+			return itemsBinding.GetVirtualItemGlobalPosition(index, total);
 		}
 
 		public int IndexOfItem<T, ItemType>(Expression<Func<T>> itemsPathExpression, ItemType item)
 		{
-			var tk2DItemBinding = (tk2dItemsBinding)bindings.Get(itemsPathExpression);
-			return tk2DItemBinding.IndexOfItem(item);
+			var itemsBinding = (tk2dItemsBinding)bindings.Get(itemsPathExpression);
+			return itemsBinding.IndexOfItem(item);
 		}
 
 		public void Clear<T>(Expression<Func<T>> itemsPathExpression)
@@ -185,8 +185,7 @@ namespace Assets.TK2DEasyBinding.Core
 
 		public tk2dBinding GetBinding<T>(Expression<Func<T>> propertyExpression)
 		{
-			 var binding = bindings.Get(propertyExpression);
-			 return binding;
+			 return bindings.Get(propertyExpression);
 		}
 
 		public Transform Transform<T> (Expression<Func<T>> propertyExpression) { return GameObject(propertyExpression).transform; }
@@ -197,9 +196,9 @@ namespace Assets.TK2DEasyBinding.Core
 		/// </summary>
 		public Transform GetBindingObjectOfItem<T,ItemType>(System.Linq.Expressions.Expression<Func<T>> itemsPathExpression, ItemType item, string inItemPath)
 		{
-			var tk2DItemBinding = (tk2dItemsBinding)bindings.Get(itemsPathExpression);
-            var indx = tk2DItemBinding.IndexOfItem(item);
-            var itemBinding = tk2DItemBinding.ItemBindings[indx];
+			var itemsBinding = (tk2dItemsBinding)bindings.Get(itemsPathExpression);
+            var index = itemsBinding.IndexOfItem(item);
+            var itemBinding = itemsBinding.ItemBindings[index];
             var value = itemBinding.Bindings.Get(inItemPath);
 			return value.transform;
 		}
@@ -250,8 +249,8 @@ namespace Assets.TK2DEasyBinding.Core
 
 		public object FindItem<T>(Expression<Func<T>> propertyExpression, Func<object, bool> func)
 		{
-			var tk2DItemBinding = (tk2dItemsBinding)bindings.Get(propertyExpression);
-			return tk2DItemBinding.FindItem(func);
+			var itemsBinding = (tk2dItemsBinding)bindings.Get(propertyExpression);
+			return itemsBinding.FindItem(func);
 		}
 
 		// Item bindings
@@ -296,9 +295,9 @@ namespace Assets.TK2DEasyBinding.Core
 
 		tk2dItemBinding AddItem<T, ItemType>(Action<AllBindings> handler, Expression<Func<T>> itemsPathExpression, int total, ItemType item)
 		{
-			var tk2dItemBinding = (IItemsBinding)bindings.Get(itemsPathExpression);
+			var itemsBinding = (IItemsBinding)bindings.Get(itemsPathExpression);
 			// Appending is inserting at the current row count.
-			return InsertItem(itemsPathExpression, tk2dItemBinding.ItemBindings.Count, item, total, handler);
+			return InsertItem(itemsPathExpression, itemsBinding.ItemBindings.Count, item, total, handler);
 		}
 
 
