@@ -58,7 +58,7 @@ namespace Assets.TK2DEasyBinding.Bindings
                 var totalWidth = itemsCount*side;
                 if (totalWidth > MaxTotalWidth)
                 {
-                    return (float)MaxTotalWidth / (float)itemsCount;
+                    return (float)MaxTotalWidth / itemsCount;
                 }
             }
             
@@ -195,10 +195,10 @@ namespace Assets.TK2DEasyBinding.Bindings
 
             // value must be IEnumerable. All current items are removed first, then each element is
             // appended in order.
-            IEnumerable handlers = (IEnumerable)value;
-            foreach (var o in handlers)
+            IEnumerable items = (IEnumerable)value;
+            foreach (var item in items)
             {
-                InsertItem(ItemBindings.Count, o, null);
+                InsertItem(ItemBindings.Count, item, null);
             }
         }
 
@@ -209,8 +209,7 @@ namespace Assets.TK2DEasyBinding.Bindings
             var index = (total == 0 ? ItemBindings.Count : total) - 1;
             if (NeedsAlignment)
             {
-                var initialPosition = InitialPosition;
-                var res = PositionAlignment(initialPosition, index, Side);
+                var res = PositionAlignment(InitialPosition, index, Side);
                 setPositionAction(transform, res);
             }
         }
@@ -236,9 +235,9 @@ namespace Assets.TK2DEasyBinding.Bindings
         public void RemoveItemBindingByItem(object item)
         {
             var i = IndexOfItem(item);
-            var item1 = itemBindings[i];
+            var itemBinding = itemBindings[i];
 
-            DestroyTransform(item1.GameObject.transform);
+            DestroyTransform(itemBinding.GameObject.transform);
 
             itemBindings.RemoveAt(i);
 
@@ -298,32 +297,30 @@ namespace Assets.TK2DEasyBinding.Bindings
 
         public tk2dItemBinding InsertItem(int index, object item, Action<AllBindings> handler = null, int total = 0)
         {
-            var t = transform;
-
             // Only public fields are bound, not properties. Each field's name selects the binding
             // it is written to.
             var fields = item.GetType().GetFields();
             var gameObject = Spawner != null ? Spawner() : Instantiate(Prefab);
-            var itemBindings = new AllBindings();
-            itemBindings.SetUp(gameObject.gameObject);
+            var rowBindings = new AllBindings();
+            rowBindings.SetUp(gameObject.gameObject);
 
             // The handler runs before field values are applied, so any field with the same name
             // overwrites what it sets.
             if (handler != null)
             {
-                handler(itemBindings);
+                handler(rowBindings);
             }
 
-            fields.ToList().ForEach(info => itemBindings.SetAll(info.Name, info.GetValue(item)));
+            fields.ToList().ForEach(info => rowBindings.SetAll(info.Name, info.GetValue(item)));
 
-            gameObject.transform.SetParent(t);
+            gameObject.transform.SetParent(transform);
             // Scale is reset after parenting so the item keeps its prefab size under a scaled
             // parent.
             gameObject.transform.localScale = Vector3.one;
 
             var binding = new tk2dItemBinding
             {
-                Bindings = itemBindings, 
+                Bindings = rowBindings, 
                 Item = item, 
                 GameObject = gameObject.GetComponent<tk2dUILayout>()
             };
