@@ -10,10 +10,10 @@ public abstract class MyWrappedItems<T> : LibWrappedItems<T>
     }
     public Transform GetGOByPuzzleTargetType(T puzzleTargetInst)
     {
-        Assets.TK2DEasyBinding.Bindings.tk2dItemBinding tk2dItemBinding;
+        Assets.TK2DEasyBinding.Bindings.tk2dItemBinding itemBinding;
         // TryGetValue leaves the binding null for an unknown target, so this returns null instead
         // of throwing.
-        this._itemBindings.TryGetValue(puzzleTargetInst, out tk2dItemBinding);
-        return tk2dItemBinding == null ? null : tk2dItemBinding.GameObject.transform.Find("Sprite");
+        this._itemBindings.TryGetValue(puzzleTargetInst, out itemBinding);
+        return itemBinding == null ? null : itemBinding.GameObject.transform.Find("Sprite");
     }
 }

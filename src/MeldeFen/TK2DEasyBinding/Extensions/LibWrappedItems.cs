@@ -65,7 +65,7 @@ namespace MeldeFen.TK2DEasyBinding.Extensions
                 removedItems.Add(itemBinding.Key);
             }
 
-            removedItems.ForEach(pt => _itemBindings.Remove(pt));
+            removedItems.ForEach(key => _itemBindings.Remove(key));
         }
 
         protected virtual void UpdateItem(T target)
