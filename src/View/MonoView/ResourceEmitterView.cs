@@ -27,10 +27,10 @@ namespace View.MonoView
 		/// Both points are found at "Resources/&lt;resource&gt;/Sprite", on the bound item and on
 		/// the shop view. This overload always uses isInShopView true.
 		/// </summary>
-		public void EmitResources(tk2dItemBinding b, string resource, int amount, bool isSoundOff, Action callback=null)
+		public void EmitResources(tk2dItemBinding itemBinding, string resource, int amount, bool isSoundOff, Action callback=null)
 		{
 			EmitResources(
-				b.GameObject.gameObject.transform.Find("Resources/" + resource + "/Sprite").position,
+				itemBinding.GameObject.gameObject.transform.Find("Resources/" + resource + "/Sprite").position,
 				Views.Get<ShopViewHandler>().gameObject.transform.Find("Resources/" + resource + "/Sprite").position,
 				resource,
 				amount,
@@ -44,13 +44,13 @@ namespace View.MonoView
 		{
 			 // resource must be "Coins", "Hints" or "Lives"; any other value throws
 			 // KeyNotFoundException.
-			 var ResourceSprite = new Dictionary<string, tk2dBaseSprite>()
+			 var resourceSprites = new Dictionary<string, tk2dBaseSprite>()
 			{
 				{"Coins", CoinSprite},
 				{"Hints", HintSprite},
 				{"Lives", LifeSprite},
 			 };
-			 tk2dBaseSprite prefab = ResourceSprite[resource];
+			 tk2dBaseSprite prefab = resourceSprites[resource];
 			CreateCoins(prefab, initPos, targetPosition, amount, isSoundOff, isInShopView, callback);
 		}
 
@@ -89,11 +89,11 @@ namespace View.MonoView
 				Constants.DOFadeTransform(tr, 1f, 0f);
 				// Angles are spaced 100° apart around 0. For amount 3 the offset is 150−50 = 100,
 				// giving −100, 0 and 100. For amount 2, integer division gives −50 and 50.
-				int a = i * delta - (amount * delta / 2 - delta / 2);
+				int angle = i * delta - (amount * delta / 2 - delta / 2);
 				// Sin for x and cos for y put angle 0 straight up. Each point is 150 units out,
 				// plus a jitter of 10–40 on each axis.
-				var itemPos = new Vector3(Mathf.Sin(a * Mathf.PI / 180) * 150 + 10 * Random.Range(1, 5),
-					Mathf.Cos(a * Mathf.PI / 180) * 150 + 10 * Random.Range(1, 5));
+				var itemPos = new Vector3(Mathf.Sin(angle * Mathf.PI / 180) * 150 + 10 * Random.Range(1, 5),
+					Mathf.Cos(angle * Mathf.PI / 180) * 150 + 10 * Random.Range(1, 5));
 				itemPos += initPos;
 
 				var tween = DOTween.Sequence();
