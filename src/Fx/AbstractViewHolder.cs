@@ -12,7 +12,7 @@ namespace Fx
 		    EasySingleton<EasyBinding>.Instance.AddRoot(_childTransform.gameObject);
 		    
 		    // Each scene load registers the persistent view with the binding again.
-		    SceneManager.sceneLoaded += (arg0, mode) =>
+		    SceneManager.sceneLoaded += (scene, mode) =>
 		    {
 				EasySingleton<EasyBinding>.Instance.AddRoot(_childTransform.gameObject);
 		    };

@@ -76,13 +76,13 @@ namespace Fx
 		public void FadeOut()
 		{
 			var blackSprite = _blackSpriteTransform.GetComponent<tk2dBaseSprite>();
-			var fadeInTween = DOTween.Sequence();
+			var fadeOutTween = DOTween.Sequence();
 			
 			// With the 0.1 s delay and the 0.2 s fade, the screen clears about 0.3 s after the
 			// call.
-			fadeInTween.SetDelay(0.1f);
-			fadeInTween.Append(blackSprite.DOFade(0, ShortDuration));
-			fadeInTween.OnKill(() => { _blackSpriteTransform.gameObject.SetActive(false); });
+			fadeOutTween.SetDelay(0.1f);
+			fadeOutTween.Append(blackSprite.DOFade(0, ShortDuration));
+			fadeOutTween.OnKill(() => { _blackSpriteTransform.gameObject.SetActive(false); });
 		}
 
 		public void FadeInOut(Action action, float duration = ShortDuration, bool skipOut = false)
@@ -139,9 +139,9 @@ namespace Fx
 		
 		private IEnumerator LoadSceneCoroutine(string sceneName)
 		{
-			var async = SceneManager.LoadSceneAsync(sceneName);
+			var loading = SceneManager.LoadSceneAsync(sceneName);
  
-			while (!async.isDone)
+			while (!loading.isDone)
 			{ 
 				yield return null;
 			}
