@@ -18,23 +18,23 @@ namespace MeldeFen.Match3.Code.Mechanic
 	/// </summary>
 	public static class MECH
 	{
-		public new const string Flasher = "Flasher";
-		public new const string Ice = "Ice";
-		public new const string Fixator = "Fixator";
-		public new const string Crate = "Crate";
-		public new const string Snow = "Snow";
-		public new const string Beetle = "Beetle";
+		public const string Flasher = "Flasher";
+		public const string Ice = "Ice";
+		public const string Fixator = "Fixator";
+		public const string Crate = "Crate";
+		public const string Snow = "Snow";
+		public const string Beetle = "Beetle";
 
-		public new const string ArrowCell = "ArrowCell";
-		public new const string TreasureCell = "TreasureCell";
-		public new const string CellDividers = "CellDividers";
-		public new const string ProductiveCell = "ProductiveCell";
-		public new const string CoverCell = "CoverCell";
-		public new const string EggExit = "EggExit";
-		public new const string TeleportExit = "TeleportExit";
-		public new const string TeleportEntry = "TeleportEntry";
-		public new const string FixedColorCell = "FixedColorCell";
-		public new const string TileCell = "TileCell";
+		public const string ArrowCell = "ArrowCell";
+		public const string TreasureCell = "TreasureCell";
+		public const string CellDividers = "CellDividers";
+		public const string ProductiveCell = "ProductiveCell";
+		public const string CoverCell = "CoverCell";
+		public const string EggExit = "EggExit";
+		public const string TeleportExit = "TeleportExit";
+		public const string TeleportEntry = "TeleportEntry";
+		public const string FixedColorCell = "FixedColorCell";
+		public const string TileCell = "TileCell";
 
 		public static IMechanic GetByKey  (string key, object obj)
 		{
