@@ -39,27 +39,27 @@ namespace MeldeFen.Match3.Code.Mechanic
                 {
                     return 0;
                 }
-                IMechanic m;
-                _mechanics.TryGetValue(key, out m);
-                var m2 = m as IIntMechanic;
-                return m2?.IntValue ?? 0;
+                IMechanic mechanic;
+                _mechanics.TryGetValue(key, out mechanic);
+                var intMechanic = mechanic as IIntMechanic;
+                return intMechanic?.IntValue ?? 0;
             }
             set
             {
-                IMechanic m;
-                _mechanics.TryGetValue(key, out m);
-                var m2 = m as IIntMechanic;
+                IMechanic mechanic;
+                _mechanics.TryGetValue(key, out mechanic);
+                var intMechanic = mechanic as IIntMechanic;
                 // When the key holds no IIntMechanic, one is made by MECH.GetByKey and stored
                 // under that key, replacing any other entry. The value is set only if that cast
                 // succeeds.
-                if (m2 == null)
+                if (intMechanic == null)
                 {
-                    m2 = MECH.GetByKey(key, this) as IIntMechanic;
-                    AddMechanic(key, m2);
+                    intMechanic = MECH.GetByKey(key, this) as IIntMechanic;
+                    AddMechanic(key, intMechanic);
                 }
-                if (m2 != null)
+                if (intMechanic != null)
                 {
-                    m2.IntValue = value;
+                    intMechanic.IntValue = value;
                 }
             }
         }

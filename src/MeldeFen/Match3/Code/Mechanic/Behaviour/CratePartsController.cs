@@ -67,21 +67,21 @@ namespace MeldeFen.Match3.Code.Mechanic.Behaviour
             }
             if (Board1 != null)
             {
-                var coloredBoxDataById = ColoredBoxMechanicNode.Instance.Box.Collection;
-                Board1.Collection = coloredBoxDataById;
+                var coloredBoxData = ColoredBoxMechanicNode.Instance.Box.Collection;
+                Board1.Collection = coloredBoxData;
                 Board1.SetSprite("ColoredBox_" + color + "_Board1");
             }
             if (Board2 != null)
             {
-                var coloredBoxDataById = ColoredBoxMechanicNode.Instance.Box.Collection;
+                var coloredBoxData = ColoredBoxMechanicNode.Instance.Box.Collection;
                 // The position is saved only when switching in, so the coloured offset below is
                 // never stored as the plain position.
-                if (Board2.Collection != coloredBoxDataById)
+                if (Board2.Collection != coloredBoxData)
                 {
                     _boardsPositions[2] = Board2.transform.localPosition;
                 }
                 Board2.transform.localPosition = new Vector3(3, 6, -0.002f);
-                Board2.Collection = coloredBoxDataById;
+                Board2.Collection = coloredBoxData;
                 Board2.SetSprite("ColoredBox_" + color + "_Board2");
             }
         }

@@ -179,9 +179,9 @@ namespace MeldeFen.Match3.Code.Mechanic.IntMechanic
 			// The new part's final position is saved and the part is placed over the old token 0.1
 			// nearer the camera. It is then tweened back over one second, so the beetle appears to
 			// hop.
-			Vector3 localPosition = tr.position;
+			Vector3 finalPosition = tr.position;
 			tr.position = Token.transform.position + Vector3.back * 0.1f;
-			tr.DOMove( localPosition, 1f );
+			tr.DOMove( finalPosition, 1f );
 		}
 
 		public void Activate ()

@@ -33,23 +33,23 @@ namespace MeldeFen.Match3.Code.Mechanic.IntMechanic
 
 		void UpdateIceView()
 		{
-			var Parts = Token.parts;
+			var parts = Token.parts;
 			IPool pool = M3Core.Instance.Pool;
-			if ( Parts.ContainsKey( "ice" ) )
+			if ( parts.ContainsKey( "ice" ) )
 			{
-				pool.Despawn( Parts["ice"] );
-				Parts.Remove( "ice" );
+				pool.Despawn( parts["ice"] );
+				parts.Remove( "ice" );
 			}
 			if ( IntValue > 0 )
 			{
-				if ( !Parts.ContainsKey( "ice" ) )
+				if ( !parts.ContainsKey( "ice" ) )
 				{
-					Transform crateView = pool.Spawn( AbstractMechanicNode<IceMechanicNode>.Instance.Ices[IntValue - 1] );
-					crateView.parent = Token.transform;
-					crateView.ResetScale();
+					Transform iceView = pool.Spawn( AbstractMechanicNode<IceMechanicNode>.Instance.Ices[IntValue - 1] );
+					iceView.parent = Token.transform;
+					iceView.ResetScale();
 					// The ice is placed 0.3 nearer the camera, the same depth used for crates.
-					crateView.localPosition = new Vector3( 0, 0, -0.3f );
-					Parts.Add( "ice", crateView );
+					iceView.localPosition = new Vector3( 0, 0, -0.3f );
+					parts.Add( "ice", iceView );
 				}
 			}
 		}

@@ -50,9 +50,9 @@ namespace MeldeFen.Match3.Code.Mechanic.IntMechanic
         public override void Toggle()
         {
             // Cycles 0→1→2→3→0. A SnowToken must keep at least one layer, so its wrap skips 0: for
-            // IntValue 3, min becomes 0 and is clamped to 1.
-            var min = (IntValue + 1) % 4;
-            IntValue = IsSnowToken ? UnityEngine.Mathf.Clamp(min, 1, int.MaxValue) : min;
+            // IntValue 3, next becomes 0 and is clamped to 1.
+            var next = (IntValue + 1) % 4;
+            IntValue = IsSnowToken ? UnityEngine.Mathf.Clamp(next, 1, int.MaxValue) : next;
             Singleton<M3Core>.Instance.UIController.OnChange();
         }
 
@@ -196,11 +196,11 @@ namespace MeldeFen.Match3.Code.Mechanic.IntMechanic
             // part.
             if (t[MECH.Snow] > 0 && !parts.ContainsKey("snow"))
             {
-                var p = pool.Spawn(prefabs[t[MECH.Snow] - 1]);
-                p.parent = t.transform;
-                p.ResetScale();
-                p.localPosition = new UnityEngine.Vector3(0,0,z);
-                parts.Add("snow", p);
+                var snow = pool.Spawn(prefabs[t[MECH.Snow] - 1]);
+                snow.parent = t.transform;
+                snow.ResetScale();
+                snow.localPosition = new UnityEngine.Vector3(0,0,z);
+                parts.Add("snow", snow);
             }
         }
     }

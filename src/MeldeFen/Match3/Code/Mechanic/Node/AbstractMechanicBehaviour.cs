@@ -44,9 +44,9 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
 
 		private void AddArrayRecycleBin(IEnumerable<Transform> prefabs, int preload)
 		{
-			foreach (var t in prefabs)
+			foreach (var prefab in prefabs)
 			{
-				AddTransformRecycleBin(t, preload);
+				AddTransformRecycleBin(prefab, preload);
 			}
 		}
 

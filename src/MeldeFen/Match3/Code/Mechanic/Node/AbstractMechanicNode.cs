@@ -68,9 +68,9 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
 					}
 
 
-					if (_instance is AbstractMechanicNode<T> mn)
+					if (_instance is AbstractMechanicNode<T> node)
 					{
-						mn.OnMechanicLoaded();
+						node.OnMechanicLoaded();
 					}
 				}
 				return _instance;

@@ -33,11 +33,11 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
 
         private void OnMoveCompleted(string source)
         {
-            var beetlesAbstractTokens = M3Core.Instance
+            var beetles = M3Core.Instance
                 .tokens.Values.Where(token => token["Beetle"] > 0).
                 Select(token => token.GetMechanic<BeetleIntMechanic>());
 
-            foreach (var beetle in beetlesAbstractTokens)
+            foreach (var beetle in beetles)
             {
                 M3Core.Instance.ReadyToActivateTokens.Add(beetle);
             }
@@ -58,18 +58,18 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
             if (beetlesTarget == null) return;
             // Remaining goal is target amount minus beetles already counted: amount 5 with 3
             // counted leaves 2, so with 2 beetles on the field no new one is added.
-            var beetlesTask = beetlesTarget.amount -
+            var beetlesLeft = beetlesTarget.amount -
                                    m3.PuzzleValues.GetValue(Assets.MeldeFen.Match3.PuzzleTargetType.Beetles, TokenColor.All);
 
-            if (count < maxOnField && count < beetlesTask)
+            if (count < maxOnField && count < beetlesLeft)
             {
-                var targets = m3.tokens.Values.OfType<SimpleToken>().Where(token => token["Beetle"] == 0).ToList();
+                var freeTokens = m3.tokens.Values.OfType<SimpleToken>().Where(token => token["Beetle"] == 0).ToList();
                 // Shuffling and taking the first element picks one random simple token that does
                 // not yet carry a beetle.
-                targets.Shuffle();
-                if (!targets.IsEmpty())
+                freeTokens.Shuffle();
+                if (!freeTokens.IsEmpty())
                 {
-                    targets[0]["Beetle"] = 1;
+                    freeTokens[0]["Beetle"] = 1;
                 }
             }
         }

@@ -102,10 +102,10 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
             return new RectPoint(-1, -1);
         }
 
-        private static bool IsUpIsolated(CellController cell1)
+        private static bool IsUpIsolated(CellController cell)
         {
             // True when the upper cell is missing or hidden.
-            return cell1.UpperCell == null || !cell1.UpperCell.IsVisible;
+            return cell.UpperCell == null || !cell.UpperCell.IsVisible;
         }
     }
 }

@@ -49,16 +49,16 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
             M3Core.Instance.MouseScrollEvent -= OnMouseScroll;
         }
 
-        private void OnMouseScroll(int delta, M3Core.SomeState arg2)
+        private void OnMouseScroll(int delta, M3Core.SomeState state)
         {
             // Setting isDone below marks the scroll as consumed for any handler that checks the
             // flag.
-            if (arg2.isDone) return;
+            if (state.isDone) return;
             if (_selector == null) return;
             if (!M3Core.IsControlPressed()) return;
 
             _selector.ChangeValue(delta);
-            arg2.isDone = true;
+            state.isDone = true;
         }
 
         public static void UpdateDividers()
@@ -125,14 +125,14 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
 
             if (IsThereBorderBetween(p1, p2))
             {
-                var args = new[] { p1, p2};
+                var pair = new[] { p1, p2};
 
-                var inv = args.Reverse();
+                var reversed = pair.Reverse();
 
-                var result = IncBorderBetween(args, delta);
+                var result = IncBorderBetween(pair, delta);
                 if (!result)
                 {
-                    IncBorderBetween(inv.ToArray(), delta);
+                    IncBorderBetween(reversed.ToArray(), delta);
                 }
                 UpdateDividers();
             }
@@ -149,10 +149,10 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
         /// <summary>
         /// Returns false when p1 has no border toward p2, letting the caller try the reversed pair.
         /// </summary>
-        private bool IncBorderBetween(RectPoint[] arr, int delta)
+        private bool IncBorderBetween(RectPoint[] pair, int delta)
         {
-            var p1 = arr[0];
-            var p2 = arr[1];
+            var p1 = pair[0];
+            var p2 = pair[1];
             var m3 = M3Core.Instance;
             var sourceBorderIndex = m3.Cells[p1].GetMechanic<CellDividersMechanic>(MECH.CellDividers).GetBorderWith(p2);
             if (sourceBorderIndex >= 0)

@@ -203,9 +203,9 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
             Singleton<Mock.SimpleDialog>.Instance.Open(mechanic.Values["amount"].ToString(), () =>
             {
 
-                int val;
-                if (!int.TryParse(Singleton<Mock.SimpleDialog>.Instance.TextInput.Text, out val)) return;
-                mechanic.Values["amount"] = val;
+                int amount;
+                if (!int.TryParse(Singleton<Mock.SimpleDialog>.Instance.TextInput.Text, out amount)) return;
+                mechanic.Values["amount"] = amount;
                 targets.First(t => t.Type == PuzzleTargetType.Points).amount = mechanic.Values["amount"];
                 Singleton<M3Core>.Instance.SetTargetsText();
                 Singleton<M3Core>.Instance.UIController.UpdateMechanicsView();

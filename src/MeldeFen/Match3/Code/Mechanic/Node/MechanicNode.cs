@@ -23,9 +23,9 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
                 if (!Attribute.IsDefined(fieldInfo, typeof (PoolIt)))
                     continue;
 
-                var customs = fieldInfo.GetCustomAttributes(typeof (PoolIt), false);
-                var val = (PoolIt) customs[0];
-                AddRecycleBin(fieldInfo.GetValue(this), val.Preload);
+                var attributes = fieldInfo.GetCustomAttributes(typeof (PoolIt), false);
+                var poolIt = (PoolIt) attributes[0];
+                AddRecycleBin(fieldInfo.GetValue(this), poolIt.Preload);
             }
         }
     }
