@@ -124,21 +124,21 @@ namespace MeldeFen.Match3.Token
 
             seq.AppendCallback(() => Core.SoundController.Play(AbstractMechanicNode<ClassicM3MechanicNode>.Instance.RainbowFxSound));
 
-            var list = new List<Transform>();
+            var rays = new List<Transform>();
 
             foreach (var token in victims.Skip(1))
             {
                 seq.AppendCallback(() =>
                 {
-                    DrawPlasmaLine(first, token, list);
+                    DrawPlasmaLine(first, token, rays);
                 });
             }
 
             seq.AppendInterval(1);
             seq.OnKill(() =>
             {
-                list.ForEach(tr => Core.Pool.Despawn(tr));
-                list.Clear();
+                rays.ForEach(tr => Core.Pool.Despawn(tr));
+                rays.Clear();
             });
 
             return seq;
@@ -155,7 +155,7 @@ namespace MeldeFen.Match3.Token
                 distance/tiledSprite.scale.x, duration);
         }
 
-        public static void DrawPlasmaLine(AbstractToken tokenA, AbstractToken tokenB, List<Transform> list)
+        public static void DrawPlasmaLine(AbstractToken tokenA, AbstractToken tokenB, List<Transform> rays)
         {
             var core = Singleton<M3Core>.Instance;
 
@@ -201,7 +201,7 @@ namespace MeldeFen.Match3.Token
             plasma.localEulerAngles = new Vector3(0, 0, resultingAngle);
 
             plasma.name = ((int) distance).ToString();
-            list.Add(plasma);
+            rays.Add(plasma);
 
             TweenPlasmaLine(distance, tiledSprite, .3f);
         }

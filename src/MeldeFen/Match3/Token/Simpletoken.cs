@@ -90,10 +90,10 @@ namespace MeldeFen.Match3.Token
             Core.PuzzleValues.IncTarget(PuzzleTargetType.CollectTokens, this.Color);
 
             var seq = DOTween.Sequence();
-            var globalPos = Core.map[Point];
+            var cellPosition = Core.map[Point];
 
             // It rises 30 units, then takes eight cells' time to reach the goal.
-            seq.Append(tr.DOLocalMove(globalPos + new Vector3(0, 30, 0), Core.simulationDurationPerCell));
+            seq.Append(tr.DOLocalMove(cellPosition + new Vector3(0, 30, 0), Core.simulationDurationPerCell));
 
             Vector3 flightTarget = Core.GetFlightTarget(PuzzleTargetType, Color);
             seq.Append(tr.DOMove(flightTarget, Core.simulationDurationPerCell*8).SetEase(Ease.InQuad));

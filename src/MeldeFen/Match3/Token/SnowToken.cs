@@ -56,30 +56,30 @@ namespace MeldeFen.Match3.Token
 			set
 			{
 				this._hasBlackie = value;
-				IPool poolController = M3Core.Instance.Pool;
+				IPool pool = M3Core.Instance.Pool;
 				if (!this._hasBlackie)
 				{
 					// The child is looked up by the name "Blackie", the name given on spawn. Both
 					// this branch and BlackieFlight rely on that name.
-					var item = transform.Find("Blackie");
-					if (item != null)
+					var blackie = transform.Find("Blackie");
+					if (blackie != null)
 					{
-						item.parent = poolController.Transform;
-						poolController.Despawn(item);
+						blackie.parent = pool.Transform;
+						pool.Despawn(blackie);
 					}
 				}
 				else
 				{
-					var component = poolController.Spawn(SnowMechanicNode.Instance.ItemInSnow);
-					component.name = "Blackie";
-					var sprite = component.GetComponent<tk2dBaseSprite>();
+					var blackie = pool.Spawn(SnowMechanicNode.Instance.ItemInSnow);
+					blackie.name = "Blackie";
+					var sprite = blackie.GetComponent<tk2dBaseSprite>();
 					// Integer Random.Range excludes the upper bound, so this picks BlackieInSnow1,
 					// 2 or 3.
 					sprite.SetSprite("BlackieInSnow" + UnityEngine.Random.Range(1, 4));
 					sprite.SetAlpha(1f);
-					component.parent = transform;
-					component.ResetScale();
-					component.localPosition = new UnityEngine.Vector3(0f, 0f, -0.15f);
+					blackie.parent = transform;
+					blackie.ResetScale();
+					blackie.localPosition = new UnityEngine.Vector3(0f, 0f, -0.15f);
 				}
 			}
 		}

@@ -259,9 +259,9 @@ namespace MeldeFen.Match3.Code.Token
             float initZ = transform.localPosition.z;
             transform.SetLocalZ(-6);
             var tr = transform;
-            var end1 = transform.localPosition;
-            end1.z = -5;
-            tr.localPosition = end1;
+            var start = transform.localPosition;
+            start.z = -5;
+            tr.localPosition = start;
             var direction = GetDirection();
             int t = 0;
             var cell = Core.Cells[Point];
@@ -269,7 +269,7 @@ namespace MeldeFen.Match3.Code.Token
             {
                 t++;
             }
-            var end = end1 + new Vector3(direction.X, direction.Y, 0) * Core.Side * t;
+            var end = start + new Vector3(direction.X, direction.Y, 0) * Core.Side * t;
             tr.DOLocalMove(end, 0.1f * t * (Core.simulationDurationPerCell / 0.187f)).SetEase(Ease.Linear).OnKill(() =>
                                                                                           {
                                                                                                 Core.Pool.Despawn(tr);

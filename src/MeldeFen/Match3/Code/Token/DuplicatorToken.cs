@@ -111,18 +111,18 @@ namespace MeldeFen.Match3.Code.Token
             // Takes at most four: with 7 candidates 4 are picked, and with 2 candidates both are.
             var toPick = Mathf.Clamp(4, 0, free.Count);
             free.Shuffle();
-            var list = new HashSet<AbstractToken>();
+            var picked = new HashSet<AbstractToken>();
             for (int i = 0; i < toPick; i++)
             {
-                list.Add(free[i]);
+                picked.Add(free[i]);
             }
 
             ShowAppearenceFx();
             Core.SoundController.Play(AbstractMechanicNode<DuplicatorMechanicNode>.Instance.DuplicatorSound);
-            foreach (var w in list)
+            foreach (var w in picked)
             {
                 var token = w;
-                var base2TokenPoints = Point;
+                var origin = Point;
                 var targetPoint = token.Point;
                 token.ShopPopFx();
                 // The old token leaves the model here, but its object is despawned only when the
@@ -135,15 +135,15 @@ namespace MeldeFen.Match3.Code.Token
                 var newTokenTransform = newToken.transform;
                 // The new token starts at the duplicator's own cell, raised to z -5 so it draws
                 // above the board while flying.
-                var newTokenEndPos = Core.map[base2TokenPoints];
-                newTokenEndPos.z = -5;
-                newTokenTransform.position = newTokenEndPos;
+                var startPosition = Core.map[origin];
+                startPosition.z = -5;
+                newTokenTransform.position = startPosition;
                 // Stays marked as moving until the tween's OnKill clears the mark.
                 Core.MarkAsMoving(newToken, string.Empty);
                 var flyToTargetTween = DOTween.Sequence();
                 flyToTargetTween.SetDelay(0.1f);
                 flyToTargetTween.Append(
-                    newTokenTransform.DOMove(Core.map[newToken.Point], 0.3f + 0.15f*base2TokenPoints.DistanceFrom(targetPoint))
+                    newTokenTransform.DOMove(Core.map[newToken.Point], 0.3f + 0.15f*origin.DistanceFrom(targetPoint))
                         .SetEase(Ease.InQuad)
                         .OnComplete(()=> Core.SoundController.Play(AbstractMechanicNode<CellMechanicNode>.Instance.TokenFall))
                         .OnKill(() =>

@@ -40,7 +40,7 @@ namespace MeldeFen.Match3.Code.Token
 
     {
 
-        private bool _poppped;
+        private bool _popped;
 
         protected override void OnNeighbourPop(AbstractToken token, HashSet<AbstractToken> set)
 
@@ -90,26 +90,26 @@ namespace MeldeFen.Match3.Code.Token
         {
             Core.SoundController.Play(AbstractMechanicNode<ConeMechanicNode>.Instance.CrackSound);
             ShowDebrisTween(AbstractMechanicNode<GooMechanicNode>.Instance.Debris);
-            _poppped = true;
+            _popped = true;
         }
 
         private void OnRemove()
         {
             // A removal without an earlier pop leaves no honey.
-            if (!_poppped)
+            if (!_popped)
             {
                 return;
             }
 
-            var f = Core.AddByPoint<HoneyToken>(Point);
-            f.OnVisualPositionChangedEvent(true, true, null);
-            f.justFromJar = true;
+            var honey = Core.AddByPoint<HoneyToken>(Point);
+            honey.OnVisualPositionChangedEvent(true, true, null);
+            honey.justFromJar = true;
         }
         public override void Clear()
         {
             base.Clear();
             // Clears the flag so a cleared jar does not spawn honey on its next removal.
-            _poppped = false;
+            _popped = false;
         }
     }
 

@@ -81,19 +81,19 @@ namespace MeldeFen.Match3.Code.Token
 
         private void LaunchTokens()
         {
-            var tokensTmp = Core.tokens.Values.Where(t => t.IsFree && !t.IsMoving && t is SimpleToken).ToList();
+            var candidates = Core.tokens.Values.Where(t => t.IsFree && !t.IsMoving && t is SimpleToken).ToList();
 
             // Up to TimerInitValue (3) tokens are launched. If only 2 simple tokens are available,
             // 2 are launched.
-            int actualLaunches = Mathf.Clamp(TimerInitValue, 0, tokensTmp.Count);
+            int actualLaunches = Mathf.Clamp(TimerInitValue, 0, candidates.Count);
 
             HashSet<AbstractToken> readyTokens = new HashSet<AbstractToken>();
 
-            tokensTmp.Shuffle();
+            candidates.Shuffle();
 
             for (int i = 0; i < actualLaunches; i++)
             {
-                readyTokens.Add(tokensTmp[i]);
+                readyTokens.Add(candidates[i]);
             }
 
             ShowAppearenceFx();

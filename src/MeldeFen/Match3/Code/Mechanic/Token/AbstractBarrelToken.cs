@@ -157,33 +157,33 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
 
         public override Assets.Scripts.Json.JsonArgs GetArgs()
         {
-            var ja = base.GetArgs();
-            ja.ints.Add("bugsCount", MaxCount);
+            var args = base.GetArgs();
+            args.ints.Add("bugsCount", MaxCount);
 
-            return ja;
+            return args;
         }
 
 		void BugFlight()
 		{
-			var invert = new Vector3(0f, 0f, -15f);
+			var target = new Vector3(0f, 0f, -15f);
 
             var seq = DOTween.Sequence();
 
             var bug = Core.Pool.Spawn(MechanicNode<BugsMechanicNode>.Instance.Bug);
 
-            var v = transform.position;
-            v.z = invert.z;
-            bug.position = v;
+            var position = transform.position;
+            position.z = target.z;
+            bug.position = position;
 
 
             // The bug goes back to the pool when the flight tween is killed, including when it
             // completes.
-            var tw = FlightTweens.DOBugFlight(bug, invert).OnKill(() => Core.Pool.Despawn(bug));
+            var flight = FlightTweens.DOBugFlight(bug, target).OnKill(() => Core.Pool.Despawn(bug));
 			
-			seq.Append(tw);
+			seq.Append(flight);
 
 
-            var scale = GetScaleSeq(bug.GetComponent<tk2dSprite>(), tw);
+            var scale = GetScaleSeq(bug.GetComponent<tk2dSprite>(), flight);
 
             seq.Join(scale);
 

@@ -137,8 +137,8 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
             {
             // Example: petals All, All, Red, All with a Red neighbour give true; two coloured
             // petals give false even under a bomb.
-            var cnt = _colors.Count(color => color == TokenColor.All);
-            if (cnt != 3)
+            var neutralCount = _colors.Count(color => color == TokenColor.All);
+            if (neutralCount != 3)
             {
                 return false;
             }

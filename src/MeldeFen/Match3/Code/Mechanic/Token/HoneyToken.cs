@@ -109,17 +109,17 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
             foreach (var direction in CellController.BorderDirections)
             {
                 var p = Point + direction;
-                AbstractToken t;
-                Core.tokens.TryGetValue(p, out t);
+                AbstractToken neighbour;
+                Core.tokens.TryGetValue(p, out neighbour);
                 // Only a free simple token on a cell without an "ArrowCell" mechanic can be taken
                 // over.
-                if (t != null && t.IsFree && t is SimpleToken && !Core.Cells[p].ContainsMechanic("ArrowCell"))
+                if (neighbour != null && neighbour.IsFree && neighbour is SimpleToken && !Core.Cells[p].ContainsMechanic("ArrowCell"))
                 {
                     Core.RemoveByPoint(p);
-                    var t2 = (HoneyToken) Core.AddByPoint(
+                    var honey = (HoneyToken) Core.AddByPoint(
                         p,
                         Singleton<M3Prefabs>.Instance.GetTokenByName("HoneyToken"));
-                    t2.UpdateGoo();
+                    honey.UpdateGoo();
                     Core.SoundController.Play(Step);
                     // Stops at the first direction that works, so one call converts at most one
                     // cell.
@@ -133,17 +133,17 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
         {
             // Every free honey token on the board is a possible source, not just this one, and
             // shuffling picks the source at random.
-            var coop = Core.tokens.Values.OfType<HoneyToken>().Where(t => t.IsFree).ToList();
-            if (coop.IsEmpty())
+            var sources = Core.tokens.Values.OfType<HoneyToken>().Where(t => t.IsFree).ToList();
+            if (sources.IsEmpty())
             {
                 return;
             }
-            coop.Shuffle();
-            foreach (var h in coop)
+            sources.Shuffle();
+            foreach (var source in sources)
             {
                 // Breaks on the first success, so IncHoney adds at most one honey cell; if no
                 // honey has a convertible neighbour, nothing changes.
-                if (h.ActivateHoney())
+                if (source.ActivateHoney())
                 {
                     break;
                 }
@@ -175,19 +175,19 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
         {
             for (int i = 0; i < 4; i++)
             {
-                AbstractToken d, a;
+                AbstractToken first, second;
                 // Checks the neighbour along directions[i] and the cell one step further along the
                 // next direction, and redraws the borders of any non-moving honey found there.
                 var firstPoint = p + directions[i];
-                Core.tokens.TryGetValue(firstPoint, out d);
+                Core.tokens.TryGetValue(firstPoint, out first);
                 var secondPoint = firstPoint + directions[(i + 1)%4];
-                Core.tokens.TryGetValue(secondPoint, out a);
-                var honeyTokenFirst = d as HoneyToken;
+                Core.tokens.TryGetValue(secondPoint, out second);
+                var honeyTokenFirst = first as HoneyToken;
                 if ((honeyTokenFirst != null) && !honeyTokenFirst.IsMoving)
                 {
                     honeyTokenFirst.UpdateGooBorders();
                 }
-                var honeyTokenSecond = a as HoneyToken;
+                var honeyTokenSecond = second as HoneyToken;
                 if ((honeyTokenSecond != null) && !honeyTokenSecond.IsMoving)
                 {
                     honeyTokenSecond.UpdateGooBorders();
@@ -202,7 +202,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
             _gooBordersHandler.UpdateBorders();
         }
         
-        private void UpdateVisual(bool isupdateself, bool isupdatearound, RectPoint[] points)
+        private void UpdateVisual(bool isUpdateSelf, bool isUpdateAround, RectPoint[] points)
         {
             // The event arguments are ignored; every change redraws this token and its
             // surroundings.

@@ -139,9 +139,9 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
 					Core.RemoveByPoint(point);
 					if (onlyClear) 
 						continue;
-					var p = (TrayTokenPart)Core.AddByPoint(point, tokenPart);
-					p.Init(this);
-					_area.Add(p);
+					var part = (TrayTokenPart)Core.AddByPoint(point, tokenPart);
+					part.Init(this);
+					_area.Add(part);
 				}
 			}
 		}
@@ -217,9 +217,9 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
 			get
 			{
 				// Part points come first and the anchor point is added last.
-				var itemsInFlash = _area.Select(part => part.Point).ToList();
-				itemsInFlash.Add(Point);
-				return itemsInFlash;
+				var points = _area.Select(part => part.Point).ToList();
+				points.Add(Point);
+				return points;
 			}
 		}
 
@@ -248,17 +248,17 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
 
             var point = Core.GetFlightTarget(PuzzleTargetType);
 
-            Transform tr = Core.Pool.Spawn(TrayMechanicNode.Instance.TrayBug);
+            Transform bug = Core.Pool.Spawn(TrayMechanicNode.Instance.TrayBug);
             var position = Center.position;
             // The bug takes the goal's z so the whole flight stays at one depth.
             position.z = point.z;
-            tr.position = position;
+            bug.position = position;
 
             Core.SoundController.Play(BugsMechanicNode.Instance.LidRemovalSound);
             // The pooled bug is returned when the flight tween is killed.
-            var tween = FlightTweens.DOBugFlight(tr, point).OnKill(() => Core.Pool.Despawn(tr));
+            var tween = FlightTweens.DOBugFlight(bug, point).OnKill(() => Core.Pool.Despawn(bug));
             seq.Append(tween);
-            var scaleSeq = GetScaleSeq(tr.GetComponent<tk2dSprite>(), tween);
+            var scaleSeq = GetScaleSeq(bug.GetComponent<tk2dSprite>(), tween);
             seq.Join(scaleSeq);
         }
 

@@ -46,9 +46,9 @@ namespace MeldeFen.Match3.Code.Mechanic.Token.ColoredRockets
             sprite.SetSprite("Rocket_" + Color);
         }
 
-        public override void Init(M3Core _m3Core)
+        public override void Init(M3Core m3Core)
         {
-            base.Init(_m3Core);
+            base.Init(m3Core);
             Core.AddJsonMechanic(GetType().Name, new Json.JsonMechanic
             {
                 Values = new Dictionary<string, int>
@@ -121,11 +121,11 @@ namespace MeldeFen.Match3.Code.Mechanic.Token.ColoredRockets
             return result;
         }
         
-        protected override void PlayPopTween(bool isCreatesBomb, Transform tr1, float baseDuration, PuzzleTargetInst collectableTarget)
+        protected override void PlayPopTween(bool isCreatesBomb, Transform tr, float baseDuration, PuzzleTargetInst collectableTarget)
         {
             // The base gets null in place of collectableTarget; the pack counts itself toward its
             // own goal through IncTarget below.
-            base.PlayPopTween(isCreatesBomb, tr1, baseDuration, null);
+            base.PlayPopTween(isCreatesBomb, tr, baseDuration, null);
 
             Core.SoundController.Play(RocketLaunch, 1);
 
@@ -145,9 +145,9 @@ namespace MeldeFen.Match3.Code.Mechanic.Token.ColoredRockets
                 var rocket = Object.Instantiate(AbstractMechanicNode<SmartRocketPackMechanicNode>.Instance.OneRocket);
                 rocket.TrailRenderer.Clear();
                 rocket.SetColor(Color);
-                var tr = rocket.transform;
-                tr.SetLocalRotationZ(90);
-                tr.position = Rockets[i].position;
+                var rocketTransform = rocket.transform;
+                rocketTransform.SetLocalRotationZ(90);
+                rocketTransform.position = Rockets[i].position;
                 Rockets[i].gameObject.SetActive(false);
 
                 var targetPoint = targetPoints[i];
@@ -162,7 +162,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Token.ColoredRockets
                 }
                 // Flight time scales with simulationDurationPerCell against 0.187: at 0.187 it is
                 // 1.5 s, at 0.374 it is 3 s.
-                var tweener = tr.DORocketPath(end, 1.5f * (Core.simulationDurationPerCell / 0.187f))
+                var tweener = rocketTransform.DORocketPath(end, 1.5f * (Core.simulationDurationPerCell / 0.187f))
                     .SetDelay(i * 0.1f)
                     .OnComplete(() =>
                     {
@@ -190,7 +190,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Token.ColoredRockets
                         // is always despawned; unparenting the trail first keeps it out of the
                         // despawned hierarchy.
                         rocket.TrailRenderer.transform.parent = null;
-                        Core.Pool.Despawn(tr);
+                        Core.Pool.Despawn(rocketTransform);
                     });
                 seq.Append(tweener);
                 
@@ -226,10 +226,10 @@ namespace MeldeFen.Match3.Code.Mechanic.Token.ColoredRockets
             int i = 0;
             while (i < 3)
             {
-                RectPoint s;
+                RectPoint point;
                 if (availableTargetInsts.IsEmpty())
                 {
-                    s = Core.Cells.Where(pair => pair.Value.IsVisible).Select(pair => pair.Key).Except(_used).RandomItem();
+                    point = Core.Cells.Where(pair => pair.Value.IsVisible).Select(pair => pair.Key).Except(_used).RandomItem();
                 }
                 else
                 {
@@ -240,10 +240,10 @@ namespace MeldeFen.Match3.Code.Mechanic.Token.ColoredRockets
                         availableTargetInsts.Remove(targetInst);
                         continue;
                     }
-                    s = freePoints.RandomItem();
+                    point = freePoints.RandomItem();
                 }
-                result.Add(s);
-                _used.Add(s);
+                result.Add(point);
+                _used.Add(point);
                 i++;
             }
             return result;
