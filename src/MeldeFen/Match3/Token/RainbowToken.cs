@@ -30,8 +30,7 @@ namespace MeldeFen.Match3.Token
         {
             get
             {
-                var count = GetNeighboursCount();
-                return count > 0;
+                return GetNeighboursCount() > 0;
             }
         }
 

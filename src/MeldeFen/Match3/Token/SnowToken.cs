@@ -169,8 +169,7 @@ namespace MeldeFen.Match3.Token
 			{
 				return;
 			}
-			PuzzleTargetType binding = PuzzleTargetType.Evdero;
-			M3EditorUtils.UpdateTarget(binding, true, true);
+			M3EditorUtils.UpdateTarget(PuzzleTargetType.Evdero, true, true);
 		}
 
 		public bool CanChangeCollectableNumber

@@ -258,10 +258,9 @@ namespace MeldeFen.Match3.Code.Token
         {
             float initZ = transform.localPosition.z;
             transform.SetLocalZ(-6);
-            var tr = transform;
             var start = transform.localPosition;
             start.z = -5;
-            tr.localPosition = start;
+            transform.localPosition = start;
             var direction = GetDirection();
             int t = 0;
             var cell = Core.Cells[Point];
@@ -270,9 +269,9 @@ namespace MeldeFen.Match3.Code.Token
                 t++;
             }
             var end = start + new Vector3(direction.X, direction.Y, 0) * Core.Side * t;
-            tr.DOLocalMove(end, 0.1f * t * (Core.simulationDurationPerCell / 0.187f)).SetEase(Ease.Linear).OnKill(() =>
+            transform.DOLocalMove(end, 0.1f * t * (Core.simulationDurationPerCell / 0.187f)).SetEase(Ease.Linear).OnKill(() =>
                                                                                           {
-                                                                                                Core.Pool.Despawn(tr);
+                                                                                                Core.Pool.Despawn(transform);
                                                                                               transform.SetLocalZ(initZ);
                                                                                           });
         }

@@ -119,9 +119,8 @@ namespace MeldeFen.Match3.Code.Token
 
             ShowAppearenceFx();
             Core.SoundController.Play(AbstractMechanicNode<DuplicatorMechanicNode>.Instance.DuplicatorSound);
-            foreach (var w in picked)
+            foreach (var token in picked)
             {
-                var token = w;
                 var origin = Point;
                 var targetPoint = token.Point;
                 token.ShopPopFx();

@@ -68,8 +68,7 @@ namespace MeldeFen.Match3.Code.Mechanic.IntMechanic
 			// Once the last chain breaks, the token is queued for popping.
 			if ( IntValue == 0 )
 			{
-				var tokens = M3Core.Instance.GoingToPopAttempt;
-				tokens.Add( Token );
+				M3Core.Instance.GoingToPopAttempt.Add( Token );
 			}
 
 			// Returns false so a chained token does not pop now, except a snow token, which

@@ -60,8 +60,7 @@ namespace MeldeFen.Match3.Code.Mechanic.IntMechanic
         {
 			get
           {
-		          var snowToken = Token as SnowToken;
-              return snowToken != null;
+              return Token is SnowToken;
           }
         }
 

@@ -35,7 +35,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
 					if (_instance == null)
 					{
 						var instName = "[" + objName + "]*mono";
-						var instProto = (UnityEngine.Object)null;
+						UnityEngine.Object instProto = null;
                         if (Singleton<M3Core>.Instance.Control != null)
 						{
 							instProto = UnityEngine.Resources.Load(Singleton<M3Core>.Instance.Control.NodesFolder + "/" + objName);

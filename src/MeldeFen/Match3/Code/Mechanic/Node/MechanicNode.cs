@@ -15,10 +15,9 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
     {
         protected override void OnMechanicLoaded()
         {
-            var t = GetType();
             foreach (
                 var fieldInfo in
-                    t.GetFields().Where(f => f.IsPublic))
+                    GetType().GetFields().Where(f => f.IsPublic))
             {
                 if (!Attribute.IsDefined(fieldInfo, typeof (PoolIt)))
                     continue;

@@ -195,7 +195,7 @@ namespace MeldeFen.Match3.Code.Mechanic.Token
         {
             // Keeps the counter within 1..99: from 1 it stays at 1, and from 150 it drops straight
             // to 99; OnShiftPlus has no upper bound.
-            Counter = (int)UnityEngine.Mathf.Clamp(Counter - 1, 1, 99);
+            Counter = UnityEngine.Mathf.Clamp(Counter - 1, 1, 99);
         }
 
         public PuzzleTargetType PuzzleTargetType
