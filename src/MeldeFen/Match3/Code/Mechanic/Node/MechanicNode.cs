@@ -15,17 +15,16 @@ namespace MeldeFen.Match3.Code.Mechanic.Node
     {
         protected override void OnMechanicLoaded()
         {
-            var t = GetType();
             foreach (
                 var fieldInfo in
-                    t.GetFields().Where(f => f.IsPublic))
+                    GetType().GetFields().Where(f => f.IsPublic))
             {
                 if (!Attribute.IsDefined(fieldInfo, typeof (PoolIt)))
                     continue;
 
-                var customs = fieldInfo.GetCustomAttributes(typeof (PoolIt), false);
-                var val = (PoolIt) customs[0];
-                AddRecycleBin(fieldInfo.GetValue(this), val.Preload);
+                var attributes = fieldInfo.GetCustomAttributes(typeof (PoolIt), false);
+                var poolIt = (PoolIt) attributes[0];
+                AddRecycleBin(fieldInfo.GetValue(this), poolIt.Preload);
             }
         }
     }
