@@ -21,7 +21,7 @@ public class RoomHanlder : MonoBehaviour
     /// </summary>
     public static readonly string[] FLOORS = { "Attick", "Greenhouse", "Bedroom", "Entrance", "BoilerRoom", "Basement" };
 
-    public static readonly Dictionary<string, FloorDescriptor> __FLOORS = new Dictionary<string, FloorDescriptor>
+    public static readonly Dictionary<string, FloorDescriptor> FloorDescriptors = new Dictionary<string, FloorDescriptor>
     {
         {"Attick", new FloorDescriptor {achievmentId = GPGSIds.achievement_attick, Bad = () => AttickBadMechanicNode.Instance.Prefab, Good = () => AttickGoodMechanicNode.Instance.Prefab}},
         {"Greenhouse", new FloorDescriptor {achievmentId = GPGSIds.achievement_greenhouse, Bad = () => GreenhouseBadMechanicNode.Instance.Prefab, Good = () => GreenhouseGoodMechanicNode.Instance.Prefab}},
@@ -34,7 +34,7 @@ public class RoomHanlder : MonoBehaviour
     /// <summary>
     /// The bad prefab of each floor; its "Objects" child holds the sprites "1_Bad" to "N_Bad".
     /// </summary>
-    public static readonly Dictionary<string, Func<Transform>> BadFactory = FLOORS.ToDictionary(key => key, key => __FLOORS[key].Bad);
+    public static readonly Dictionary<string, Func<Transform>> BadFactory = FLOORS.ToDictionary(key => key, key => FloorDescriptors[key].Bad);
 
     private readonly List<EntityDecriptor> _things = new List<EntityDecriptor>();
     private Transform _bad;
@@ -78,7 +78,7 @@ public class RoomHanlder : MonoBehaviour
 
     private void Build()
     {
-        var floor = __FLOORS[name];
+        var floor = FloorDescriptors[name];
         _bad = Instantiate(floor.Bad(), transform);
         var good = Instantiate(floor.Good(), transform);
         var bads = GetSpritesByName(_bad);
@@ -119,7 +119,7 @@ public class RoomHanlder : MonoBehaviour
     /// <summary>
     /// Numbers of the things still to fix on this floor, lowest first.
     /// </summary>
-    public IEnumerable<int> GetNextThingIndex2()
+    public IEnumerable<int> GetThingsToFix()
     {
         var fixedKeys = GetFixedKeys(name);
         return Enumerable.Range(1, GetSize(name)).Where(number => !fixedKeys.Contains(GetThingKey(number)));

@@ -117,7 +117,7 @@ namespace Tree
                 FloorController.ActiveRoomHanlder.Init();
                 print("Also update current floor " + _floorKey);
                 
-                Assets.Scripts.Constants.UnlockAchievment(RoomHanlder.__FLOORS[_floorKey].achievmentId);
+                Assets.Scripts.Constants.UnlockAchievment(RoomHanlder.FloorDescriptors[_floorKey].achievmentId);
                 
                 Analytics.GATracker.Instance.LogEvent("UI", "CompleteFloor", _floorKey, 1);
 

@@ -50,7 +50,7 @@ namespace Tree
 
             var floorIndex = RoomHanlder.GetActiveIndex();
             var floorsToClear = RoomHanlder.FLOORS.Length - floorIndex;
-            var nextThings = activeRoom.GetNextThingIndex2();
+            var nextThings = activeRoom.GetThingsToFix();
             var gd = StateHolder.Instance.Save.TreeState;
             var roomKeys = gd.GetOpenFloorKeys();
             var emptyFloorsSpace = GetEmtpyFloors(gd);

@@ -23,12 +23,12 @@ namespace Program.Tests
             tree.FloorStates[ground] = new JsonFloorState {Fixed = {"1", "3"}};
             Assert.Equal(new[] {2, 4}, room.GetCompleteValues());
             Assert.Equal(0.5f, room.GetCompletePercent());
-            Assert.Equal(new[] {2, 4}, room.GetNextThingIndex2());
+            Assert.Equal(new[] {2, 4}, room.GetThingsToFix());
             Assert.Equal(groundIndex, RoomHanlder.GetActiveIndex());
 
             tree.FloorStates[ground].Fixed.AddRange(new[] {"2", "4"});
             Assert.Equal(1f, room.GetCompletePercent());
-            Assert.Empty(room.GetNextThingIndex2());
+            Assert.Empty(room.GetThingsToFix());
             Assert.Equal(groundIndex - 1, RoomHanlder.GetActiveIndex());
 
             foreach (var floor in RoomHanlder.FLOORS)
