@@ -94,15 +94,15 @@ namespace Tree
 
         void OnBgRelease()
         {
-			Vector3 bgRelease = Camera.main.ScreenToWorldPoint (Input.mousePosition);
+			Vector3 bgReleasePos = Camera.main.ScreenToWorldPoint (Input.mousePosition);
 			// Only a tap with under 50 world units of drift moves the eyes. Drags are ignored.
-			if (Vector3.Distance (bgRelease, _bgDownPos) > 50f)
+			if (Vector3.Distance (bgReleasePos, _bgDownPos) > 50f)
 				return;
 			
-            var dif = Cat.transform.position - bgRelease;
+            var fromTap = Cat.transform.position - bgReleasePos;
             // Places the pupils 14 units toward the tap. A tap to the right gives atan2 of 180, an
             // angle of 90, and (14, 0). A tap above gives (0, 14).
-            float angle = 270 - Mathf.Atan2(dif.y, dif.x) * Mathf.Rad2Deg;
+            float angle = 270 - Mathf.Atan2(fromTap.y, fromTap.x) * Mathf.Rad2Deg;
             Vector3 toPosition = new Vector3(Mathf.Sin(angle * Mathf.Deg2Rad) * 14f, Mathf.Cos(angle * Mathf.Deg2Rad) * 14f, -1);
 
             if (Cat.eyesMotionSequence != null)
@@ -210,11 +210,11 @@ namespace Tree
                 Cat.JumpEndSound();
 
                 // The achievement is unlocked only when a non-empty line is picked.
-                var random = SimpleMessages.RandomItem();
-                if (string.IsNullOrEmpty(random))
+                var message = SimpleMessages.RandomItem();
+                if (string.IsNullOrEmpty(message))
                     return;
 
-                var bits = random.Split('!');
+                var bits = message.Split('!');
                 Say(bits[0], bits.Length == 0 ? -1 : int.Parse(bits[1]));
 
                 Assets.Scripts.Constants.UnlockAchievment("CgkIs9Xbq78cEAIQBA");
@@ -260,11 +260,11 @@ namespace Tree
             MessageText.alpha = 0;
 
 			// An empty key yields only the sprite, with no leading space.
-			var tran = string.IsNullOrEmpty(intent.msg) ? string.Empty : I2.Loc.LocalizationManager.GetTranslation(intent.sheetName + '/' + intent.msg);
+			var translation = string.IsNullOrEmpty(intent.msg) ? string.Empty : I2.Loc.LocalizationManager.GetTranslation(intent.sheetName + '/' + intent.msg);
 			string space = (string.IsNullOrEmpty(intent.msg) ? string.Empty : " ");
 			var sprite = (intent.appendSprite < 0 ? string.Empty : "<sprite=" + intent.appendSprite + ">");
 			
-            MessageText.text = tran + space + sprite;
+            MessageText.text = translation + space + sprite;
 
             // The action runs when the line is actually shown, not when it is queued.
             if (intent.action != null)
@@ -358,11 +358,10 @@ namespace Tree
 
         public void Congratulate()
         {
-			var ss = GreetingsMessages.RandomItem().Split('!');
-			Say (new BlackieIntent () {sheetName = "Greetings", msg = ss[0], appendSprite = ss.Length == 0 ? -1 : int.Parse (ss [1])});
+			var bits = GreetingsMessages.RandomItem().Split('!');
+			Say (new BlackieIntent () {sheetName = "Greetings", msg = bits[0], appendSprite = bits.Length == 0 ? -1 : int.Parse (bits [1])});
         }
 
-		static System.Action crl;
         /// <summary>
         /// Idle jumps to the right at 6 s, 13 s and 21 s.
         /// </summary>
@@ -380,8 +379,6 @@ namespace Tree
 			_aiSequence.AppendInterval(8);
 			_aiSequence.AppendCallback(() => Jump());
         }
-
-		static System.Action crm;
 
         public void Puff()
         {
