@@ -43,7 +43,7 @@ public class DiggerGameController : MonoBehaviour
     /// </summary>
     const int SHIFT = 1528;
 
-    List<Transform> items = new List<Transform>();
+    List<Transform> parts = new List<Transform>();
     
     /// <summary>
     /// Each row is {left column, right column}; 0 spawns a coin, 1 a gun, and -1 leaves the cell
@@ -144,16 +144,16 @@ public class DiggerGameController : MonoBehaviour
         {
             // Scrolling runs only on frames without a move, and stops once a frame's step is 0.01
             // or less, so OnScroll is not called after the grid settles.
-            float vel = 1;
+            float velocity = 1;
 
-            var zpos = grid.transform.position;
-            zpos.y = Mathf.SmoothDamp(grid.transform.position.y, targetPos.y, ref vel, Time.deltaTime * 2.5f);
+            var gridPos = grid.transform.position;
+            gridPos.y = Mathf.SmoothDamp(grid.transform.position.y, targetPos.y, ref velocity, Time.deltaTime * 2.5f);
 
-            float diff = Math.Abs(grid.transform.position.y - zpos.y);
+            float diff = Math.Abs(grid.transform.position.y - gridPos.y);
 
             if (diff > 0.01f)
             {
-                grid.transform.position = zpos;
+                grid.transform.position = gridPos;
                 OnScroll();
             }
         }
@@ -195,19 +195,19 @@ public class DiggerGameController : MonoBehaviour
 
     private void OnScroll()
     {
-        Transform tr = null;
+        Transform scrolledOff = null;
 
         // Parts whose world y passes 1200 have scrolled off, and the items on their row are
         // dropped.
-        for (int i = 0; i < items.Count; i++)
+        for (int i = 0; i < parts.Count; i++)
         {
-            var it = items[i];
+            var part = parts[i];
 
-            if (it.position.y > 1200)
+            if (part.position.y > 1200)
             {
-                tr = it;
+                scrolledOff = part;
                 
-                var point = it.GetComponent<DiggerPartController>().point;
+                var point = part.GetComponent<DiggerPartController>().point;
 
                 RemoveItemsWithY(point.Y);
             }
@@ -215,17 +215,17 @@ public class DiggerGameController : MonoBehaviour
 
         // Only the last part found this frame is recycled. It moves down by ten part heights, the
         // full strip, so it reappears below the others.
-        if (tr)
+        if (scrolledOff)
         {
-            var newPos = tr.localPosition;
-            newPos.y -= HexGridBuilder.FlatHexDimensions.y * 10;
+            var newPos = scrolledOff.localPosition;
+            newPos.y -= HexGridBuilder.FlatHexDimensions.y * GRID_HEIGHT;
 
-            tr.localPosition = newPos;
+            scrolledOff.localPosition = newPos;
             
             // The new row sits relative to the cat, e.g. a cat at (1, 990) gives row 990 - 7 + 1 =
             // 984.
             var point = new FlatHexPoint(0, catPoint.Y - 7 + catPoint.X);
-            tr.GetComponent<DiggerPartController>().point = point;
+            scrolledOff.GetComponent<DiggerPartController>().point = point;
 
             // Each recycle uses one row of the current pattern. After its last row, the next
             // pattern is drawn at random.
@@ -257,9 +257,7 @@ public class DiggerGameController : MonoBehaviour
     {
         if (testItems.Count > 0)
         {
-            var first = testItems.First();
-
-            var last = first;
+            var last = testItems.First();
             bool changed = false;
             
             foreach (var pair in testItems)
@@ -300,8 +298,8 @@ public class DiggerGameController : MonoBehaviour
         // A second game starts as the first: the last game's parts, items, cat, score and pattern go,
         // and the grid is back where the parts are laid out.
         grid.position = Vector3.zero;
-        foreach (var part in items) Destroy(part.gameObject);
-        items.Clear();
+        foreach (var part in parts) Destroy(part.gameObject);
+        parts.Clear();
         foreach (var item in testItems.Values) PoolManager.Pools["CommonPool"].Despawn(item);
         testItems.Clear();
         catPoint = new FlatHexPoint(0, 997);
@@ -312,16 +310,16 @@ public class DiggerGameController : MonoBehaviour
 
         for (int i = 0; i < GRID_HEIGHT; i++)
         {
-            var tt = Instantiate(Prefabs.Instance.hexGridPart);
-            tt.transform.parent = grid;
+            var part = Instantiate(Prefabs.Instance.hexGridPart);
+            part.transform.parent = grid;
 
-            tt.position = new Vector3(0, i * HexGridBuilder.FlatHexDimensions.y);
+            part.position = new Vector3(0, i * HexGridBuilder.FlatHexDimensions.y);
 
-            tt.gameObject.SetActive(true);
+            part.gameObject.SetActive(true);
 
-            tt.GetComponent<DiggerPartController>().point = new FlatHexPoint(0, 989 + i);
+            part.GetComponent<DiggerPartController>().point = new FlatHexPoint(0, 989 + i);
             
-            items.Add(tt);
+            parts.Add(part);
         }
 
         grid.position = new Vector3(0, -SHIFT);
@@ -356,13 +354,13 @@ public class DiggerGameController : MonoBehaviour
 
         var pool = PoolManager.Pools["CommonPool"];
         
-        var itemTr = pool.Spawn(prefab);
-        Constants.FadeTransformNow(itemTr, 1);
+        var item = pool.Spawn(prefab);
+        Constants.FadeTransformNow(item, 1);
         
-        itemTr.parent = grid;
-        testItems.Add(point, itemTr);
+        item.parent = grid;
+        testItems.Add(point, item);
 
-        itemTr.localPosition = GetPosition(point);
+        item.localPosition = GetPosition(point);
     }
 
     public Vector3 GetPosition(FlatHexPoint point)
@@ -382,9 +380,7 @@ public class DiggerGameController : MonoBehaviour
 
         if (testItems.Count > 0)
         {
-            var first = testItems.First();
-
-            var last = first;
+            var last = testItems.First();
             bool changed = false;
 
             foreach (var pair in testItems)
@@ -396,33 +392,33 @@ public class DiggerGameController : MonoBehaviour
                     
                     AbstractLazySingleton<AudioManager>.Instance.PlayOneShot(PopAudioClip, 0.3f);
 
-                    var value = last.Value;
+                    var item = last.Value;
                     
-                    var pos = value.position;
+                    var pos = item.position;
                     pos.z = -15;
-                    value.position = pos;
+                    item.position = pos;
                     
                     // Detached from the grid so scrolling doesn't drag it during the fly-away, and
                     // moved to z -15 so it draws in front.
-                    value.parent = null;
+                    item.parent = null;
 
                     var seq = DOTween.Sequence();
 
                     // Flies out by 300 + 200 per column and up by 200 + 10 × 1..9. For example, in
                     // column 1 it moves x - 500 and y + 210..290, then goes to the counter and is
                     // despawned.
-                    seq.Append(value.DOMove(new Vector3(value.position.x - 300 - 200 * pair.Key.X,
-                            value.position.y + 200 + GRID_HEIGHT * UnityEngine.Random.Range(1, GRID_HEIGHT)), 1)
+                    seq.Append(item.DOMove(new Vector3(item.position.x - 300 - 200 * pair.Key.X,
+                            item.position.y + 200 + GRID_HEIGHT * UnityEngine.Random.Range(1, GRID_HEIGHT)), 1)
                         .SetEase(Ease.OutCirc));
-                    seq.Append(value.DOMove(counter.transform.position, 1).SetEase(Ease.InOutCubic)
+                    seq.Append(item.DOMove(counter.transform.position, 1).SetEase(Ease.InOutCubic)
                         .OnComplete(() =>
                         {
                             var pool = PoolManager.Pools["CommonPool"];
 
-                            pool.Despawn(value);
+                            pool.Despawn(item);
                         }));
 
-                    var entity = value.GetComponent<MapEntity>();
+                    var entity = item.GetComponent<MapEntity>();
 
                     // Items without a MapEntity count as coins and add a point. Anything else ends
                     // the game.
