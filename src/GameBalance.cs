@@ -92,12 +92,12 @@ public class GameBalance : SimpleSingleton<GameBalance>
 		return PhasesLength.Length;
 	}
 
-	public int GetTotalCardsNumberOnLevel(int LVL)
+	public int GetTotalCardsNumberOnLevel(int level)
 	{
-		var phase = GetPhase(LVL);
+		var phase = GetPhase(level);
 		var perLevelChest = GetPerLevelChest(phase);
 		// Example: level 10 is phase 1, which gives 9 per level, so the total is 90.
-		return perLevelChest * LVL;
+		return perLevelChest * level;
 	}
 
 	public int GetNumberOfHeroesOnLevel(int level)
@@ -155,23 +155,23 @@ public class GameBalance : SimpleSingleton<GameBalance>
 	{
 		// Each call instantiates new copies. Every prefab name must appear in heroesArrival or
 		// GetMockHeroByLevel throws.
-		var monoPrefabs = LineMechanicNode.Instance.Heroes
+		var prefabs = LineMechanicNode.Instance.Heroes
 			.Where(h => h.ArrivesAtLevel <= level).ToList();
-		var monoList = new List<HeroController>();
+		var heroes = new List<HeroController>();
 		UnityEngine.Debug.Log("### HEROES ON LEVEL " + level + " ###");
-		foreach (var mono in monoPrefabs)
+		foreach (var prefab in prefabs)
 		{
-			var lol = Object.Instantiate(mono);
-			lol.HeroData = GetMockHeroByLevel(mono.name, level);
-			monoList.Add(lol);
+			var hero = Object.Instantiate(prefab);
+			hero.HeroData = GetMockHeroByLevel(prefab.name, level);
+			heroes.Add(hero);
 
-			UnityEngine.Debug.Log("    * " + lol.name + 
-				"(lvl" + lol.HeroData.cardLevel + 
-				" ATK: " + lol.GetAttack() + ") " + 
-				lol.Bonus.GetType().Name + "-" + 
-				LineControl.Instance.GetSpriteNameByColor(lol.Bonus.Color) + "-" + 
-				lol.Bonus.Level);
+			UnityEngine.Debug.Log("    * " + hero.name + 
+				"(lvl" + hero.HeroData.cardLevel + 
+				" ATK: " + hero.GetAttack() + ") " + 
+				hero.Bonus.GetType().Name + "-" + 
+				LineControl.Instance.GetSpriteNameByColor(hero.Bonus.Color) + "-" + 
+				hero.Bonus.Level);
 		}
-		return monoList;
+		return heroes;
 	}
 }
