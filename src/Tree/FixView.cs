@@ -85,13 +85,13 @@ namespace Tree
             var good = _desc.Good;
             // The good sprite shrinks from the zoomed scale back to 1 and returns to GoodPos,
             // starting after 0.5 s.
-            var seq2 = DOTween.Sequence();
-            seq2.Join(good.GetComponent<tk2dSprite>().DOScale(new Vector3(1, 1), 1.1f));
-            seq2.Join(good.transform.DOMove(_desc.GoodPos, 1.1f));
-            seq2.SetDelay(0.5f);
+            var reveal = DOTween.Sequence();
+            reveal.Join(good.GetComponent<tk2dSprite>().DOScale(new Vector3(1, 1), 1.1f));
+            reveal.Join(good.transform.DOMove(_desc.GoodPos, 1.1f));
+            reveal.SetDelay(0.5f);
             // Unlock and the floor check wait for the reveal to end; OnKill also fires if the
             // sequence is killed early.
-            seq2.OnKill(() =>
+            reveal.OnKill(() =>
             {
                 TreeView.Unlock(_desc);
                 _desc.EnableGoodSprites(true);
@@ -108,12 +108,12 @@ namespace Tree
         private void TryActivateNewFloor()
         {
             int roomIndex = RoomHanlder.GetActiveIndex();
-            var target = RoomHanlder.FLOORS[roomIndex];
-            var needPrep = target != _floorKey;
-            if (needPrep)
+            var activeFloorKey = RoomHanlder.FLOORS[roomIndex];
+            var floorDone = activeFloorKey != _floorKey;
+            if (floorDone)
             {
                 print("It's time to activate something new!");
-                print("Re-Init " + target);
+                print("Re-Init " + activeFloorKey);
                 FloorController.ActiveRoomHanlder.Init();
                 print("Also update current floor " + _floorKey);
                 
@@ -181,17 +181,17 @@ namespace Tree
             Vector2 rawScale = originalSize * scaleFactor;
             // Scale is 3x, capped so that neither side exceeds 700 px, and never below 1. E.g.
             // 100x300 gives 300x700, ratios 3 and 2.33, so 2.33; an 800 px wide sprite gets 1.
-            Vector2 widthLimited = new Vector2(Mathf.Clamp(rawScale.x, 0, maxWidth), Mathf.Clamp(rawScale.y, 0, maxHeight));
-            float widthScale = widthLimited.x / originalSize.x;
-            float heightScale = widthLimited.y / originalSize.y;
+            Vector2 cappedSize = new Vector2(Mathf.Clamp(rawScale.x, 0, maxWidth), Mathf.Clamp(rawScale.y, 0, maxHeight));
+            float widthScale = cappedSize.x / originalSize.x;
+            float heightScale = cappedSize.y / originalSize.y;
             float minScale = Mathf.Min(widthScale, heightScale);
             float clampedScale = Mathf.Clamp(minScale, 1, int.MaxValue);
             print(originalSize + ": " + clampedScale);
             
             bad.DOScale(Vector3.one * clampedScale, 2);
             // StaticObj sprites keep their x; others slide to x = 0.
-            var bg = bad.tag == "StaticObj" ? bad.transform.position.x : 0;
-            bad.transform.DOMoveX(bg, 2).OnComplete(() =>
+            var targetX = bad.tag == "StaticObj" ? bad.transform.position.x : 0;
+            bad.transform.DOMoveX(targetX, 2).OnComplete(() =>
             {
                  
                 // The fix view sits one unit nearer on z, and the good sprite takes the bad one's

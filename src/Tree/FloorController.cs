@@ -46,9 +46,9 @@ namespace Tree
 
         public void Customize(int itemId, int allItemsCount) {
             Indexes[transform] = allItemsCount - itemId;
-            foreach (var i in _roomsInThisItem)
+            foreach (var pair in _roomsInThisItem)
             {
-                i.Value.gameObject.SetActive(i.Key == itemId);
+                pair.Value.gameObject.SetActive(pair.Key == itemId);
             }
         }
 

@@ -51,9 +51,9 @@ namespace Tree
             var floorIndex = RoomHanlder.GetActiveIndex();
             var floorsToClear = RoomHanlder.FLOORS.Length - floorIndex;
             var nextThings = activeRoom.GetThingsToFix();
-            var gd = StateHolder.Instance.Save.TreeState;
-            var roomKeys = gd.GetOpenFloorKeys();
-            var emptyFloorsSpace = GetEmtpyFloors(gd);
+            var treeState = StateHolder.Instance.Save.TreeState;
+            var roomKeys = treeState.GetOpenFloorKeys();
+            var emptyFloorsSpace = GetEmtpyFloors(treeState);
             TasksView.Clear();
             foreach (var thingIndex in nextThings)
             {
@@ -72,7 +72,7 @@ namespace Tree
             {
                 //there is at least 1 free floor
                 var taskView = TasksView.AddOne();
-                taskView.InitInviteBlackie(gd.GetEmptyFloorKeys()[0]);
+                taskView.InitInviteBlackie(treeState.GetEmptyFloorKeys()[0]);
             }
             // The counter icon is cloned from the tree's first cat on the first open and reused
             // after that; it can neither speak nor jump.
@@ -88,18 +88,18 @@ namespace Tree
             }
             // The cat count over open floors plus one, capped at the floor count: with 3 open
             // floors the label reads x/4.
-            EvderoText.text = gd.Evdero.Count + "/" + Mathf.Clamp(roomKeys.Count + 1, 1, RoomHanlder.FLOORS.Length);
+            EvderoText.text = treeState.Evdero.Count + "/" + Mathf.Clamp(roomKeys.Count + 1, 1, RoomHanlder.FLOORS.Length);
         }
 
         public void AddBlackie()
         {
-            var gd = StateHolder.Instance.Save.TreeState;
-            var emptyFloorsSpace = GetEmtpyFloors(gd);
+            var treeState = StateHolder.Instance.Save.TreeState;
+            var emptyFloorsSpace = GetEmtpyFloors(treeState);
             print("Empty floors: " + emptyFloorsSpace);
             if (emptyFloorsSpace > 0)
             {
                 //there is at least 1 free floor
-                var emptyFloorKey = gd.GetEmptyFloorKeys()[0];
+                var emptyFloorKey = treeState.GetEmptyFloorKeys()[0];
                 print("EMPTY " + emptyFloorKey);
 
                 //create blackie json at empty floor
@@ -111,7 +111,7 @@ namespace Tree
                 };    
                 // The state is saved before the cat is spawned in the tree with its greeting
                 // effect.
-                gd.Evdero.Add(blackieJson);
+                treeState.Evdero.Add(blackieJson);
 
                 TreeView.Instance.UpdateMetaStarsView();
                 StateHolder.Instance.SaveGame();
@@ -126,10 +126,9 @@ namespace Tree
         /// </summary>
         private static int GetEmtpyFloors(JsonTreeState tree)
         {
-            var emptyFloors = Mathf.Clamp(
+            return Mathf.Clamp(
                 tree.GetOpenFloorKeys().Count - (tree.Evdero.Count - 1),
                 0, RoomHanlder.FLOORS.Length - tree.Evdero.Count);
-            return emptyFloors;
         }
 
         private static int GetNewPupilsIndex()
@@ -138,8 +137,7 @@ namespace Tree
             var newPupilsIndex = Mathf.Clamp(catsCount - 1, 0, BlackieInTreeController.pupils.Length - 1);
             // While 3 or fewer cats exist, pupils follow the count (2 cats give index 1). After
             // that any index is picked; the int Random.Range excludes its upper bound.
-            var rnd = catsCount <= 3 ? newPupilsIndex : Random.Range(0, BlackieInTreeController.pupils.Length);
-            return rnd;
+            return catsCount <= 3 ? newPupilsIndex : Random.Range(0, BlackieInTreeController.pupils.Length);
         }
         
         private static int GetNewApparelIndex()
@@ -147,8 +145,7 @@ namespace Tree
             var catsCount = TreeView.Instance.Evdero.Count;
             // Apparel follows the cat count and repeats the last entry once apparels run out: 5
             // cats and 3 apparels give 2.
-            var apparelIndex = Mathf.Clamp(catsCount - 1, 0, TreeView.Instance.Apparels.Length - 1);
-            return apparelIndex;
+            return Mathf.Clamp(catsCount - 1, 0, TreeView.Instance.Apparels.Length - 1);
         }
 
         public override void Close()

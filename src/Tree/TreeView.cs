@@ -120,12 +120,12 @@ namespace Tree
 
 		private void AddOtherEvdero()
 		{
-			var gd = StateHolder.Instance.Save.TreeState;
+			var treeState = StateHolder.Instance.Save.TreeState;
 			// Index 0 is skipped because that cat is the scene's own, placed by
 			// MoveBlackieToActiveRoom.
-			for (var i = 1; i < gd.Evdero.Count; i++)
+			for (var i = 1; i < treeState.Evdero.Count; i++)
 			{
-				AddByJson(gd.Evdero[i]);
+				AddByJson(treeState.Evdero[i]);
 			}
 		}
 
@@ -172,9 +172,9 @@ namespace Tree
 			}
 		}
 
-		private void OnEscape(List<object> obj)
+		private void OnEscape(List<object> handlers)
 		{
-			obj.Add(this);
+			handlers.Add(this);
 			// Outside the editor, Escape ends the process at once.
 			if (!Application.isEditor) System.Diagnostics.Process.GetCurrentProcess().Kill();
 		}
