@@ -22,8 +22,8 @@ namespace SignInSample {
 
         public void Log(string text) {
             UnityEngine.Debug.Log(text);
-            var script = GetComponent<SigninSampleScript>();
-            script.AddStatusText(text);
+            var signin = GetComponent<SigninSampleScript>();
+            signin.AddStatusText(text);
         }
 
         public void Download() {
@@ -32,8 +32,8 @@ namespace SignInSample {
                     UnityEngine.Debug.Log("File downloaded.");
                     Log("File downloaded.");
                     // Runs only when the download task neither faulted nor was cancelled.
-                    JsonSave loadAndDeserialize = FileUtils_Evdero.LoadAndDeserialize<JsonSave>("tmp/save.json");
-                    Log("Content: " + loadAndDeserialize.currentM3Puzzle);
+                    JsonSave downloaded = FileUtils_Evdero.LoadAndDeserialize<JsonSave>("tmp/save.json");
+                    Log("Content: " + downloaded.currentM3Puzzle);
                 }
             }, TaskScheduler.FromCurrentSynchronizationContext());
         }
@@ -89,10 +89,10 @@ namespace SignInSample {
                     UnityEngine.Debug.LogError("SignInWithCredentialAsync encountered an error: " + task.Exception);
 
                     var signin = GetComponent<SigninSampleScript>();
-                    signin.OnSignIn().ContinueWith(task1 => {
+                    signin.OnSignIn().ContinueWith(signInTask => {
                         // SyncWithUser runs once the second sign-in step completes, whether or not
                         // it succeeded.
-                        return signin.FirebaseAuth(task1).ContinueWith(task2 => { SyncWithUser(callback); }, TaskScheduler.FromCurrentSynchronizationContext());
+                        return signin.FirebaseAuth(signInTask).ContinueWith(authTask => { SyncWithUser(callback); }, TaskScheduler.FromCurrentSynchronizationContext());
                     }, TaskScheduler.FromCurrentSynchronizationContext());
 
                     return;
@@ -107,18 +107,18 @@ namespace SignInSample {
                     UnityEngine.Debug.Log("File downloaded.");
                     Log("File downloaded.");
                     //read file:
-                    JsonSave json = FileUtils_Evdero.LoadAndDeserialize<JsonSave>("tmp/save.json");
-                    Log("Content: " +json.currentM3Puzzle);
+                    JsonSave cloudSave = FileUtils_Evdero.LoadAndDeserialize<JsonSave>("tmp/save.json");
+                    Log("Content: " +cloudSave.currentM3Puzzle);
                     //compare with our file
                     JsonSave ourSave= StateHolder.LoadGame();
                     // The higher Version wins. With local 5 and remote 3 the local save is
                     // uploaded; with local 3 and remote 5 the remote save replaces it.
-                    if (ourSave.Version > json.Version) {
+                    if (ourSave.Version > cloudSave.Version) {
                         Log("Our version is better -> upload");
                         Upload();
-                    } else if (ourSave.Version < json.Version) {
-                        Log("Our version is worse (our/their): "+ourSave.Version+"/"+json.Version);
-                        StateHolder.Instance.ReplaceSave(json);
+                    } else if (ourSave.Version < cloudSave.Version) {
+                        Log("Our version is worse (our/their): "+ourSave.Version+"/"+cloudSave.Version);
+                        StateHolder.Instance.ReplaceSave(cloudSave);
                         Log("Save replaced.");
                         
                     } else {
@@ -151,10 +151,10 @@ namespace SignInSample {
             var reference = storage
                 .GetReferenceFromUrl("gs://storage-bucket.example/saves/" + userId);
 
-            JsonSave loadAndDeserialize = StateHolder.LoadGame();
+            JsonSave localSave = StateHolder.LoadGame();
             
-            var serializeContent = FileUtils_Evdero.Serialize(loadAndDeserialize);
-            Log("FileExists: " + (loadAndDeserialize != null));
+            var serializeContent = FileUtils_Evdero.Serialize(localSave);
+            Log("FileExists: " + (localSave != null));
 
             // UTF-8, the encoding the download is read back with.
             byte[] saveFileAsByteArr = System.Text.Encoding.UTF8.GetBytes(serializeContent);

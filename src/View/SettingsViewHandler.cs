@@ -156,10 +156,10 @@ namespace View
 
         public void OnSyncButton()
         {
-            var sampleScript = GetComponent<StorageSampleScript>();
+            var storage = GetComponent<StorageSampleScript>();
             // The sync time is saved in UTC before UpdateSyncButtonView runs, so IsSyncAvailable
             // sees the new lastSyncDate.
-            sampleScript.Sync(() =>
+            storage.Sync(() =>
             {
                 save.lastSyncDate = DateTime.UtcNow;
                 StateHolder.Instance.SaveGame();

@@ -171,9 +171,9 @@ namespace View
 		/// </summary>
 		public static void UpdateShareView()
 		{
-			DateTime d = save.lastShareDate;
-			d = d.AddHours(72);
-			bool visible = d < DateTime.UtcNow && AbstractLazySingleton<StateHolder>.Instance.IsFirebaseEnabled;
+			DateTime shareAgainDate = save.lastShareDate;
+			shareAgainDate = shareAgainDate.AddHours(72);
+			bool visible = shareAgainDate < DateTime.UtcNow && AbstractLazySingleton<StateHolder>.Instance.IsFirebaseEnabled;
 			binding.SetVisible(() => SettingsView.IsShareVisible, visible);
 		}
 
@@ -190,10 +190,10 @@ namespace View
 			string textContent = StateHolder.GetTranslation("completed_text");
 			// currentM3Puzzle counts the puzzle in progress, so one is subtracted and the result
 			// floored. Example: puzzle 11 of 40 gives floor(10*100/40) = 25.
-			double v = Math.Floor((double)((save.currentM3Puzzle - 1) * 100f / AbstractLazySingleton<StateHolder>.Instance.Index.totalM3Puzzles));
+			double percent = Math.Floor((double)((save.currentM3Puzzle - 1) * 100f / AbstractLazySingleton<StateHolder>.Instance.Index.totalM3Puzzles));
 			// If the translation has a {0} placeholder, the value goes into it. Otherwise the
 			// number and "%" are appended.
-			string result = textContent.Contains("{0}") ? string.Format(textContent, v) : textContent + " " + v + "%";
+			string result = textContent.Contains("{0}") ? string.Format(textContent, percent) : textContent + " " + percent + "%";
 			binding.SetText(() => TitleVM.M3Progress, result);
 		}
 
