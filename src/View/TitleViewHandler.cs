@@ -182,7 +182,7 @@ namespace View
 			int completedPuzzles = save.completed.Count;
 			int totalPuzzles = AbstractLazySingleton<StateHolder>.Instance.Index.GetStarsNumber ();
 			// Example: 7 of 20 completed gives 35%.
-			int progress = Mathf.RoundToInt ((float)completedPuzzles / (float)totalPuzzles * 100f);
+			int progress = Mathf.RoundToInt ((float)completedPuzzles / totalPuzzles * 100f);
 			binding.SetText(() => TitleVM.ProgressText, completedPuzzles+"/"+totalPuzzles+" ("+progress+"%)");
 			binding.SetText(() => TitleVM.M3Puzzle, save.currentM3Puzzle.ToString());
 			binding.SetText(() => TitleVM.M3Lives, save.lives.ToString());
@@ -190,7 +190,7 @@ namespace View
 			string textContent = StateHolder.GetTranslation("completed_text");
 			// currentM3Puzzle counts the puzzle in progress, so one is subtracted and the result
 			// floored. Example: puzzle 11 of 40 gives floor(10*100/40) = 25.
-			double percent = Math.Floor((double)((save.currentM3Puzzle - 1) * 100f / AbstractLazySingleton<StateHolder>.Instance.Index.totalM3Puzzles));
+			double percent = Math.Floor((save.currentM3Puzzle - 1) * 100f / AbstractLazySingleton<StateHolder>.Instance.Index.totalM3Puzzles);
 			// If the translation has a {0} placeholder, the value goes into it. Otherwise the
 			// number and "%" are appended.
 			string result = textContent.Contains("{0}") ? string.Format(textContent, percent) : textContent + " " + percent + "%";
