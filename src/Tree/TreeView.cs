@@ -217,7 +217,7 @@ namespace Tree
 				.OnKill(() => { Unlock(this); if (callback != null) callback(); });
 		}
 
-		private Sequence seq;
+		private Sequence _hideSequence;
 
 		public Transform DownFinger;
 
@@ -228,7 +228,7 @@ namespace Tree
 			SettingsButton.GetComponent<CircleCollider2D>().enabled = false;
 			// Kept so that ShowUI can stop the hide before its completion deactivates objects that
 			// have been shown again.
-			seq = Assets.Scripts.Constants.ShowCloseAnimation(new List<AnimationBundle>
+			_hideSequence = Assets.Scripts.Constants.ShowCloseAnimation(new List<AnimationBundle>
 			{
 				new YOffsetAnimationBundle {Transform = Buttons, Y = 350},
 				new YOffsetAnimationBundle {Transform = M3, Y = -350},
@@ -238,13 +238,13 @@ namespace Tree
 				Buttons.gameObject.SetActive(false);
 				M3.gameObject.SetActive(false);
 				Hopover.gameObject.SetActive(false);
-				seq = null;
+				_hideSequence = null;
 			}, 0.45f);
 		}
 
 		public void ShowUI()
 		{
-			if (seq != null) seq.Kill();
+			if (_hideSequence != null) _hideSequence.Kill();
 			TasksButton.GetComponent<CircleCollider2D>().enabled = true;
 			SettingsButton.GetComponent<CircleCollider2D>().enabled = true;
 			Assets.Scripts.Constants.ShowCloseAnimation(new List<AnimationBundle>
