@@ -297,7 +297,7 @@ namespace State
             // life is due in 15 minutes.
             var time = Save.lastSpentLifeDate.AddSeconds(1500);
             //если хитростью сменить системное время, то можно получить бесконечное число жизней, поэтому mathf.clamp
-            int saveLives = Save.lives;
+            int livesBefore = Save.lives;
             while (time < DateTime.UtcNow)
             {
                 if (Save.lives < 5)
@@ -311,7 +311,7 @@ namespace State
                 time = Save.lives >= 5 ? DateTime.UtcNow.AddMinutes(1) : Save.lastSpentLifeDate.AddSeconds(1500);
             }
 
-            if (saveLives != Save.lives)
+            if (livesBefore != Save.lives)
             {
                 SaveGame();
                 UpdateLocalNotification();
