@@ -120,12 +120,12 @@ namespace Tree
 
 		private void AddOtherEvdero()
 		{
-			var gd = StateHolder.Instance.Save.TreeState;
+			var treeState = StateHolder.Instance.Save.TreeState;
 			// Index 0 is skipped because that cat is the scene's own, placed by
 			// MoveBlackieToActiveRoom.
-			for (var i = 1; i < gd.Evdero.Count; i++)
+			for (var i = 1; i < treeState.Evdero.Count; i++)
 			{
-				AddByJson(gd.Evdero[i]);
+				AddByJson(treeState.Evdero[i]);
 			}
 		}
 
@@ -172,9 +172,9 @@ namespace Tree
 			}
 		}
 
-		private void OnEscape(List<object> obj)
+		private void OnEscape(List<object> handlers)
 		{
-			obj.Add(this);
+			handlers.Add(this);
 			// Outside the editor, Escape ends the process at once.
 			if (!Application.isEditor) System.Diagnostics.Process.GetCurrentProcess().Kill();
 		}
@@ -217,7 +217,7 @@ namespace Tree
 				.OnKill(() => { Unlock(this); if (callback != null) callback(); });
 		}
 
-		private Sequence seq;
+		private Sequence _hideSequence;
 
 		public Transform DownFinger;
 
@@ -228,7 +228,7 @@ namespace Tree
 			SettingsButton.GetComponent<CircleCollider2D>().enabled = false;
 			// Kept so that ShowUI can stop the hide before its completion deactivates objects that
 			// have been shown again.
-			seq = Assets.Scripts.Constants.ShowCloseAnimation(new List<AnimationBundle>
+			_hideSequence = Assets.Scripts.Constants.ShowCloseAnimation(new List<AnimationBundle>
 			{
 				new YOffsetAnimationBundle {Transform = Buttons, Y = 350},
 				new YOffsetAnimationBundle {Transform = M3, Y = -350},
@@ -238,13 +238,13 @@ namespace Tree
 				Buttons.gameObject.SetActive(false);
 				M3.gameObject.SetActive(false);
 				Hopover.gameObject.SetActive(false);
-				seq = null;
+				_hideSequence = null;
 			}, 0.45f);
 		}
 
 		public void ShowUI()
 		{
-			if (seq != null) seq.Kill();
+			if (_hideSequence != null) _hideSequence.Kill();
 			TasksButton.GetComponent<CircleCollider2D>().enabled = true;
 			SettingsButton.GetComponent<CircleCollider2D>().enabled = true;
 			Assets.Scripts.Constants.ShowCloseAnimation(new List<AnimationBundle>
