@@ -38,19 +38,19 @@ namespace MeldeFen.Match3.Code.Core
                     if (chain.Count == 1) continue;
 
                     Sequence s = DOTween.Sequence();
-                    int num = chain.Count;
+                    int chainLength = chain.Count;
                     // The last cell's token and pad are saved before the loop overwrites that
                     // cell. They then go to the first cell, which closes the ring.
-                    CellController lastCell = chain[num - 1];
+                    CellController lastCell = chain[chainLength - 1];
                     AbstractToken lastToken = lastCell.Token;
                     Transform lastPointLilly = _m3Core.Cells[lastCell.Point].GetLilly();
                     // Walks backwards so each cell takes its predecessor's contents before the
                     // predecessor is overwritten. For chain A,B,C: C gets B's, B gets A's, then A
                     // gets C's saved token.
-                    for (int i = 0; i < num - 1; i++)
+                    for (int i = 0; i < chainLength - 1; i++)
                     {
-                        RectPoint curPoint = chain[num - 1 - i].Point;
-                        RectPoint prevPoint = chain[num - 1 - (i + 1)].Point;
+                        RectPoint curPoint = chain[chainLength - 1 - i].Point;
+                        RectPoint prevPoint = chain[chainLength - 1 - (i + 1)].Point;
                         _m3Core.RemoveTokenFromModel(curPoint);
                         AbstractToken tok;
                         _m3Core.tokens.TryGetValue(prevPoint, out tok);
@@ -75,13 +75,13 @@ namespace MeldeFen.Match3.Code.Core
                         CellController curCell = chain[i];
                         // Picks the cell each item came from. With 3 cells, i=0 maps to 2, i=1 to
                         // 0, i=2 to 1.
-                        int num2 = (i == 0) ? (chain.Count - 1) : ((i - 1) % chain.Count);
-                        CellController nextCell = chain[num2];
+                        int sourceIndex = (i == 0) ? (chain.Count - 1) : ((i - 1) % chain.Count);
+                        CellController sourceCell = chain[sourceIndex];
                         AbstractToken t = curCell.Token;
-                        MoveItem(s, curCell.GetLilly(), curCell, nextCell);
+                        MoveItem(s, curCell.GetLilly(), curCell, sourceCell);
                         if (t != null)
                         {
-                            MoveItem(s, t.transform, curCell, nextCell);
+                            MoveItem(s, t.transform, curCell, sourceCell);
                             AbstractToken token = _m3Core.tokens[curCell.Point];
                             tokenList.Add(token);
                             // The token and its main-direction neighbours are told that its visual
@@ -110,7 +110,7 @@ namespace MeldeFen.Match3.Code.Core
         private void MoveItem(Sequence seq, Transform tr, CellController cell, CellController prevCell)
         {
             // Shorter with more swaps still pending: 0.6 with none left, 0.54 with one.
-            float num = 0.6f - 0.06f * _swaps;
+            float duration = 0.6f - 0.06f * _swaps;
             RectPoint dir = CellController.BorderDirections[
                 prevCell.GetMechanic<ArrowCellIntMechanic>().ArrowDirection];
             // If the source's arrow does not point at the destination, the step wraps the chain.
@@ -124,8 +124,8 @@ namespace MeldeFen.Match3.Code.Core
                 if (tr.name.StartsWith("Lilly"))
                 {
                     Sequence t = DOTween.Sequence();
-                    t.Append(TeleportItemOut(tr, sprite, arrowCellRectPoint, num / 2f));
-                    t.Append(TeleportItemIn(tr, sprite, cell.Point, num / 2f, cell.Point + dir.Negate()));
+                    t.Append(TeleportItemOut(tr, sprite, arrowCellRectPoint, duration / 2f));
+                    t.Append(TeleportItemIn(tr, sprite, cell.Point, duration / 2f, cell.Point + dir.Negate()));
                     seq.Join(t);
                     return;
                 }
@@ -134,9 +134,9 @@ namespace MeldeFen.Match3.Code.Core
                 {
                     MonoBehaviour.print("telerport needed: " + arrowCellRectPoint);
                     Sequence t = DOTween.Sequence();
-                    t.Append(TeleportItemOut(tr, token.sprite, arrowCellRectPoint, num / 2f));
+                    t.Append(TeleportItemOut(tr, token.sprite, arrowCellRectPoint, duration / 2f));
                     // Uses the token's model point, which already holds the destination.
-                    t.Append(TeleportItemIn(token.transform, token.sprite, token.Point, num / 2f, token.Point + dir.Negate()));
+                    t.Append(TeleportItemIn(token.transform, token.sprite, token.Point, duration / 2f, token.Point + dir.Negate()));
                     seq.Join(t);
                     return;
                 }
@@ -146,7 +146,7 @@ namespace MeldeFen.Match3.Code.Core
             seq.Join(
                 tr.DOMove(
                     _m3Core.map[cell.Point], 
-                    num * (Singleton<M3Core>.Instance.simulationDurationPerCell / 0.187f)));
+                    duration * (Singleton<M3Core>.Instance.simulationDurationPerCell / 0.187f)));
         }
 
         Sequence TeleportItemOut(Transform tr, tk2dBaseSprite sprite, RectPoint targetPoint, float duration)
@@ -156,9 +156,9 @@ namespace MeldeFen.Match3.Code.Core
             {
             }));
             // The shrink and fade are joined to the move and take half its scaled time.
-            float durationk = duration * 0.5f * (Singleton<M3Core>.Instance.simulationDurationPerCell / 0.187f);
-            moveSeq.Join(tr.DOScale(new Vector3(0.3f, 0.3f, 1f), durationk));
-            moveSeq.Join(sprite.DOFade(0, durationk));
+            float shrinkDuration = duration * 0.5f * (Singleton<M3Core>.Instance.simulationDurationPerCell / 0.187f);
+            moveSeq.Join(tr.DOScale(new Vector3(0.3f, 0.3f, 1f), shrinkDuration));
+            moveSeq.Join(sprite.DOFade(0, shrinkDuration));
             return moveSeq;
         }
 
@@ -173,17 +173,17 @@ namespace MeldeFen.Match3.Code.Core
                 tr.localPosition = _m3Core.map[prevPoint];
                 sprite.SetAlpha(0);
             });
-            float durationk = duration * 0.6f * (Singleton<M3Core>.Instance.simulationDurationPerCell / 0.187f);
-            float durationk_scale = duration * 0.4f * (Singleton<M3Core>.Instance.simulationDurationPerCell / 0.187f);
+            float moveDuration = duration * 0.6f * (Singleton<M3Core>.Instance.simulationDurationPerCell / 0.187f);
+            float appearDuration = duration * 0.4f * (Singleton<M3Core>.Instance.simulationDurationPerCell / 0.187f);
             
-            moveSeq.Append(tr.DOMove(_m3Core.map[targetPoint], durationk));
+            moveSeq.Append(tr.DOMove(_m3Core.map[targetPoint], moveDuration));
             // The fade-in waits until the move ends. OnKill sets full alpha in case the tween is
             // killed first.
-            moveSeq.Join(sprite.DOFade(1, durationk_scale).SetDelay(durationk).OnKill(() =>
+            moveSeq.Join(sprite.DOFade(1, appearDuration).SetDelay(moveDuration).OnKill(() =>
             {
                 sprite.SetAlpha(1);
             }));
-            moveSeq.Join(tr.DOScale(Vector3.one, durationk_scale).SetDelay(0));
+            moveSeq.Join(tr.DOScale(Vector3.one, appearDuration).SetDelay(0));
             return moveSeq;
         }
 

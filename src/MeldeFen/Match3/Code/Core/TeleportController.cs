@@ -28,24 +28,24 @@ namespace MeldeFen.Match3.Code.Core
             var teleEnters = _m3Core.Cells.Values.Where(c => c["TeleportEntry"] > 0).ToList();
             foreach (var teleEnter in teleEnters)
             {
-                int num = teleEnter.GetMechanic<TeleportCellIntMechanic>().TeleportNumber;
-                if (!_teleporters.ContainsKey(num))
+                int teleportNumber = teleEnter.GetMechanic<TeleportCellIntMechanic>().TeleportNumber;
+                if (!_teleporters.ContainsKey(teleportNumber))
                 {
-                    _teleporters.Add(num, new TeleporterNode());
+                    _teleporters.Add(teleportNumber, new TeleporterNode());
                 }
                 // A later cell with the same number replaces an earlier one, so each number holds
                 // one entry and one exit.
-                _teleporters[num].In = teleEnter;
+                _teleporters[teleportNumber].In = teleEnter;
             }
             var teleExits = _m3Core.Cells.Values.Where(c => c["TeleportExit"] > 0).ToList();
             foreach (var teleExit in teleExits)
             {
-                int num = teleExit.GetMechanic<TeleportCellIntMechanic>().TeleportNumber;
-                if (!_teleporters.ContainsKey(num))
+                int teleportNumber = teleExit.GetMechanic<TeleportCellIntMechanic>().TeleportNumber;
+                if (!_teleporters.ContainsKey(teleportNumber))
                 {
-                    _teleporters.Add(num, new TeleporterNode());
+                    _teleporters.Add(teleportNumber, new TeleporterNode());
                 }
-                _teleporters[num].Out = teleExit;
+                _teleporters[teleportNumber].Out = teleExit;
             }
         }
         public void Clear()
