@@ -424,8 +424,8 @@ public class M3Core : Singleton<M3Core>
 		{
 			var cell = GenerateBoardCell(Transform);
 			
-			var clonedVector = map[point];
-			cell.transform.localPosition = new Vector3(clonedVector.x, clonedVector.y, 1f);
+			var position = map[point];
+			cell.transform.localPosition = new Vector3(position.x, position.y, 1f);
 			cell.name = point.X + "," + point.Y;
 			cell.Point = point;
 			
@@ -656,10 +656,10 @@ public class M3Core : Singleton<M3Core>
 			_colorWeights[color] = 100;
 		}
 
-		var duplicator = tokens.Values.Where(t => t is DuplicatorToken).ToList();
+		var duplicators = tokens.Values.Where(t => t is DuplicatorToken).ToList();
 		var colors = new HashSet<MeldeFen.Match3.Token.TokenColor>();
 
-		foreach (var token in duplicator)
+		foreach (var token in duplicators)
 		{
 			var duplicatorToken = (DuplicatorToken) token;
 			SetColorWeight(duplicatorToken.DuplicatorColor, 0);
@@ -923,9 +923,9 @@ public class M3Core : Singleton<M3Core>
 	{
 		if (tokens.Remove(point))
 		{
-			var cContrl = Cells[point];
-			var token = cContrl.Token;
-			cContrl.Token = null;
+			var cell = Cells[point];
+			var token = cell.Token;
+			cell.Token = null;
 			token.OnRemovedFromModel();
 		}
 	}
@@ -2132,17 +2132,17 @@ public class M3Core : Singleton<M3Core>
 		seq.Append(tokenA.transform.DOLocalMove(map[tokenA.Point], simulationDuration));
         seq.Join(tokenB.transform.DOLocalMove(map[tokenB.Point], simulationDuration));
 
-		var seq2 = DOTween.Sequence();
-		seq2.Append(tokenA.transform.DOScale(new Vector3(1.2f, 1.2f, 1f), halfSimulationDuration));
-		seq2.Append(tokenA.transform.DOScale(new Vector3(1f, 1f, 1f), halfSimulationDuration));
+		var growA = DOTween.Sequence();
+		growA.Append(tokenA.transform.DOScale(new Vector3(1.2f, 1.2f, 1f), halfSimulationDuration));
+		growA.Append(tokenA.transform.DOScale(new Vector3(1f, 1f, 1f), halfSimulationDuration));
 		
-		seq.Join(seq2);
+		seq.Join(growA);
 
-		var seq3 = DOTween.Sequence();
-		seq3.Append(tokenB.transform.DOScale(new Vector3(0.8f, 0.8f, 1f), halfSimulationDuration));
-		seq3.Append(tokenB.transform.DOScale(new Vector3(1f, 1f, 1f), halfSimulationDuration));
+		var shrinkB = DOTween.Sequence();
+		shrinkB.Append(tokenB.transform.DOScale(new Vector3(0.8f, 0.8f, 1f), halfSimulationDuration));
+		shrinkB.Append(tokenB.transform.DOScale(new Vector3(1f, 1f, 1f), halfSimulationDuration));
 
-		seq.Join(seq3);
+		seq.Join(shrinkB);
 
 		seq.AppendCallback(() =>
 		{
@@ -2273,11 +2273,11 @@ public class M3Core : Singleton<M3Core>
 		// before the colors-only fallback runs.
 		if (!isDone) // SEE ME: restore same tokens
 		{
-			var resController = new SilentShuffleController();
+			var restoreController = new SilentShuffleController();
 			
 			for (var i = 0; i < freeTokens.Count; i++)
 			{
-				resController.MoveToken(freeTokens[i]);
+				restoreController.MoveToken(freeTokens[i]);
 			}
 			
 			print("No GOOD reshuffle!");
@@ -2526,10 +2526,10 @@ public class M3Core : Singleton<M3Core>
 	/// </summary>
 	public int GetMechanicValue(string key, string valueKey)
 	{
-		JsonMechanic inst;
-		if (!Mechanics.TryGetValue(key, out inst)) { return 0; }
+		JsonMechanic mechanic;
+		if (!Mechanics.TryGetValue(key, out mechanic)) { return 0; }
 		int value;
-		inst.Values.TryGetValue(valueKey, out value);
+		mechanic.Values.TryGetValue(valueKey, out value);
 		
 		return value;
 	}
@@ -2579,21 +2579,19 @@ public class M3Core : Singleton<M3Core>
 	/// gives 50. Other types use their "tFreq" value, or 0 when the mechanic is missing or its
 	/// "maxOnField" count is already on the board.
 	/// </summary>
-	public int GetTokenWeight(string key)
+	public int GetTokenWeight(string tokenName)
 	{	
-		var tokenName = key;
-		
 		if (tokenName.Equals("SimpleToken"))
 		{
 			return colors * 10;
 		}
 		
-		JsonMechanic value;
-		Mechanics.TryGetValue(tokenName, out value);
-		if (value == null) { return 0; }
+		JsonMechanic mechanic;
+		Mechanics.TryGetValue(tokenName, out mechanic);
+		if (mechanic == null) { return 0; }
 
 		int maxTypeOnField;
-		value.Values.TryGetValue("maxOnField", out maxTypeOnField);
+		mechanic.Values.TryGetValue("maxOnField", out maxTypeOnField);
 
 		// A maxOnField of 0 or less means no cap. Example: a cap of 2 with two tokens of that type
 		// on the board gives weight 0.
@@ -2603,17 +2601,17 @@ public class M3Core : Singleton<M3Core>
 			if (count >= maxTypeOnField) { return 0; }	
 		}
 		
-		return value.Values["tFreq"];
+		return mechanic.Values["tFreq"];
 	}
 	
 	/// <summary>
 	/// Only new keys are added; an existing key keeps its mechanic and triggers no refresh.
 	/// </summary>
-	public void AddJsonMechanic(string key, JsonMechanic inst)
+	public void AddJsonMechanic(string key, JsonMechanic mechanic)
 	{
 		if (!Mechanics.ContainsKey(key))
 		{
-			Mechanics.Add(key, inst);
+			Mechanics.Add(key, mechanic);
 			UIController.OnChange();
 			UIController.UpdateMechanicsView();
 			Assets.MeldeFen.Match3.M3Gravity.UpdateTokenWeights();
@@ -2651,12 +2649,12 @@ public class M3Core : Singleton<M3Core>
 	{
 		if (puzzleTargetInst == null) { return new Vector3(); }
 
-		var res = UITargets.GetGOByPuzzleTargetType(puzzleTargetInst);
+		var targetObject = UITargets.GetGOByPuzzleTargetType(puzzleTargetInst);
 
 		var target = new Vector3();
-		if (res != null)
+		if (targetObject != null)
 		{
-			target = res.transform.position + new Vector3(0, 0, -5);
+			target = targetObject.transform.position + new Vector3(0, 0, -5);
 		}
 		return target;
 	}
