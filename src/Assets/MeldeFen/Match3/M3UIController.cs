@@ -76,7 +76,7 @@ namespace Assets.MeldeFen.Match3
 
 			WOFxButton.OnClick += WOFx;
 
-			var b = EasyBinding.Instance;
+			var binding = EasyBinding.Instance;
 
 			CreateToolbar();
 
@@ -86,32 +86,32 @@ namespace Assets.MeldeFen.Match3
 
 			Core.Control.AddMockupUIItems();
 
-			b.SetOnClick(() => global::PuzzleDialog.Close, () =>
+			binding.SetOnClick(() => global::PuzzleDialog.Close, () =>
 			{
-				b.Close(() => global::PuzzleDialog.IsVisible);
+				binding.Close(() => global::PuzzleDialog.IsVisible);
 			});
 
-			b.SetOnClick(() => global::PuzzleDialog.Open, () =>
+			binding.SetOnClick(() => global::PuzzleDialog.Open, () =>
 			{
 				// The dialog closes, then the puzzle whose name was typed in the input loads.
-				b.Close(() => global::PuzzleDialog.IsVisible);
+				binding.Close(() => global::PuzzleDialog.IsVisible);
 				Core.EditorUtils.LoadPuzzle(textInput.Text);
 			});
 
 			// The save button starts hidden. OnChange shows it, and saving or loading hides it
 			// again.
-			b.Close(() => M3UIView.IsSaveVisible);
-			b.SetOnClick(() => M3UIView.Save, () =>
+			binding.Close(() => M3UIView.IsSaveVisible);
+			binding.SetOnClick(() => M3UIView.Save, () =>
 			{
 				Core.EditorUtils.SavePuzzle();
 				if (SelectedUIItem != null)
 				{
 					SelectedUIItem.UnSelect();
 				}
-				b.Close(() => M3UIView.IsSaveVisible);
+				binding.Close(() => M3UIView.IsSaveVisible);
 			});
 
-			b.SetOnClick(() => M3UIView.ToggleEast,()=>
+			binding.SetOnClick(() => M3UIView.ToggleEast,()=>
 			{
 				// Slides the panel to 0 when its x is negative and to -750 otherwise. DOKill stops
 				// a running slide first so two tweens never fight over x.
@@ -120,7 +120,7 @@ namespace Assets.MeldeFen.Match3
 				EastPanel.transform.DOLocalMoveX(x, 0.5f);
 			});
 
-			b.AddItem(()=>M3UIView.RightItems, new M3UIButtonViewItem
+			binding.AddItem(()=>M3UIView.RightItems, new M3UIButtonViewItem
 			{
 				Title = "Трава +1 везде",
 				OnClick = () =>
@@ -136,7 +136,7 @@ namespace Assets.MeldeFen.Match3
 				}
 			});
 
-			b.AddItem(() => M3UIView.RightItems, new M3UIButtonViewItem
+			binding.AddItem(() => M3UIView.RightItems, new M3UIButtonViewItem
 			{
 				Title = "Трава -1 везде",
 				OnClick = () =>
@@ -210,17 +210,17 @@ namespace Assets.MeldeFen.Match3
 		private void AddMechOnCell(string mechKey, System.Action<global::MeldeFen.Match3.Code.Mechanic.IMechanic> mechInitalizer = null)
 		{
 			global::MeldeFen.Match3.Code.Mock._2018.ToolbarTile tile = ToolbarTiles.AddOne();
-			var transform = Singleton<M3Core>.Instance.Pool.Spawn(global::MeldeFen.Match3.Code.Mechanic.Node.CellMechanicNode.Instance.Cell);
+			var cellTransform = Singleton<M3Core>.Instance.Pool.Spawn(global::MeldeFen.Match3.Code.Mechanic.Node.CellMechanicNode.Instance.Cell);
 			// A pooled cell may hold earlier state, so its transform is reset and its contents
 			// cleared before one mechanic is toggled on.
-			transform.ResetLocal();
-			var cont = transform.GetComponent<CellController>();
-			cont.Clear(false);
-			var mechanic = cont.GetMechanic(mechKey);
+			cellTransform.ResetLocal();
+			var cell = cellTransform.GetComponent<CellController>();
+			cell.Clear(false);
+			var mechanic = cell.GetMechanic(mechKey);
 			mechanic.Toggle();
 			if (mechInitalizer != null)
 				mechInitalizer(mechanic);
-			tile.Init(cont);
+			tile.Init(cell);
 		}
 
 		private void AddColoredCrate()
@@ -291,14 +291,14 @@ namespace Assets.MeldeFen.Match3
 
 		public void UpdateMechanicsView()
 		{
-			var b = EasyBinding.Instance;
-			b.Clear(() => M3UIView.Mechanics);
+			var binding = EasyBinding.Instance;
+			binding.Clear(() => M3UIView.Mechanics);
 			foreach (var mechanic in Core.Mechanics)
 			{
 				// Each closure below keeps its own copy of the entry, so every button acts on the
 				// mechanic it was built for.
 				var tempMechanic = mechanic;
-				var res = b.AddItem(() => M3UIView.Mechanics, new M3UIMechanicViewItem
+				var mechanicItem = binding.AddItem(() => M3UIView.Mechanics, new M3UIMechanicViewItem
 				{
 					Title = mechanic.Key,
 					Items = mechanic.Value.Values.Select(pair => new M3UIValueItem
@@ -320,7 +320,7 @@ namespace Assets.MeldeFen.Match3
 					}
 				});
 
-				SetPrettyPicture(res.GameObject.gameObject, Singleton<M3Prefabs>.Instance.GetGOByName(mechanic.Key), 0.6f);
+				SetPrettyPicture(mechanicItem.GameObject.gameObject, Singleton<M3Prefabs>.Instance.GetGOByName(mechanic.Key), 0.6f);
 			}
 		}
 
@@ -329,30 +329,30 @@ namespace Assets.MeldeFen.Match3
 			if(prefab == null)
 				return;
 			var sprite = item.transform.Find("Sprite");
-			var inst = Instantiate(prefab);
+			var picture = Instantiate(prefab);
 			// The copy is only a picture, so game scripts and 2D colliders are removed and it
 			// neither runs logic nor takes hits.
-			StripAllGameScripts(inst);
+			StripAllGameScripts(picture);
 
-			var colliders = inst.GetComponentsInChildren<BoxCollider2D>();
+			var colliders = picture.GetComponentsInChildren<BoxCollider2D>();
 			foreach (var boxCollider2D in colliders)
 			{
 				Destroy(boxCollider2D);
 			}
 
-			inst.transform.parent = sprite;
-			inst.transform.ResetLocalPosition();
-			inst.transform.SetLocalZ(-1);
-			inst.transform.ResetLocalRotation();
-			inst.transform.SetScaleXY(scale, scale);
+			picture.transform.parent = sprite;
+			picture.transform.ResetLocalPosition();
+			picture.transform.SetLocalZ(-1);
+			picture.transform.ResetLocalRotation();
+			picture.transform.SetScaleXY(scale, scale);
 		}
 
-		public static void StripAllGameScripts(GameObject inst)
+		public static void StripAllGameScripts(GameObject root)
 		{
 			var list = new List<MonoBehaviour>();
 			// Components implementing ISpriteCollectionForceBuild are kept so the tk2d sprites
 			// still draw once game scripts are gone.
-			list.AddRange(inst.GetComponentsInChildren<MonoBehaviour>().Where(b => !(b is tk2dRuntime.ISpriteCollectionForceBuild)));
+			list.AddRange(root.GetComponentsInChildren<MonoBehaviour>().Where(b => !(b is tk2dRuntime.ISpriteCollectionForceBuild)));
 			foreach (var mb in list)
 			{
 				Destroy(mb);
@@ -551,10 +551,10 @@ namespace Assets.MeldeFen.Match3
 			var tok = Core.EditorUtils.GetSelectedToken();
 
 			//EDITOR TEXT
-			var can = tok as global::MeldeFen.Match3.Code.Token.ICanChangeContent;
-			if (can != null)
+			var changeable = tok as global::MeldeFen.Match3.Code.Token.ICanChangeContent;
+			if (changeable != null)
 			{
-				can.ChangeValue(value);
+				changeable.ChangeValue(value);
 				OnChange();
 				return;
 			}
@@ -569,13 +569,13 @@ namespace Assets.MeldeFen.Match3
 			if(collectable == null)
 				return;
 
-			var coll = collectable as global::MeldeFen.Match3.Code.Token.AbstractToken;
-			if (coll != null && !coll.IsFree)
+			var collectableToken = collectable as global::MeldeFen.Match3.Code.Token.AbstractToken;
+			if (collectableToken != null && !collectableToken.IsFree)
 			{
 				var oldColl = collectable;
 				// A token that is not free may carry its collectable as a mechanic. If none is
 				// found, the token itself stays the collectable.
-				coll.TryGetCollectableMechanic(out collectable);
+				collectableToken.TryGetCollectableMechanic(out collectable);
 				//FREE COLLECTABLE
 				if (collectable == null)
 				{
@@ -786,10 +786,10 @@ namespace Assets.MeldeFen.Match3
 
 			//clicked token
 			var t = Core.Pool.Spawn(global::MeldeFen.Match3.Code.Mechanic.Node.CellMechanicNode.Instance.Cell.transform);
-			var tok = t.GetComponent<CellController>();
+			var cell = t.GetComponent<CellController>();
 
 			print("Load args: " + Assets.MeldeFen.Common.Utils.FileUtils_M3Core.Serialize(jsonCell));
-			tok.LoadArgs(jsonCell.args);
+			cell.LoadArgs(jsonCell.args);
 
 			StripAllGameScripts(t.gameObject);
 

@@ -63,35 +63,35 @@ namespace MeldeFen.Match3.Code.Mock._2018
 			M3Core.Instance.EditorUtils.SaveToBuffer(_json);
 		}
 
-		public void Init(AbstractToken obj)
+		public void Init(AbstractToken token)
 		{
-			(obj).transform.SetParent(transform.Find("Item"));
+			token.transform.SetParent(transform.Find("Item"));
 	        // A snow preview is set to one layer with a Blackie before serialising, so the placed
 	        // tile carries a Blackie.
-	        var snowToken = obj as SnowToken;
+	        var snowToken = token as SnowToken;
 		    if (snowToken != null)
 		    {
 		        snowToken["Snow"] = 1;
 		        snowToken.HasBlackie = true;
 		    }
 			// Serialised before StripAllGameScripts, while the token still has its scripts.
-			_json = obj.ToJson();
+			_json = token.ToJson();
 			
-			M3UIController.StripAllGameScripts(((Component) obj).gameObject);
+			M3UIController.StripAllGameScripts(token.gameObject);
 			
-			obj.transform.ResetScale();
-			obj.transform.SetLocalXYZ(0, 0, -1f);
+			token.transform.ResetScale();
+			token.transform.SetLocalXYZ(0, 0, -1f);
 		}
-		public void Init(CellController obj)
+		public void Init(CellController cell)
 		{
-			(obj).transform.SetParent(transform.Find("Item"));
-			obj.transform.ResetScale();
-			obj.transform.SetLocalXYZ(0, 0, -1f);
+			cell.transform.SetParent(transform.Find("Item"));
+			cell.transform.ResetScale();
+			cell.transform.SetLocalXYZ(0, 0, -1f);
 			// For cells the view is refreshed before ToJson.
-			obj.OnUpdateForToolbarTileViewEvent();
-			_json = obj.ToJson();
+			cell.OnUpdateForToolbarTileViewEvent();
+			_json = cell.ToJson();
 
-			M3UIController.StripAllGameScripts(((Component) obj).gameObject);
+			M3UIController.StripAllGameScripts(cell.gameObject);
         }
 
 		public static ToolbarTile Current = null;
