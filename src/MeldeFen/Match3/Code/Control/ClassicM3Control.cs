@@ -285,8 +285,8 @@ namespace MeldeFen.Match3.Code.Control
         public void TrySwapOneByGesture(Vector3 diff, RectPoint point, int dirIndex, int mainIndex)
         {
             var pair = Directions[dirIndex];
-            var fun = Functions[dirIndex][mainIndex];
-            if (fun.Invoke(diff))
+            var predicate = Functions[dirIndex][mainIndex];
+            if (predicate.Invoke(diff))
             {
                 var point2 = point + pair[mainIndex];
                 AddPoint(point2);
@@ -351,38 +351,38 @@ namespace MeldeFen.Match3.Code.Control
 
         public void AddMockupUIItems()
         {
-            EasyBinding eb = EasySingleton<EasyBinding>.Instance;
-            eb.AddItem(() => M3UIView.TopItems, new M3UIViewItem
+            EasyBinding binding = EasySingleton<EasyBinding>.Instance;
+            binding.AddItem(() => M3UIView.TopItems, new M3UIViewItem
             {
                 Title = "Яиц",
                 OnPlus = () => Singleton<M3UIController>.Instance.ChangeEggs(+1),
                 OnMinus = () => Singleton<M3UIController>.Instance.ChangeEggs(-1)
             });
-            eb.AddItem(() => M3UIView.Items, new M3UIViewItem
+            binding.AddItem(() => M3UIView.Items, new M3UIViewItem
             {
                 Title = "Ширина",
                 OnPlus = () => Singleton<M3UIController>.Instance.ChangeW(+1),
                 OnMinus = () => Singleton<M3UIController>.Instance.ChangeW(-1)
             });
-            eb.AddItem(() => M3UIView.Items, new M3UIViewItem
+            binding.AddItem(() => M3UIView.Items, new M3UIViewItem
             {
                 Title = "Высота",
                 OnPlus = () => Singleton<M3UIController>.Instance.ChangeH(+1),
                 OnMinus = () => Singleton<M3UIController>.Instance.ChangeH(-1)
             });
-            eb.AddItem(() => M3UIView.Items, new M3UIViewItem
+            binding.AddItem(() => M3UIView.Items, new M3UIViewItem
             {
                 Title = "Цвета",
                 OnPlus = () => Singleton<M3UIController>.Instance.ChangeColors(+1),
                 OnMinus = () => Singleton<M3UIController>.Instance.ChangeColors(-1)
             });
-            eb.AddItem(() => M3UIView.Items, new M3UIViewItem
+            binding.AddItem(() => M3UIView.Items, new M3UIViewItem
             {
                 Title = "Ходы",
                 OnPlus = () => Singleton<M3UIController>.Instance.ChangeSteps(+1),
                 OnMinus = () => Singleton<M3UIController>.Instance.ChangeSteps(-1)
             });
-            eb.AddItem(() => M3UIView.Items, new M3UIViewItem
+            binding.AddItem(() => M3UIView.Items, new M3UIViewItem
             {
                 Title = "Сколько",
                 OnPlus = () => Singleton<M3UIController>.Instance.ChangeCollectableNumber(+1),
@@ -622,24 +622,24 @@ namespace MeldeFen.Match3.Code.Control
             });
             _shakingSeq.Append(tr.DOScale(new Vector3(1.1f, 1.1f, 1), 0.8f));
             const float offset = 25f;
-            // The offset is applied in whole grid units along the direction. For East, v31 is (25,
-            // 0, -1) and v32 is (50, 0, -1).
+            // The offset is applied in whole grid units along the direction. For East, nearOffset is (25,
+            // 0, -1) and farOffset is (50, 0, -1).
             var shakePos1 = direction*((int) offset);
             var shakePos2 = direction*((int) offset*2);
 
-            var v31 = new Vector3(shakePos1.X, shakePos1.Y, -1);
-            var v32 = new Vector3(shakePos2.X, shakePos2.Y, -1);
+            var nearOffset = new Vector3(shakePos1.X, shakePos1.Y, -1);
+            var farOffset = new Vector3(shakePos2.X, shakePos2.Y, -1);
 
             // Every target adds to the localPosition read when the sequence is built, so each loop
             // wiggles around the same rest position.
-            _shakingSeq.Join(tr.DOLocalMove(tr.localPosition + (v31), 0.4f));
+            _shakingSeq.Join(tr.DOLocalMove(tr.localPosition + nearOffset, 0.4f));
 
-            var sq = DOTween.Sequence();
-            sq.Append(tr.DOLocalMove(tr.localPosition + v32, 0.2f));
-            sq.Append(tr.DOLocalMove(tr.localPosition + v31, 0.2f));
-            sq.Append(tr.DOLocalMove(tr.localPosition + v32, 0.2f));
-            sq.Append(tr.DOLocalMove(tr.localPosition + v31, 0.2f));
-            _shakingSeq.Append(sq);
+            var wiggle = DOTween.Sequence();
+            wiggle.Append(tr.DOLocalMove(tr.localPosition + farOffset, 0.2f));
+            wiggle.Append(tr.DOLocalMove(tr.localPosition + nearOffset, 0.2f));
+            wiggle.Append(tr.DOLocalMove(tr.localPosition + farOffset, 0.2f));
+            wiggle.Append(tr.DOLocalMove(tr.localPosition + nearOffset, 0.2f));
+            _shakingSeq.Append(wiggle);
             foreach (AbstractToken abstractToken in list)
             {
                 _shakingSeq.Join(abstractToken.Shake(_shakingList, -1));
@@ -751,10 +751,10 @@ namespace MeldeFen.Match3.Code.Control
 
         public bool IsGoodBoard()
         {
-            var set2 = _m3Core.Scanner.ScanFor2() != null;
+            var hasMove = _m3Core.Scanner.ScanFor2() != null;
             // Unlike FindActiveBomb, this ignores adjacent rainbow pairs.
-            var tid = _m3Core.tokens.Values.FirstOrDefault(t => t.IsBomb && t.IsInteractive && t.CanExplode) != null;
-            return set2 || tid;
+            var hasReadyBomb = _m3Core.tokens.Values.FirstOrDefault(t => t.IsBomb && t.IsInteractive && t.CanExplode) != null;
+            return hasMove || hasReadyBomb;
         }
 
         public void Update_Pop()
