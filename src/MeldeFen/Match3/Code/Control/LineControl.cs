@@ -129,7 +129,7 @@ namespace MeldeFen.Match3.Code.Control
                                             args["allowConvertEnemies"] > 0;
 
             var points = FindPointsTarget();
-            var colorWeakLines = Instance;
+            var lineControl = Instance;
             if (points == null || points.amount == 0)
             {
                 var enemiesTarget = FindEnemiesTarget();
@@ -141,13 +141,13 @@ namespace MeldeFen.Match3.Code.Control
                 {
                     if (!isAllowedToConverEnemies)
                     {
-                        colorWeakLines.ClearEnemies();
+                        lineControl.ClearEnemies();
 
                         var steps = Core.Puzzle.maxSteps;
-                        var points2 = steps * 1000;
-                        var enemys = CreateEnemyPrefabList(points2, Instance.Level, new EnemyGeneratorSettings { noTarget = true });
-                        colorWeakLines.LoadEnemies(enemys);
-                        colorWeakLines.UpdateEnemyView();
+                        var pointsBudget = steps * 1000;
+                        var enemies = CreateEnemyPrefabList(pointsBudget, Instance.Level, new EnemyGeneratorSettings { noTarget = true });
+                        lineControl.LoadEnemies(enemies);
+                        lineControl.UpdateEnemyView();
                     }
                     return;
                 }
@@ -156,7 +156,7 @@ namespace MeldeFen.Match3.Code.Control
 
                 // Needs at least one enemy in the queue; the Points amount is taken from the front
                 // enemy, or from the level as loaded once a kill has taken the front enemy's.
-                var firstEnemyPoints = colorWeakLines.Enemies[0].Points;
+                var firstEnemyPoints = lineControl.Enemies[0].Points;
                 var loaded = Core.Puzzle.targets.FirstOrDefault(t => t.type == PuzzleTargetType.Points);
                 if (firstEnemyPoints == 0 && loaded != null) firstEnemyPoints = loaded.amount;
                 var puzzleTargetInst = PuzzleTargetInst.GetByType(PuzzleTargetType.Points);
@@ -165,30 +165,30 @@ namespace MeldeFen.Match3.Code.Control
                 Core.targets.Add(puzzleTargetInst);
                 Core.Mechanics["Points"].Values["amount"] = firstEnemyPoints;
                 Core.UIController.UpdateMechanicsView();
-                colorWeakLines.ClearEnemies();
+                lineControl.ClearEnemies();
                 Core.UpdateTargetsView();
-                colorWeakLines.UpdateEnemyView();
+                lineControl.UpdateEnemyView();
                 Core.UIController.OnChange();
             }
             else
             {
                 var pointsAmount = points.amount;
-                var level = colorWeakLines.Level;
-                colorWeakLines.ClearEnemies();
+                var level = lineControl.Level;
+                lineControl.ClearEnemies();
 
-                var enemies = PuzzleTargetInst.GetByType(PuzzleTargetType.Enemies);
+                var enemiesTarget = PuzzleTargetInst.GetByType(PuzzleTargetType.Enemies);
                 if (points.argsList.IsEmpty())
                 {
-                    var enemys =
+                    var enemies =
                         CreateEnemyPrefabList(pointsAmount,
                             level, new EnemyGeneratorSettings { args = args });
-                    enemies.amount = enemys.Count;
-                    colorWeakLines.LoadEnemies(enemys);
-                    colorWeakLines.UpdateEnemyView();
+                    enemiesTarget.amount = enemies.Count;
+                    lineControl.LoadEnemies(enemies);
+                    lineControl.UpdateEnemyView();
                 }
                 else
                 {
-                    enemies.LoadArgs(new PuzzleTarget
+                    enemiesTarget.LoadArgs(new PuzzleTarget
                     {
                         amount = points.argsList.Count,
                         argsList = points.argsList
@@ -197,10 +197,10 @@ namespace MeldeFen.Match3.Code.Control
                 }
                 Core.targets.Remove(points);
                 Core.UITargets.UpdateItems(Core.targets);
-                Core.targets.Add(enemies);
+                Core.targets.Add(enemiesTarget);
                 Core.UpdateTargetsView();
 
-                colorWeakLines.Enemies[0].SetPoints(points.amount);
+                lineControl.Enemies[0].SetPoints(points.amount);
                 Core.UIController.OnChange();
             }
         }
@@ -208,14 +208,12 @@ namespace MeldeFen.Match3.Code.Control
 
         public PuzzleTargetInst FindEnemiesTarget()
         {
-            var puzzleTargetInst = Core.targets.FirstOrDefault(inst => inst.Type == PuzzleTargetType.Enemies);
-            return puzzleTargetInst;
+            return Core.targets.FirstOrDefault(inst => inst.Type == PuzzleTargetType.Enemies);
         }
 
         public PuzzleTargetInst FindPointsTarget()
         {
-            var puzzleTargetInst = Core.targets.FirstOrDefault(inst => inst.Type == PuzzleTargetType.Points);
-            return puzzleTargetInst;
+            return Core.targets.FirstOrDefault(inst => inst.Type == PuzzleTargetType.Points);
         }
 
         public class EnemyGeneratorSettings
@@ -1076,14 +1074,14 @@ namespace MeldeFen.Match3.Code.Control
         /// </summary>
         private bool IsInsideCircle(RectPoint point)
         {
-            var vector = Core.GetWorldPosition();
-            var vector2 = new Vector3(vector.x, vector.y);
+            var worldPosition = Core.GetWorldPosition();
+            var worldPositionXY = new Vector3(worldPosition.x, worldPosition.y);
             var vector3dTilePos = Core.map[point];
 
             var posx = vector3dTilePos.x;
             var posy = vector3dTilePos.y;
-            var isInsideCircle = Math.Pow(vector2.x - posx, 2) +
-                     Math.Pow(vector2.y - posy, 2) <
+            var isInsideCircle = Math.Pow(worldPositionXY.x - posx, 2) +
+                     Math.Pow(worldPositionXY.y - posy, 2) <
                      Math.Pow(Core.Side / 2f, 2);
             return isInsideCircle;
             
