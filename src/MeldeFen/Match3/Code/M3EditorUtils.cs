@@ -106,7 +106,7 @@ namespace MeldeFen.Match3.Code
 
         public static T LoadAndDeserializeFromDropbox<T>(string path)
         {
-            var obj = default(T);
+            var result = default(T);
 
             // Returns the default when the file is absent or an IOException occurs. Other
             // exceptions, such as deserialization errors, propagate.
@@ -118,11 +118,11 @@ namespace MeldeFen.Match3.Code
                 {
                     using (var sr = new StreamReader(filePath))
                     {
-                        obj = FileUtils_M3Core.Deserialize<T>(sr.ReadToEnd());
+                        result = FileUtils_M3Core.Deserialize<T>(sr.ReadToEnd());
                     }
                 }
 
-                return obj;
+                return result;
             }
             catch (IOException e)
             {
@@ -152,33 +152,33 @@ namespace MeldeFen.Match3.Code
         /// </summary>
         public string GetNextName()
         {
-            var arg = Core.puzzleName.Split('-');
-            var newNum = int.Parse(arg[1]) + 1;
-            return arg[0] + "-" + newNum;
+            var parts = Core.puzzleName.Split('-');
+            var number = int.Parse(parts[1]) + 1;
+            return parts[0] + "-" + number;
         }
 
         public string GetNextNewName()
         {
-            var arg = Core.puzzleName.Split('-');
-            var newNum = int.Parse(arg[1]) + 1;
-            var result = arg[0] + "-" + newNum;
+            var parts = Core.puzzleName.Split('-');
+            var number = int.Parse(parts[1]) + 1;
+            var result = parts[0] + "-" + number;
             // Numbers whose file already exists under the persistent path are skipped. If
             // "level-13.json" exists, "level-12" gives "level-14". Resources is not checked.
             while (File.Exists(GetPuzzlesPersistentDataPath() +"/"+ Singleton<M3Core>.Instance.Control.FolderName +"/"+ result + ".json"))
             {
-                newNum++;
-                result = arg[0] + "-" + newNum;
+                number++;
+                result = parts[0] + "-" + number;
             }
             return result;
         }
 
         public void LoadPrev()
         {
-            var arg = Core.puzzleName.Split('-');
+            var parts = Core.puzzleName.Split('-');
             // There is no lower bound, so "level-1" goes to "level-0". LoadPuzzle returns quietly
             // when no such file exists.
-            var newNum = int.Parse(arg[1]) - 1;
-            LoadPuzzle(arg[0] + "-" + newNum);
+            var number = int.Parse(parts[1]) - 1;
+            LoadPuzzle(parts[0] + "-" + number);
         }
 
         public void ToggleCell()
@@ -288,8 +288,8 @@ namespace MeldeFen.Match3.Code
             {
                 addToken.LoadArgs(_lastJsonToken.args);
             }
-            var iUpdateT = addToken as ICanUpdateTarget;
-            if (iUpdateT != null) iUpdateT.UpdateTarget();
+            var targetUpdater = addToken as ICanUpdateTarget;
+            if (targetUpdater != null) targetUpdater.UpdateTarget();
             OnChange();
         }
 
@@ -580,8 +580,8 @@ namespace MeldeFen.Match3.Code
             AbstractToken token;
             Core.tokens.TryGetValue(point, out token);
             Core.RemoveByPoint(point);
-            var iUpdateT = token as ICanUpdateTarget;
-            if (iUpdateT != null) iUpdateT.UpdateTarget();
+            var targetUpdater = token as ICanUpdateTarget;
+            if (targetUpdater != null) targetUpdater.UpdateTarget();
             OnChange();
         }
 
@@ -595,8 +595,8 @@ namespace MeldeFen.Match3.Code
             }
             // Keys are copied to a list so removal does not change the collection being
             // enumerated.
-            var directions = Core.tokens.Keys.ToList();
-            foreach (var point in directions)
+            var points = Core.tokens.Keys.ToList();
+            foreach (var point in points)
             {
                 Core.RemoveByPoint(point);
             }
@@ -634,10 +634,9 @@ namespace MeldeFen.Match3.Code
         {
             AbstractToken token;
             Core.tokens.TryGetValue(_currentPoint, out token);
-            var nur = token as NutToken;
-            if (token != null && nur != null)
+            var nutToken = token as NutToken;
+            if (token != null && nutToken != null)
             {
-                var nutToken = nur;
                 // Nut level stays in 0..3. A non-simple token still gets OnShiftPlus afterwards.
                 nutToken.NutLevel = Mathf.Clamp(nutToken.NutLevel + 1, 0, 3);
                 OnChange();
@@ -774,23 +773,23 @@ namespace MeldeFen.Match3.Code
         public void AddToken(AbstractToken prefab)
         {
             StopAllHints();
-            var iUpdateT = prefab as ICanUpdateTarget;
+            var targetUpdater = prefab as ICanUpdateTarget;
             if (Core.tokens.ContainsKey(_currentPoint) == false)
             {
                 Core.AddByPoint(_currentPoint, prefab);
-                if (iUpdateT != null) iUpdateT.UpdateTarget();
+                if (targetUpdater != null) targetUpdater.UpdateTarget();
             }
             else
             {
                 // If the prefab has no target updater, the replaced token's updater is kept so its
                 // goal is recounted after the swap.
-                iUpdateT = iUpdateT ?? Core.tokens[_currentPoint] as ICanUpdateTarget;
+                targetUpdater = targetUpdater ?? Core.tokens[_currentPoint] as ICanUpdateTarget;
                 RemoveTokenByPoint(_currentPoint);
                 var token = Core.AddByPoint(_currentPoint, prefab);
                 // Only a replacement is buffered, so RepeatLastObject repeats it. Adding into an
                 // empty point leaves the buffer as it was.
                 SaveToBuffer(token);
-                if (iUpdateT != null) iUpdateT.UpdateTarget();
+                if (targetUpdater != null) targetUpdater.UpdateTarget();
             }
             OnChange();
         }
@@ -940,13 +939,13 @@ namespace MeldeFen.Match3.Code
         private void MoveTokenAndCell(int x, int y, RectPoint direction)
         {
             AbstractToken token;
-            var at = new RectPoint(x, y);
-            Core.tokens.TryGetValue(at, out token);
+            var point = new RectPoint(x, y);
+            Core.tokens.TryGetValue(point, out token);
             if (token != null)
             {
                 MoveToken(token, direction);
             }
-            MoveCell(Core.Cells[at], direction);
+            MoveCell(Core.Cells[point], direction);
         }
 
         private void MoveCell(CellController cell, RectPoint direction)
