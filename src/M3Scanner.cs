@@ -354,14 +354,14 @@ public class M3Scanner
         [NotNull] ICollection<ScannerResult> list, RectPoint tokenBPoint, RectPoint oneColorSidePoint,
         RectPoint mainDir, RectPoint resultDir)
     {
-        var point4 = oneColorSidePoint + mainDir;
+        var slotPoint = oneColorSidePoint + mainDir;
         AbstractToken tokenA;
         AbstractToken tokenB;
         if ((tokenB = m3Core.GetInteractiveToken(tokenBPoint)) == null)
         {
             return;
         }
-        if ((tokenA = m3Core.GetInteractiveToken(point4)) == null)
+        if ((tokenA = m3Core.GetInteractiveToken(slotPoint)) == null)
         {
             return;
         }
@@ -369,28 +369,28 @@ public class M3Scanner
         {
             return;
         }
-        if (CellDividersMechanicNode.IsThereBorderBetween(point4, tokenBPoint))
+        if (CellDividersMechanicNode.IsThereBorderBetween(slotPoint, tokenBPoint))
         {
             return;
         }
         // Trial swap in the model only, undone before any return. ScanFor3 fills result, not
         // resultList, so the pair under test stays intact.
         m3Core.SwapTokensInModel(tokenA, tokenB);
-        var t3 = ScanFor3(tokenB);
+        var match = ScanFor3(tokenB);
         m3Core.SwapTokensInModel(tokenA, tokenB);
         // Only a strictly larger match is recorded, so list entries grow in count.
-        if (t3.Count <= bestScanFor2Count)
+        if (match.Count <= bestScanFor2Count)
         {
             return;
         }
-        bestScanFor2Count = t3.Count;
-        // t3 is the scanner's reused result set, hence the copy.
+        bestScanFor2Count = match.Count;
+        // match is the scanner's reused result set, hence the copy.
         list.Add(new ScannerResult
         {
             one = tokenBPoint,
             direction = resultDir,
-            list = t3.ToList(),
-            count = t3.Count
+            list = match.ToList(),
+            count = match.Count
         });
     }
 

@@ -114,9 +114,9 @@ namespace View.M3
             foreach (RectPoint p in cells)
             {
                 DLSChest chest = UnityEngine.Object.Instantiate(Chest);
-                Vector3 vector = map[p];
+                Vector3 position = map[p];
                 chest.transform.parent = Pivot;
-                chest.transform.localPosition = new Vector3(vector.x, vector.y, 0);
+                chest.transform.localPosition = new Vector3(position.x, position.y, 0);
                 chest.name = p.X + "," + p.Y;
 
                 DLSProduct product = UnityEngine.Object.Instantiate(list[listCount++]);
@@ -158,11 +158,11 @@ namespace View.M3
                             sequence.AppendInterval(0.1f);
                             foreach (RectPoint cell in cells)
                             {
-                                var novyjChest = cells[cell];
-                                if (novyjChest != chest)
+                                var otherChest = cells[cell];
+                                if (otherChest != chest)
                                 {
                                     sequence.Join(
-                                        novyjChest.Sprite.DOFade(0, 1f)
+                                        otherChest.Sprite.DOFade(0, 1f)
                                     );
                                 }
                             }

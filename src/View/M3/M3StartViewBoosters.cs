@@ -75,17 +75,17 @@ namespace View.M3 {
         }
 
         protected override string GetTextByTarget(string key) {
-            var val = GetValue(key);
+            var count = GetValue(key);
             // A zero count shows "+", because clicking it opens the purchase view instead of
             // selecting it.
-            return val == 0 ? "+" : val.ToString();
+            return count == 0 ? "+" : count.ToString();
         }
 
         static int GetValue(string key) {
-            int val;
-            // A missing key leaves val at 0.
-            AbstractLazySingleton<StateHolder>.Instance.Save.Boosters.TryGetValue(key, out val);
-            return val;
+            int count;
+            // A missing key leaves count at 0.
+            AbstractLazySingleton<StateHolder>.Instance.Save.Boosters.TryGetValue(key, out count);
+            return count;
         }
 
         protected override GameObject GetGOByTarget(string key)
