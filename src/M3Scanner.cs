@@ -165,7 +165,7 @@ public class M3Scanner
     /// </summary>
     private bool FindLineLongEnough(RectPoint point, [CanBeNull] List<ScannerResult> list)
     {
-        AbstractToken k = null;
+        AbstractToken next = null;
         foreach (var rectPoint in Directions)
         {
             var abstractToken = m3Core.GetTokenReadyForMatching(point + rectPoint);
@@ -198,10 +198,10 @@ public class M3Scanner
                 }
             }
 
-            k = abstractToken;
+            next = abstractToken;
             break;
         }
-        if (k == null)
+        if (next == null)
         {
             if (list == null)
             {
@@ -220,7 +220,7 @@ public class M3Scanner
             }
             return false;
         }
-        result.Add(k);
+        result.Add(next);
         // Without a list, the walk stops at the first chain of three that contains an interactive
         // token.
         if (list == null && result.Count > 2)
@@ -230,7 +230,7 @@ public class M3Scanner
                 return true;
             }
         }
-        return FindLineLongEnough(k.Point, list);
+        return FindLineLongEnough(next.Point, list);
     }
 
     /// <summary>
@@ -293,8 +293,7 @@ public class M3Scanner
             }
         }
 
-        var r = list.IsEmpty() ? null : list.MaxBy(r1 => r1.count);
-        return r;
+        return list.IsEmpty() ? null : list.MaxBy(r1 => r1.count);
     }
 
     /// <summary>

@@ -31,10 +31,10 @@ namespace Assets.MeldeFen.Match3
     		{
     			if (_tokenMakers == null)
     			{
-    				var d = new Dictionary<string, Func<AbstractToken>>();
-    				d.AddRange(_baseTokenMakers);
-    				d.AddRange(Singleton<M3Core>.Instance.Control.TokenMakers);
-    				_tokenMakers = d;
+    				var makers = new Dictionary<string, Func<AbstractToken>>();
+    				makers.AddRange(_baseTokenMakers);
+    				makers.AddRange(Singleton<M3Core>.Instance.Control.TokenMakers);
+    				_tokenMakers = makers;
     			}
     			return _tokenMakers;
     		}
@@ -44,15 +44,15 @@ namespace Assets.MeldeFen.Match3
         /// With no IconGO a new empty GameObject is created and returned. A prefab that is neither
         /// an AbstractToken nor a GameObject yields null.
         /// </summary>
-        public GameObject GetGOByTargetTypeInst(PuzzleTargetInst type, TokenColor targetTokenColor)
+        public GameObject GetGOByTargetTypeInst(PuzzleTargetInst target, TokenColor targetTokenColor)
 		{
-			var func = type.IconGO;
-			if (func == null)
+			var iconMaker = target.IconGO;
+			if (iconMaker == null)
 			{
 				return new GameObject();
 			}
 
-			var prefab = func();
+			var prefab = iconMaker();
 
 			GameObject go;
 		    var token = prefab as AbstractToken;

@@ -110,8 +110,8 @@ namespace Assets.MeldeFen.Match3
         protected int GetFromCoreTargets(PuzzleTargetType type)
         {
             // Uses the first core goal of this type; with none, the count is zero.
-            var pt = Core.targets.Find((t) => t.Type == type);
-            return pt == null ? 0 : pt.amount;
+            var target = Core.targets.Find((t) => t.Type == type);
+            return target == null ? 0 : target.amount;
         }
 
         public PuzzleTarget ToPuzzleTarget()
@@ -134,9 +134,9 @@ namespace Assets.MeldeFen.Match3
 
         public static PuzzleTargetInst GetByJson(PuzzleTarget json)
         {
-            var res = GetByType(json.type);
-            res.LoadArgs(json);
-            return res;
+            var target = GetByType(json.type);
+            target.LoadArgs(json);
+            return target;
         }
 
         public virtual void LoadArgs(PuzzleTarget json)

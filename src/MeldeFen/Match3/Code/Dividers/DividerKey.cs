@@ -33,9 +33,8 @@ namespace MeldeFen.Match3.Code.Dividers
         public override int GetHashCode()
         {
             bool swapped = _point1.X > _point2.X || _point1.Y > _point2.Y;
-            RectPoint point1 = _point1;
             RectPoint first = swapped ? _point1 : _point2;
-            RectPoint second = swapped ? _point2 : point1;
+            RectPoint second = swapped ? _point2 : _point1;
             
             return first.GetHashCode() * 397 ^ second.GetHashCode();
         }
