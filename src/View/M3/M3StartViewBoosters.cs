@@ -100,8 +100,8 @@ namespace View.M3 {
 
         protected override void OnClick(tk2dOnClickBinding binding, GameObject go, string key)
         {
-            var val = GetValue(key);
-            if (val <= 0) {
+            var count = GetValue(key);
+            if (count <= 0) {
                 Views.Get<M3BoosterPurchaseViewHandler>().Open(key);
             } else {
                 if (_checked.Contains(key)) {

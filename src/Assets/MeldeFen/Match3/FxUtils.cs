@@ -107,57 +107,57 @@ namespace Assets.MeldeFen.Match3
             // Caps the burst at 30 coins; a negative amount becomes 0.
             amount = Mathf.Clamp(amount, 0, 30);
 
-            var pos1 = targetPosition;
+            var endPosition = targetPosition;
             var y = -90;
 
             initPos.z = y;
-            pos1.z = y;
+            endPosition.z = y;
 
             var seq = DOTween.Sequence();
 
             for(var i = 0; i < amount; ++i)
             {
-                var target = pool.Spawn(prefab.transform);
-                target.transform.position = initPos;
+                var coin = pool.Spawn(prefab.transform);
+                coin.transform.position = initPos;
                 // radius is used as the angular step in degrees, centred on 0. For amount 3,
                 // amount*radius/2 - radius/2 = 150 - 50 = 100, giving -100, 0 and 100. Large
                 // amounts pass 360 and wrap around.
                 var angle = i * radius - (amount * radius / 2 - radius / 2);
                 // Places the scatter point 150 units out along the angle, with 0 pointing up, plus
                 // 10 to 40 on each axis, because the int Random.Range(1, 5) returns 1 to 4.
-                var pos2 = new Vector3(Mathf.Sin(angle * Mathf.PI / 180) * 150 + 10 * UnityEngine.Random.Range(1, 5), Mathf.Cos(angle * Mathf.PI / 180) * 150 + 10 * UnityEngine.Random.Range(1, 5));
-                pos2 = pos2 + initPos;
-                var seq1 = DOTween.Sequence();
-                seq1.Append(target.DOMove(pos2, 0.3f).SetEase(Ease.OutCirc).OnComplete(delegate {}));
+                var scatterPosition = new Vector3(Mathf.Sin(angle * Mathf.PI / 180) * 150 + 10 * UnityEngine.Random.Range(1, 5), Mathf.Cos(angle * Mathf.PI / 180) * 150 + 10 * UnityEngine.Random.Range(1, 5));
+                scatterPosition = scatterPosition + initPos;
+                var coinSeq = DOTween.Sequence();
+                coinSeq.Append(coin.DOMove(scatterPosition, 0.3f).SetEase(Ease.OutCirc).OnComplete(delegate {}));
                 // The flight lasts 0.9 to 1.2 s, so the coins land at staggered times.
-                seq1.Append(target.DOMove(new Vector3(pos1.x, pos1.y, pos1.z), .8f + 0.1f * UnityEngine.Random.Range(1, 5)).SetEase(Ease.InCubic).OnComplete(delegate { }));
-                seq1.OnKill(() =>
+                coinSeq.Append(coin.DOMove(new Vector3(endPosition.x, endPosition.y, endPosition.z), .8f + 0.1f * UnityEngine.Random.Range(1, 5)).SetEase(Ease.InCubic).OnComplete(delegate { }));
+                coinSeq.OnKill(() =>
                 {
-                    if(target != null)
+                    if(coin != null)
                     {
-                        pool.Despawn(target);
-                        target = null;
+                        pool.Despawn(coin);
+                        coin = null;
                     }
                 });
-                // Each landing coin runs innerCallback and is despawned. target is then nulled so
+                // Each landing coin runs innerCallback and is despawned. coin is then nulled so
                 // the kill callback does not despawn it a second time.
-                seq1.OnComplete(() =>
+                coinSeq.OnComplete(() =>
                 {
                     if(innerCallback != null)
                     {
                         innerCallback();
                     }
 
-                    if(target != null)
+                    if(coin != null)
                     {
-                        pool.Despawn(target);
-                        target = null;
+                        pool.Despawn(coin);
+                        coin = null;
                     }
                 });
 
                 // Joined coin sequences run in parallel, so callback fires once, after the slowest
                 // coin lands.
-                seq.Join(seq1);
+                seq.Join(coinSeq);
             }
 
             seq.OnComplete(() =>

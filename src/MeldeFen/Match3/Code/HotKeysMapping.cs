@@ -367,23 +367,23 @@ namespace MeldeFen.Match3.Code
                     MonoBehaviour.print("********************************************");
 
                     // Loads the puzzles named set-1 through set-43 in turn and reads each one's
-                    // ConeToken tFreq value into num.
+                    // ConeToken tFreq value into coneFrequency.
                     for(var i = 1; i <= 43; ++i)
                     {
                         var puzzle = "set-" + i;
-                        var p = M3EditorUtils.LoadPuzzleFile(puzzle);
-                        var num = 0;
+                        var puzzleJson = M3EditorUtils.LoadPuzzleFile(puzzle);
+                        var coneFrequency = 0;
 
-                        JsonMechanic conv;
-                        // TryGetValue leaves conv null when there is no ConeToken, so num stays 0.
+                        JsonMechanic coneMechanic;
+                        // TryGetValue leaves coneMechanic null when there is no ConeToken, so coneFrequency stays 0.
                         // A ConeToken entry without a tFreq key would throw from the indexer.
-                        p.Mechanics.TryGetValue("ConeToken", out conv);
-                        if(conv != null)
+                        puzzleJson.Mechanics.TryGetValue("ConeToken", out coneMechanic);
+                        if(coneMechanic != null)
                         {
-                            num = conv.Values["tFreq"];
+                            coneFrequency = coneMechanic.Values["tFreq"];
                         }
 
-                        foreach(var token in p.tokens)
+                        foreach(var token in puzzleJson.tokens)
                         {
                         }
                     }

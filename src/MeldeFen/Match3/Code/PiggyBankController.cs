@@ -63,11 +63,11 @@ namespace MeldeFen.Match3.Code
             _initPos = transform.position;
             Value = AbstractLazySingleton<StateHolder>.Instance.Save.piggyBankValue;
             AbstractMonoView<M3BoardViewHandler>.Instance.HideTopPanelLeft();
-            var ba = new List<AnimationBundle>
+            var bundles = new List<AnimationBundle>
             {
                 new YOffsetAnimationBundle {IsBackward = true, Transform = gameObject.transform, Y = -375},
             };
-            Constants.ShowCloseAnimation(ba, () => { }, 0.7f);
+            Constants.ShowCloseAnimation(bundles, () => { }, 0.7f);
             gameObject.SetActive(true);
         }
 

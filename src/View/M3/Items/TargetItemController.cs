@@ -39,8 +39,8 @@ namespace View.M3.Items
 
         private void SetOutOfMovesText(PuzzleTargetInst target) {
             var type = target.Type;
-            var pv = Singleton<M3Core>.Instance.PuzzleValues;
-            var value = pv.GetValue(type, MeldeFen.Match3.Token.TokenColor.All);
+            var puzzleValues = Singleton<M3Core>.Instance.PuzzleValues;
+            var value = puzzleValues.GetValue(type, MeldeFen.Match3.Token.TokenColor.All);
             string id;
 
             Assets.Scripts.View.EvderoM3UIController.OutOfMovesTextTemplates.TryGetValue(type, out id);

@@ -30,12 +30,12 @@ namespace MeldeFen.Match3.Code.Mock
         protected override GameObject GetGOByTarget(HeroController key)
         {
             if (key.Bonus == null) return null;
-            var b = key.Bonus;
+            var bonus = key.Bonus;
             // This changes the live bonus, setting its colour and level from the hero each time
             // the picture is built.
-            b.SimplySetColor(key.Color);
-            b.Level = key.HeroData.GetBonusLevel();
-            return b.gameObject;
+            bonus.SimplySetColor(key.Color);
+            bonus.Level = key.HeroData.GetBonusLevel();
+            return bonus.gameObject;
 
         }
 
