@@ -407,7 +407,7 @@ public class M3Core : Singleton<M3Core>
 		
 		// Maps grid points to local XY positions with Side-sized cells, centred in the screen
 		// rectangle; map also converts world positions back to points in OnPress and OnDrag.
-		map = new RectMap(new Vector2((float)Side, (float)Side))
+		map = new RectMap(new Vector2(Side, Side))
 			.WithWindow(GeometryUtils.ScreenRect)
 			.AlignMiddleCenter(cells)
 			.To3DXY();
@@ -2618,11 +2618,11 @@ public class M3Core : Singleton<M3Core>
 		}
 	}
 
-	protected virtual void OnMouseScrollEvent(int arg1, SomeState arg2)
+	protected virtual void OnMouseScrollEvent(int delta, SomeState state)
 	{
 		if (MouseScrollEvent != null)
 		{
-			MouseScrollEvent(arg1, arg2);
+			MouseScrollEvent(delta, state);
 		}
 	}
 

@@ -461,7 +461,7 @@ namespace MeldeFen.Match3.Code.Control
                 });
             }
         }
-        private M3Scanner.ScannerResult _set;
+        private M3Scanner.ScannerResult _hint;
 
         public void ScanForPossibleMoves()
         {
@@ -470,8 +470,8 @@ namespace MeldeFen.Match3.Code.Control
                 return;
             }
             if (_m3Core.movingTokens.Count > 0) return;
-            _set = _m3Core.Scanner.ScanFor2();
-            if (_set != null)
+            _hint = _m3Core.Scanner.ScanFor2();
+            if (_hint != null)
             {
                 // The same field holds the 4 s hint delay, so OnFixedUpdate arms nothing while it
                 // runs.
@@ -483,7 +483,7 @@ namespace MeldeFen.Match3.Code.Control
                     AbstractToken token;
                     // The board may have changed during the 4 s wait, so the token and the
                     // movement state are checked again.
-                    _m3Core.tokens.TryGetValue(_set.one, out token);
+                    _m3Core.tokens.TryGetValue(_hint.one, out token);
                     if (token == null)
                     {
                         return;
@@ -492,7 +492,7 @@ namespace MeldeFen.Match3.Code.Control
                     {
                         return;
                     }
-                    ShakeInDirection(token, _set.direction, _set.list.Skip(1));
+                    ShakeInDirection(token, _hint.direction, _hint.list.Skip(1));
                 });
             }
             else
@@ -534,7 +534,7 @@ namespace MeldeFen.Match3.Code.Control
         /// </summary>
         public void NextMove()
         {
-            if (_set != null)
+            if (_hint != null)
             {
                 _m3Core.hideFloadingText = true;
                 // 93.5 / 1000 gives 0.0935 per cell.
@@ -543,17 +543,17 @@ namespace MeldeFen.Match3.Code.Control
                 _m3Core.autoPlay = true;
                 StopWaitingForHint();
                 StopHintAnimation();
-                var point = _set.one;
-                var point2 = _set.one + _set.direction;
+                var point = _hint.one;
+                var point2 = _hint.one + _hint.direction;
 
                 _m3Core.SwapTokens(new List<RectPoint> {point, point2});
 
-                // A zero interval makes the next hint scan, which feeds _set, run without delay.
+                // A zero interval makes the next hint scan, which feeds _hint, run without delay.
                 _waitingForShakeInterval = 0;
-                _set = null;
+                _hint = null;
                 // The board is rescanned right after the swap is issued, so the next move comes
                 // from the board state at that moment.
-                _set = _m3Core.Scanner.ScanFor2();
+                _hint = _m3Core.Scanner.ScanFor2();
             }
             else
             {
@@ -678,7 +678,7 @@ namespace MeldeFen.Match3.Code.Control
                 {
                     _m3Core.EditorUtils.LoadNext();
                     MonoBehaviour.print("Puzzle auto reloaded");
-                    _set = null;
+                    _hint = null;
                     // The flag is set again after the load so autoplay carries into the next level
                     // with a fresh hint.
                     _m3Core.autoPlay = true;

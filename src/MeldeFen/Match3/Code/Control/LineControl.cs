@@ -796,7 +796,7 @@ namespace MeldeFen.Match3.Code.Control
             return false;
         }
 
-        public void RemoveMatchesBy3(bool b)
+        public void RemoveMatchesBy3(bool keepFixedColors)
         {
         }
 
