@@ -30,20 +30,20 @@ namespace MeldeFen.Match3.Code.Mock
             var selectableItem = binding.GetComponent<SelectableUIItem>();
             // The collectable mechanic sits either on the prefab itself or behind a holder. With
             // neither, the click only clears the selection.
-            ICollectableMechanic m = go.GetComponent<ICollectableMechanic>(); 
-            if (m == null)
+            ICollectableMechanic collectable = go.GetComponent<ICollectableMechanic>(); 
+            if (collectable == null)
             {
                 var collectableHolder = go.GetComponent<MeldeFen.Match3.Code.Mechanic.Token.Collectable.IColleclableHolder>();
                 if (collectableHolder != null)
                 {
-                    m = collectableHolder.Collectable;
+                    collectable = collectableHolder.Collectable;
                 }
             }
-            if (m != null)
+            if (collectable != null)
             {
                 // ChangeValue is wired before Select, and Select toggles the item off if it was
                 // already selected.
-                IResponsiveUIElement responsiveUIElement = new TargetResponsiveUIElement(m); 
+                IResponsiveUIElement responsiveUIElement = new TargetResponsiveUIElement(collectable); 
                 selectableItem.ChangeValue = responsiveUIElement.GetChangeValueAction();
                 selectableItem.Select();
             }

@@ -52,18 +52,18 @@ namespace MeldeFen.Match3.Code.Puzzle.PuzzleTargets
 		/// </summary>
 		private static List<AbstractToken> HoneyTokens {
 			get {
-				var value = Singleton<M3Core>.Instance.tokens.Values;
+				var tokens = Singleton<M3Core>.Instance.tokens.Values;
 
 				List<AbstractToken> list = new List<AbstractToken> ();
 
 				// HONEY
-				list.AddRange(value
+				list.AddRange(tokens
 					.OfType<HoneyToken>()
 						.Select(token => token as AbstractToken)
 					);
 
 				// HONEY JAR
-				list.AddRange (value
+				list.AddRange (tokens
 					.OfType<HoneyJarToken>()
 						.Select (token => token as AbstractToken)
 				);
