@@ -34,8 +34,7 @@ namespace MeldeFen.Match3.Code.Tutorial {
 
             // After a half-second delay, the finger slides to the end cell at constant speed over
             // 1.5 seconds.
-            var s1 = transform.DOLocalMove(end, 1.5f).SetEase(Ease.Linear).SetDelay(.5f);
-            _sequence.Append(s1);
+            _sequence.Append(transform.DOLocalMove(end, 1.5f).SetEase(Ease.Linear).SetDelay(.5f));
 
             var sprite = GetComponentInChildren<tk2dBaseSprite>();
             // The finger jumps back to the start only once it is fully faded, so the jump is never
@@ -52,7 +51,7 @@ namespace MeldeFen.Match3.Code.Tutorial {
             // Restores full opacity first, because a swipe killed during its fade can leave the
             // sprite transparent.
             FxUtils.SetAlpha(sprite, 1f);
-            var global = Singleton<M3Core>.Instance.map[startPoint];
+            var cellPosition = Singleton<M3Core>.Instance.map[startPoint];
 
             if (_sequence != null) _sequence.Kill();
             _sequence = DOTween.Sequence();
@@ -60,22 +59,18 @@ namespace MeldeFen.Match3.Code.Tutorial {
 
             // The rest position is 35 units below the cell, so the tap moves up onto the cell and
             // back down.
-            Vector3 pos = global - new Vector3(0, 35);
-            transform.localPosition = pos;
+            Vector3 restPosition = cellPosition - new Vector3(0, 35);
+            transform.localPosition = restPosition;
 
             // Two up-and-down taps of 0.25 seconds per leg take 1 second, then a 0.5-second pause
             // follows, so each loop lasts 1.5 seconds.
-            var s1 = transform.DOLocalMove(global, .25f).SetEase(Ease.Linear);
-            _sequence.Append(s1);
+            _sequence.Append(transform.DOLocalMove(cellPosition, .25f).SetEase(Ease.Linear));
 
-            var s2 = transform.DOLocalMove(pos, .25f).SetEase(Ease.Linear);
-            _sequence.Append(s2);
+            _sequence.Append(transform.DOLocalMove(restPosition, .25f).SetEase(Ease.Linear));
 
-            var s3 = transform.DOLocalMove(global, .25f).SetEase(Ease.Linear);
-            _sequence.Append(s3);
+            _sequence.Append(transform.DOLocalMove(cellPosition, .25f).SetEase(Ease.Linear));
 
-            var s4 = transform.DOLocalMove(pos, .25f).SetEase(Ease.Linear);
-            _sequence.Append(s4);
+            _sequence.Append(transform.DOLocalMove(restPosition, .25f).SetEase(Ease.Linear));
 
             _sequence.AppendInterval(0.5f);
             _sequence.SetLoops(-1);
