@@ -165,7 +165,7 @@ public class M3Scanner
     /// </summary>
     private bool FindLineLongEnough(RectPoint point, [CanBeNull] List<ScannerResult> list)
     {
-        AbstractToken k = null;
+        AbstractToken next = null;
         foreach (var rectPoint in Directions)
         {
             var abstractToken = m3Core.GetTokenReadyForMatching(point + rectPoint);
@@ -198,10 +198,10 @@ public class M3Scanner
                 }
             }
 
-            k = abstractToken;
+            next = abstractToken;
             break;
         }
-        if (k == null)
+        if (next == null)
         {
             if (list == null)
             {
@@ -220,7 +220,7 @@ public class M3Scanner
             }
             return false;
         }
-        result.Add(k);
+        result.Add(next);
         // Without a list, the walk stops at the first chain of three that contains an interactive
         // token.
         if (list == null && result.Count > 2)
@@ -230,7 +230,7 @@ public class M3Scanner
                 return true;
             }
         }
-        return FindLineLongEnough(k.Point, list);
+        return FindLineLongEnough(next.Point, list);
     }
 
     /// <summary>
@@ -293,8 +293,7 @@ public class M3Scanner
             }
         }
 
-        var r = list.IsEmpty() ? null : list.MaxBy(r1 => r1.count);
-        return r;
+        return list.IsEmpty() ? null : list.MaxBy(r1 => r1.count);
     }
 
     /// <summary>
@@ -354,14 +353,14 @@ public class M3Scanner
         [NotNull] ICollection<ScannerResult> list, RectPoint tokenBPoint, RectPoint oneColorSidePoint,
         RectPoint mainDir, RectPoint resultDir)
     {
-        var point4 = oneColorSidePoint + mainDir;
+        var slotPoint = oneColorSidePoint + mainDir;
         AbstractToken tokenA;
         AbstractToken tokenB;
         if ((tokenB = m3Core.GetInteractiveToken(tokenBPoint)) == null)
         {
             return;
         }
-        if ((tokenA = m3Core.GetInteractiveToken(point4)) == null)
+        if ((tokenA = m3Core.GetInteractiveToken(slotPoint)) == null)
         {
             return;
         }
@@ -369,28 +368,28 @@ public class M3Scanner
         {
             return;
         }
-        if (CellDividersMechanicNode.IsThereBorderBetween(point4, tokenBPoint))
+        if (CellDividersMechanicNode.IsThereBorderBetween(slotPoint, tokenBPoint))
         {
             return;
         }
         // Trial swap in the model only, undone before any return. ScanFor3 fills result, not
         // resultList, so the pair under test stays intact.
         m3Core.SwapTokensInModel(tokenA, tokenB);
-        var t3 = ScanFor3(tokenB);
+        var match = ScanFor3(tokenB);
         m3Core.SwapTokensInModel(tokenA, tokenB);
         // Only a strictly larger match is recorded, so list entries grow in count.
-        if (t3.Count <= bestScanFor2Count)
+        if (match.Count <= bestScanFor2Count)
         {
             return;
         }
-        bestScanFor2Count = t3.Count;
-        // t3 is the scanner's reused result set, hence the copy.
+        bestScanFor2Count = match.Count;
+        // match is the scanner's reused result set, hence the copy.
         list.Add(new ScannerResult
         {
             one = tokenBPoint,
             direction = resultDir,
-            list = t3.ToList(),
-            count = t3.Count
+            list = match.ToList(),
+            count = match.Count
         });
     }
 

@@ -285,8 +285,8 @@ namespace MeldeFen.Match3.Code.Control
         public void TrySwapOneByGesture(Vector3 diff, RectPoint point, int dirIndex, int mainIndex)
         {
             var pair = Directions[dirIndex];
-            var fun = Functions[dirIndex][mainIndex];
-            if (fun.Invoke(diff))
+            var predicate = Functions[dirIndex][mainIndex];
+            if (predicate.Invoke(diff))
             {
                 var point2 = point + pair[mainIndex];
                 AddPoint(point2);
@@ -351,38 +351,38 @@ namespace MeldeFen.Match3.Code.Control
 
         public void AddMockupUIItems()
         {
-            EasyBinding eb = EasySingleton<EasyBinding>.Instance;
-            eb.AddItem(() => M3UIView.TopItems, new M3UIViewItem
+            EasyBinding binding = EasySingleton<EasyBinding>.Instance;
+            binding.AddItem(() => M3UIView.TopItems, new M3UIViewItem
             {
                 Title = "Яиц",
                 OnPlus = () => Singleton<M3UIController>.Instance.ChangeEggs(+1),
                 OnMinus = () => Singleton<M3UIController>.Instance.ChangeEggs(-1)
             });
-            eb.AddItem(() => M3UIView.Items, new M3UIViewItem
+            binding.AddItem(() => M3UIView.Items, new M3UIViewItem
             {
                 Title = "Ширина",
                 OnPlus = () => Singleton<M3UIController>.Instance.ChangeW(+1),
                 OnMinus = () => Singleton<M3UIController>.Instance.ChangeW(-1)
             });
-            eb.AddItem(() => M3UIView.Items, new M3UIViewItem
+            binding.AddItem(() => M3UIView.Items, new M3UIViewItem
             {
                 Title = "Высота",
                 OnPlus = () => Singleton<M3UIController>.Instance.ChangeH(+1),
                 OnMinus = () => Singleton<M3UIController>.Instance.ChangeH(-1)
             });
-            eb.AddItem(() => M3UIView.Items, new M3UIViewItem
+            binding.AddItem(() => M3UIView.Items, new M3UIViewItem
             {
                 Title = "Цвета",
                 OnPlus = () => Singleton<M3UIController>.Instance.ChangeColors(+1),
                 OnMinus = () => Singleton<M3UIController>.Instance.ChangeColors(-1)
             });
-            eb.AddItem(() => M3UIView.Items, new M3UIViewItem
+            binding.AddItem(() => M3UIView.Items, new M3UIViewItem
             {
                 Title = "Ходы",
                 OnPlus = () => Singleton<M3UIController>.Instance.ChangeSteps(+1),
                 OnMinus = () => Singleton<M3UIController>.Instance.ChangeSteps(-1)
             });
-            eb.AddItem(() => M3UIView.Items, new M3UIViewItem
+            binding.AddItem(() => M3UIView.Items, new M3UIViewItem
             {
                 Title = "Сколько",
                 OnPlus = () => Singleton<M3UIController>.Instance.ChangeCollectableNumber(+1),
@@ -461,7 +461,7 @@ namespace MeldeFen.Match3.Code.Control
                 });
             }
         }
-        private M3Scanner.ScannerResult _set;
+        private M3Scanner.ScannerResult _hint;
 
         public void ScanForPossibleMoves()
         {
@@ -470,8 +470,8 @@ namespace MeldeFen.Match3.Code.Control
                 return;
             }
             if (_m3Core.movingTokens.Count > 0) return;
-            _set = _m3Core.Scanner.ScanFor2();
-            if (_set != null)
+            _hint = _m3Core.Scanner.ScanFor2();
+            if (_hint != null)
             {
                 // The same field holds the 4 s hint delay, so OnFixedUpdate arms nothing while it
                 // runs.
@@ -483,7 +483,7 @@ namespace MeldeFen.Match3.Code.Control
                     AbstractToken token;
                     // The board may have changed during the 4 s wait, so the token and the
                     // movement state are checked again.
-                    _m3Core.tokens.TryGetValue(_set.one, out token);
+                    _m3Core.tokens.TryGetValue(_hint.one, out token);
                     if (token == null)
                     {
                         return;
@@ -492,7 +492,7 @@ namespace MeldeFen.Match3.Code.Control
                     {
                         return;
                     }
-                    ShakeInDirection(token, _set.direction, _set.list.Skip(1));
+                    ShakeInDirection(token, _hint.direction, _hint.list.Skip(1));
                 });
             }
             else
@@ -534,7 +534,7 @@ namespace MeldeFen.Match3.Code.Control
         /// </summary>
         public void NextMove()
         {
-            if (_set != null)
+            if (_hint != null)
             {
                 _m3Core.hideFloadingText = true;
                 // 93.5 / 1000 gives 0.0935 per cell.
@@ -543,17 +543,17 @@ namespace MeldeFen.Match3.Code.Control
                 _m3Core.autoPlay = true;
                 StopWaitingForHint();
                 StopHintAnimation();
-                var point = _set.one;
-                var point2 = _set.one + _set.direction;
+                var point = _hint.one;
+                var point2 = _hint.one + _hint.direction;
 
                 _m3Core.SwapTokens(new List<RectPoint> {point, point2});
 
-                // A zero interval makes the next hint scan, which feeds _set, run without delay.
+                // A zero interval makes the next hint scan, which feeds _hint, run without delay.
                 _waitingForShakeInterval = 0;
-                _set = null;
+                _hint = null;
                 // The board is rescanned right after the swap is issued, so the next move comes
                 // from the board state at that moment.
-                _set = _m3Core.Scanner.ScanFor2();
+                _hint = _m3Core.Scanner.ScanFor2();
             }
             else
             {
@@ -622,24 +622,24 @@ namespace MeldeFen.Match3.Code.Control
             });
             _shakingSeq.Append(tr.DOScale(new Vector3(1.1f, 1.1f, 1), 0.8f));
             const float offset = 25f;
-            // The offset is applied in whole grid units along the direction. For East, v31 is (25,
-            // 0, -1) and v32 is (50, 0, -1).
+            // The offset is applied in whole grid units along the direction. For East, nearOffset is (25,
+            // 0, -1) and farOffset is (50, 0, -1).
             var shakePos1 = direction*((int) offset);
             var shakePos2 = direction*((int) offset*2);
 
-            var v31 = new Vector3(shakePos1.X, shakePos1.Y, -1);
-            var v32 = new Vector3(shakePos2.X, shakePos2.Y, -1);
+            var nearOffset = new Vector3(shakePos1.X, shakePos1.Y, -1);
+            var farOffset = new Vector3(shakePos2.X, shakePos2.Y, -1);
 
             // Every target adds to the localPosition read when the sequence is built, so each loop
             // wiggles around the same rest position.
-            _shakingSeq.Join(tr.DOLocalMove(tr.localPosition + (v31), 0.4f));
+            _shakingSeq.Join(tr.DOLocalMove(tr.localPosition + nearOffset, 0.4f));
 
-            var sq = DOTween.Sequence();
-            sq.Append(tr.DOLocalMove(tr.localPosition + v32, 0.2f));
-            sq.Append(tr.DOLocalMove(tr.localPosition + v31, 0.2f));
-            sq.Append(tr.DOLocalMove(tr.localPosition + v32, 0.2f));
-            sq.Append(tr.DOLocalMove(tr.localPosition + v31, 0.2f));
-            _shakingSeq.Append(sq);
+            var wiggle = DOTween.Sequence();
+            wiggle.Append(tr.DOLocalMove(tr.localPosition + farOffset, 0.2f));
+            wiggle.Append(tr.DOLocalMove(tr.localPosition + nearOffset, 0.2f));
+            wiggle.Append(tr.DOLocalMove(tr.localPosition + farOffset, 0.2f));
+            wiggle.Append(tr.DOLocalMove(tr.localPosition + nearOffset, 0.2f));
+            _shakingSeq.Append(wiggle);
             foreach (AbstractToken abstractToken in list)
             {
                 _shakingSeq.Join(abstractToken.Shake(_shakingList, -1));
@@ -678,7 +678,7 @@ namespace MeldeFen.Match3.Code.Control
                 {
                     _m3Core.EditorUtils.LoadNext();
                     MonoBehaviour.print("Puzzle auto reloaded");
-                    _set = null;
+                    _hint = null;
                     // The flag is set again after the load so autoplay carries into the next level
                     // with a fresh hint.
                     _m3Core.autoPlay = true;
@@ -751,10 +751,10 @@ namespace MeldeFen.Match3.Code.Control
 
         public bool IsGoodBoard()
         {
-            var set2 = _m3Core.Scanner.ScanFor2() != null;
+            var hasMove = _m3Core.Scanner.ScanFor2() != null;
             // Unlike FindActiveBomb, this ignores adjacent rainbow pairs.
-            var tid = _m3Core.tokens.Values.FirstOrDefault(t => t.IsBomb && t.IsInteractive && t.CanExplode) != null;
-            return set2 || tid;
+            var hasReadyBomb = _m3Core.tokens.Values.FirstOrDefault(t => t.IsBomb && t.IsInteractive && t.CanExplode) != null;
+            return hasMove || hasReadyBomb;
         }
 
         public void Update_Pop()
